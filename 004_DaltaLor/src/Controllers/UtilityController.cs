@@ -1,0 +1,88 @@
+using System.Web;
+using System.Web.Mvc;
+using AlveNia.SystemTables;
+using AlveNia;
+using BelneVio;
+using BelneVio.Diagnostics;
+using DaltaLor.ViewModels;
+using BelneVio.Constants;
+using BelneVio.Base;
+using BelneVio.DataContracts;
+using DaltaLor.Utilities;
+using System.Web.Routing;
+using LandaTra;
+using AlbeRio.Service;
+using AlbeRio.ExcelUtilities;
+using JalbeLioBackend.Utility;
+using TopContractsBLBase;
+using AlveNia.Filters;
+using AlbeRio;
+using AlveNia.FilterForm;
+using AlbeRio.GenericField;
+
+namespace DaltaLor.Controllers
+{
+    public class UtilityController : Controller
+    {
+
+        #region Private Fields
+        private readonly UtilityService _utilityService;
+        #endregion
+        #region CTOR
+        public UtilityController()
+        {
+            _utilityService=new UtilityService();
+        }
+
+        #endregion
+
+       
+        #region Methods
+        [HttpPost]
+        public JsonResult CompressString(string model)
+        {
+
+            string retVal;
+            _utilityService.CompressString(model);
+            retVal = Url.Encode(_utilityService.CompressString(model));
+            return Json(retVal, JsonRequestBehavior.AllowGet);
+        }
+
+        public JsonResult DecompressString(string model)
+        {
+
+            return Json(_utilityService.DecompressString(model), JsonRequestBehavior.AllowGet);
+        }
+
+        //Note: this method is now only used to redirect errors.  It's not used for success redirects
+
+        public RedirectToRouteResult RedirectOnError(InfoPipe infoPipe)
+        {
+            if ((infoPipe != null) && (infoPipe.AppLicense != null) && (!infoPipe.AppLicense.LicenseValid))
+            {
+                ExceptionExtended licEx = null;
+                if (infoPipe.AppLicense.LicenseErrorReason == License.LicenseErrorReasons.ExpiredOrInactive)
+                    licEx = new ExceptionDataContractReadLicenseExpired();
+                else if (infoPipe.AppLicense.LicenseErrorReason == License.LicenseErrorReasons.WrongOrganization)
+                    licEx = new ExceptionDataContractReadLicenseWrongOrganization();
+                else
+                    licEx = new ExceptionDataContractReadLicenseWrongEdition();
+
+                return RedirectToAction("DisplayErrorExtended", "Error", new { module = licEx.ErrModule, type = licEx.ErrType, message = licEx.Message, action = licEx.ErrAction, cause = licEx.ErrCause, advice = licEx.ErrAdvice });
+            }
+            else if (infoPipe == null)
+            {
+                ExceptionExtended ex = new ExceptionDataContractReadUserNotRegistered();
+                return RedirectToAction("DisplayErrorExtended", "Error", new { module = ex.ErrModule, type = ex.ErrType, message = ex.Message, action = ex.ErrAction, cause = ex.ErrCause, advice = ex.ErrAdvice });
+            }
+            else if (infoPipe.User == null)
+            {
+                ExceptionExtended ex = new ExceptionDataContractReadUserNotRegistered();
+                return RedirectToAction("DisplayErrorExtended", "Error", new { module = ex.ErrModule, type = ex.ErrType, message = ex.Message, action = ex.ErrAction, cause = ex.ErrCause, advice = ex.ErrAdvice });
+            }
+            return null;
+        }
+
+        #endregion
+    }
+}

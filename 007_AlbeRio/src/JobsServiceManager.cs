@@ -1,0 +1,52 @@
+using AODL.Document.SpreadsheetDocuments;
+using ClosedXML.Excel;
+using System;
+using BelneVio;
+using CyviToBLBase;
+using AlveNia;
+using AlveNia.Enums;
+using AlveNia.Log;
+using AlveNia.Models;
+using AlveNia.Models.ContractModels;
+using AlveNia.Models.ExportModels;
+using AlveNia.Queries;
+using AlveNia.Repository;
+using CyleFen;
+using CyleFen.Models;
+using CyleFen.Models.DW;
+using CyviToLicence;
+using LandaTra.Entities;
+using LandaTra.Senders;
+using CyviToStorage;
+using DaltaLorResources;
+using AlbeRio.Service;
+
+namespace AlbeRio
+{
+    /// <summary>
+    /// Starts and polls alert jobs for one organization; each call builds a fresh data object and
+    /// keeps no state.
+    /// </summary>
+    public class JobsServiceManager
+    {
+        public void ActivateAlerter(Guid OrganizationIdentifier, Guid? jobKey = null)
+        {
+            JobsServiceData jobsServiceData = new JobsServiceData();
+            jobsServiceData.ActivateAlerter(OrganizationIdentifier, jobKey);
+        }
+
+        public long PollAlerter(Guid OrganizationIdentifier, Guid? jobKey = null)
+        {
+            JobsServiceData jobsServiceData = new JobsServiceData();
+            var jobInfo = jobsServiceData.PollAlerter(OrganizationIdentifier, jobKey);
+            // No job found is reported as -1, so callers must treat a negative result as "nothing
+            // to poll" rather than an id.
+            if (jobInfo == null)
+            {
+                return -1;
+            }
+
+            return jobInfo.Id;
+        }
+    }
+}

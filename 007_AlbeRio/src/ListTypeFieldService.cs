@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using AlveNia.Repository;
+using AlveNia.Models.ListTypeModels;
+
+namespace AlbeRio
+{
+    /// <summary>
+    /// Caches list values per field ID, with a separate timestamp key per field for change
+    /// detection.
+    /// </summary>
+    public class ListTypeFieldService
+    {
+        private const string _listTypeFieldCacheKey = "listTypeFieldCacheKey";
+        private const string _listTypeFieldCacheKeyTime = "listTypeFieldCacheKeyTime";
+
+        readonly ListTypeFieldRepository _listTypeFieldRepository;
+        readonly CacheService _cacheService;
+
+        public ListTypeFieldService()
+        {
+            _listTypeFieldRepository = new ListTypeFieldRepository();
+            _cacheService = new CacheService();
+        }
+
+        /// <summary>
+        /// 获取某specialFieldID对应的ListTypeValue列表
+        /// </summary>
+        /// <param name="FieldID">specialFieldID</param>
+        /// <param name="searchText">过滤与searchText相同的项</param>
+        /// <param name="exactMatch">是否精确匹配</param>
+        /// <returns>返回 List&lt;KeyValuePair&gt; </returns>
+        public List<KeyValuePair<long, string>> GetFieldValueList(long FieldID, string searchText, bool exactMatch = false)
+        {
+            List<KeyValuePair<long, string>> listTypeValues = _cacheService.Get<List<KeyValuePair<long, string>>>(_listTypeFieldCacheKey + FieldID);
+            // An empty cached list is treated as a miss, so fields without values hit the
+            // repository each call.
+            if (listTypeValues == null || listTypeValues.Count == 0)
+            {
+                // The cache key holds only the field ID, so values loaded in one culture are
+                // served to all cultures until refreshed.
+                listTypeValues = _listTypeFieldRepository.GetFieldValueList(FieldID, new CultureService().CurrentCultureID);
+                _cacheService.Set(_listTypeFieldCacheKey + FieldID, listTypeValues, int.MaxValue);
+            }
+            //搜索
+            if (!string.IsNullOrWhiteSpace(searchText))
+            {
+                // Both match modes compare lowercase text; searchText is not trimmed, so
+                // surrounding spaces must match exactly.
+                if (exactMatch)
+                    listTypeValues = listTypeValues.Where(x => x.Value.ToLower() == searchText.ToLower()).ToList();
+                else
+                    listTypeValues = listTypeValues.Where(x => x.Value.ToLower().Contains(searchText.ToLower())).ToList();
+            }
+
+            return listTypeValues;
+        }
+
+        public List<KeyValuePair<long, string>> GetAllListTypeFieldWithCacheKey()
+        {
+            // Pairs each field ID with its last refresh time; fields never refreshed get a null
+            // time.
+            return _listTypeFieldRepository.GetAllListTypeField().Select(x => new KeyValuePair<long, string>(x, GetLastTime(x))).ToList();
+        }
+
+        public void RefreshCache(long ID)
+        {
+            _cacheService.Remove(_listTypeFieldCacheKey + ID);
+            // Setting the time after removal means a client seeing the new time will reload the
+            // cleared list.
+            _cacheService.Set(_listTypeFieldCacheKeyTime + ID, DateTime.Now.Ticks.ToString(), int.MaxValue);
+        }
+        public string GetLastTime(long ID)
+        {
+            // Unlike the catalog and item-type versions, no app cache version is prefixed here.
+            return _cacheService.Get<string>(_listTypeFieldCacheKeyTime + ID);
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace AlbeRio
+{
+    public sealed partial class SysTableCommonManager
+    {
+    }
+}

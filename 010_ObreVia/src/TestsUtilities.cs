@@ -1,0 +1,94 @@
+using System;
+using DralaLix;
+using TopContractsBLBase;
+using BelneVio;
+using ObreVia.Diagnostics;
+
+using TopContractsStorage;
+
+namespace ObreVia
+{
+    public class TestsUtilities
+    {
+        protected InfoPipe infoPipe;
+        protected TestsUtilities()
+        {
+        }
+
+        protected bool impersonatedAccessIdentifier(string AccessIdentifier)
+        {
+            if (AccessIdentifier == null)
+            {
+                Environment.SetEnvironmentVariable("98F4B44F-1365-4B56-9B03-DFC0616FF429", null);
+                Environment.SetEnvironmentVariable("3852FBB8-30F8-46BA-8C50-629066B92BD2", null);
+
+                return true;
+            }
+
+            try
+            {
+                string GuidKey = DateTime.Now.ToString("yyyyssddmmMMhh");
+                string token = BelneVio.Security.Cryptography.Encrypt(GuidKey);
+                Environment.SetEnvironmentVariable
+                    ("98F4B44F-1365-4B56-9B03-DFC0616FF429"
+                    , token
+                    );
+                Environment.SetEnvironmentVariable
+                    ("3852FBB8-30F8-46BA-8C50-629066B92BD2"
+                    , AccessIdentifier
+                    );
+                Logger.WriteGeneralInformation("ObreVia.TestsUtilities - impersonatedAccessIdentifier", "Initializing Infopipe");
+                infoPipe = new InfoPipe(null, false);
+                return true;
+            }
+            catch (Exception)
+            {
+                Logger.WriteGeneralInformation("ObreVia.TestsUtilities - impersonatedAccessIdentifier", "Failed to initialize infopipe");
+            }
+            return false;
+        }
+
+        protected void setTestsEnvironment(BelneVio.TestsEnvironments? TestsEnvironment)
+        {
+            System.Environment.SetEnvironmentVariable("180BA838-6BEE-40A7-BD21-66C0BBFB5377", TestsEnvironment == null ? BelneVio.TestsEnvironments.PERSONAL_TO_RUNNER.ToString() : TestsEnvironment.ToString());
+        }
+        public static string GetFieldForFormula(Field field, FormulaRegion formulaRegion)
+        {
+            string result = "{";
+            if (formulaRegion == FormulaRegion.GENERAL_INFO)
+                result += "g.";
+            if (formulaRegion == FormulaRegion.TIME_INFO)
+                result += "t.";
+            if (formulaRegion == FormulaRegion.PAYMENTS_INFO)
+                result += "p.";
+            if (formulaRegion == FormulaRegion.CUSTOM_INFO)
+                result += "c.";
+
+            result += field.ID + ".";
+            result += field.ShortDescription;
+            result += "}";
+            return result;
+        }
+        public static string UploadDocument(string sourceFilePath)
+        {
+            StorageManager storageManager = new StorageManager();
+            string fileName = sourceFilePath.Substring(sourceFilePath.LastIndexOf('\\') + 1);
+            string newFileName = System.Guid.NewGuid().ToString() + System.IO.Path.GetExtension(fileName);
+            string tempDirectoryPath = storageManager.TempFilePath;
+            bool exists = System.IO.Directory.Exists(tempDirectoryPath);
+            if (!exists)
+                System.IO.Directory.CreateDirectory(tempDirectoryPath);
+            string path = String.Format("{0}{1}", storageManager.TempFilePath + "\\", newFileName);
+            System.IO.File.Copy(sourceFilePath, path);
+            return newFileName;
+        }
+        public static bool IsFileExistAtStorageLocation(long contractID, string fileName)
+        {
+            StorageManager storageManager = new StorageManager();
+            string pathToCheck = String.Format("{0}{1}", storageManager.BuildRootPath(contractID) + "\\", fileName);
+            if (System.IO.File.Exists(pathToCheck))
+                return true;
+            else return false;
+        }
+    }
+}

@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Web;
+using BelneVio;
+using BelneVio.Diagnostics;
+using CyleFen;
+
+namespace AlveNia
+{
+    public class Applications : SysTableUnique<Application>
+    {
+        /// <summary>
+        /// A passed context is used directly; any other value, null included, is handed to
+        /// Utilities.getTestEnvName to build a new one. Either way the using block disposes the
+        /// context before returning.
+        /// </summary>
+        public static Applications Get(object contextOrConnectionString = null)
+        {
+            var applications = new Applications() { Entries = new List<Application>() };
+            using (var ctx = (contextOrConnectionString is CyviToV01Entities) ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString)))
+            {
+                // The query runs inside the using block because the context is disposed when it
+                // ends. An empty table gives an empty list, never null.
+                applications.Entries.AddRange(
+                    from lng in ctx.Applications
+                    select new Application()
+                    {
+                        ApplicationID             = lng.ApplicationID,
+                        ApplicationName           = lng.ApplicationName,
+                        URLContract               = lng.URLContract,
+                        URLContractActivity       = lng.URLContractActivity,
+                        URLContractDoc            = lng.URLContractDoc,
+                        URLContractField          = lng.URLContractField,
+                        URLContractTodo           = lng.URLContractTodo,
+                        URLContractUser           = lng.URLContractUser,
+                    });
+            }
+            return applications;
+        }
+    }
+}

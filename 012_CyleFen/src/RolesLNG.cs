@@ -1,0 +1,67 @@
+namespace CyleFen
+{
+    using System;
+    using System.ComponentModel.DataAnnotations;
+    /// <summary>
+    /// One row of per-language text for a role, keyed by CultureId and RoleID.
+    /// </summary>
+    public class RolesLNG: LngEntryExtension
+    {
+        public string CultureId
+        {
+            get;
+            set;
+        }
+
+        public long RoleID
+        {
+            get;
+            set;
+        }
+
+        public string DescShort
+        {
+            get;
+            set;
+        }
+
+        public string DescLong
+        {
+            get;
+            set;
+        }
+
+        /// <summary>
+        /// Row version bytes used for concurrency checks on this language row.
+        /// </summary>
+        public byte[] TS
+        {
+            get;
+            set;
+        }
+
+        public string NameInPlural
+        {
+            get;
+            set;
+        }
+
+        public System.Guid OrganizationIdentifier
+        {
+            get;
+            set;
+        }
+
+        public virtual Language Language
+        {
+            get;
+            set;
+        }
+
+        public virtual Role Role
+        {
+            get;
+            set;
+        }
+    }
+}

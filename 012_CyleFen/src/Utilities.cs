@@ -1,0 +1,9 @@
+namespace CyleFen
+{
+    /// <summary>
+    /// Empty internal class with no members.
+    /// </summary>
+    class Utilities
+    {
+    }
+}
