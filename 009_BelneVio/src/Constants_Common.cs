@@ -197,7 +197,7 @@ namespace BelneVio
 
     public enum FormulaRegion
     {
-        CurrentGroup = 0,
+        MainGroup = 0,
         OtherGroup = 1,
         Parent = 2,
         Children = 3
@@ -632,7 +632,25 @@ namespace BelneVio.Diagnostics
         /// The mail
         /// </summary>
         [StringValue("Mail")]
-        Mail = 2
+        Mail = 2,
+
+        [StringValue("Activity")]
+        Activity = 3,
+
+        [StringValue("DataAccess")]
+        DataAccess = 4,
+
+        [StringValue("Database")]
+        Database = 5,
+
+        [StringValue("Error")]
+        Error = 6,
+
+        [StringValue("Tracing")]
+        Tracing = 7,
+
+        [StringValue("Warning")]
+        Warning = 8
     }
 
     #endregion

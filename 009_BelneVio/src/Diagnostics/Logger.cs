@@ -3,10 +3,9 @@ using System.Collections.Generic;
 using BelneVio.Instrumentation;
 using Microsoft.Practices.EnterpriseLibrary.Common.Configuration;
 using Microsoft.Practices.EnterpriseLibrary.Logging;
-using Microsoft.Practices.EnterpriseLibrary.Logging.Configuration;
 
 
-namespace ObreVia.Diagnostics
+namespace BelneVio.Diagnostics
 {
     public class Logger
     {
@@ -20,6 +19,14 @@ namespace ObreVia.Diagnostics
         private static void Write(LogCategory category, string title, string message, IDictionary<string, object> extendedProperties, System.Diagnostics.TraceEventType severity)
         {
             Write(new LogEntry { Categories = { category.StringValue() }, Title = title, Message = message, ExtendedProperties = extendedProperties, Severity = severity });
+        }
+
+        /// <summary>
+        /// The name a class's log titles start with.
+        /// </summary>
+        public static string ClassNameForLogging<T>()
+        {
+            return typeof(T).Name;
         }
 
         public static void Write(string message, System.Diagnostics.TraceEventType severity)
