@@ -138,7 +138,9 @@ namespace BelneVio
         /// <summary>
         /// The default
         /// </summary>
-        Default = -999999
+        Default = -999999,
+        FieldNotDefined = Default,
+        Deleted = -1
     }
 
     #endregion
@@ -165,6 +167,11 @@ namespace BelneVio
         /// </summary>
         ParantContract = 1 << 8,
         ChildContract = 1 << 9,
+        Basics = Properties | Fields | AuthorizedEntities,
+        General = Properties,
+        BasicInformation = Properties,
+        PropertiesDetails = Fields,
+        PropSheetCover = Properties | Fields,
         /// <summary>
         /// All must be updated whenever a section flag is added, or the new section will be left
         /// out of All.
@@ -200,7 +207,11 @@ namespace BelneVio
         MainGroup = 0,
         OtherGroup = 1,
         Parent = 2,
-        Children = 3
+        Children = 3,
+        SameContract = MainGroup,
+        OneLineBelowBranch = OtherGroup,
+        BranchToParentContract = Parent,
+        SubordinatesContract = Children
     }
 
     #endregion
@@ -273,7 +284,11 @@ namespace BelneVio
         SwitchIsAllowed = 0,
         MappedToLimitedUser = 1,
         MappedToContractUser = 2,
-        MappedToFgWithEdit = 3
+        MappedToFgWithEdit = 3,
+        NoReason = SwitchIsAllowed,
+        AssignedToLimitedPermissionUserDefaultRoles = MappedToLimitedUser,
+        AssignedToLimitedPermissionContractUsers = MappedToContractUser,
+        AssignedToContractFieldGroupsInWhichItHasWritePermission = MappedToFgWithEdit
     }
 
     #endregion
@@ -316,7 +331,9 @@ namespace BelneVio
         /// <summary>
         /// The create direct contract
         /// </summary>
-        CreateDirectContract = 10
+        CreateDirectContract = 10,
+        AddRecord = AddRecordToGroupButton,
+        CreateItem = CreateDirectContract
     }
 
     #endregion
@@ -442,7 +459,11 @@ namespace BelneVio
          NoLevel = 0,
          Low = 1,
          Medium = 2,
-         High = 3
+         High = 3,
+         NoFormula = NoLevel,
+         AsAttribute = Low,
+         AsValue = Medium,
+         Complex = High
 
     }
     /// <summary>
@@ -520,7 +541,40 @@ namespace BelneVio
         EventLink = 30,
         UserLink = 31,
         DocumentLink = 32,
-        EntityLink = 40
+        EntityLink = 40,
+        List = EntityLink,
+        ListField = EntityLink,
+        CatalogField = EntityLink,
+        CatalogReference = EntityLink,
+        CatalogSelection = EntityLink,
+        EntityFields = EntityLink,
+        Entity = EntityLink,
+        SingleList = ListSingle,
+        Lookup = ListSingle,
+        DropDown = ListSingle,
+        ListBox = ListSingle,
+        MultiList = ListMultiple,
+        MultipleLookup = ListMultiple,
+        PlainText = Text,
+        CultureText = Text,
+        SingleString = Text,
+        Money = Currency,
+        Euro = Currency,
+        Dollar = Currency,
+        GroupMoney = CalculatedCurrency,
+        GroupCalculated = CalculatedRealNumber,
+        FormulaField = CalculatedRealNumber,
+        Formula = CalculatedRealNumber,
+        Calculation = CalculatedRealNumber,
+        SummaryFld = CalculatedInteger,
+        CalculationDate = CalculatedDate,
+        AutoNumber = Autonumber,
+        Number = Integer,
+        DateInterval = Real,
+        Datetime = Date,
+        GroupTime = Time,
+        GroupDocument = DocumentLink,
+        Event = EventLink
     }
 
     #endregion
@@ -538,7 +592,15 @@ namespace BelneVio
         FormulaIsMissing,
         MultipleFieldsWithNoAggregate,
         MultipleValueFieldsWithNoValidOperator,
-        MultipleValueFieldsWithdifferentCount
+        MultipleValueFieldsWithdifferentCount,
+        OK = NoError,
+        None = NoError,
+        Syntax = UnexpectedError,
+        Brackets = ParenthesesDontMatch,
+        MissingParentheses = ParenthesesDontMatch,
+        NoFieldFoundInContract = FieldNotFound,
+        LayoutMismatch = MultipleValueFieldsWithdifferentCount,
+        MultipleIterationWithoutWithEmbracedFunction = MultipleFieldsWithNoAggregate
     }
     #endregion
 

@@ -63,7 +63,7 @@ namespace AlveNia
         {
             Logger.WriteGeneralVerbose("AppPrefs CTOR", "Initializing App-Prefs for organization {0}", OrganizationIdentifier);
             // The context is disposed at the end of this block, even one the caller passed in.
-            using (var ctx = (contextOrConnectionString is CyviToV01Entities) ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString)))
+            using (var ctx = (contextOrConnectionString is TopContractsV01Entities) ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString)))
             {
                 AppSetting efAppSettings = null;
                 if (ctx.Database.Exists())
@@ -155,7 +155,7 @@ namespace AlveNia
         /// </summary>
         public void Save(object contextOrConnectionString = null)
         {
-            var ctx = (contextOrConnectionString is CyviToV01Entities) ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            var ctx = (contextOrConnectionString is TopContractsV01Entities) ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
             // With several organizations this row may differ from the one the constructor loaded.
             AppSetting efAppSettings = ctx.AppSettings.FirstOrDefault();
             if (efAppSettings == null)
@@ -172,7 +172,7 @@ namespace AlveNia
 
         public AppSetting GetAppSettingsData(AppPrefs appPrefs, object contextOrConnectionString = null)
         {
-            var ctx = (contextOrConnectionString is CyviToV01Entities) ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            var ctx = (contextOrConnectionString is TopContractsV01Entities) ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
             // Returns null when no row matches the organization.
             return ctx.AppSettings.Where(app => app.OrganizationIdentifier == appPrefs.OrganizationIdentifier).FirstOrDefault();
         }
@@ -183,7 +183,7 @@ namespace AlveNia
         /// </summary>
         public void ChangeApiPassword(string newPassword, AppPrefs appPrefs, object contextOrConnectionString = null)
         {
-            var ctx = (contextOrConnectionString is CyviToV01Entities) ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            var ctx = (contextOrConnectionString is TopContractsV01Entities) ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
             AppSetting appSettings = ctx.AppSettings.Where(app => app.OrganizationIdentifier == appPrefs.OrganizationIdentifier).FirstOrDefault();
 
             appSettings.K2 = newPassword;

@@ -5,7 +5,6 @@ using System.Text;
 using BelneVio;
 using CyleFen;
 using System.Collections.Concurrent;
-using AlveNia.ViewModels;
 using AlveNia.Models.DashboardButtonModels;
 using System.Globalization;
 
@@ -338,7 +337,7 @@ namespace AlveNia
                         {
                             // After the Any check, SingleOrDefault is non-null here. It still
                             // throws if one field has several default rows.
-                            ContractTypesFieldsToCreateDefault cFieldDefault = field.ContractTypesFieldsToCreateDefaults.Where(f => f.FieldID == field.FieldID).SingleOrDefault();
+                            CyleFen.ContractTypesFieldsToCreateDefault cFieldDefault = field.ContractTypesFieldsToCreateDefaults.Where(f => f.FieldID == field.FieldID).SingleOrDefault();
 
                             // A field counts as the selector only when its default row's contract
                             // type names this field as SelectorFieldID.
@@ -488,21 +487,21 @@ namespace AlveNia
         {
             // A DTO of another type only fills the base fields and leaves ApplicationID 0 and the
             // names and URLs null.
-            if (sysTableEntryDto is ApplicationDto)
+            if (sysTableEntryDto is SystemTables.ApplicationDto)
             {
                 // ID.Value throws when the DTO has no ID.
-                this.ApplicationID = (sysTableEntryDto as ApplicationDto).ID.Value;
-                this.ApplicationName = (sysTableEntryDto as ApplicationDto).ApplicationName;
-                this.URLContract = (sysTableEntryDto as ApplicationDto).URLContract;
-                this.URLContractActivity = (sysTableEntryDto as ApplicationDto).URLContractActivity;
-                this.URLContractDoc = (sysTableEntryDto as ApplicationDto).URLContractDoc;
-                this.URLContractField = (sysTableEntryDto as ApplicationDto).URLContractField;
-                this.URLContractTodo = (sysTableEntryDto as ApplicationDto).URLContractTodo;
-                this.URLContractUser = (sysTableEntryDto as ApplicationDto).URLContractUser;
+                this.ApplicationID = (sysTableEntryDto as SystemTables.ApplicationDto).ID.Value;
+                this.ApplicationName = (sysTableEntryDto as SystemTables.ApplicationDto).ApplicationName;
+                this.URLContract = (sysTableEntryDto as SystemTables.ApplicationDto).URLContract;
+                this.URLContractActivity = (sysTableEntryDto as SystemTables.ApplicationDto).URLContractActivity;
+                this.URLContractDoc = (sysTableEntryDto as SystemTables.ApplicationDto).URLContractDoc;
+                this.URLContractField = (sysTableEntryDto as SystemTables.ApplicationDto).URLContractField;
+                this.URLContractTodo = (sysTableEntryDto as SystemTables.ApplicationDto).URLContractTodo;
+                this.URLContractUser = (sysTableEntryDto as SystemTables.ApplicationDto).URLContractUser;
             }
         }
 
-        public static List<SysTableEntryBaseOfBase> GetListFromDto(List<ApplicationDto> list)
+        public static List<SysTableEntryBaseOfBase> GetListFromDto(List<SystemTables.ApplicationDto> list)
         {
             List<SysTableEntryBaseOfBase> retList = new List<SysTableEntryBaseOfBase>();
             // A null list yields an empty list rather than null.

@@ -7,7 +7,6 @@ using System.Web.UI;
 using Newtonsoft.Json;
 using BelneVio.Configuration;
 using BelneVio.Diagnostics;
-using AlveNia.DataClasses;
 using CyleFen;
 using TopContractsStorage;
 using System.IO;

@@ -17,7 +17,7 @@ namespace AlveNia
         public static Applications Get(object contextOrConnectionString = null)
         {
             var applications = new Applications() { Entries = new List<Application>() };
-            using (var ctx = (contextOrConnectionString is CyviToV01Entities) ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString)))
+            using (var ctx = (contextOrConnectionString is TopContractsV01Entities) ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString)))
             {
                 // The query runs inside the using block because the context is disposed when it
                 // ends. An empty table gives an empty list, never null.

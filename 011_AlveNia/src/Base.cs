@@ -33,10 +33,10 @@ namespace AlveNia
             /// </summary>
             public Unit(BelneVio.SysTableEntryBaseDto sysTableEntryDto) : base(sysTableEntryDto)
             {
-                if (sysTableEntryDto is AlveNia.SystemTables.UnitDto)
+                if (sysTableEntryDto is UnitDto)
                 {
-                    UnitLevel = (sysTableEntryDto as AlveNia.SystemTables.UnitDto).UnitLevel;
-                    ParentUnitID = (sysTableEntryDto as AlveNia.SystemTables.UnitDto).ParentUnitID;
+                    UnitLevel = (sysTableEntryDto as UnitDto).UnitLevel;
+                    ParentUnitID = (sysTableEntryDto as UnitDto).ParentUnitID;
                 }
             }
 
@@ -129,7 +129,7 @@ namespace AlveNia
             /// Turns a nested list of edited unit DTOs into one flat list for saving. Parents
             /// always come before their descendants.
             /// </summary>
-            public static List<BelneVio.SysTableEntryBaseOfBase> GetListFromDto(List<SystemTables.UnitDto> list, object contextOrConnectionString = null)
+            public static List<BelneVio.SysTableEntryBaseOfBase> GetListFromDto(List<UnitDto> list, object contextOrConnectionString = null)
             {
                 List<BelneVio.SysTableEntryBaseOfBase> resultList = new List<BelneVio.SysTableEntryBaseOfBase>();
 
@@ -142,9 +142,9 @@ namespace AlveNia
             /// Does a depth-first, pre-order walk. A deleted parent marks every descendant as
             /// deleted. A child's own Deleted flag is never cleared, and it is passed further down.
             /// </summary>
-            private static void FlattenUnitTree(List<SystemTables.UnitDto> dataList, List<BelneVio.SysTableEntryBaseOfBase> targetList, bool parentDeleted, object contextOrConnectionString = null)
+            private static void FlattenUnitTree(List<UnitDto> dataList, List<BelneVio.SysTableEntryBaseOfBase> targetList, bool parentDeleted, object contextOrConnectionString = null)
             {
-                foreach (SystemTables.UnitDto singleEntry in dataList)
+                foreach (UnitDto singleEntry in dataList)
                 {
                     if (parentDeleted)
                     {

@@ -31,11 +31,11 @@ namespace AlveNia
         {
             if (context == null)
             {
-                context = (contextOrConnectionString is CyviToV01Entities) ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+                context = (contextOrConnectionString is TopContractsV01Entities) ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
             }
         }
 
-        static private CyviToV01Entities context;
+        static private TopContractsV01Entities context;
 
         /// <summary>
         /// Dropping the context too means the next read loads fresh rows through a new context.

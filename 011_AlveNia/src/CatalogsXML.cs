@@ -5,7 +5,6 @@ using CyleFen;
 using System.Xml.Serialization;
 using AlveNia.SystemTables;
 using AlveNia;
-using AlveNia.RepositoryHelper;
 using BelneVio;
 using System.Data.SqlClient;
 
@@ -460,7 +459,7 @@ namespace AlveNia
                                         {
                                             if (!string.IsNullOrEmpty(field.FieldValue))
                                             {
-                                                if (field.FieldType == (byte)FieldTypeEnum.Date)
+                                                if (field.FieldType == (byte)FieldTypes.Date)
                                                 {
                                                     // Dates are read as yyyyMMdd, for example "20240131"
                                                     // gives 2024-01-31. They are then written in the
@@ -469,7 +468,7 @@ namespace AlveNia
                                                     DateTime d = new DateTime(Convert.ToInt32(field.FieldValue.Substring(0, 4)), Convert.ToInt32(field.FieldValue.Substring(4, 2)), Convert.ToInt32(field.FieldValue.Substring(6, 2)));
                                                     RecordField.FieldValue = d.ToString("d", System.Globalization.CultureInfo.CreateSpecificCulture(CultureIdentifier));
                                                 }
-                                                else if (field.FieldType == (byte)FieldTypeEnum.List)
+                                                else if (field.FieldType == (byte)FieldTypes.List)
                                                 {
                                                     // The list value is matched by option text, and the
                                                     // option ID at the same index replaces it. If no
@@ -481,7 +480,7 @@ namespace AlveNia
                                                         RecordField.FieldValue = newFieldLovid;
                                                     }
                                                 }
-                                                else if (field.FieldType == (byte)FieldTypeEnum.Currency)
+                                                else if (field.FieldType == (byte)FieldTypes.Currency)
                                                 {
                                                     // A currency value is written only together with its
                                                     // currency ID. Without an ID the value is dropped.
@@ -493,9 +492,9 @@ namespace AlveNia
 
                                                 }
                                                 else
-                                                    if (field.FieldType != (byte)FieldTypeEnum.List ||
-                                                        field.FieldType != (byte)FieldTypeEnum.Date ||
-                                                        field.FieldType != (byte)FieldTypeEnum.Currency)
+                                                    if (field.FieldType != (byte)FieldTypes.List ||
+                                                        field.FieldType != (byte)FieldTypes.Date ||
+                                                        field.FieldType != (byte)FieldTypes.Currency)
                                                         RecordField.FieldValue = field.FieldValue.Replace("<![CDATA[", string.Empty).
                                                             Replace("]]>", string.Empty);
 

@@ -14,7 +14,7 @@ namespace AlveNia
         /// Adds this contract's ID to idsAddedToChain before walking children and relations, so the
         /// shared list records it ahead of any recursion that receives the same list.
         /// </summary>
-        public ChildContract(ref TopContractsV01Entities context, Contract Contract, List<long> idsAddedToChain)
+        public ChildContract(ref TopContractsV01Entities context, CyleFen.Contract Contract, List<long> idsAddedToChain)
             : this()
         {
             ContractID = Contract.ContractID;

@@ -400,7 +400,7 @@ namespace AlveNia
                 return new Tuple<formulaParseError, long?>(formulaParseError.Brackets, null);
             }
 
-            CyviToV01Entities db = null;
+            TopContractsV01Entities db = null;
 
             bool multipleRecords = false;
 
@@ -448,9 +448,9 @@ namespace AlveNia
                                     regionIdentifier = "{Parent{Group{Field.";
                                     // The context is created lazily once and reused by all regions
                                     // and tokens of this evaluation. A passed-in
-                                    // CyviToV01Entities is used as is.
+                                    // TopContractsV01Entities is used as is.
                                     if (db == null)
-                                        db = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+                                        db = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
 
                                     // A contract without a parent matches no rows here, so the
                                     // token is replaced by the empty-value seed.
@@ -460,7 +460,7 @@ namespace AlveNia
                                 {
                                     regionIdentifier = "{Children{Group{Field.";
                                     if (db == null)
-                                        db = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+                                        db = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
 
                                     foundCFlds = db.ContractFields.Where(cf => cf.Contract.ParentContractID == efContractField.Contract.ContractID && cf.FieldID == fieldID);
                                 }
@@ -513,7 +513,7 @@ namespace AlveNia
 
                                         List<CyleFen.ContractField> foundFldValue = null;
                                         if (db == null)
-                                            db = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+                                            db = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
                                         var element = db.Fields.FirstOrDefault(fld => fld.FieldID == fieldID);
                                         // Catalog fields are searched directly in the database by
                                         // field, catalog field and group, instead of through
@@ -647,7 +647,7 @@ namespace AlveNia
             FieldGroupID = field.FieldGroupID;
             FieldType = (FieldTypes)field.FieldType;
 
-            CyviToV01Entities db = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            TopContractsV01Entities db = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
             // If no definition row matches, efField is null and initData dereferences it for list
             // types.
             CyleFen.Field efField = db.Fields.Where(fl => fl.FieldID == field.ID).SingleOrDefault<CyleFen.Field>();
@@ -731,7 +731,7 @@ namespace AlveNia
         public string getNameOfFieldList(long FieldListId, string CultureIdentifier, object contextOrConnectionString = null)
         {
 
-            CyviToV01Entities db = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            TopContractsV01Entities db = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
 
             if (db.FieldListItemsLNGs.Any(fld => fld.CultureId.Trim() == CultureIdentifier && fld.FieldListItemID == FieldListId))
             {
@@ -742,7 +742,7 @@ namespace AlveNia
 
         public string getNameOfEntityFieldRecord(long FieldId, long contractId, object contextOrConnectionString = null)
         {
-            CyviToV01Entities db = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            TopContractsV01Entities db = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
             // SingleOrDefault throws if the field appears in several records of the contract, and
             // no match makes .FieldValue throw.
             return db.ContractFields.Where(fld => fld.FieldID == FieldId && fld.ContractID == contractId).SingleOrDefault().FieldValue;
@@ -752,14 +752,14 @@ namespace AlveNia
         public CyleFen.FieldGroup GetFieldGroupById(long fieldGroupId, object contextOrConnectionString = null)
         {
 
-            CyviToV01Entities db = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            TopContractsV01Entities db = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
             return db.FieldGroups.Where(t => t.FieldGroupID == fieldGroupId).FirstOrDefault();
         }
 
         public Boolean isSelectorField(long ContractTypeID, long FieldID, object contextOrConnectionString = null)
         {
             Boolean sField = false;
-            CyviToV01Entities db = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            TopContractsV01Entities db = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
             // Returns true only when the contract type exists and its SelectorFieldID equals
             // FieldID.
             if (db.ContractTypes.Any(ct => ct.ContractTypeID == ContractTypeID))
@@ -783,7 +783,7 @@ namespace AlveNia
         public static string GetSelectorEntityFieldValue(long ContractID, long FieldId, object contextOrConnectionString = null)
         {
             string getNameOfSelectorEntityField = "";
-            CyviToV01Entities context = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            TopContractsV01Entities context = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
             if (context.Fields.Any(fld => fld.FieldID == FieldId))
             {
                 var cf = from ctFld in context.ContractFields
@@ -805,7 +805,7 @@ namespace AlveNia
 
         public List<EntityRecordValues> GetSelectorFieldRecords(long FieldID, long FieldGroupID, object contextOrConnectionString = null)
         {
-            CyviToV01Entities db = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            TopContractsV01Entities db = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
             if (db.ContractFields.Any(ct => ct.FieldID == FieldID && ct.FieldGroupID == FieldGroupID))
             {
                 var data = from ContFld in db.ContractFields
@@ -825,7 +825,7 @@ namespace AlveNia
         
         public long GetContractFieldDetailbyContractandField(long FieldID, long ContractID, long RecordCounter, object contextOrConnectionString = null)
         {
-            CyviToV01Entities context = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            TopContractsV01Entities context = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
             long? CurrencyId = 0;
             // The currency of the exact record is preferred. Otherwise the first record of the
             // field with a non-empty value is used. When neither exists or the currency is null, 0
@@ -861,7 +861,7 @@ namespace AlveNia
         public static Boolean CheckFieldExistLinkedDocumentID(long LinkedDocumentID, object contextOrConnectionString = null)
         {
             Boolean CheckField = false;
-            CyviToV01Entities db = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            TopContractsV01Entities db = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
             if (db.ContractFields.Any(ct => ct.LinkedDocumentID == LinkedDocumentID))
             {
                 CheckField = true;
@@ -873,7 +873,7 @@ namespace AlveNia
         public static CyleFen.FieldGroupsContractTypesMAP GetMappedFieldGroupIdwithContractTypeId(long contractTypeId, object contextOrConnectionString = null)
         {
 
-            CyviToV01Entities db = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            TopContractsV01Entities db = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
             return db.FieldGroupsContractTypesMAPs.Where(t => t.ContractTypeID == contractTypeId).FirstOrDefault();
         }
 
@@ -912,7 +912,7 @@ namespace AlveNia
 
         public List<FieldsWithType> GetContractFieldsType(long ContractID, object contextOrConnectionString = null)
         {
-            CyviToV01Entities context = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            TopContractsV01Entities context = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
             var list = new List<FieldsWithType>();
             FieldsWithType typeObj;
             foreach (CyleFen.ContractField efContractFld in context.ContractFields.Where(cFld => cFld.ContractID == ContractID).ToList())

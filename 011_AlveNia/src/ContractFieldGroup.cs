@@ -4,12 +4,10 @@ using System.Linq;
 using CyleFen;
 using BelneVio;
 using BelneVio.Diagnostics;
-using EntityFramework.Extensions;
 using System.Data.Entity;
-using BelneVio.Resources;
 using System.IO;
 using AlveNia.RepositoryUtility;
-using CyviToStorage;
+using TopContractsStorage;
 
 namespace AlveNia
 {
@@ -40,7 +38,7 @@ namespace AlveNia
         /// <param name="context"></param>
         /// <param name="efContractField"></param>
         /// <param name="contractID"></param>
-        internal ContractFieldGroup(CyviToV01Entities context, FieldGroup efContractField, long contractID)
+        internal ContractFieldGroup(TopContractsV01Entities context, FieldGroup efContractField, long contractID)
         {
             initLists();
 
@@ -128,7 +126,7 @@ namespace AlveNia
 
             // When a connection string or nothing is given, a new context is created here and is
             // not disposed in this constructor.
-            var context = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            var context = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
 
             FieldGroup efFieldGroup = context.FieldGroups.Where(fldgrp => fldgrp.FieldGroupID == fieldGroup.ID).SingleOrDefault();
 
@@ -167,7 +165,7 @@ namespace AlveNia
         /// <param name="ContractID"></param>
         /// <param name="OrganizationIdentifier"></param>
         /// <returns></returns>
-        internal override Exception UpdateEntity(ref CyviToV01Entities Context, ICollection<CyleFen.ContractField> List, DbSet<CyleFen.ContractField> ContextEntities, long ContractID, Guid OrganizationIdentifier)
+        internal override Exception UpdateEntity(ref TopContractsV01Entities Context, ICollection<CyleFen.ContractField> List, DbSet<CyleFen.ContractField> ContextEntities, long ContractID, Guid OrganizationIdentifier)
         {
             // this function is useful for adding ContractFields to a contract, or modifying existing fields on a contract.
             //NOTE: the instance of the field group calling this method defines the field group to be updated/modified/passed,
@@ -753,6 +751,19 @@ namespace AlveNia
             return null;
         }
 
+        protected override Exception UpdateEntityInherited(ref CyleFen.ContractField efContractField, long ParentID)
+        {
+            try
+            {
+                efContractField.FieldGroupID = EntryId;
+            }
+            catch (Exception e)
+            {
+                return e;
+            }
+            return null;
+        }
+
         /// <summary>
         /// removes the subfields if there are any, as well as deleting any event and document associated with them
         /// </summary>
@@ -760,7 +771,7 @@ namespace AlveNia
         /// <param name="List">The list of the fields that the method is handling as deletion</param>
         /// <param name="field">The field that's being actively deleted</param>
         /// <param name="ctFld">The podten field object being deleted, form the field itself, as well as its sub-fields if applicable</param>
-        public void DeleteDocumentandEvent(CyviToV01Entities Context, ICollection<CyleFen.ContractField> List, ContractField field, CyleFen.ContractField ctFld)
+        public void DeleteDocumentandEvent(TopContractsV01Entities Context, ICollection<CyleFen.ContractField> List, ContractField field, CyleFen.ContractField ctFld)
         {
             #region delete event
 
@@ -777,7 +788,7 @@ namespace AlveNia
                     ctFld.LinkedEventID = field.LinkedEventID;
                     if (linkedID > 0)
                     {
-                        ContractActivity actQ = Context.ContractActivities.Where(cact => cact.ActivityID == linkedID && cact.UpdateUserID == ctFld.UpdateUserID && cact.UpdateDate == ctFld.UpdateDate).SingleOrDefault();
+                        CyleFen.ContractActivity actQ = Context.ContractActivities.Where(cact => cact.ActivityID == linkedID && cact.UpdateUserID == ctFld.UpdateUserID && cact.UpdateDate == ctFld.UpdateDate).SingleOrDefault();
                         if (actQ != null)
                         {
                             Context.ContractActivities.Remove(actQ);
@@ -803,7 +814,7 @@ namespace AlveNia
                     {
                         // The document must match the row's update user and date as well as its
                         // ID. Documents that fail this match are left in place.
-                        ContractDoc DocsQ = Context.ContractDocs.Where(cdoc => cdoc.DocumentID == linkedDocID && cdoc.UpdateUserID == ctFld.UpdateUserID && cdoc.UpdateDate == ctFld.UpdateDate).SingleOrDefault();
+                        CyleFen.ContractDoc DocsQ = Context.ContractDocs.Where(cdoc => cdoc.DocumentID == linkedDocID && cdoc.UpdateUserID == ctFld.UpdateUserID && cdoc.UpdateDate == ctFld.UpdateDate).SingleOrDefault();
                         if (DocsQ != null)
                         {
                             Context.ContractDocs.Remove(DocsQ);
@@ -823,7 +834,7 @@ namespace AlveNia
         /// Deletes the file that's associated with the document of a Contract stored in the storage Manager
         /// </summary>
         /// <param name="ConDocs">The contact document that's being deleted</param>
-        public void RemoveFileFromDirectory(ContractDoc ConDocs)
+        public void RemoveFileFromDirectory(CyleFen.ContractDoc ConDocs)
         {
             StorageManager SM = new StorageManager();
             //delete file

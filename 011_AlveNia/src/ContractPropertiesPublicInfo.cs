@@ -29,7 +29,7 @@ namespace AlveNia
             TopContractsV01Entities context = (contextOrConnectionString is TopContractsV01Entities)?(TopContractsV01Entities)contextOrConnectionString:new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
 
             // SingleOrDefault throws on duplicate ids; no match leaves every field at its default.
-            Contract efContract = context.Contracts.Where(u => u.ContractID == ContractId).SingleOrDefault();
+            CyleFen.Contract efContract = context.Contracts.Where(u => u.ContractID == ContractId).SingleOrDefault();
 
             if (efContract != null)
             {
@@ -39,7 +39,7 @@ namespace AlveNia
             }
         }
 
-        internal virtual void initDataFields(Contract efContract, bool bringNameWhenNotPermitted = true)
+        internal virtual void initDataFields(CyleFen.Contract efContract, bool bringNameWhenNotPermitted = true)
         {
             if (efContract != null)
             {
@@ -57,7 +57,7 @@ namespace AlveNia
             }
         }
 
-        internal void initPrivateFields(Contract efContract, object contextOrConnectionString = null)
+        internal void initPrivateFields(CyleFen.Contract efContract, object contextOrConnectionString = null)
         {
             SystemTables.User updateUser = SystemTables.User.GetUserById(efContract.ContractUpdateDetail.UpdateUserID, contextOrConnectionString: contextOrConnectionString);
             this.UpdateUserName = updateUser.FullName;
@@ -68,7 +68,7 @@ namespace AlveNia
 
             if (efContract.ContractUsers.Any(cu => cu.Role.EditFields == false))
             {
-                foreach (ContractUser cu in efContract.ContractUsers.Where(cu => cu.Role.EditFields == false))
+                foreach (CyleFen.ContractUser cu in efContract.ContractUsers.Where(cu => cu.Role.EditFields == false))
                 {
                     if (cu != null)
                         owner = SystemTables.User.GetUserById(cu.UserID, contextOrConnectionString: contextOrConnectionString);

@@ -18,7 +18,7 @@ namespace AlveNia
         /// Recursive constructor used during a walk; the caller has already added this contract's
         /// id to idsAddedToChain.
         /// </summary>
-        public ContractRelation(ref TopContractsV01Entities context, Contract Contract, List<long> idsAddedToChain)
+        public ContractRelation(ref TopContractsV01Entities context, CyleFen.Contract Contract, List<long> idsAddedToChain)
             : this()
         {
             ContractID = Contract.ContractID;
@@ -44,7 +44,7 @@ namespace AlveNia
         /// Entry point for the root contract; starts a fresh id list seeded with the root so the
         /// walk never returns to it. Description and ContractTypeID are not copied here.
         /// </summary>
-        public ContractRelation(ref TopContractsV01Entities context, Contract Contract)
+        public ContractRelation(ref TopContractsV01Entities context, CyleFen.Contract Contract)
             : this()
         {
             ContractID = Contract.ContractID;

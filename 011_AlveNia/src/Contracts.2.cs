@@ -9,12 +9,10 @@ using System.Security.Cryptography;
 using System.Web.Configuration;
 using Newtonsoft.Json.Linq;
 using System.Data.Entity.Infrastructure;
-using BelneVio.Monitor;
 using CyleFen;
 using BelneVio;
 using AlveNia.Models;
 using ValriBex;
-using BelneVio.Validation;
 
 namespace AlveNia
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using CyleFen;
-using TopContractsCommon;
 using System.Data.Entity;
 using System.Reflection; //Para trabajar con los atributos personalizados
 
@@ -59,7 +58,7 @@ namespace AlveNia
             // Throws InvalidOperationException when the user takes part in no non-catalog
             // contract, because First is used rather than FirstOrDefault. Ordering matches
             // GetAllContracts, so the result equals that list's first ID filtered to this user.
-            Contract entity = dbContext.Contracts.Where(c => (c.ContractUsers.Any(cu=>cu.UserID == UserID)) && ((c.ContractType.IsCatalog == null) || (c.ContractType.IsCatalog == false))).OrderByDescending(c => c.ContractUpdateDetail.UpdateDate).First();
+            CyleFen.Contract entity = dbContext.Contracts.Where(c => (c.ContractUsers.Any(cu=>cu.UserID == UserID)) && ((c.ContractType.IsCatalog == null) || (c.ContractType.IsCatalog == false))).OrderByDescending(c => c.ContractUpdateDetail.UpdateDate).First();
             return entity.ContractID;
         }
         public static bool ExistContractsWithEditableRoles(int UserID, int RoleID, object contextOrConnectionString = null)

@@ -10,7 +10,6 @@ using ValriBex;
 
 using CyleFen;
 using System.Data.Entity;
-using System.Data.Objects;
 using CalcEngine;
 using System.Text.RegularExpressions;
 using System.Linq.Expressions;
@@ -40,7 +39,7 @@ namespace AlveNia
             {
                 var dateMaxMin = DateTime.Now.Date;
                 dateMaxMin = DateTime.MinValue;
-                IQueryable<Contract> t2 = null;
+                IQueryable<CyleFen.Contract> t2 = null;
                 // A positive categoryID limits the results to contracts whose type is under that
                 // parent. Otherwise catalog contract types are excluded. In both cases the user
                 // must be attached to the contract.
@@ -76,7 +75,7 @@ namespace AlveNia
                                 {
                                     ID = q.ContractID,
                                     Title = q.Name,
-                                    MatchScore = (int)EntityFunctions.DiffMinutes((DateTime?)dateMaxMin, (DateTime?)q.ContractUpdateDetail.UpdateDate)
+                                    MatchScore = (int)DbFunctions.DiffMinutes((DateTime?)dateMaxMin, (DateTime?)q.ContractUpdateDetail.UpdateDate)
                                 }).ToList());
                 itemsMatch = new List<SearchItemMatch>(assync1);
                 return itemsMatch;
@@ -149,7 +148,7 @@ namespace AlveNia
             }
 
 
-            IQueryable<ContractField> newFilteredFieldsSteps = null;
+            IQueryable<CyleFen.ContractField> newFilteredFieldsSteps = null;
             List<byte> fieldTypesTestSearch;
             SearchItemMatch itemMatch = null;
 
@@ -307,7 +306,7 @@ namespace AlveNia
             // search on contracts
             #region Contracts
             {
-                IQueryable<Contract> newFilteredContractsSteps1 = null;
+                IQueryable<CyleFen.Contract> newFilteredContractsSteps1 = null;
                 if (categoryID > 0)
                 {
                     newFilteredContractsSteps1 =
@@ -463,7 +462,7 @@ namespace AlveNia
                 // tables.
                 List<long> eventTypeIDs = eventTypeNames.Where(stp => stp.Value.ToLower().Contains(SearchPhrase.ToLower())).Select(stp => stp.Key).ToList();
 
-                IQueryable<ContractActivity> newFilteredContractsSteps9 = null;
+                IQueryable<CyleFen.ContractActivity> newFilteredContractsSteps9 = null;
                 if (categoryID > 0)
                 {
                     newFilteredContractsSteps9 =
@@ -560,7 +559,7 @@ namespace AlveNia
             // search on docs
             #region Documents
             {
-                IQueryable<ContractDoc> newFilteredContractsSteps5 = null;
+                IQueryable<CyleFen.ContractDoc> newFilteredContractsSteps5 = null;
                 if (categoryID > 0)
                 {
                     newFilteredContractsSteps5 =
@@ -632,7 +631,7 @@ namespace AlveNia
                 // The role names are matched in memory and ignore case.
                 List<long> roleIDs = roleNames.Where(stp => stp.Value.ToLower().Contains(SearchPhrase.ToLower())).Select(stp => stp.Key).ToList();
 
-                IQueryable<ContractUser> newFilteredContractsSteps6 = null;
+                IQueryable<CyleFen.ContractUser> newFilteredContractsSteps6 = null;
                 if (categoryID > 0)
                 {
                     newFilteredContractsSteps6 =
@@ -689,7 +688,7 @@ namespace AlveNia
             #endregion //UsersRoles
 
 
-            IQueryable<ContractField> newfieldsFilteredStep2 = null;
+            IQueryable<CyleFen.ContractField> newfieldsFilteredStep2 = null;
             // search on field
             #region Fields
             {

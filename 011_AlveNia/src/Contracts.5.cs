@@ -5,14 +5,11 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Web;
-using CyviToCommon;
 using BelneVio;
-using BelneVio.Attributes;
 using AlveNia.Models;
-using AlveNia.Models.Clm;
 using CyleFen;
 using ValriBex;
-using CyviToStorage;
+using TopContractsStorage;
 
 namespace AlveNia
 {
@@ -22,9 +19,9 @@ namespace AlveNia
     public partial class Contracts
     {
 
-        private List<Contract> SortingAdvancedSearchData(CyviToV01Entities context, IQueryable<Contract> query, long UserID, string cultureOfUser, AdvancedSearchPagingModel model, bool usePagingFromModel = false)
+        private List<CyleFen.Contract> SortingAdvancedSearchData(TopContractsV01Entities context, IQueryable<CyleFen.Contract> query, long UserID, string cultureOfUser, AdvancedSearchPagingModel model, bool usePagingFromModel = false)
         {
-            List<Contract> returnQ = new List<Contract>();
+            List<CyleFen.Contract> returnQ = new List<CyleFen.Contract>();
 
             List<AdvancedSearchTableRowModel> newQ = new List<AdvancedSearchTableRowModel>();
             IOrderedEnumerable<AdvancedSearchTableRowModel> sortedData = null;

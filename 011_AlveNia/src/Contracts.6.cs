@@ -34,22 +34,22 @@ namespace AlveNia
                     // Search values are read from the first field group of the first record.
                     // Single throws if a searched field is missing there or appears more than
                     // once.
-                    string fieldValueToSearch = entityRecordDtos.Records[0].ContractFieldGroups[0].ContractFields.Single(x => x.FieldID == fieldSearchItem.ID).FieldValue;
+                    string fieldValueToSearch = entityRecordDtos.Records[0].ContractFieldGroups[0].ContractFields.Single(x => x.EntryId == fieldSearchItem.ID).FieldValue;
                     if (fieldValueToSearch != null) fieldValueToSearch = fieldValueToSearch.Trim();
                     // A whitespace-only value trims to an empty string and still adds a filter,
                     // which Contains matches for any record that has that field.
                     if (fieldValueToSearch != null)
                     {
-                        var contractParameter = Expression.Parameter(typeof(Contract), "c");
-                        var fieldParameter = Expression.Parameter(typeof(ContractField), "fld");
+                        var contractParameter = Expression.Parameter(typeof(CyleFen.Contract), "c");
+                        var fieldParameter = Expression.Parameter(typeof(CyleFen.ContractField), "fld");
                         // Both IDs are converted to long? so Equal gets matching types. The search
                         // text is captured as a constant, so each loop pass keeps its own value.
-                        var lambdaContractFieldExpression = Expression.Lambda<Func<ContractField, bool>>(Expression.AndAlso(Expression.Equal(Expression.Convert(Expression.Property(fieldParameter, typeof(ContractField).GetMethod("get_FieldID", new Type[] { })), typeof(long?)), Expression.Convert(Expression.Property(Expression.Constant(fieldSearchItem), typeof(SysTableEntryBaseWithIDDto).GetMethod("get_ID", new Type[] { })), typeof(long?))), Expression.Call(Expression.Property(fieldParameter, typeof(ContractField).GetMethod("get_FieldValue", new Type[] { })), typeof(string).GetMethod("Contains", new Type[] { typeof(String) }), Expression.Constant(fieldValueToSearch))), fieldParameter);
+                        var lambdaContractFieldExpression = Expression.Lambda<Func<CyleFen.ContractField, bool>>(Expression.AndAlso(Expression.Equal(Expression.Convert(Expression.Property(fieldParameter, typeof(CyleFen.ContractField).GetMethod("get_FieldID", new Type[] { })), typeof(long?)), Expression.Convert(Expression.Property(Expression.Constant(fieldSearchItem), typeof(SysTableEntryBaseWithIDDto).GetMethod("get_ID", new Type[] { })), typeof(long?))), Expression.Call(Expression.Property(fieldParameter, typeof(CyleFen.ContractField).GetMethod("get_FieldValue", new Type[] { })), typeof(string).GetMethod("Contains", new Type[] { typeof(String) }), Expression.Constant(fieldValueToSearch))), fieldParameter);
                         // Each searched field adds its own Where, so a record must match every
                         // non-null field. The predicate is c => c.ContractFields.Any(fld =>
                         // fld.FieldID == ID && fld.FieldValue.Contains(text)), built as an
                         // expression tree so Entity Framework can translate it to SQL.
-                        queryContracts = queryContracts.Where(Expression.Lambda<Func<Contract, bool>>(Expression.Call(null, typeof(Enumerable).GetMethods().Single(m => m.Name == "Any" && m.IsGenericMethodDefinition && m.IsStatic == true && m.GetGenericArguments().Length == 1 && m.GetParameters().Length == 2 && m.ReturnType == typeof(bool) && m.GetParameters().Select(p => p.ParameterType).SequenceEqual(new Type[] { typeof(IEnumerable<>).MakeGenericType(m.GetGenericArguments()[0]), typeof(Func<,>).MakeGenericType(m.GetGenericArguments()[0], typeof(bool)) })).MakeGenericMethod(typeof(ContractField)), Expression.Property(contractParameter, typeof(Contract).GetMethod("get_ContractFields", new Type[] { })), lambdaContractFieldExpression), contractParameter));
+                        queryContracts = queryContracts.Where(Expression.Lambda<Func<CyleFen.Contract, bool>>(Expression.Call(null, typeof(Enumerable).GetMethods().Single(m => m.Name == "Any" && m.IsGenericMethodDefinition && m.IsStatic == true && m.GetGenericArguments().Length == 1 && m.GetParameters().Length == 2 && m.ReturnType == typeof(bool) && m.GetParameters().Select(p => p.ParameterType).SequenceEqual(new Type[] { typeof(IEnumerable<>).MakeGenericType(m.GetGenericArguments()[0]), typeof(Func<,>).MakeGenericType(m.GetGenericArguments()[0], typeof(bool)) })).MakeGenericMethod(typeof(CyleFen.ContractField)), Expression.Property(contractParameter, typeof(CyleFen.Contract).GetMethod("get_ContractFields", new Type[] { })), lambdaContractFieldExpression), contractParameter));
                     }
                 }
                 FTef_PrimaryKeys = queryContracts.Select(q => q.ContractID).ToList();

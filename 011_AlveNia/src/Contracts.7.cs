@@ -17,7 +17,7 @@ namespace AlveNia
         /// same contract. The switch is on OperatorValue; an operator with no case here returns the
         /// query unchanged and leaves SearchParamsCount and groupsMultipleRecords untouched.
         /// </summary>
-        private IQueryable<Contract> ContractSearchWithNumericOperations(FieldSearchItem fieldSearchItem, IQueryable<Contract> queryFields, long? recordCounter, int fieldID)
+        private IQueryable<CyleFen.Contract> ContractSearchWithNumericOperations(FieldSearchItem fieldSearchItem, IQueryable<CyleFen.Contract> queryFields, long? recordCounter, int fieldID)
         {
             // double.TryParse always assigns its out argument and writes 0 when the text is null,
             // empty or not a number. These starting values are therefore replaced in every case,
@@ -41,7 +41,7 @@ namespace AlveNia
                 // Exact double equality of the two parsed numbers. "1", "1.0" and "1.00" all parse
                 // to 1 and match each other, but results of arithmetic that differ in the last bit
                 // do not.
-                case NumericTypeOperators.Equals:
+                case NumericTypeOperators.EqualTo:
                     // Without a record counter, any row of the field on the contract can match.
                     // Only this path counts toward SearchParamsCount and groupsMultipleRecords;
                     // the record-scoped path below leaves both untouched.
@@ -129,7 +129,7 @@ namespace AlveNia
 
                 // Strictly below FieldValue. With FieldValue "100", a stored 99.5 matches and 100
                 // does not.
-                case NumericTypeOperators.Less:
+                case NumericTypeOperators.LessThan:
                     // Same split as Equals: only the unscoped branch updates the counters.
                     if (!recordCounter.HasValue)
                     {
@@ -193,7 +193,7 @@ namespace AlveNia
 
                 // Up to and including FieldValue. With FieldValue "100", a stored 100 matches and
                 // 100.01 does not.
-                case NumericTypeOperators.LessOrEquals:
+                case NumericTypeOperators.LessThanEqualTo:
                     if (!recordCounter.HasValue)
                     {
                         if (fieldSearchItem.FieldCurrencyID == 0)
@@ -257,7 +257,7 @@ namespace AlveNia
                 // Strictly above the bound from FieldValue2. With FieldValue2 "10", a stored 10.5
                 // matches and 10 does not. If only FieldValue is filled, the bound is 0 and every
                 // positive value matches.
-                case NumericTypeOperators.Greater:
+                case NumericTypeOperators.GreaterThan:
                     if (!recordCounter.HasValue)
                     {
                         if (fieldSearchItem.FieldCurrencyID == 0)
@@ -321,7 +321,7 @@ namespace AlveNia
 
                 // At or above the bound from FieldValue2. With FieldValue2 "10", a stored 10
                 // matches and 9.99 does not.
-                case NumericTypeOperators.GreaterOrEquals:
+                case NumericTypeOperators.GreaterThanEqualto:
                     if (!recordCounter.HasValue)
                     {
                         if (fieldSearchItem.FieldCurrencyID == 0)
@@ -389,7 +389,7 @@ namespace AlveNia
                 // so FieldValue is the top and FieldValue2 the bottom. With FieldValue "100" and
                 // FieldValue2 "10", 50 matches while 10 and 100 do not. If the bottom is not below
                 // the top, nothing can match.
-                case NumericTypeOperators.Between:
+                case NumericTypeOperators.GreaterThanLessThan:
                     if (!recordCounter.HasValue)
                     {
                         if (fieldSearchItem.FieldCurrencyID == 0)
@@ -454,7 +454,7 @@ namespace AlveNia
 
                 // Top included, bottom excluded: numericParamValue2 < value <= numericParamValue1.
                 // With "100" and "10", 100 matches and 10 does not.
-                case NumericTypeOperators.LessOrEqualsGreater:
+                case NumericTypeOperators.GreaterThanLessThanEqualTo:
                     if (!recordCounter.HasValue)
                     {
                         if (fieldSearchItem.FieldCurrencyID == 0)
@@ -517,7 +517,7 @@ namespace AlveNia
 
                 // Top excluded, bottom included: numericParamValue2 <= value < numericParamValue1.
                 // With "100" and "10", 10 matches and 100 does not.
-                case NumericTypeOperators.LessGreaterOrEquals:
+                case NumericTypeOperators.GreaterThanEqualToLessThan:
                     if (!recordCounter.HasValue)
                     {
                         if (fieldSearchItem.FieldCurrencyID == 0)
@@ -581,7 +581,7 @@ namespace AlveNia
                 // Both ends included: numericParamValue2 <= value <= numericParamValue1. With
                 // "100" and "10", both 10 and 100 match. With both bounds equal, for example "5"
                 // and "5", only 5 matches.
-                case NumericTypeOperators.LessOrEqualsGreaterOrEquals:
+                case NumericTypeOperators.LessThanEqualToGreaterThanEqualTo:
                     if (!recordCounter.HasValue)
                     {
                         if (fieldSearchItem.FieldCurrencyID == 0)

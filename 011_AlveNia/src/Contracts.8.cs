@@ -119,8 +119,8 @@ namespace AlveNia
         {
             string sqlCntractIds = "None";
             List<long> contractIdList = new List<long>();
-            IQueryable<ContractField> selectConfGroupBySelectorField = null;
-            IQueryable<ContractField> selectConfGroupBySelectorFieldCategoryID = null;
+            IQueryable<CyleFen.ContractField> selectConfGroupBySelectorField = null;
+            IQueryable<CyleFen.ContractField> selectConfGroupBySelectorFieldCategoryID = null;
 
             TopContractsV01Entities context;
 
@@ -148,7 +148,7 @@ namespace AlveNia
             // log line is written.
             if (selectorFields.Count > 0)
             {
-                foreach (ContractField cntractField in selectConfGroupBySelectorField)
+                foreach (CyleFen.ContractField cntractField in selectConfGroupBySelectorField)
                 {
                     // The catalog record's ID as text, because linked contracts store that ID in
                     // FieldValue and are matched by string equality.
@@ -178,7 +178,7 @@ namespace AlveNia
                     }
                     #endregion
 
-                    foreach (ContractField contractField in selectConfGroupBySelectorFieldCategoryID)
+                    foreach (CyleFen.ContractField contractField in selectConfGroupBySelectorFieldCategoryID)
                     {
                         CyleFen.Contract cntract = contractField.Contract;
                         // Check contractIdList already exists

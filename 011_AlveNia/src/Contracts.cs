@@ -36,7 +36,7 @@ namespace AlveNia
             // Utilities.getTestEnvName to build a new context.
             TopContractsV01Entities entities = (contextOrConnectionString is TopContractsV01Entities) ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
 
-            Contract contract = entities.Contracts.FirstOrDefault(c => c.ContractID == contractID);
+            CyleFen.Contract contract = entities.Contracts.FirstOrDefault(c => c.ContractID == contractID);
             if (contract == null)
             {
                 return null;

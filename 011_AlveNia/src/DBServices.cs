@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Data.Objects;
 using System.Linq;
 using System.Linq.Expressions;
 using CyleFen;
@@ -10,7 +9,6 @@ using System.Data.Common;
 using System.Data.SqlClient;
 using System.Data.SqlTypes;
 using BelneVio.Diagnostics;
-using StorageAccess;
 using System.Reflection;
 using System.Data.Entity.Infrastructure;
 using System.Data.Entity;
@@ -32,7 +30,7 @@ namespace AlveNia
         /// </summary>
         private void createAuditEntry(DbEntityEntry entry, object auditEntry)
         {
-            if (entry.State == System.Data.EntityState.Added)
+            if (entry.State == System.Data.Entity.EntityState.Added)
             {
                 // For each changed record, get the audit record entries and add them
                 foreach (string propName in entry.CurrentValues.PropertyNames)
@@ -47,7 +45,7 @@ namespace AlveNia
                     catch (Exception) { }
                 }
             }
-            else if (entry.State == System.Data.EntityState.Deleted)
+            else if (entry.State == System.Data.Entity.EntityState.Deleted)
                 foreach (string propName in entry.OriginalValues.PropertyNames)
                     try
                     {

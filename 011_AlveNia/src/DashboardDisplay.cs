@@ -99,7 +99,7 @@ namespace AlveNia
             }
 
             // Entity model is prepared to get the database context for the further operations.
-            CyviToV01Entities context = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            TopContractsV01Entities context = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
                 
             // filtered object is found out based upon the DashboardElementId.
             var filteredDashboardEntity = dashboard.Entries[0].DashboardElement.Entries.FirstOrDefault(de => de.ID == DashboardElementID);
@@ -138,7 +138,7 @@ namespace AlveNia
             SearchId = filteredDashboardEntity.SearchId;
             
             // saved search of the dashboard element is retrieved.
-            SaveSearch objSaveSearch = (SaveSearch)context.SaveSearches.Where(u => u.SearchId == SearchId).SingleOrDefault();
+            CyleFen.SaveSearch objSaveSearch = (CyleFen.SaveSearch)context.SaveSearches.Where(u => u.SearchId == SearchId).SingleOrDefault();
             if (objSaveSearch == null)
             {
                 Logger.WriteGeneralWarning("DashboardDisplay - DashboardDisplay()", "Dashboard Element #{0} can not be configured for user #{1} as there is no saved search.", DashboardElementID, UserId);
@@ -471,7 +471,7 @@ namespace AlveNia
                 else
                 {
                     // Entity model is prepared to get the database context for the further operations.
-                    CyviToV01Entities context = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+                    TopContractsV01Entities context = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
 
                     // field type is preset to get the type of a field.
                     byte fieldType = context.Fields.Where(t => t.FieldID == fieldID).FirstOrDefault().FieldType;
@@ -540,7 +540,7 @@ namespace AlveNia
                 }
                 else
                 {
-                    CyviToV01Entities context = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+                    TopContractsV01Entities context = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
 
                     // field type is preset to get the type of a field.
                     byte fieldType = context.Fields.Where(t => t.FieldID == fieldID).FirstOrDefault().FieldType;
@@ -651,7 +651,7 @@ namespace AlveNia
         {
             // The context is reused when one is passed in. Otherwise a new one is opened from the
             // connection value.
-            CyviToV01Entities context = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            TopContractsV01Entities context = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
 
             // This looks up one specific contract/group/field row from the database, independent
             // of the contract being parsed.
@@ -1189,7 +1189,7 @@ namespace AlveNia
             bool flag=false;
             DateTime? savedPropertyDate = null;
             DateTime updateDate;
-            CyviToV01Entities context = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            TopContractsV01Entities context = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
 
             // This reads the current date from the database. It throws if the contract or its
             // update detail is missing.
@@ -1293,7 +1293,7 @@ namespace AlveNia
             bool IsSaved = false;
             string SavedJSON = string.Empty;
 
-            CyviToV01Entities context = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            TopContractsV01Entities context = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
 
             CyleFen.DashboardElement dashboardElement = context.DashboardElements.SingleOrDefault(de => de.DashboardElementId == dashBoardElementID);
             if (dashboardElement != null)
@@ -1325,7 +1325,7 @@ namespace AlveNia
         {
             string SavedJSON = string.Empty;
 
-            CyviToV01Entities context = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            TopContractsV01Entities context = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
             
             CyleFen.SaveSearch saveSearch = context.SaveSearches.SingleOrDefault(svSrc => svSrc.SearchId == searchID);
             if (saveSearch != null)

@@ -227,7 +227,7 @@ namespace AlveNia
         }
         public long RecreateTodoForFuture(long UserID, long ToDoID, DateTime FutureToDoDate, Guid OrganizationIdentifier, object contextOrConnectionString = null)
         {
-            ContractTodo todo = new ContractTodo();
+            CyleFen.ContractTodo todo = new CyleFen.ContractTodo();
             // A caller's context is reused and not disposed, as in DissmissTodosForSameEvent.
             var context = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
 
@@ -251,7 +251,7 @@ namespace AlveNia
                     var recs = context.ContractTodoRecipients.Where(rec => rec.TodoID == doneTodo.OriginalTodoID).ToList();
                     foreach (var rec in recs)
                     {
-                        ContractTodoRecipient recTodo = new ContractTodoRecipient();
+                        CyleFen.ContractTodoRecipient recTodo = new CyleFen.ContractTodoRecipient();
                         recTodo.TodoID = rec.TodoID;
                         recTodo.UserID = rec.UserID;
                         recTodo.UpdateUserID = UserID;

@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 using System.Xml.Serialization;
 using CyleFen;
 using BelneVio;
-using CyviToStorage;
+using TopContractsStorage;
 using Newtonsoft.Json;
 using System.Xml;
 using AlveNia.SystemTables;
@@ -132,7 +132,7 @@ namespace AlveNia
                 // carry texts and common flags only.
                 switch (efField.FieldType)
                 {
-                    case (byte)DefinedFieldTypesEnum.DropDown:
+                    case (byte)FieldTypes.DropDown:
                         //FieldListItems
                         fldInfo.FieldListItems = new List<ListItemInfo>();
                         foreach (CyleFen.FieldListItem efFieldLI in efField.FieldListItems)
@@ -156,11 +156,11 @@ namespace AlveNia
 
                         break;
 
-                    case (byte)DefinedFieldTypesEnum.SingleString:
+                    case (byte)FieldTypes.SingleString:
                         fldInfo.DisplayFormat = efField.DisplayFormat == null ? String.Empty : efField.DisplayFormat;
                         break;
 
-                    case (byte)DefinedFieldTypesEnum.CatalogSelection:
+                    case (byte)FieldTypes.CatalogSelection:
                         // The linked catalog is exported by external ID, because its numeric ID
                         // differs on another installation.
                         if (efField.LinkedEntityID != null)
@@ -170,8 +170,8 @@ namespace AlveNia
                         }
                         break;
 
-                    case (byte)DefinedFieldTypesEnum.Formula:
-                    case (byte)DefinedFieldTypesEnum.SummaryFld:
+                    case (byte)FieldTypes.Formula:
+                    case (byte)FieldTypes.SummaryFld:
                         // Formulas are exported with field IDs already replaced by external IDs.
                         fldInfo.Formula = (String.IsNullOrEmpty(efField.Formula) ? String.Empty : EncodeFormula(efField.Formula));
                         break;
@@ -243,7 +243,7 @@ namespace AlveNia
                             throw new ExceptionDataAdminExportFieldWithoutExtID();
                         }
 
-                        if (fld.FieldType == (byte)DefinedFieldTypesEnum.DropDown)
+                        if (fld.FieldType == (byte)FieldTypes.DropDown)
                         {
                             foreach (CyleFen.FieldListItem efLItem in fld.FieldListItems)
                             {
@@ -257,14 +257,14 @@ namespace AlveNia
 
                         // A catalog-selection field with no linked catalog passes. Only a linked
                         // catalog that has no external ID fails.
-                        if (fld.FieldType == (byte)DefinedFieldTypesEnum.CatalogSelection && fld.ContractType != null && String.IsNullOrEmpty(fld.ContractType.ExternalID))
+                        if (fld.FieldType == (byte)FieldTypes.CatalogSelection && fld.ContractType != null && String.IsNullOrEmpty(fld.ContractType.ExternalID))
                         {
                             isValid = false;
                             throw new ExceptionDataAdminExportMappedCatalogWithoutExtID();
                         }
 
                         // An empty formula needs no check, since it exports as an empty string.
-                        if (fld.FieldType == (byte)DefinedFieldTypesEnum.Formula || fld.FieldType == (byte)DefinedFieldTypesEnum.SummaryFld)
+                        if (fld.FieldType == (byte)FieldTypes.Formula || fld.FieldType == (byte)FieldTypes.SummaryFld)
                         {
                             if (!String.IsNullOrEmpty(fld.Formula))
                             {
@@ -582,11 +582,11 @@ namespace AlveNia
                 fldDto.FieldType = fld.FieldType;
                 switch (fld.FieldType)
                 {
-                    case (byte)DefinedFieldTypesEnum.SingleString:
+                    case (byte)FieldTypes.SingleString:
                         fldDto.DisplayFormat = fld.DisplayFormat;
                         break;
 
-                    case (byte)DefinedFieldTypesEnum.CatalogSelection:
+                    case (byte)FieldTypes.CatalogSelection:
                         CatalogItemTypeRepository itemTypeRep = new CatalogItemTypeRepository();
                         List<ItemTypeViewModel> cTypes = itemTypeRep.GetCategoryTypeModels();
                         // The linked catalog is resolved by its external ID among catalog types on
@@ -599,15 +599,15 @@ namespace AlveNia
                         }
                         break;
 
-                    case (byte)DefinedFieldTypesEnum.Formula:
+                    case (byte)FieldTypes.Formula:
                         fldDto.Formula = "1";
                         break;
 
-                    case (byte)DefinedFieldTypesEnum.SummaryFld:
+                    case (byte)FieldTypes.SummaryFld:
                         fldDto.Formula = "1";
                         break;
 
-                    case (byte)DefinedFieldTypesEnum.DropDown:
+                    case (byte)FieldTypes.DropDown:
                         if (fld.FieldListItems != null)
                         {
                             lItemTempId = 0;
@@ -780,15 +780,15 @@ namespace AlveNia
         {
             // Callers may pass an existing context, to share its unit of work, or anything else.
             // Anything else is handed to Utilities.getTestEnvName to build a new context.
-            var context = contextOrConnectionString is CyviToV01Entities
-                ? (CyviToV01Entities)contextOrConnectionString
-                : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            var context = contextOrConnectionString is TopContractsV01Entities
+                ? (TopContractsV01Entities)contextOrConnectionString
+                : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
 
             string formula;
             CyleFen.Field efField;
 
             // Only Formula and SummaryFld fields carry formulas. Other field types are skipped.
-            foreach (FieldInfo fldInfo in fieldGroupXML.FieldGroup.Fields.Where(fld => fld.FieldType == (byte)DefinedFieldTypesEnum.Formula || fld.FieldType == (byte)DefinedFieldTypesEnum.SummaryFld))
+            foreach (FieldInfo fldInfo in fieldGroupXML.FieldGroup.Fields.Where(fld => fld.FieldType == (byte)FieldTypes.Formula || fld.FieldType == (byte)FieldTypes.SummaryFld))
             {
                 if (!String.IsNullOrEmpty(fldInfo.Formula))
                 {

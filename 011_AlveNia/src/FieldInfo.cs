@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.Objects;
 using CyleFen;
 using System.Xml.Serialization;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.Objects;
 using System.Xml.Serialization;
 using CyleFen;
 

@@ -4,7 +4,7 @@ using System.Linq;
 using BelneVio;
 using CyleFen;
 using System.IO;
-using CyviToStorage;
+using TopContractsStorage;
 
 namespace AlveNia
 {
@@ -54,9 +54,9 @@ namespace AlveNia
             : base(sysTableEntryDto)
         {
             this.ContractTypeIDsVisible = new List<long>();
-            if (sysTableEntryDto is MSOfficeTemplateDto)
+            if (sysTableEntryDto is SystemTables.MSOfficeTemplateDto)
             {
-                MSOfficeTemplateDto biDto = (MSOfficeTemplateDto)sysTableEntryDto;
+                SystemTables.MSOfficeTemplateDto biDto = (SystemTables.MSOfficeTemplateDto)sysTableEntryDto;
                 this.ID = biDto.ID;
                 this.Name = biDto.Name;
                 this.MSOfficeTemplateType = biDto.MSOfficeTemplateType;
@@ -85,11 +85,11 @@ namespace AlveNia
         /// <summary>
         /// Wraps each DTO as a template; a null list gives an empty result, not null.
         /// </summary>
-        public static List<SysTableEntryBaseOfBase> getListFromDto(List<MSOfficeTemplateDto> list)
+        public static List<SysTableEntryBaseOfBase> getListFromDto(List<SystemTables.MSOfficeTemplateDto> list)
         {
             List<SysTableEntryBaseOfBase> returnedList = new List<SysTableEntryBaseOfBase>();
             if (list != null)
-                foreach (MSOfficeTemplateDto dto in list)
+                foreach (SystemTables.MSOfficeTemplateDto dto in list)
                 {
                     MSOfficeTemplate Mso = new MSOfficeTemplate(dto);
                     returnedList.Add(Mso);
@@ -110,9 +110,9 @@ namespace AlveNia
         {
             // Reuses the given context if there is one, otherwise opens a new context named from
             // the argument.
-            var context = (contextOrConnectionString is CyviToV01Entities)
-                                ? (CyviToV01Entities)contextOrConnectionString
-                                : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            var context = (contextOrConnectionString is TopContractsV01Entities)
+                                ? (TopContractsV01Entities)contextOrConnectionString
+                                : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
             var efMSOfficeTemplate = context.MSOfficeTemplates.SingleOrDefault(ri => ri.ID == ID);
 
             initDataFields(efMSOfficeTemplate, context);
@@ -122,9 +122,9 @@ namespace AlveNia
         /// </summary>
         private void initDataFields(CyleFen.MSOfficeTemplate efMSOfficeTemplate, object contextOrConnectionString = null)
         {
-            var context = (contextOrConnectionString is CyviToV01Entities)
-                                ? (CyviToV01Entities)contextOrConnectionString
-                                : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            var context = (contextOrConnectionString is TopContractsV01Entities)
+                                ? (TopContractsV01Entities)contextOrConnectionString
+                                : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
 
             if (efMSOfficeTemplate != null)
             {
@@ -191,9 +191,9 @@ namespace AlveNia
         /// </summary>
         public static string GetMSOfficeTemplateFilePathByID(long id, out string localFullPath, object contextOrConnectionString = null)
         {
-            var context = (contextOrConnectionString is CyviToV01Entities)
-                      ? (CyviToV01Entities)contextOrConnectionString
-                      : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            var context = (contextOrConnectionString is TopContractsV01Entities)
+                      ? (TopContractsV01Entities)contextOrConnectionString
+                      : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
             CyleFen.MSOfficeTemplate template = context.MSOfficeTemplates.Where(x => x.ID == id).FirstOrDefault();
 
             var templateLocalPath = new StorageManager().DocTemplatesPath;

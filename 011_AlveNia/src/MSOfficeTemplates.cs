@@ -1,16 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
-using AlveNia.StorageObjs.MS_Word_document;
 using AlveNia.SystemTables;
 using CyleFen;
-using AlveNia.StorageObjs;
 using TopContractsStorage;
 using BelneVio;
-using ValriBex.MSOfficeDocs;
-using AlveNia.SysSetup;
-using AlveNia.DynamicDataTables;
-using BelneVio.ExceptionHandling;
 using System.IO.Compression;
 
 #pragma warning disable 1591 // disable warnings of missing XML comment

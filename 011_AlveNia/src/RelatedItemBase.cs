@@ -41,11 +41,11 @@ namespace AlveNia
         /// recursively with the same shared id list. Child ids are not added to that list here, so
         /// only the relation walk guards against revisits.
         /// </summary>
-        protected List<ChildContract> GetChildContract(ref TopContractsV01Entities context, Contract efContracts, List<long> idsAddedToChain)
+        protected List<ChildContract> GetChildContract(ref TopContractsV01Entities context, CyleFen.Contract efContracts, List<long> idsAddedToChain)
         {
             if (context.Contracts.Any(cnt => cnt.ParentContractID == efContracts.ContractID))
             {
-                foreach (Contract efContract in context.Contracts.Where(cnt => cnt.ParentContractID == efContracts.ContractID))
+                foreach (CyleFen.Contract efContract in context.Contracts.Where(cnt => cnt.ParentContractID == efContracts.ContractID))
                 {
                     if (ChildContracts == null)
                     {
@@ -64,11 +64,11 @@ namespace AlveNia
         /// list is shared by the whole walk, so each related contract appears at most once in the
         /// tree.
         /// </summary>
-        protected List<ContractRelation> GetContractRelation(ref TopContractsV01Entities context, Contract efContracts, List<long> idsAddedToChain)
+        protected List<ContractRelation> GetContractRelation(ref TopContractsV01Entities context, CyleFen.Contract efContracts, List<long> idsAddedToChain)
         {
             if (context.ContractRelations.Any(cnt => cnt.ContractID == efContracts.ContractID))
             {
-                foreach (ContractRelation efContractRelation in
+                foreach (CyleFen.ContractRelation efContractRelation in
                     context.ContractRelations.Where(
                         cnt => cnt.ContractID == efContracts.ContractID && idsAddedToChain.Contains(cnt.RelatedContractID) == false))
                 {
@@ -91,7 +91,7 @@ namespace AlveNia
             // once is seen from both ends.
             if (context.ContractRelations.Any(cnt => cnt.RelatedContractID == efContracts.ContractID))
             {
-                foreach (ContractRelation efContractRelation in
+                foreach (CyleFen.ContractRelation efContractRelation in
                     context.ContractRelations.Where(
                         cnt => cnt.RelatedContractID == efContracts.ContractID && idsAddedToChain.Contains(cnt.ContractID) == false))
                 {

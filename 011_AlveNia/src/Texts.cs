@@ -1,5 +1,4 @@
 using System;
-using System.Data.Objects;
 using System.Diagnostics.CodeAnalysis;
 using System.Xml.Serialization;
 using CyleFen;

@@ -57,7 +57,7 @@ namespace AlveNia
         /// This constructor does not call the base entry constructor, so it fills every base field
         /// itself. Users always get display order 0.
         /// </summary>
-        public UserDisplay(User user)
+        public UserDisplay(SystemTables.User user)
         {
             this.ID = (int)user.ID;
             this.DisplayOrder = 0;
@@ -82,7 +82,7 @@ namespace AlveNia
         public bool Limited;
 
         public RoleDisplay() { }
-        public RoleDisplay(Role role) : base(role)
+        public RoleDisplay(SystemTables.Role role) : base(role)
         {
             this.CanEdit = role.CanEdit;
             // A role whose LimitedRole is null counts as not limited.

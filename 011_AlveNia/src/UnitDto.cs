@@ -11,11 +11,8 @@ using AlveNia;
 using System.Resources;
 using AlveNia.SystemTables;
 using BelneVio;
-using BelneVio.SystemTables;
-using System.Data.Objects;
 using System.Data.Entity.Validation;
 using ValriBex;
-using CyleFen.SystemTables;
 using System.Net.Mail;
 
 namespace AlveNia

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using CyleFen;
-using EntityFramework.Extensions;
 using System.Web;
 using ValriBex;
 using BelneVio;
@@ -30,11 +29,11 @@ namespace AlveNia
                 return null;
             }
 
-            CyviToV01Entities _context;
-            if (contextOrConnectionString is CyviToV01Entities)
-                _context = (CyviToV01Entities)contextOrConnectionString;
+            TopContractsV01Entities _context;
+            if (contextOrConnectionString is TopContractsV01Entities)
+                _context = (TopContractsV01Entities)contextOrConnectionString;
             else
-                _context = new CyviToV01Entities(getTestEnvName(contextOrConnectionString));
+                _context = new TopContractsV01Entities(getTestEnvName(contextOrConnectionString));
 
             // No matching assignment also gives null, so callers must check for null rather than
             // for an empty list.
@@ -49,14 +48,14 @@ namespace AlveNia
         }
 
         /// <summary>
-        /// Returns whatever the CyviToV01Entities constructor is given: the caller's value, or a
+        /// Returns whatever the TopContractsV01Entities constructor is given: the caller's value, or a
         /// TestsEnvironments member.
         /// </summary>
         internal static object getTestEnvName(object contextOrConnectionString = null)
         {
             // A context or a connection string passes through unchanged, so callers can reuse
             // their own connection.
-            if (contextOrConnectionString is CyviToV01Entities || contextOrConnectionString is string)
+            if (contextOrConnectionString is TopContractsV01Entities || contextOrConnectionString is string)
             {
                 return contextOrConnectionString;
             }
@@ -84,11 +83,11 @@ namespace AlveNia
         /// </summary>
         public static string GetUserNameByUserID(long UserID, object contextOrConnectionString = null)
         {
-            CyviToV01Entities _context;
-			if (contextOrConnectionString is CyviToV01Entities)
-                    _context = (CyviToV01Entities)contextOrConnectionString;
+            TopContractsV01Entities _context;
+			if (contextOrConnectionString is TopContractsV01Entities)
+                    _context = (TopContractsV01Entities)contextOrConnectionString;
                 else
-                    _context = new CyviToV01Entities(getTestEnvName(contextOrConnectionString));
+                    _context = new TopContractsV01Entities(getTestEnvName(contextOrConnectionString));
 
             if (_users == null)
             {
@@ -119,11 +118,11 @@ namespace AlveNia
         {
             long result = 0;
 
-            CyviToV01Entities _context;
-            if (contextOrConnectionString is CyviToV01Entities)
-                _context = (CyviToV01Entities)contextOrConnectionString;
+            TopContractsV01Entities _context;
+            if (contextOrConnectionString is TopContractsV01Entities)
+                _context = (TopContractsV01Entities)contextOrConnectionString;
             else
-                _context = new CyviToV01Entities(getTestEnvName(contextOrConnectionString));
+                _context = new TopContractsV01Entities(getTestEnvName(contextOrConnectionString));
 
             // A non-positive ID is returned unchanged instead of being looked up.
             if (contractTypeID > 0)
@@ -141,11 +140,11 @@ namespace AlveNia
 
         public static List<long> GetParentContractTypeList(object contextOrConnectionString = null)
         {
-            CyviToV01Entities _context;
-            if (contextOrConnectionString is CyviToV01Entities)
-                _context = (CyviToV01Entities)contextOrConnectionString;
+            TopContractsV01Entities _context;
+            if (contextOrConnectionString is TopContractsV01Entities)
+                _context = (TopContractsV01Entities)contextOrConnectionString;
             else
-                _context = new CyviToV01Entities(getTestEnvName(contextOrConnectionString));
+                _context = new TopContractsV01Entities(getTestEnvName(contextOrConnectionString));
 
 
             // Top-level types are those with no parent. They are returned in display order.
@@ -155,11 +154,11 @@ namespace AlveNia
 
         public static List<long> GetContractTypeIDsByCategoryID(long categoryID, object contextOrConnectionString = null)
         {
-            CyviToV01Entities _context;
-            if (contextOrConnectionString is CyviToV01Entities)
-                _context = (CyviToV01Entities)contextOrConnectionString;
+            TopContractsV01Entities _context;
+            if (contextOrConnectionString is TopContractsV01Entities)
+                _context = (TopContractsV01Entities)contextOrConnectionString;
             else
-                _context = new CyviToV01Entities(getTestEnvName(contextOrConnectionString));
+                _context = new TopContractsV01Entities(getTestEnvName(contextOrConnectionString));
 
             // A category is a parent contract type, so its types are the non-catalog children of
             // that ID.
@@ -174,11 +173,11 @@ namespace AlveNia
         {
             List<long> results = new List<long>();
 
-            CyviToV01Entities _context;
-            if (contextOrConnectionString is CyviToV01Entities)
-                _context = (CyviToV01Entities)contextOrConnectionString;
+            TopContractsV01Entities _context;
+            if (contextOrConnectionString is TopContractsV01Entities)
+                _context = (TopContractsV01Entities)contextOrConnectionString;
             else
-                _context = new CyviToV01Entities(getTestEnvName(contextOrConnectionString));
+                _context = new TopContractsV01Entities(getTestEnvName(contextOrConnectionString));
 
             // A field group with no contract-type map rows applies to every type, so it is always
             // included. A mapped group is included only when one of its types is in the list. An
@@ -193,11 +192,11 @@ namespace AlveNia
         /// </summary>
         public static bool IsItemTypeMap(enmItemTypeMapping itemTypeMapping, long categoryID, object contextOrConnectionString = null)
         {
-            CyviToV01Entities _context;
-            if (contextOrConnectionString is CyviToV01Entities)
-                _context = (CyviToV01Entities)contextOrConnectionString;
+            TopContractsV01Entities _context;
+            if (contextOrConnectionString is TopContractsV01Entities)
+                _context = (TopContractsV01Entities)contextOrConnectionString;
             else
-                _context = new CyviToV01Entities(getTestEnvName(contextOrConnectionString));
+                _context = new TopContractsV01Entities(getTestEnvName(contextOrConnectionString));
 
             bool result = false;
             // Loads every non-catalog child type of the category. An empty category leaves the
@@ -278,11 +277,11 @@ namespace AlveNia
         /// </summary>
         public static bool IsItemTypeMapByContractTypeID(enmItemTypeMapping itemTypeMapping, long contractTypeID, object contextOrConnectionString = null)
         {
-            CyviToV01Entities _context;
-            if (contextOrConnectionString is CyviToV01Entities)
-                _context = (CyviToV01Entities)contextOrConnectionString;
+            TopContractsV01Entities _context;
+            if (contextOrConnectionString is TopContractsV01Entities)
+                _context = (TopContractsV01Entities)contextOrConnectionString;
             else
-                _context = new CyviToV01Entities(getTestEnvName(contextOrConnectionString));
+                _context = new TopContractsV01Entities(getTestEnvName(contextOrConnectionString));
 
             bool result = false;
             // Same flags as IsItemTypeMap, but read from a single contract type by its ID. Catalog

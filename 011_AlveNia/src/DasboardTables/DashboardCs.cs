@@ -29,7 +29,7 @@ namespace AlveNia.DasboardTables
 			entries.Entries = new List<DashboardC>();
 			// A passed-in context is reused so the caller keeps ownership; any other value,
 			// including null, is handed to Utilities.getTestEnvName and a new context is created.
-			CyviToV01Entities entities = (contextOrConnectionString  is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString)));
+			TopContractsV01Entities entities = (contextOrConnectionString  is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString)));
             // ToList runs the query before projecting, so the DashboardC construction happens in
             // memory. UserId.Value throws if a matching row has a null UserId, though the filter
             // on UserID makes such a row unlikely to match.
@@ -76,7 +76,7 @@ namespace AlveNia.DasboardTables
 
             DashboardCs entries = new DashboardCs();
             entries.Entries = new List<DashboardC>();
-            CyviToV01Entities entities = (contextOrConnectionString as CyviToV01Entities != null ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString)));
+            TopContractsV01Entities entities = (contextOrConnectionString as TopContractsV01Entities != null ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString)));
             // Same as the unfiltered overload, but only dashboards whose ContractTypeID equals
             // rootEntityTypeID are returned; dashboards with no contract type are excluded.
             entries.Entries.AddRange(entities.Dashboards.Where(m => (m.UserId == UserID) && (m.ContractTypeID == rootEntityTypeID)).ToList().Select(ctp => new DashboardC()
@@ -112,7 +112,7 @@ namespace AlveNia.DasboardTables
         public static List<KeyValuePair<long, string>> GetBasicEntityType(string cultureID, object contextOrConnectionString = null)
         {
             List<KeyValuePair<long, string>> basicEntity = new List<KeyValuePair<long, string>>();
-            CyviToV01Entities entities = (contextOrConnectionString as CyviToV01Entities != null ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString)));
+            TopContractsV01Entities entities = (contextOrConnectionString as TopContractsV01Entities != null ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString)));
             // Only top-level, non-catalog contract types are listed, ordered by DisplayOrder. A
             // null IsCatalog counts as not a catalog. If no translation exists for cultureID, Name
             // comes back null rather than the row being dropped.

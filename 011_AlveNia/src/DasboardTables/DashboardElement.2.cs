@@ -1,7 +1,6 @@
 using CyleFen;
 using System.Collections.Generic;
 using BelneVio;
-using BelneVio.BaseClasses;
 using AlveNia.SystemTables;
 using System.Linq;
 

@@ -6,7 +6,6 @@ using System.Linq;
 using CyleFen;
 using AlveNia.Models.CategoryModels;
 using AlveNia.RepositoryUtility;
-using BelneVio.Models;
 
 namespace AlveNia.Repository
 {

@@ -6,8 +6,6 @@ using BelneVio;
 using CyleFen;
 using ValriBex;
 using AlveNia.RepositoryUtility;
-using AlveNia.QueryUtility;
-using System.Data.Objects.SqlClient;
 
 namespace AlveNia.Repository
 {
@@ -26,7 +24,7 @@ namespace AlveNia.Repository
                 return GetItemNamesPermitted(permittedUserID);
             }
             else{
-                using (CyviToV01Entities context = new CyviToV01Entities())
+                using (TopContractsV01Entities context = new TopContractsV01Entities())
                 {
                     // This path filters by parent category only and returns real names without
                     // checking ContractUsers, so permittedUserID has no effect here.
@@ -51,7 +49,7 @@ namespace AlveNia.Repository
         /// <returns>Name of the item</returns>
         public string GetItemNameByID(long ID)
         {
-            using (CyviToV01Entities context = new CyviToV01Entities())
+            using (TopContractsV01Entities context = new TopContractsV01Entities())
             {
                 // Returns null when no contract has this ID.
                 var contract = context.Contracts.FirstOrDefault(x => x.ContractID == ID);
@@ -72,7 +70,7 @@ namespace AlveNia.Repository
         /// <returns>List of items with ID and name</returns>
         public List<KeyValuePair<long, string>> GetItemNamesPermitted(long permittedUserID)
         {
-            using (CyviToV01Entities context = new CyviToV01Entities())
+            using (TopContractsV01Entities context = new TopContractsV01Entities())
             {
                 // Contract types with IsCatalog set, or with no parent type, exist only for
                 // configuration and are left out of the list.

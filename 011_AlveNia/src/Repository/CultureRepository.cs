@@ -18,7 +18,7 @@ namespace AlveNia.Repository
         /// <returns>String list containing all culture Ids</returns>
         public List<string> GetAll()
         {
-            using (var context = new CyviToV01Entities())
+            using (var context = new TopContractsV01Entities())
             {
                // Trimmed because the stored culture IDs can carry trailing padding. Duplicates are
                // kept as they come.

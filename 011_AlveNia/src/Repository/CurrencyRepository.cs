@@ -14,7 +14,7 @@ namespace AlveNia.Repository
         /// </summary>
         public List<KeyValuePair<long, string>> GetCurrencyNames()
         {
-            using (var context = new CyviToV01Entities())
+            using (var context = new TopContractsV01Entities())
             {
                 // The column is trimmed before comparing so padded culture IDs still match the
                 // current culture. Trimming inside the query can stop an index on CultureId from
@@ -39,7 +39,7 @@ namespace AlveNia.Repository
         /// </summary>
         public List<CurrencyViewModel> GetCurrencyModels()
         {
-            using (var context = new CyviToV01Entities())
+            using (var context = new TopContractsV01Entities())
             {
                 // Only currencies that have a text row for the current culture appear. Currencies
                 // with no row for that culture are left out, not shown in another language.

@@ -15,7 +15,7 @@ namespace AlveNia.Repository
         /// <returns>List of DashboardButtonViewModels</returns>
         public List<DashboardButtonViewModel> GetDashboardButtonModels()
         {
-            using (var context = new CyviToV01Entities())
+            using (var context = new TopContractsV01Entities())
             {
                 var lstDashboardButtonModels = new List<DashboardButtonViewModel>();
 

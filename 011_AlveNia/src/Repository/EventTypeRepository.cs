@@ -13,7 +13,7 @@ namespace AlveNia.Repository
    {
         public List<KeyValuePair<long, string>> GetEventTypesNames() 
         {
-            using (var context = new CyviToV01Entities())
+            using (var context = new TopContractsV01Entities())
             { 
                 // The culture column is trimmed before comparison, so stored codes with trailing
                 // padding still match the current culture.
@@ -26,7 +26,7 @@ namespace AlveNia.Repository
 
        public List<EventTypeExportModel> GetAllExport()
        {
-           using (var context = new CyviToV01Entities())
+           using (var context = new TopContractsV01Entities())
            {
              
                // AsEnumerable moves ToExportModel into memory, since it cannot be translated to
@@ -39,7 +39,7 @@ namespace AlveNia.Repository
        public List<KeyVal<bool, string>> Import(List<EventTypeExportModel> model)
        {
            List<KeyVal<bool, string>> results = new List<KeyVal<bool, string>>();
-           using (var context = new CyviToV01Entities())
+           using (var context = new TopContractsV01Entities())
            {
                var listExternalID = model.Select(x => x.ExternalID);
 
@@ -96,7 +96,7 @@ namespace AlveNia.Repository
        public List<EventTypeViewModel> GetAllList()
        {
 
-           using (var context = new CyviToV01Entities())
+           using (var context = new TopContractsV01Entities())
            {
 
             // One row per translation in the current culture; event types without one are left

@@ -19,7 +19,7 @@ namespace AlveNia.Repository
         public List<FieldGroupViewModel> GetCatalogFieldGroupModels()
         {
 
-            using (var context = new CyviToV01Entities())
+            using (var context = new TopContractsV01Entities())
             {
                 List<FieldGroupViewModel> resultFieldGroups = new List<FieldGroupViewModel>();
                 // A field group is included if any of its mapped contract types is a catalog;

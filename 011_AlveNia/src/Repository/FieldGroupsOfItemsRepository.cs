@@ -19,7 +19,7 @@ namespace AlveNia.Repository
         public List<FieldGroupViewModel> GetFieldGroupModels()
         {
             var items = new List<FieldGroupViewModel>();
-            using (var ctx = new CyviToV01Entities())
+            using (var ctx = new TopContractsV01Entities())
             {
                 // The filter keeps groups visible to all contract types (ContractTypeVisibility 1)
                 // or mapped to a child contract type whose IsCatalog is null.

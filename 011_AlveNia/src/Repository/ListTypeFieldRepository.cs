@@ -6,7 +6,6 @@ using System.Data.Entity;
 using System.Data.Entity.Core;
 using BelneVio;
 using AlveNia.SystemTables;
-using AlveNia.RepositoryHelper;
 using System.Data.SqlClient;
 
 namespace AlveNia.Repository
@@ -41,7 +40,7 @@ namespace AlveNia.Repository
             {
                 // Returns only the IDs of fields whose stored type byte equals the List enum
                 // value.
-                return dbContext.Fields.Where(x => x.FieldType == (byte)FieldTypeEnum.List).Select(x=>x.FieldID).ToList();
+                return dbContext.Fields.Where(x => x.FieldType == (byte)FieldTypes.List).Select(x=>x.FieldID).ToList();
             }    
         }
     }

@@ -6,13 +6,11 @@ using System.Data.Entity;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Web;
-using AlveNia.CommonResult;
 using AlveNia.Models.CommonModels;
 using AlveNia.Models.StatusModels;
 using AlveNia.RepositoryUtility;
 using CyleFen;
 using TopContractsStorage;
-using TopContracts.Resources.Resources;
 using System.Resources;
 
 #endregion

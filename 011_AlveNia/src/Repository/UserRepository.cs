@@ -21,7 +21,7 @@ namespace AlveNia.Repository
         }
         public List<KeyValuePair<long, string>> GetUserNames()
         {
-            using (var context = new CyviToV01Entities())
+            using (var context = new TopContractsV01Entities())
             {
                 // A null IsRobot counts as a human user, so both false and null pass the filter.
                 return context.Users.AsNoTracking().Where(x => x.IsRobot == false || x.IsRobot == null).AsEnumerable().Select(x => x.ToModel()).ToList();
@@ -32,7 +32,7 @@ namespace AlveNia.Repository
         {
             var resultList = new List<UserDto>();
 
-            using (var context = new CyviToV01Entities())
+            using (var context = new TopContractsV01Entities())
             {
                 // Only IDs are read here; each user is then loaded and localized one by one, so
                 // this costs one lookup per user.

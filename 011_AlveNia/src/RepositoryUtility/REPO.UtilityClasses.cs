@@ -5,7 +5,6 @@ using TopContractsStorage;
 using CyleFen;
 using ValriBex;
 using Cache = System.Web.Caching.Cache;
-using System.Data.Objects.SqlClient;
 using System.Data.Entity;
 
 namespace AlveNia.RepositoryUtility

@@ -28,7 +28,7 @@ namespace AlveNia.SystemTables
         public string DefaultLanguageName { get; internal set; }
         public string DefaultLocationName { get; internal set; }
 
-        public AppPrefsDto(AlveNia.SystemTables.AppPrefs appPrefs)
+        public AppPrefsDto(AlveNia.AppPrefs appPrefs)
         {
             OrganizationName = appPrefs.OrganizationName;
             // Here OrganizationIdentifier is turned into a string; in MSOfficeTemplateDto it is

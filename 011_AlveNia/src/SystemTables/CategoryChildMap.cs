@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using CyleFen;
 using System.Data.SqlClient;
-using BelneVio.Resources;
 using BelneVio;
 
 

@@ -8,7 +8,6 @@ using System.Linq.Expressions;
 
 using CyleFen;
 using BelneVio;
-using AlveNia.TransferModels;
 using AlveNia.RepositoryUtility;
 
 namespace AlveNia.SystemTables

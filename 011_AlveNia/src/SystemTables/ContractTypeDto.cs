@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Linq;
 using BelneVio;
-using BelneVio.SystemTables;
 using System.Data.Entity.Core;
 using System.Data.Entity.Migrations;
 

@@ -17,7 +17,7 @@ namespace AlveNia.SystemTables
 		{
 			CurrencyRates res = new CurrencyRates ();
 			res.Entries = new List<CurrencyRate> ();
-			CyviToV01Entities ctx = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities (Utilities.getTestEnvName (contextOrConnectionString));
+			TopContractsV01Entities ctx = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities (AlveNia.Utilities.getTestEnvName (contextOrConnectionString));
 		
 			// IncludeInactiveEntries is not applied; every stored rate is returned, mapped field
 			// by field.

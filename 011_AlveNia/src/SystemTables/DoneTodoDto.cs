@@ -4,7 +4,6 @@ using System.ComponentModel.DataAnnotations.Schema;
 using System.Data.Entity.Migrations;
 using System.Data.SqlClient;
 using BelneVio;
-using EntityFramework.Extensions;
 
 namespace AlveNia.SystemTables
 {

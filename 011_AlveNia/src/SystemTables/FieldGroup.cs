@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using BelneVio;
 using CyleFen;
-using AlveNia.Authorize;
 using AlveNia.RepositoryUtility;
-using AlveNia.Module;
-using BelneVio.Utilities;
 
 
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BelneVio;
-using BelneVio.Enumeration;
 using CyleFen;
 
 namespace AlveNia.SystemTables

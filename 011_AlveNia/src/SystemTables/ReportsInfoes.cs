@@ -20,7 +20,7 @@ namespace AlveNia.SystemTables
 			res.Entries = new List<ReportsInfo> ();
 			// A passed context is reused; any other value is treated as a connection name for a
 			// new context.
-			CyviToV01Entities ctx = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities (Utilities.getTestEnvName (contextOrConnectionString));
+			TopContractsV01Entities ctx = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities (AlveNia.Utilities.getTestEnvName (contextOrConnectionString));
 		
 			// Filtering runs in the database; ToList then materializes before ReportsInfo objects
 			// are built, since the constructor cannot run inside the query.
@@ -37,7 +37,7 @@ namespace AlveNia.SystemTables
 		{
 			ReportsInfoes res = new ReportsInfoes ();
 			res.Entries = new List<ReportsInfo> ();
-			CyviToV01Entities ctx = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities (Utilities.getTestEnvName (contextOrConnectionString));
+			TopContractsV01Entities ctx = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities (AlveNia.Utilities.getTestEnvName (contextOrConnectionString));
 			// Admins also see shared reports; everyone else sees only reports they last updated,
 			// never shared ones they did not edit.
 			if (user.SuperAdmin || user.SysAdmin)

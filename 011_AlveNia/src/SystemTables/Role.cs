@@ -88,7 +88,7 @@ namespace AlveNia.SystemTables
         {
             // A passed context is reused and not disposed here; anything else is handed to
             // getTestEnvName to build a new context.
-            var Context = ((contextOrConnectionString is CyviToV01Entities) ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString)));
+            var Context = ((contextOrConnectionString is TopContractsV01Entities) ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString)));
             CyleFen.Role efRole = Context.Roles.Where(u => u.RoleID == RoleID).SingleOrDefault<CyleFen.Role>();
             this.initDataFields(efRole);
             // Keys are trimmed culture IDs, and ToDictionary throws if two texts share one after
@@ -197,7 +197,7 @@ namespace AlveNia.SystemTables
         public static ReasonForRoleLimitationSwitchNotAllowed ReasonRoleCannotSwitchLimitedProperty(long RoleID, object contextOrConnectionString = null)
         {
             // An unknown RoleID falls through to NoReason.
-            var context = ((contextOrConnectionString is CyviToV01Entities) ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString)));
+            var context = ((contextOrConnectionString is TopContractsV01Entities) ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString)));
 
             if (context.Roles.Any(ro => ro.RoleID == RoleID))
             {
@@ -226,7 +226,7 @@ namespace AlveNia.SystemTables
 
         public static bool CheckRoleExistance(string ExternalId, object contextOrConnectionString = null)
         {
-            var context = ((contextOrConnectionString is CyviToV01Entities) ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString)));
+            var context = ((contextOrConnectionString is TopContractsV01Entities) ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString)));
             // A null ExternalId translates to an IS NULL test in Entity Framework, which then
             // matches roles without an external ID.
             return context.Roles.Any(ro => ro.ExternalID == ExternalId);
@@ -234,13 +234,13 @@ namespace AlveNia.SystemTables
 
         public static bool CheckRoleExistance(long RoleId, object contextOrConnectionString = null)
         {
-            var context = ((contextOrConnectionString is CyviToV01Entities) ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString)));
+            var context = ((contextOrConnectionString is TopContractsV01Entities) ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString)));
             return context.Roles.Any(ro => ro.RoleID == RoleId);
         }
 
         public static string GetRoleExternalID(long RoleID, object contextOrConnectionString = null)
         {
-            var Context = ((contextOrConnectionString is CyviToV01Entities) ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString)));
+            var Context = ((contextOrConnectionString is TopContractsV01Entities) ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString)));
 
             // Any then Single makes two queries, and Single throws if the ID is duplicated.
             if (Context.Roles.Any(et => et.RoleID == RoleID))
@@ -252,7 +252,7 @@ namespace AlveNia.SystemTables
 
         public static long GetRoleIDByExternalID(string ExternalID, object contextOrConnectionString = null)
         {
-            var Context = ((contextOrConnectionString is CyviToV01Entities) ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString)));
+            var Context = ((contextOrConnectionString is TopContractsV01Entities) ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString)));
             // The argument is trimmed but the stored value is not, so a stored ID with spaces
             // never matches. A null argument throws.
             if (Context.Roles.Any(ct => ct.ExternalID == ExternalID.Trim()))
@@ -263,7 +263,7 @@ namespace AlveNia.SystemTables
 
         public static bool IsRoleLimited(long RoleId, object contextOrConnectionString = null)
         {
-            var context = ((contextOrConnectionString is CyviToV01Entities) ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString)));
+            var context = ((contextOrConnectionString is TopContractsV01Entities) ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString)));
             if (context.Roles.Any(ro => ro.RoleID == RoleId))
             {
                 var EditFields = context.Roles.Single(ro => ro.RoleID == RoleId).EditFields;
@@ -288,7 +288,7 @@ namespace AlveNia.SystemTables
 
             returnValue.Entries = new List<Role>();
 
-            CyviToV01Entities Context = ((contextOrConnectionString is CyviToV01Entities) ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString)));
+            TopContractsV01Entities Context = ((contextOrConnectionString is TopContractsV01Entities) ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString)));
             // ToList runs the query first, because the Role constructor cannot be translated to
             // SQL.
             returnValue.Entries

@@ -15,14 +15,14 @@ namespace AlveNia.SystemTables
         public static Statuses Get(bool IncludeInactiveEntries, bool UseDisplayOrder = true, bool IncludeAllLanguages = true, string CultureIdentifier = null, object contextOrConnectionString = null)
         {
             Statuses s = new Statuses() { Entries = new List<Status>() };
-            CyviToV01Entities ctx;
+            TopContractsV01Entities ctx;
 
             // A passed context is reused as is; any other value, null included, is treated as a
             // connection hint and gets a new context.
-            if (contextOrConnectionString != null && contextOrConnectionString is CyviToV01Entities)
-                ctx = (CyviToV01Entities)contextOrConnectionString;
+            if (contextOrConnectionString != null && contextOrConnectionString is TopContractsV01Entities)
+                ctx = (TopContractsV01Entities)contextOrConnectionString;
             else
-                ctx = new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+                ctx = new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
 
 
             // ToList runs the query first, so the mapping and the dictionary building below happen
@@ -58,12 +58,12 @@ namespace AlveNia.SystemTables
         public static Statuses Get(long rootEntityTypeID, bool IncludeInactiveEntries, bool UseDisplayOrder = true, bool IncludeAllLanguages = true, string CultureIdentifier = null, object contextOrConnectionString = null)
         {
             Statuses s = new Statuses() { Entries = new List<Status>() };
-            CyviToV01Entities ctx;
+            TopContractsV01Entities ctx;
 
-            if (contextOrConnectionString != null && contextOrConnectionString is CyviToV01Entities)
-                ctx = (CyviToV01Entities)contextOrConnectionString;
+            if (contextOrConnectionString != null && contextOrConnectionString is TopContractsV01Entities)
+                ctx = (TopContractsV01Entities)contextOrConnectionString;
             else
-                ctx = new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+                ctx = new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
 
             // ToDictionary throws if two language rows of one status have the same CultureId after
             // trimming.

@@ -19,7 +19,7 @@ namespace AlveNia.SystemTables
         /// </summary>
         public static List<Int64> Get(Int64 statusID, object contextOrConnectionString = null)
         {
-            CyviToV01Entities ctx = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString : new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            TopContractsV01Entities ctx = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
             return ctx.StatusesCategoryMaps.Where(x => x.StatusID == statusID).Select(z => (long)z.CategoryID).ToList();
         }
 

@@ -59,15 +59,15 @@ namespace AlveNia.SystemTables
         }
 
         /// <summary>
-        /// Every data-access method here uses the same context rule: a CyviToV01Entities passed
+        /// Every data-access method here uses the same context rule: a TopContractsV01Entities passed
         /// in is used as is; any other value, including null, is handed to Utilities.getTestEnvName
         /// to open a new context.
         /// </summary>
         internal void initData(string AccessIdentifier, string ForcedLanguageIdentifier = null, Object contextOrConnectionString = null)
         {
             this.forcedLanguageIdentifier = ForcedLanguageIdentifier;
-            CyviToV01Entities cxt = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString :
-               new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            TopContractsV01Entities cxt = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString :
+               new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
             // SingleOrDefault throws if the login matches more than one row. If it matches none,
             // the instance keeps its default values, with ID left unset.
             CyleFen.User efUser = cxt.Users.Where(u => u.AccessIdentifier == AccessIdentifier).SingleOrDefault();
@@ -78,8 +78,8 @@ namespace AlveNia.SystemTables
         internal void initData(long UserID, string ForcedLanguageIdentifier = null, Object contextOrConnectionString = null)
         {
             this.forcedLanguageIdentifier = ForcedLanguageIdentifier;
-            CyviToV01Entities cxt = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString :
-              new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            TopContractsV01Entities cxt = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString :
+              new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
             CyleFen.User efUser = cxt.Users.Where(u => u.UserID == UserID).SingleOrDefault();
 
             initDataFields(efUser);
@@ -132,7 +132,7 @@ namespace AlveNia.SystemTables
                 // left null.
                 if (forcedLanguageIdentifier == null)
                 {
-                    Language defaultLanguage = efUser.Language;
+                    CyleFen.Language defaultLanguage = efUser.Language;
                     this.DefaultLanguageName = defaultLanguage.LanguageNameAtLanguage;
                     this.DefaultLocationName = defaultLanguage.LocationNameAtLanguage;
                 }
@@ -216,8 +216,8 @@ namespace AlveNia.SystemTables
 
         public static bool UserExists(int Id, Object contextOrConnectionString = null)
         {
-            CyviToV01Entities cxt = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString :
-               new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            TopContractsV01Entities cxt = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString :
+               new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
 
             return cxt.Users.Count(u => u.UserID == Id) > 0 ? true : false;
         }
@@ -227,16 +227,16 @@ namespace AlveNia.SystemTables
         /// </summary>
         public static bool AnyUserExistsWithDefaultRoleID(long RoleId, Object contextOrConnectionString = null)
         {
-            CyviToV01Entities cxt = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString :
-               new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            TopContractsV01Entities cxt = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString :
+               new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
 
             return cxt.Users.Any(u => u.DefaultRoleID == RoleId);
         }
 
         public static bool UserExists(string AccessIdentifier, Object contextOrConnectionString = null)
         {
-            CyviToV01Entities cxt = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString :
-               new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            TopContractsV01Entities cxt = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString :
+               new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
 
             return cxt.Users.Count(u => u.AccessIdentifier == AccessIdentifier) > 0 ? true : false;
         }
@@ -346,8 +346,8 @@ namespace AlveNia.SystemTables
         /// </summary>
         public int Save(Object contextOrConnectionString = null)
         {
-            CyviToV01Entities cxt = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString :
-               new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            TopContractsV01Entities cxt = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString :
+               new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
             CyleFen.User efUser = cxt.Users.Where(u => u.UserID == this.ID).SingleOrDefault();
 
             if (efUser == null)
@@ -386,8 +386,8 @@ namespace AlveNia.SystemTables
         /// </summary>
         public static bool UserLinkedToContractField(long UserId, Object contextOrConnectionString = null)
         {
-            CyviToV01Entities cxt = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString :
-               new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            TopContractsV01Entities cxt = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString :
+               new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
 
             if (cxt.ContractFields.Where(cfld => cfld.LinkedUserID == UserId).Any())
             {
@@ -399,8 +399,8 @@ namespace AlveNia.SystemTables
 
         public static string GetUserExternalID(long UserID, Object contextOrConnectionString = null)
         {
-            CyviToV01Entities cxt = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString :
-               new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            TopContractsV01Entities cxt = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString :
+               new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
 
             // The row is queried twice: once to check that it exists, then again to read it. An
             // unknown id gives an empty string, while a stored null ExternalID is returned as
@@ -419,24 +419,24 @@ namespace AlveNia.SystemTables
         /// </summary>
         public static bool CheckUserExistance(string ExternalId, Object contextOrConnectionString = null)
         {
-            CyviToV01Entities cxt = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString :
-            new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            TopContractsV01Entities cxt = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString :
+            new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
 
             return cxt.Users.Any(ro => ro.ExternalID == ExternalId);
         }
 
         public static bool CheckUserExistance(long UserId, Object contextOrConnectionString = null)
         {
-            CyviToV01Entities cxt = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString :
-            new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            TopContractsV01Entities cxt = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString :
+            new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
 
             return cxt.Users.Any(ro => ro.UserID == UserId);
         }
 
         public static long GetUserIDByExternalID(string ExternalID, Object contextOrConnectionString = null)
         {
-            CyviToV01Entities cxt = contextOrConnectionString is CyviToV01Entities ? (CyviToV01Entities)contextOrConnectionString :
-               new CyviToV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            TopContractsV01Entities cxt = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString :
+               new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
 
             // The external id is trimmed before comparing, and an unknown id returns 0. A null
             // ExternalID throws on Trim, and Single throws if more than one user has the same

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using BelneVio.Diagnostics;
 using System.Linq;
-using ValriBex.Resources;
 
 namespace AlveNia.Models.ContractFieldGroupModels
 {
@@ -121,7 +120,7 @@ namespace AlveNia.Models.ContractFieldGroupModels
 
                 // An entity field does not appear itself; it is replaced by copies of the catalog
                 // fields cached for its LinkedEntityID. With no cache entry it adds nothing.
-                if (field.FieldType == (long)eFieldTypes.Entity)
+                if (field.FieldType == (long)FieldTypes.Entity)
                 {
                     Logger.WriteGeneralVerbose(CLASSNAME, "Initializing Entity-Type Fields #{0}", field.FieldID);
 

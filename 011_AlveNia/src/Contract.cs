@@ -1,0 +1,195 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BelneVio;
+using BelneVio.Diagnostics;
+
+namespace AlveNia
+{
+    /// <summary>
+    /// A contract (item) with the sections clients read and send back: properties, field groups,
+    /// users, events, documents, alerts, galleries, applications, parent and child links.
+    /// Save writes every section through the entries' UpdateEntity.
+    /// </summary>
+    public partial class Contract
+    {
+        public long ID { get; set; }
+        public bool New { get; set; }
+        public bool Deleted { get; set; }
+
+        public ContractProperties Properties { get; set; }
+        public List<ContractFieldGroup> ContractFieldGroups { get; set; }
+        public List<ContractUser> ContractUsers { get; set; }
+        public List<ContractActivity> ContractActivities { get; set; }
+        public List<ContractDoc> ContractDocs { get; set; }
+        public List<ContractTodo> ContractTodos { get; set; }
+        public List<ContractGallery> ContractGalleries { get; set; }
+        public List<ContractApplication> ContractApplications { get; set; }
+        public List<ChildContract> ChildContracts { get; set; }
+        public List<ContractRelation> ContractRelations { get; set; }
+
+        public Contract()
+        {
+            Properties = new ContractProperties();
+            ContractFieldGroups = new List<ContractFieldGroup>();
+            ContractUsers = new List<ContractUser>();
+            ContractActivities = new List<ContractActivity>();
+            ContractDocs = new List<ContractDoc>();
+            ContractTodos = new List<ContractTodo>();
+            ContractGalleries = new List<ContractGallery>();
+            ContractApplications = new List<ContractApplication>();
+        }
+
+        /// <summary>
+        /// A new contract of the given type, owned by the given user in the given role. It gets
+        /// an ID when saved.
+        /// </summary>
+        public Contract(Guid OrganizationIdentifier, string Name, long ContractTypeID, long? StatusID, long UserID, long RoleID, object contextOrConnectionString = null)
+            : this()
+        {
+            New = true;
+            Properties.OrganizationIdentifier = OrganizationIdentifier;
+            Properties.Name = Name;
+            Properties.ContractTypeID = ContractTypeID;
+            Properties.StatusID = (int?)StatusID;
+            Properties.DateCreated = DateTime.Now;
+            Properties.UpdateUserID = UserID;
+            ContractUsers.Add(new ContractUser() { New = true, EntryId = UserID, RoleID = RoleID });
+        }
+
+        /// <summary>
+        /// Reads a stored contract with the requested sections. Sections left out stay empty.
+        /// </summary>
+        public Contract(long ContractID, ContractSectionPaging Paging, long? UserID, ContractSections Sections, string CultureIdentifier = null, object contextOrConnectionString = null)
+            : this()
+        {
+            CyleFen.TopContractsV01Entities context = contextOrConnectionString is CyleFen.TopContractsV01Entities ? (CyleFen.TopContractsV01Entities)contextOrConnectionString : new CyleFen.TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+
+            CyleFen.Contract efContract = context.Contracts.SingleOrDefault(c => c.ContractID == ContractID);
+            if (efContract == null)
+                throw new ExceptionDataContractReadNoSuchContract();
+
+            ID = ContractID;
+            Properties = new ContractProperties(ContractID, UserID, context);
+
+            if ((Sections & ContractSections.Fields) != 0)
+            {
+                foreach (CyleFen.FieldGroup efGroup in efContract.ContractFields.Select(f => f.FieldGroup).Distinct().ToList())
+                    ContractFieldGroups.Add(new ContractFieldGroup(context, efGroup, ContractID));
+            }
+            if ((Sections & ContractSections.AuthorizedEntities) != 0)
+                ContractUsers.AddRange(efContract.ContractUsers.ToList().Select(u => new ContractUser(u, context)));
+            if ((Sections & ContractSections.Events) != 0)
+                ContractActivities.AddRange(efContract.ContractActivities.ToList().Select(a => new ContractActivity(a, context)));
+            if ((Sections & ContractSections.Documents) != 0)
+                ContractDocs.AddRange(efContract.ContractDocs.ToList().Select(d => new ContractDoc(d, context)));
+            if ((Sections & ContractSections.Alerts) != 0)
+                ContractTodos.AddRange(efContract.ContractTodos.ToList().Select(t => new ContractTodo(t, context)));
+            if ((Sections & ContractSections.Gallery) != 0)
+                ContractGalleries.AddRange(efContract.ContractGalleries.ToList().Select(g => new ContractGallery(g, context)));
+            if ((Sections & ContractSections.Applications) != 0)
+                ContractApplications.AddRange(efContract.ContractApplications.ToList().Select(a => new ContractApplication(a, context)));
+            if ((Sections & ContractSections.ChildContract) != 0)
+                ChildContracts = context.Contracts.Where(c => c.ParentContractID == ContractID).ToList()
+                                                  .Select(c => new ChildContract(ref context, c, new List<long>() { ContractID })).ToList();
+            if ((Sections & ContractSections.ParantContract) != 0 && efContract.ParentContractID != null)
+                ContractRelations = new List<ContractRelation>() { new ContractRelation(ref context, efContract.Contract1) };
+        }
+
+        /// <summary>
+        /// Writes the contract and its sections and returns its ID. A deleted contract is removed
+        /// with its rows.
+        /// </summary>
+        public long Save(int UserID, bool AllowChangeAuditing, object contextOrConnectionString = null)
+        {
+            CyleFen.TopContractsV01Entities context = contextOrConnectionString is CyleFen.TopContractsV01Entities ? (CyleFen.TopContractsV01Entities)contextOrConnectionString : new CyleFen.TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+
+            CyleFen.Contract efContract;
+            if (New)
+            {
+                efContract = new CyleFen.Contract();
+                efContract.ContractUpdateDetail = new CyleFen.ContractUpdateDetail();
+                context.Contracts.Add(efContract);
+            }
+            else
+            {
+                efContract = context.Contracts.SingleOrDefault(c => c.ContractID == ID);
+                if (efContract == null)
+                    throw new ExceptionDataContractReadNoSuchContract();
+            }
+
+            if (Deleted)
+            {
+                context.ContractFields.RemoveRange(efContract.ContractFields);
+                context.ContractUsers.RemoveRange(efContract.ContractUsers);
+                context.ContractTodos.RemoveRange(efContract.ContractTodos);
+                context.ContractActivities.RemoveRange(efContract.ContractActivities);
+                context.ContractDocs.RemoveRange(efContract.ContractDocs);
+                context.Contracts.Remove(efContract);
+                context.SaveChanges();
+                return ID;
+            }
+
+            Properties.UpdateDate = DateTime.Now;
+            Properties.UpdateUserID = UserID;
+            Properties.updateEfFields(ref efContract);
+            if (New)
+            {
+                context.SaveChanges();
+                ID = efContract.ContractID;
+                Properties.ContractID = ID;
+            }
+
+            Guid organization = Properties.OrganizationIdentifier;
+            Exception e;
+            foreach (ContractFieldGroup group in ContractFieldGroups)
+                if ((e = group.UpdateEntity(ref context, efContract.ContractFields, context.ContractFields, ID, organization)) != null)
+                    throw e;
+            foreach (ContractUser user in ContractUsers)
+                if ((e = user.UpdateEntity(ref context, efContract.ContractUsers, context.ContractUsers, ID, organization)) != null)
+                    throw e;
+            foreach (ContractActivity activity in ContractActivities)
+                if ((e = activity.UpdateEntity(ref context, efContract.ContractActivities, context.ContractActivities, ID, organization)) != null)
+                    throw e;
+            foreach (ContractDoc doc in ContractDocs)
+                if ((e = doc.UpdateEntity(ref context, efContract.ContractDocs, context.ContractDocs, ID, organization)) != null)
+                    throw e;
+            foreach (ContractTodo todo in ContractTodos)
+                if ((e = todo.UpdateEntity(ref context, efContract.ContractTodos, context.ContractTodos, ID, organization)) != null)
+                    throw e;
+            foreach (ContractGallery gallery in ContractGalleries)
+                if ((e = gallery.UpdateEntity(ref context, efContract.ContractGalleries, context.ContractGalleries, ID, organization)) != null)
+                    throw e;
+            foreach (ContractApplication application in ContractApplications)
+                if ((e = application.UpdateEntity(ref context, efContract.ContractApplications, context.ContractApplications, ID, organization)) != null)
+                    throw e;
+
+            context.SaveChanges();
+            New = false;
+            Logger.WriteGeneralVerbose("Contract class - Save", "Contract #{0} saved by user {1}", ID, UserID);
+            return ID;
+        }
+
+        /// <summary>
+        /// Every record (contract) of a catalog type, with its fields and users.
+        /// </summary>
+        public static IEnumerable<Contract> GetRecordsOfCatalogType(long ContractTypeID, Guid OrganizationIdentifier, int UserID, object contextOrConnectionString = null)
+        {
+            CyleFen.TopContractsV01Entities context = contextOrConnectionString is CyleFen.TopContractsV01Entities ? (CyleFen.TopContractsV01Entities)contextOrConnectionString : new CyleFen.TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            List<long> ids = context.Contracts.Where(c => c.ContractTypeID == ContractTypeID && c.OrganizationIdentifier == OrganizationIdentifier)
+                                              .Select(c => c.ContractID).ToList();
+            return ids.Select(id => new Contract(id, new ContractSectionPaging().SetDontPage(), UserID, ContractSections.Properties | ContractSections.Fields | ContractSections.AuthorizedEntities, null, context)).ToList();
+        }
+
+        /// <summary>
+        /// The catalog records (contracts) of the given IDs, with their fields and users.
+        /// </summary>
+        public static IEnumerable<Contract> GetCatalogRecordsFromIDs(string CultureIdentifier, Guid OrganizationIdentifier, List<long> ContractIDs, object contextOrConnectionString = null)
+        {
+            CyleFen.TopContractsV01Entities context = contextOrConnectionString is CyleFen.TopContractsV01Entities ? (CyleFen.TopContractsV01Entities)contextOrConnectionString : new CyleFen.TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            List<long> ids = context.Contracts.Where(c => ContractIDs.Contains(c.ContractID) && c.OrganizationIdentifier == OrganizationIdentifier)
+                                              .Select(c => c.ContractID).ToList();
+            return ids.Select(id => new Contract(id, new ContractSectionPaging().SetDontPage(), null, ContractSections.Properties | ContractSections.Fields | ContractSections.AuthorizedEntities, CultureIdentifier, context)).ToList();
+        }
+    }
+}
