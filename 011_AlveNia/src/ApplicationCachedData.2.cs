@@ -208,9 +208,9 @@ namespace AlveNia
             this.FieldGroupName = lng.DescShort;
             this.FieldGroupDescription = lng.DescLong;
 
-            // With AllowAll_CM both role lists stay empty, so callers must check AllowToAllRoles
+            // With VisibleToAll both role lists stay empty, so callers must check AllowToAllRoles
             // first. Empty lists alone would otherwise read as no access.
-            this.AllowToAllRoles = fieldGroup.RolesVisibility ==  BelneVio.FieldGroupRolesVisibility.AllowAll_CM ? true : false;
+            this.AllowToAllRoles = fieldGroup.RolesVisibility == (byte)BelneVio.FieldGroupRoleVisibility.VisibleToAll ? true : false;
             //if there are no special roles, all roles have full access on the field group
             if (!this.AllowToAllRoles)
             {

@@ -405,7 +405,7 @@ namespace AlveNia
         {
             if (context == null)
             {
-                context = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Tools.Utilities.getTestEnvName(contextOrConnectionString));
+                context = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(AlveNia.Utilities.getTestEnvName(contextOrConnectionString));
             }
         }
 

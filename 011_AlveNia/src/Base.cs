@@ -155,7 +155,7 @@ namespace AlveNia
                     // culture. The language table is read again for each such entry.
                     if (singleEntry.New || singleEntry.Languages == null)
                     {
-                        Languages LanguagesList = AlveNia.SystemTables.Languages.Get(null, contextOrConnectionString);
+                        Languages LanguagesList = AlveNia.Languages.Get(null, contextOrConnectionString);
                         singleEntry.Languages = new List<string>();
                         singleEntry.Languages.AddRange(LanguagesList.Entries.Select(entry => entry.CultureId));
                     }

@@ -420,7 +420,7 @@ namespace AlveNia
             AlveNia.SystemTables.ContractType sysTableCatalogObj = sysTableCatalog.Entries.First();
             if (sysTableCatalogObj != null)
             {
-                EntityRecords = new EntityRecordDtos(sysTableCatalogObj, OrganizationIdentifier, UserID);
+                EntityRecords = new EntityRecordDtos(sysTableCatalogObj, OrganizationIdentifier, UserID, true);
                 EntityRecords.Records.RemoveAll(c => c.ID <= 0);
 
                 if (transformedXMLData.CatalogRecords != null)

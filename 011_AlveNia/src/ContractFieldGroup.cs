@@ -451,7 +451,7 @@ namespace AlveNia
                                     if (linkedID > 0)
                                     {
                                         // retreive activity
-                                        ContractActivity actID = Context.ContractActivities.Where(cact => cact.ActivityID == linkedID && cact.UpdateUserID == ctFld.UpdateUserID && cact.UpdateDate == ctFld.UpdateDate).SingleOrDefault();
+                                        CyleFen.ContractActivity actID = Context.ContractActivities.Where(cact => cact.ActivityID == linkedID && cact.UpdateUserID == ctFld.UpdateUserID && cact.UpdateDate == ctFld.UpdateDate).SingleOrDefault();
                                         if (actID != null)
                                         {
                                             Context.ContractActivities.Remove(actID);
@@ -491,7 +491,7 @@ namespace AlveNia
                                     if (linkedDocID > 0)
                                     {
                                         // retreive document
-                                        ContractDoc ConDocs = Context.ContractDocs.Where(cdoc => cdoc.DocumentID == linkedDocID && cdoc.UpdateUserID == ctFld.UpdateUserID && cdoc.UpdateDate == ctFld.UpdateDate).SingleOrDefault();
+                                        CyleFen.ContractDoc ConDocs = Context.ContractDocs.Where(cdoc => cdoc.DocumentID == linkedDocID && cdoc.UpdateUserID == ctFld.UpdateUserID && cdoc.UpdateDate == ctFld.UpdateDate).SingleOrDefault();
                                         if (ConDocs != null)
                                         {
                                             Context.ContractDocs.Remove(ConDocs);
@@ -651,7 +651,7 @@ namespace AlveNia
                                     if (linkedID > 0)
                                     {
                                         // retreive activity
-                                        ContractActivity actID = Context.ContractActivities.Where(cact => cact.ActivityID == linkedID && cact.UpdateUserID == efContractField.UpdateUserID && cact.UpdateDate == efContractField.UpdateDate).SingleOrDefault();
+                                        CyleFen.ContractActivity actID = Context.ContractActivities.Where(cact => cact.ActivityID == linkedID && cact.UpdateUserID == efContractField.UpdateUserID && cact.UpdateDate == efContractField.UpdateDate).SingleOrDefault();
                                         if (actID != null)
                                         {
                                             Context.ContractActivities.Remove(actID);

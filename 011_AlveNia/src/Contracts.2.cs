@@ -48,9 +48,9 @@ namespace AlveNia
                         ID = entry.ContractID,
                         Title = entry.Name,
                         UpdateDate = entry.ContractUpdateDetail.UpdateDate,
-                        TypeName = entry.ContractType.ContractTypesLNGs.FirstOrDefault(n => n.CultureID == cultureOfUser).DescShort,
-                        StatusName = entry.Status.StatusesLNGs.FirstOrDefault(n => n.CultureID == cultureOfUser).DescShort,
-                        RoleName = entry.ContractUsers.FirstOrDefault(n => n.UserID == UserID).Role.RolesLNGs.FirstOrDefault(r => r.CultureID == cultureOfUser).DescShort,
+                        TypeName = entry.ContractType.ContractTypesLNGs.FirstOrDefault(n => n.CultureId == cultureOfUser).DescShort,
+                        StatusName = entry.Status.StatusesLNGs.FirstOrDefault(n => n.CultureId == cultureOfUser).DescShort,
+                        RoleName = entry.ContractUsers.FirstOrDefault(n => n.UserID == UserID).Role.RolesLNGs.FirstOrDefault(r => r.CultureId == cultureOfUser).DescShort,
                     };
                     newList.Add(row);
                 }

@@ -136,7 +136,7 @@ namespace AlveNia
                     // == 0, qualify. When none is found, FieldID and CatalogFieldID keep their
                     // defaults.
                     var correspondingField = fieldGroupsF.SelectMany(fg => fg.Fields).FirstOrDefault(f => !f.IsFieldGroup && f.EntryId == catalogTypeFieldSearchModel.FieldGroupID
-                        && f.RelationType == (int)ContractFieldGroupModels.ContractFieldViewModel.ContractFieldRelationType.RelationWithCatalog
+                        && f.RelationType == (int)Models.ContractFieldGroupModels.ContractFieldViewModel.ContractFieldRelationType.RelationWithCatalog
                         && f.AssociatedToFieldID == 0);
                     if (correspondingField != null)
                     {

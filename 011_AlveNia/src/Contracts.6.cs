@@ -16,6 +16,8 @@ namespace AlveNia
 {
     public partial class Contracts
     {
+        private bool in_FTef_UseFTef;
+
         public List<long> FindCatalogRecords(EntityRecordDtos entityRecordDtos, object contextOrConnectionString = null)
         {
             List<long> FTef_PrimaryKeys = new List<long> { };

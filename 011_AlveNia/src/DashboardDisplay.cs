@@ -977,7 +977,7 @@ namespace AlveNia
             }
 
             List<object> contractsList = new List<object>();
-            List<object> extractedList = new List<object>();
+            List<dynamic> extractedList = new List<dynamic>();
 
             // Formula is checked for the paranthesesis. If opening and closing paranthesis are not matching then it will return error.
             if (parsedFormula.Count(c => c == '(') != parsedFormula.Count(c => c == ')'))
@@ -1081,7 +1081,7 @@ namespace AlveNia
         private BelneVio.formulaParseError seriesFromFormula(string parsedFormula, int elementID, int seriesIndex, FormulaPriorities priorityLevel = default(FormulaPriorities), object contextOrConnectionString =null)
         {
             List<object> contractsList = new List<object>();
-            List<object> extractedList = new List<object>();
+            List<dynamic> extractedList = new List<dynamic>();
 
             if (parsedFormula.Count(c => c == '(') != parsedFormula.Count(c => c == ')'))
             {

@@ -116,7 +116,7 @@ namespace AlveNia
                 {
                     // Overwrites the stored value in place, so running it a second time on the
                     // same records would pass already translated text back in.
-                    row.FieldValue=Utilities.GetCutlureText(row.FieldValue, CultureRepositoryUtility.CurrentCultureID);
+                    row.FieldValue=BelneVio.Utilities.GetCutlureText(row.FieldValue, CultureRepositoryUtility.CurrentCultureID);
                 }
 
             }
@@ -147,7 +147,7 @@ namespace AlveNia
                 foreach (ContractField row in dtos.SelectMany(nl => nl.Records.SelectMany(rc => rc.ContractFieldGroups.SelectMany(gr => gr.ContractFields.Where(fld => fld.FieldType == BelneVio.FieldTypes.CultureText)))))
                 {
                     // Uses the culture passed in, matching the culture used to fetch the records.
-                    row.FieldValue = Utilities.GetCutlureText(row.FieldValue, CultureIdentifier);
+                    row.FieldValue = BelneVio.Utilities.GetCutlureText(row.FieldValue, CultureIdentifier);
                 }
 
             }

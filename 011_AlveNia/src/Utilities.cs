@@ -21,7 +21,7 @@ namespace AlveNia
         /// <summary>
         /// Returns the assignments of one user on one contract.
         /// </summary>
-        public static List<ContractUser> GetContractUsers(long contractID, long? UserID, object contextOrConnectionString = null)
+        public static List<CyleFen.ContractUser> GetContractUsers(long contractID, long? UserID, object contextOrConnectionString = null)
         {
             // A missing user ID gives null, not an empty list.
             if (UserID == null)

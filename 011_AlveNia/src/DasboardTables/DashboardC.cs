@@ -15,6 +15,8 @@ namespace AlveNia.DasboardTables
 
         public DateTime UpdateDate { get; set; }
 
+        public DashboardElements DashboardElement { get; set; }
+
         /// <summary>
         /// A null list gives an empty list rather than null, so callers can always iterate the
         /// result.

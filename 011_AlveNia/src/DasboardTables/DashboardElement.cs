@@ -37,6 +37,8 @@ namespace AlveNia.DasboardTables
 
         public long UpdateUserId { get; set; }
         public DateTime UpdateDate { get; set; }
+
+        public DashboardElementDisplayValues DashboardElementDisplayValues { get; set; } = new DashboardElementDisplayValues();
         #endregion
 
         #region structor

@@ -81,7 +81,7 @@ namespace AlveNia.Repository
                     .Select(x => new 
                             {
                                 ID = x.ContractID, 
-                                Name = x.ContractUsers.Any(u => u.UserID == permittedUserID) ? x.Name : (RscMain.ConfidentialItem + " " + SqlFunctions.StringConvert((decimal)x.ContractID)) 
+                                Name = x.ContractUsers.Any(u => u.UserID == permittedUserID) ? x.Name : (RscMain.ConfidentialItem + " " + x.ContractID) 
                             }).AsEnumerable().Select(x => new KeyValuePair<long, string>(x.ID, x.Name)).OrderBy(lst => lst.Value).ToList();
 
                 return (lstContracts);

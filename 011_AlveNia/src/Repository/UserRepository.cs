@@ -42,7 +42,7 @@ namespace AlveNia.Repository
 
                 foreach (var userId in userIds)
                 {
-                    var user = SystemTables.User.GetUserById(userId, CultureIdentifier: _cultureRepository.CurrentCultureID);
+                    var user = SystemTables.User.GetUserById(userId, ForcedLanguageIdentifier: _cultureRepository.CurrentCultureID);
                     resultList.Add(new UserDto(user, null));
                 }
             }

@@ -29,7 +29,7 @@ namespace AlveNia.SystemTables
         {
             get
             {
-                return Utilities.FlipRTLCharAndUnify(Formula);
+                return AlveNia.Utilities.FlipRTLCharAndUnify(Formula);
             }
         }
         public bool? IsCalculatedCurrency { get; set; }
@@ -183,7 +183,7 @@ namespace AlveNia.SystemTables
             // An existing TopContractsV01Entities context is reused and its changes are shared. Any
             // other value is passed to Utilities.getTestEnvName to build a new context. Every
             // method below opens its context the same way.
-            Storage.TopContractsV01Entities ent = contextOrConnectionString is Storage.TopContractsV01Entities ? (Storage.TopContractsV01Entities)contextOrConnectionString : new Storage.TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            Storage.TopContractsV01Entities ent = contextOrConnectionString is Storage.TopContractsV01Entities ? (Storage.TopContractsV01Entities)contextOrConnectionString : new Storage.TopContractsV01Entities(AlveNia.Utilities.getTestEnvName(contextOrConnectionString));
             // The Any check turns a missing ID into null. SingleOrDefault still throws if more
             // than one row has the ID.
             if (ent.Fields.Any(fld => fld.FieldID == fieldId))
@@ -197,7 +197,7 @@ namespace AlveNia.SystemTables
             // A null list item ID returns null without touching the database.
             if (listItemID == null)
                 return null;
-            Storage.TopContractsV01Entities ent = contextOrConnectionString is Storage.TopContractsV01Entities ? (Storage.TopContractsV01Entities)contextOrConnectionString : new Storage.TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            Storage.TopContractsV01Entities ent = contextOrConnectionString is Storage.TopContractsV01Entities ? (Storage.TopContractsV01Entities)contextOrConnectionString : new Storage.TopContractsV01Entities(AlveNia.Utilities.getTestEnvName(contextOrConnectionString));
             if (ent.Fields.Any(fld => fld.FieldID == fieldId))
             {
                 Storage.Field field = ent.Fields.First(fld => fld.FieldID == fieldId);
@@ -217,7 +217,7 @@ namespace AlveNia.SystemTables
 
         public static Field GetFieldByLinkedID(long LinkedEntityId, object contextOrConnectionString = null)
         {
-            Storage.TopContractsV01Entities ent = contextOrConnectionString is Storage.TopContractsV01Entities ? (Storage.TopContractsV01Entities)contextOrConnectionString : new Storage.TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            Storage.TopContractsV01Entities ent = contextOrConnectionString is Storage.TopContractsV01Entities ? (Storage.TopContractsV01Entities)contextOrConnectionString : new Storage.TopContractsV01Entities(AlveNia.Utilities.getTestEnvName(contextOrConnectionString));
             // Single lookup by LinkedEntityID. SingleOrDefault throws when more than one field
             // links to the same entity.
             if (ent.Fields.Any(fld => fld.LinkedEntityID == LinkedEntityId))
@@ -227,7 +227,7 @@ namespace AlveNia.SystemTables
         }
         public static long GetSelectorFieldIDByLinkedID(long LinkedEntityId, object contextOrConnectionString = null)
         {
-            Storage.TopContractsV01Entities ent = contextOrConnectionString is Storage.TopContractsV01Entities ? (Storage.TopContractsV01Entities)contextOrConnectionString : new Storage.TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            Storage.TopContractsV01Entities ent = contextOrConnectionString is Storage.TopContractsV01Entities ? (Storage.TopContractsV01Entities)contextOrConnectionString : new Storage.TopContractsV01Entities(AlveNia.Utilities.getTestEnvName(contextOrConnectionString));
             // The selector ID comes from the contract type with this ID, not from Fields. A
             // missing contract type or a null SelectorFieldID makes this throw instead of
             // returning 0.
@@ -236,7 +236,7 @@ namespace AlveNia.SystemTables
 
         public static void RemoveEntityFieldsDividerIfAny(object contextOrConnectionString = null)
         {
-            Storage.TopContractsV01Entities ent = contextOrConnectionString is Storage.TopContractsV01Entities ? (Storage.TopContractsV01Entities)contextOrConnectionString : new Storage.TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            Storage.TopContractsV01Entities ent = contextOrConnectionString is Storage.TopContractsV01Entities ? (Storage.TopContractsV01Entities)contextOrConnectionString : new Storage.TopContractsV01Entities(AlveNia.Utilities.getTestEnvName(contextOrConnectionString));
             // Every field whose ExternalID contains the "^^||^^" divider is cut back to the text
             // before its first occurrence, so "ABC^^||^^X" becomes "ABC". All changes are saved in
             // one SaveChanges call.
@@ -246,7 +246,7 @@ namespace AlveNia.SystemTables
         }
         public static void CorrectCalculatedFieldsFormula(Dictionary<int, long> newFieldIDsDictionary, object contextOrConnectionString = null)
         {
-            Storage.TopContractsV01Entities ent = contextOrConnectionString is Storage.TopContractsV01Entities ? (Storage.TopContractsV01Entities)contextOrConnectionString : new Storage.TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            Storage.TopContractsV01Entities ent = contextOrConnectionString is Storage.TopContractsV01Entities ? (Storage.TopContractsV01Entities)contextOrConnectionString : new Storage.TopContractsV01Entities(AlveNia.Utilities.getTestEnvName(contextOrConnectionString));
             List<Storage.Field> calculatedFieldsList = new List<Storage.Field>();
             // Get calculated fields list
             calculatedFieldsList = ent.Fields.Where(fld => (fld.FieldType == (int)FieldTypes.Calculation || fld.FieldType == (int)FieldTypes.CalculationDate) && fld.Formula != null && fld.Formula != "").ToList();
@@ -272,20 +272,20 @@ namespace AlveNia.SystemTables
         }
         public static Storage.Field GetEfFieldByID(long FieldID, object contextOrConnectionString = null)
         {
-            Storage.TopContractsV01Entities ent = contextOrConnectionString is Storage.TopContractsV01Entities ? (Storage.TopContractsV01Entities)contextOrConnectionString : new Storage.TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            Storage.TopContractsV01Entities ent = contextOrConnectionString is Storage.TopContractsV01Entities ? (Storage.TopContractsV01Entities)contextOrConnectionString : new Storage.TopContractsV01Entities(AlveNia.Utilities.getTestEnvName(contextOrConnectionString));
             // Single throws when no field or more than one field has this ID. Callers needing a
             // null result should use GetFieldByID instead.
             return (ent.Fields.Single(ct => ct.FieldID == FieldID));
         }
         public static Storage.Field GetEfFieldByExternalID(string FieldExternalId, object contextOrConnectionString = null)
         {
-            Storage.TopContractsV01Entities ent = contextOrConnectionString is Storage.TopContractsV01Entities ? (Storage.TopContractsV01Entities)contextOrConnectionString : new Storage.TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            Storage.TopContractsV01Entities ent = contextOrConnectionString is Storage.TopContractsV01Entities ? (Storage.TopContractsV01Entities)contextOrConnectionString : new Storage.TopContractsV01Entities(AlveNia.Utilities.getTestEnvName(contextOrConnectionString));
             // Exact match on ExternalID with no trimming, unlike GetFieldIDByExternalID.
             return (ent.Fields.Single(ct => ct.ExternalID == FieldExternalId));
         }
         public static long GetFieldIDByExternalID(string ExternalID, object contextOrConnectionString = null)
         {
-            Storage.TopContractsV01Entities ent = contextOrConnectionString is Storage.TopContractsV01Entities ? (Storage.TopContractsV01Entities)contextOrConnectionString : new Storage.TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            Storage.TopContractsV01Entities ent = contextOrConnectionString is Storage.TopContractsV01Entities ? (Storage.TopContractsV01Entities)contextOrConnectionString : new Storage.TopContractsV01Entities(AlveNia.Utilities.getTestEnvName(contextOrConnectionString));
             // The argument is trimmed before the match but stored values are not, and a null
             // ExternalID throws here. Returns 0 when no field matches.
             if (ent.Fields.Any(ct => ct.ExternalID == ExternalID.Trim()))
@@ -295,7 +295,7 @@ namespace AlveNia.SystemTables
         }
         public static string GetFieldExternalID(long FieldID, object contextOrConnectionString = null)
         {
-            Storage.TopContractsV01Entities ent = contextOrConnectionString is Storage.TopContractsV01Entities ? (Storage.TopContractsV01Entities)contextOrConnectionString : new Storage.TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            Storage.TopContractsV01Entities ent = contextOrConnectionString is Storage.TopContractsV01Entities ? (Storage.TopContractsV01Entities)contextOrConnectionString : new Storage.TopContractsV01Entities(AlveNia.Utilities.getTestEnvName(contextOrConnectionString));
             // Returns string.Empty, not null, when the ID is unknown.
             if (ent.Fields.Any(et => et.FieldID == FieldID))
                 return (ent.Fields.Single(et => et.FieldID == FieldID).ExternalID);

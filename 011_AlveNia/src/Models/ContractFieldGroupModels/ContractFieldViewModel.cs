@@ -23,6 +23,14 @@ namespace AlveNia.Models.ContractFieldGroupModels
         public int? DisplayOrder { get; set; }
 
         public bool IsSelectorField { get; set; }
+        public bool IsFieldGroup { get; set; }
+        public int RelationType { get; set; }
+
+        public enum ContractFieldRelationType
+        {
+            None = 0,
+            RelationWithCatalog = 1
+        }
         public bool IsDefaultEntityField { get; set; }
 
         public string CatalogFieldName { get; set; }
@@ -99,6 +107,7 @@ namespace AlveNia.Models.ContractFieldGroupModels
 
             // A null linked entity is stored as 0, so 0 means no link.
             this.LinkedEntityID = field.LinkedEntityID ?? 0;
+            this.RelationType = (int)(field.FieldType == (byte)BelneVio.FieldTypes.EntityLink ? ContractFieldRelationType.RelationWithCatalog : ContractFieldRelationType.None);
 
             this.EntryId = field.FieldID;
 
