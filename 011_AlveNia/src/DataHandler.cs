@@ -77,5 +77,47 @@ namespace AlveNia
             }
             return context.SaveChanges();
         }
+
+        /// <summary>
+        /// Adds the new item types and categories, updates the others (flags, parent, selector
+        /// field, visibility of the sections, texts in every language given) and removes the
+        /// deleted ones. Returns the number of rows written.
+        /// </summary>
+        public int Save(SystemTables.ContractTypes contractTypes)
+        {
+            TopContractsV01Entities context = GetContext();
+            foreach (SystemTables.ContractType entry in contractTypes.Entries)
+            {
+                CyleFen.ContractType efContractType;
+                if (entry.New)
+                {
+                    if (entry.Deleted)
+                        continue;
+                    efContractType = new CyleFen.ContractType() { DateCreated = DateTime.Now };
+                    context.ContractTypes.Add(efContractType);
+                }
+                else
+                {
+                    efContractType = context.ContractTypes.SingleOrDefault(ct => ct.ContractTypeID == entry.ID);
+                    if (efContractType == null)
+                        throw new ExceptionDataAdminSaveData("No contract type with ID " + entry.ID);
+                    if (entry.Deleted)
+                    {
+                        efContractType.DeleteLanguageEntries(efContractType, context.ContractTypesLNGs, efContractType.ContractTypesLNGs);
+                        context.ContractTypes.Remove(efContractType);
+                        continue;
+                    }
+                }
+
+                efContractType.InitCommonFields(efContractType, entry, efContractType.ContractTypesLNGs, OrganizationIdentifier);
+                efContractType.ParentContractTypeID = entry.ParentContractTypeID;
+                efContractType.SelectorFieldID = entry.SelectorField;
+                efContractType.HasChildOfAllCategory = entry.HasChildOfAllCategory;
+                efContractType.UpdateDate = DateTime.Now;
+                foreach (var property in typeof(SystemTables.ContractType).GetProperties().Where(p => p.Name.StartsWith("IsVisible")))
+                    typeof(CyleFen.ContractType).GetProperty(property.Name).SetValue(efContractType, property.GetValue(entry, null), null);
+            }
+            return context.SaveChanges();
+        }
     }
 }
