@@ -181,7 +181,7 @@ namespace BelneVio
 
                 if (IfMatchFound)
                 {
-                    returnValues = returnValues + (string.IsNullOrWhiteSpace(returnValues) ? "" : ",") + replaceValue;
+                    returnValues = returnValues + (string.IsNullOrWhiteSpace(returnValues) ? "" : ",") + replaceValue.Trim();
                     hasMatch = true;
                 }
 
@@ -414,9 +414,9 @@ namespace BelneVio
                     }
                     else if (functionsWithSingleRepeatingValues.Any(f => f.ToLower() == functionName.ToLower()))
                     {
-                        // A conditional function with a multi-value field in its arguments empties
-                        // the entire formula, not only this call.
-                        parsedFormula = string.Empty;
+                        // The call becomes its base function over the matching values only.
+                        ret = parseExtendedIfFunction(functionName, ref textInParentheses);
+                        parsedFormula = parsedFormula.Replace(fullFunction, textInParentheses);
                     }
                 }
             }

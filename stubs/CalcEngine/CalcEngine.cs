@@ -24,6 +24,8 @@ namespace CalcEngine
 
         private static string text(object value)
         {
+            if (value is object[])
+                throw new ArgumentException("A list of values is not a formula's value.");
             if (value is bool)
                 return (bool)value ? "1" : "0";
             if (value is IConvertible && !(value is string))
