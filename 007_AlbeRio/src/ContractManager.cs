@@ -1280,13 +1280,13 @@ namespace AlbeRio
 
                 //replace primary tags
                 var status = (from st in AlveNia.SystemTables.Statuses.Get().Entries where st.ID == contract.Properties.StatusID select st.EntryTexts[cultureID].DescShort).First();
-                wordTransformation.ReplaceHyperLinks(OpenXMLManager.TagType.Status, status);
+                wordTransformation.ReplaceHyperLinks(OpenXMLManager.TagType.ContractStatus, status);
                 var contractype = (from ct in AlveNia.SystemTables.ContractTypes.Get().Entries where ct.ID == contract.Properties.ContractTypeID select ct.EntryTexts[cultureID].DescShort).First();
-                wordTransformation.ReplaceHyperLinks(OpenXMLManager.TagType.Type, contractype);
+                wordTransformation.ReplaceHyperLinks(OpenXMLManager.TagType.ContractType, contractype);
 
-                wordTransformation.ReplaceHyperLinks(OpenXMLManager.TagType.ColectiveID, contract.Properties.ContractID.ToString());
-                wordTransformation.ReplaceHyperLinks(OpenXMLManager.TagType.Title, contract.Properties.Name);
-                wordTransformation.ReplaceHyperLinks(OpenXMLManager.TagType.Description, contract.Properties.Description);
+                wordTransformation.ReplaceHyperLinks(OpenXMLManager.TagType.ContractID, contract.Properties.ContractID.ToString());
+                wordTransformation.ReplaceHyperLinks(OpenXMLManager.TagType.ContractTitle, contract.Properties.Name);
+                wordTransformation.ReplaceHyperLinks(OpenXMLManager.TagType.ContractDescription, contract.Properties.Description);
 
                 foreach (OpenXMLManager.Tag tagField in wordTransformation.Tags.Where(t => t.Type == OpenXMLManager.TagType.Field))
                 {
@@ -1302,7 +1302,7 @@ namespace AlbeRio
                     }
                 }
 
-                foreach (OpenXMLManager.Tag tagGroup in wordTransformation.Tags.Where(t => t.Type == OpenXMLManager.TagType.Group))
+                foreach (OpenXMLManager.Tag tagGroup in wordTransformation.Tags.Where(t => t.Type == OpenXMLManager.TagType.ContractGroup))
                 {
                     var group = contract.ContractFieldGroups.FirstOrDefault(cfg => cfg.EntryId == Convert.ToInt32(tagGroup.Attributes.First(tg => tg.Key == "ID").Value));
                     if (group != null)
@@ -1332,11 +1332,11 @@ namespace AlbeRio
                             }
                         }
 
-                        bool exists = tagGroup.ParentElement.CheckExistanceInTable();
+                        bool exists = OpenXMLManager.Tag.CheckExistanceInTable(tagGroup.ParentElement);
                         DocumentFormat.OpenXml.Wordprocessing.Table myTable = null;
                         if (exists)
                         {
-                            myTable = tagGroup.ParentElement.GetTableElement();
+                            myTable = OpenXMLManager.Tag.GetTableElement(tagGroup.ParentElement);
                             var tableGrid = myTable.Elements<DocumentFormat.OpenXml.Wordprocessing.TableGrid>().ElementAt(0);
                             if (tableGrid != null)
                             {
@@ -1888,7 +1888,7 @@ namespace AlbeRio
 
             if (isQuarera)
             {
-                storageManager.GetFileInfos(contractID, null, null);
+                storageManager.GetFileInfos(contractID);
 
                 foundContractDocument = AlveNia.Contract.GetContractDocByDocumentID(docID);
 

@@ -333,13 +333,9 @@ namespace TopContractsStorage
             // The phrase is wrapped in double quotes so the query helper treats it as one phrase.
             word = word + " \"" + searchPhrase + "\" ";
 
-            // Creates the Windows Search manager through COM by its class id; the Windows Search
-            // service must be available on this machine.
-            System.Type searchManagerClassType =
-                System.Runtime.InteropServices.Marshal.GetTypeFromCLSID(
-                    new Guid("7D096C5F-AC08-4F1F-BEB7-5C22C517CE39"));
-
-            CSearchManager csm = (CSearchManager)System.Activator.CreateInstance(searchManagerClassType);
+            // Creates the Windows Search manager (its COM class); the Windows Search service must
+            // be available on this machine.
+            CSearchManager csm = new CSearchManager();
             CSearchCatalogManager catalog = csm.GetCatalog("SystemIndex");
             CSearchQueryHelper helper = catalog.GetQueryHelper();
             // Column order fixes the reader indexes: 0 is the path and 1 is the summary.

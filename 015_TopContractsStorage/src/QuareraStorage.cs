@@ -8,7 +8,6 @@ using System.Linq;
 using BelneVio.Configuration;
 using BelneVio.Diagnostics;
 using BelneVio.Configuration.Sections;
-using BelneVio;
 
 namespace TopContractsStorage
 {
@@ -92,8 +91,8 @@ namespace TopContractsStorage
             var authenticationUrl = "";
 
             //authenticate with quarera and retrieve the cookie
-            if (_RunTestsOnly) { authenticationUrl = _TestUrlAuth; }
-            else { authenticationUrl = string.Format(urlConnect, _UserIdentifier, _Password); }
+            if (_RunTestsOnly) { authenticationUrl = AtServer(_TestUrlAuth); }
+            else { authenticationUrl = AtServer(string.Format(urlConnect, _UserIdentifier, _Password)); }
 
             try
             {
@@ -102,7 +101,7 @@ namespace TopContractsStorage
                 Logger.WriteGeneralVerbose(
                     $@"QuareraStorage - GetFileInfos",
                     $@"authenticating with URL = #{{0}}",
-                    _RunTestsOnly ? authenticationUrl : string.Format(urlConnect, _UserIdentifier, "*****"));
+                    _RunTestsOnly ? authenticationUrl : AtServer(string.Format(urlConnect, _UserIdentifier, "*****")));
 
                 // Timeout is in milliseconds, so the default 30000 is 30 seconds.
                 var request = WebRequest.Create(authenticationUrl);
@@ -121,14 +120,14 @@ namespace TopContractsStorage
 
                         // The login reply is XML whose COOKIE element must hold "QuareraCookie="
                         // followed by the value. The checks below reject a missing element, text
-                        // shorter than that 12-character prefix, or a different prefix.
+                        // shorter than that 14-character prefix, or a different prefix.
                         var COOKIE = xmlDoc.SelectSingleNode("//COOKIE");
 
                         if (COOKIE == null) { throw new Exception("Cookie not found in XML returned from authentication URL"); }
-                        // Needed before Substring(0, 12), which throws on text shorter than 12
+                        // Needed before Substring(0, 14), which throws on text shorter than 14
                         // characters.
-                        if (COOKIE.InnerText.Length < 12) { throw new Exception("Too-short cookie found in XML returned from authentication URL"); }
-                        if (COOKIE.InnerText.Substring(0, 12) != "QuareraCookie=") { throw new Exception("Cookie found with wrong structure in XML returned from authentication URL"); }
+                        if (COOKIE.InnerText.Length < 14) { throw new Exception("Too-short cookie found in XML returned from authentication URL"); }
+                        if (COOKIE.InnerText.Substring(0, 14) != "QuareraCookie=") { throw new Exception("Cookie found with wrong structure in XML returned from authentication URL"); }
 
                         // Replace removes every occurrence of the prefix, not just the leading
                         // one; "QuareraCookie=abc" gives "abc".
@@ -172,19 +171,19 @@ namespace TopContractsStorage
                 // read from a static XML file further down.
                 if (_RunTestsOnly) 
                 {
-                    webRequest = WebRequest.Create(_TestCookiePage);
-                    uri = new Uri(_TestCookiePage);
+                    webRequest = WebRequest.Create(AtServer(_TestCookiePage));
+                    uri = new Uri(AtServer(_TestCookiePage));
                 }
                 else { 
                     Logger.WriteGeneralVerbose($@"QuareraStorage - GetFileInfos", 
                         $@"initiating external file request Quarera with contract {{0}} and URL {{1}}", 
-                        ContractID, string.Format(urlSearchForFiles, ContractID.ToString()));
+                        ContractID, AtServer(string.Format(urlSearchForFiles, ContractID.ToString())));
 
                     // The contract id fills the DOC_T214 query field of the search URL.
-                    webRequest = WebRequest.Create(string.Format(urlSearchForFiles, ContractID.ToString()));
+                    webRequest = WebRequest.Create(AtServer(string.Format(urlSearchForFiles, ContractID.ToString())));
                     // Only Host is read from this Uri, for the cookie domain. The host part has no
                     // placeholder, so the unformatted template gives the same host.
-                    uri = new Uri(urlSearchForFiles);
+                    uri = new Uri(AtServer(urlSearchForFiles));
                 }
 
                 // The cookie can only be attached to HTTP requests; any other WebRequest kind is
@@ -220,7 +219,7 @@ namespace TopContractsStorage
 
                         // The echo page content is only logged; the test listing comes from this
                         // second request.
-                        webRequest = WebRequest.Create(_TestUrlFiles);
+                        webRequest = WebRequest.Create(AtServer(_TestUrlFiles));
 
                         webRequest.Timeout = _Timeout;
                         var response = webRequest.GetResponse();
@@ -359,7 +358,7 @@ namespace TopContractsStorage
             {
                 try
                 {
-                    var webRequest = WebRequest.Create(urlDisconnect);
+                    var webRequest = WebRequest.Create(AtServer(urlDisconnect));
                     webRequest.Timeout = _Timeout;
                     using (var framentDownloadResponse = webRequest.GetResponse())
                     {
@@ -547,6 +546,15 @@ namespace TopContractsStorage
         #region Tools
 
         private StorageConfig Config => ConfigurationProvider.Default.Storage;
+
+        /// <summary>
+        /// A fixed address above with the configured Quarera server (scheme, host and port) in
+        /// place of its own.
+        /// </summary>
+        private string AtServer(string url)
+        {
+            return Config.QuareraServer.TrimEnd('/') + url.Substring(url.IndexOf('/', url.IndexOf("//") + 2));
+        }
 
 
 

@@ -56,6 +56,16 @@ namespace BelneVio.Configuration.Sections
             get { return (string)this["password"]; }
         }
 
+        /// <summary>
+        /// Scheme, host and port that QuareraStorage sends its requests to, in place of those its
+        /// fixed addresses name.
+        /// </summary>
+        [ConfigurationProperty("quareraServer", DefaultValue = "http://127.0.0.1:90")]
+        public string QuareraServer
+        {
+            get { return (string)this["quareraServer"]; }
+        }
+
         [ConfigurationProperty("isTestEnvironment", DefaultValue = false)]
         public bool IsTestEnvironment
         {
