@@ -1,6 +1,6 @@
 // Stand-in for the Quarera document server that QuareraStorage lists a contract's files from: an
 // HttpListener on this machine answering its three requests (log-on, file listing, log-off) from
-// the files it holds, one folder per contract id. Run alone:
+// the files it holds, one folder per contract id, and handing out those files. Run alone:
 //   mono QuareraServer.exe http://127.0.0.1:90/ FOLDER USER PASSWORD
 using System;
 using System.Globalization;
@@ -54,8 +54,10 @@ namespace QuareraServer
                 return; // stopped
             }
             var query = context.Request.QueryString;
+            string[] segments = context.Request.Url.Segments;
             XElement answer = null;
-            switch (context.Request.Url.Segments.Last())
+            byte[] body = null;
+            switch (segments.Last())
             {
                 case "NmAndPssw":
                     // A wrong user or password gets an answer without COOKIE.
@@ -75,11 +77,21 @@ namespace QuareraServer
                     answer = new XElement("QUARERA", new XElement("QUARERA_LOGOFF", 1));
                     break;
                 default:
-                    context.Response.StatusCode = 404;
+                    // A file of the listing: .../files/{contract id}/{file name}
+                    string file = segments.Length > 3 && segments[segments.Length - 3] == "files/"
+                        ? Path.Combine(folder, segments[segments.Length - 2].TrimEnd('/'), Path.GetFileName(Uri.UnescapeDataString(segments.Last())))
+                        : null;
+                    if (file != null && File.Exists(file))
+                        body = File.ReadAllBytes(file);
+                    else
+                        context.Response.StatusCode = 404;
                     break;
             }
-            byte[] body = Encoding.UTF8.GetBytes(answer?.ToString() ?? "");
-            context.Response.ContentType = "text/xml; charset=utf-8";
+            if (body == null)
+            {
+                body = Encoding.UTF8.GetBytes(answer?.ToString() ?? "");
+                context.Response.ContentType = "text/xml; charset=utf-8";
+            }
             context.Response.OutputStream.Write(body, 0, body.Length);
             context.Response.Close();
         }
