@@ -382,6 +382,9 @@ namespace BelneVio
         BE_Dev = 3,
         Custom = 4,
         ME_Dev = 5,
+        General = 6,
+        Debug = 7,
+        PERSONAL_TO_RUNNER = 8,
     }
 
     #endregion

@@ -5,13 +5,8 @@ namespace CyleFen
     using System.ComponentModel;
     using System.Data.Entity;
     
-    using EntityFrameworkLib;
-    using EntityFrameworkLib.Constants;
 
-    using TopRegionalMethods;
-    using CommonMethods.AdjustmentsHelpers;
     
-    using TopRegionalMethods.Common;
 
     public class Contract
     {

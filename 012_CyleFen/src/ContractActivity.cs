@@ -3,12 +3,7 @@ namespace CyleFen
     using System;
     using System.Collections.Generic;
 
-    using TopRegionalMethods.Common.TableProperties;
 
-    using EntityFrameworkLib.Constants;
-    using CommonMethods.AdjustmentsHelpers;
-    using TopRegionalMethods.Common;
-    using EntityFrameworkLib;
 
     /// <summary>
     /// An activity of a contract; the overrides expose ActivityID as the entry and ContractID as

@@ -3,13 +3,8 @@ namespace CyleFen
     using System;
     using System.Data.Entity;
     
-    using EntityFrameworkLib;
-    using EntityFrameworkLib.Constants;
 
-    using TopRegionalMethods;
-    using CommonMethods.AdjustmentsHelpers;
     
-    using TopRegionalMethods.Common;
 
     /// <summary>
     /// Links an application to a contract; note that the entry identifier is ApplicationID, not the

@@ -4,13 +4,8 @@ namespace CyleFen
     using System.Collections.Generic;
     using System.Data.Entity;
     
-    using EntityFrameworkLib;
-    using EntityFrameworkLib.Constants;
 
-    using TopRegionalMethods;
-    using CommonMethods.AdjustmentsHelpers;
     
-    using TopRegionalMethods.Common;
 
     /// <summary>
     /// A field value recorded on a contract; unlike the others, its update user and date are

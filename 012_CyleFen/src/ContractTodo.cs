@@ -4,13 +4,8 @@ namespace CyleFen
     using System.Collections.Generic;
     using System.Data.Entity;
     
-    using EntityFrameworkLib;
-    using EntityFrameworkLib.Constants;
 
-    using TopRegionalMethods;
-    using CommonMethods.AdjustmentsHelpers;
     
-    using TopRegionalMethods.Common;
     
     public class ContractTodo : EFContractRelatedEntryWithUpdate
     {

@@ -2,12 +2,7 @@ namespace CyleFen
 {
     using System;
 
-    using TopRegionalMethods.Common.TableProperties;
 
-    using EntityFrameworkLib.Constants;
-    using CommonMethods.AdjustmentsHelpers;
-    using TopRegionalMethods.Common;
-    using EntityFrameworkLib;
 
     /// <summary>
     /// Links a user with a role to a contract; the entry is the user and the parent the contract.

@@ -2,13 +2,8 @@ namespace CyleFen
 {
     using System;
     using System.Data.Entity;
-    using EntityFrameworkLib;
-    using EntityFrameworkLib.Constants;
 
-    using TopRegionalMethods;
-    using CommonMethods.AdjustmentsHelpers;
     
-    using TopRegionalMethods.Common;
     
     public class OrganizationLNG: LngEntryExtension
     {
