@@ -91,6 +91,11 @@ namespace Tests
             Assert.Equal(roleID, user.RoleID);
             Assert.Contains(id, Contracts.GetAllContractsOfUser((int)userID));
 
+            read.ContractFieldGroups.Single().ContractFields.Single(f => f.EntryId == rentFieldID).FieldValue = "1300";
+            read.Save((int)userID, false);
+            var changed = new AlveNia.Contract(id, new ContractSectionPaging().SetDontPage(), userID, ContractSections.All);
+            Assert.Equal(new[] { "Haifa office", "1300" }, changed.ContractFieldGroups.Single().ContractFields.Select(f => f.FieldValue));
+
             Assert.Throws<ExceptionDataContractReadNoSuchContract>(() => new AlveNia.Contract(id + 1000, new ContractSectionPaging().SetDontPage(), userID, ContractSections.All));
         }
 

@@ -677,7 +677,7 @@ namespace AlveNia
                         // next record counter of this field within the group, unless the group has been marked as deleted
                         if (List.Where(u => u.FieldID == field.EntryId && u.FieldGroupID == this.EntryOriginalId && (field.CatalogFieldID <= 0 || u.CatalogFieldID == field.CatalogFieldID)).Max(u => u.RecordCounter) != Convert.ToInt64(RecordCounter.Deleted))
                         {
-                            efContractField.RecordCounter = List.Where(u => u.FieldID == field.EntryId && u.FieldGroupID == this.EntryOriginalId && (field.CatalogFieldID <= 0 || u.CatalogFieldID == field.CatalogFieldID)).Max(u => u.RecordCounter) + 1;
+                            efContractField.RecordCounter = (List.Where(u => u.FieldID == field.EntryId && u.FieldGroupID == this.EntryOriginalId && (field.CatalogFieldID <= 0 || u.CatalogFieldID == field.CatalogFieldID)).Max(u => u.RecordCounter) ?? 0) + 1;
                         }
                         else
                         {
