@@ -34,12 +34,8 @@ namespace Tests
             Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
             using (var context = new TopContractsV01Entities())
             {
-                lock (typeof(DataLayerTests))
-                    foreach (var culture in new[] { "en-US", "he-IL" }.Where(c => !context.Languages.Any(l => l.CultureId == c)))
-                    {
-                        context.Languages.Add(new CyleFen.Language { CultureId = culture, OrganizationIdentifier = org, Locked = culture == "en-US", LanguageName = culture, LocationName = culture, LanguageNameAtLanguage = culture, LocationNameAtLanguage = culture });
-                        context.SaveChanges();
-                    }
+                foreach (var culture in new[] { "en-US", "he-IL" }.Where(c => !context.Languages.Any(l => l.CultureId == c)))
+                    context.Languages.Add(new CyleFen.Language { CultureId = culture, OrganizationIdentifier = org, Locked = culture == "en-US", LanguageName = culture, LocationName = culture, LanguageNameAtLanguage = culture, LocationNameAtLanguage = culture });
                 context.AppSettings.Add(new AppSetting { OrganizationIdentifier = org, OrganizationName = "Org", LicenseKey = Guid.NewGuid(), DefaultCulture = "en-US" });
                 var role = new CyleFen.Role { OrganizationIdentifier = org };
                 var user = new CyleFen.User { OrganizationIdentifier = org, AccessIdentifier = "ann" + org, FirstName = "Ann", LastName = "Lee", UICutlture = "en-US", Unrestricted = true };
