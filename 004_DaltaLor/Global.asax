@@ -1,0 +1,1 @@
+<%@ Application Inherits="DaltaLor.MvcApplication" Language="C#" %>
