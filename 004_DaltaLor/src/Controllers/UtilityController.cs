@@ -68,17 +68,17 @@ namespace DaltaLor.Controllers
                 else
                     licEx = new ExceptionDataContractReadLicenseWrongEdition();
 
-                return RedirectToAction("DisplayErrorExtended", "Error", new { module = licEx.ErrModule, type = licEx.ErrType, message = licEx.Message, action = licEx.ErrAction, cause = licEx.ErrCause, advice = licEx.ErrAdvice });
+                return RedirectToAction("DisplayErrorExtended", "Error", new { ErrorModule = licEx.ErrModule, ErrorType = licEx.ErrType, Messages = licEx.Message, ErrorAction = licEx.ErrAction, ErrorCause = licEx.ErrCause, ErrorAdvice = licEx.ErrAdvice });
             }
             else if (infoPipe == null)
             {
                 ExceptionExtended ex = new ExceptionDataContractReadUserNotRegistered();
-                return RedirectToAction("DisplayErrorExtended", "Error", new { module = ex.ErrModule, type = ex.ErrType, message = ex.Message, action = ex.ErrAction, cause = ex.ErrCause, advice = ex.ErrAdvice });
+                return RedirectToAction("DisplayErrorExtended", "Error", new { ErrorModule = ex.ErrModule, ErrorType = ex.ErrType, Messages = ex.Message, ErrorAction = ex.ErrAction, ErrorCause = ex.ErrCause, ErrorAdvice = ex.ErrAdvice });
             }
             else if (infoPipe.User == null)
             {
                 ExceptionExtended ex = new ExceptionDataContractReadUserNotRegistered();
-                return RedirectToAction("DisplayErrorExtended", "Error", new { module = ex.ErrModule, type = ex.ErrType, message = ex.Message, action = ex.ErrAction, cause = ex.ErrCause, advice = ex.ErrAdvice });
+                return RedirectToAction("DisplayErrorExtended", "Error", new { ErrorModule = ex.ErrModule, ErrorType = ex.ErrType, Messages = ex.Message, ErrorAction = ex.ErrAction, ErrorCause = ex.ErrCause, ErrorAdvice = ex.ErrAdvice });
             }
             return null;
         }
