@@ -17,12 +17,11 @@ mkdir -p "$DATA" "$APP/App_Data" "$APP/Storage/Temp"
 dotnet build "$APP/DaltaLor.csproj"
 dotnet build stubs/SignInBackend/SignInBackend.csproj
 
-# The database: made from the schema script on a first start, then loaded with the first data.
-# PLACEHOLDER: the schema script comes with the data model (012_CyleFen); SCHEMA names it.
+# The database: made from the data model's schema script on a first start, then loaded with the
+# data a first start needs.
 DB=$APP/App_Data/TopContracts.db
-SCHEMA=${SCHEMA:-$ROOT/012_CyleFen/schema.sql}
+SCHEMA=$ROOT/012_CyleFen/Database/schema.sql
 if [ ! -f "$DB" ]; then
-  [ -f "$SCHEMA" ] || { echo "start.sh: no schema script at $SCHEMA" >&2; exit 1; }
   rm -f "$DB.new"
   python3 - "$DB.new" "$SCHEMA" "$APP/App_Data/seed.sql" <<'PY'
 import sqlite3, sys

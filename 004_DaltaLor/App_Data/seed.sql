@@ -1,8 +1,8 @@
 -- The data a first start needs: one organization's settings and its administrator, who signs in
 -- as admin@example.org (the sign-in stand-in's stubs/SignInBackend/users.txt holds the password).
 -- No licence key: LicenseKey is the empty GUID, so the application shows its licence message.
--- Tables and columns follow the CyleFen entities AppSetting, Language, Organization (the units),
--- OrganizationLNG and User; GUIDs are text (BinaryGUID=False).
+-- Tables of 012_CyleFen/Database/schema.sql (AppSettings, Languages, Organizations: the units,
+-- OrganizationLNGs, Users); GUIDs are text (BinaryGUID=False).
 INSERT INTO AppSettings (OrganizationIdentifier, OrganizationName, LicenseKey, DefaultCulture, HasLogo)
 VALUES ('6a5c1e2f-8d3b-4c7a-9e21-0b4f3d5a7c91', 'Example organization', '00000000-0000-0000-0000-000000000000', 'en-US', 0);
 
