@@ -49,6 +49,8 @@ namespace Mono.Security.Protocol.Tls
             {
                 if (ssl == null)
                 {
+                    // Mono's X509Certificate2 takes no PrivateKey: certificate and key go in together
+                    // through an in-memory PKCS#12 (its password only guards that copy).
                     var pfx = new Mono.Security.X509.PKCS12();
                     pfx.Password = "xsp4";
                     pfx.AddCertificate(new Mono.Security.X509.X509Certificate(certificate.GetRawCertData()));
