@@ -9,11 +9,8 @@ using System.Web.UI;
 using AlveNia;
 using AlveNia.SystemTables;
 using BelneVio.Diagnostics;
-using BelneVio.Constants;
 using DaltaLor.ViewModels;
-using DaltaLor.Utilities;
 using BelneVio;
-using BelneVio.DataContracts;
 using AlbeRio;
 
 namespace DaltaLor

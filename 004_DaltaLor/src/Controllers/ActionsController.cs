@@ -14,7 +14,6 @@ namespace DaltaLor.Controllers
    
     using DaltaLor.ViewModels;
 
-    using Utility;
    
 
     #endregion

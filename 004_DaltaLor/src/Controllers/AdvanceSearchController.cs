@@ -7,8 +7,6 @@ using AlbeRio;
 using AlbeRio.Service;
 using TopContractsBLBase;
 using BelneVio;
-using BelneVio.Helper;
-using BelneVio.ListTypeFields;
 using AlveNia.SystemTables;
 using DaltaLor.ViewModels;
 

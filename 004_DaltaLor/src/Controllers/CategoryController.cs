@@ -4,7 +4,6 @@ using AlbeRio;
 using AlbeRio.Service;
 using TopContractsBLBase;
 using BelneVio;
-using BelneVio.ListTypeFields;
 using AlveNia.SystemTables;
 using CyleFen;
 

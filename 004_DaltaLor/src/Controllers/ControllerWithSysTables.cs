@@ -18,8 +18,6 @@ namespace DaltaLor.Controllers
     using DaltaLor.Infrastructure;
     using DaltaLor.ViewModels;
 
-    using Utility;
-    using DaltaLor.ModelsDTO;
    
 
     #endregion

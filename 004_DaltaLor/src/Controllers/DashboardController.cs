@@ -9,17 +9,16 @@ using System.Globalization;
 using DaltaLor.Infrastructure;
 using DaltaLor.ViewModels;
 
-using CyviToBLBase;
-using ObreVia.CacheCompute;
+using TopContractsBLBase;
 
 using BelneVio;
 using BelneVio.Diagnostics;
 
 using AlveNia;
 using AlveNia.SystemTables;
+using AlveNia.DasboardTables;
 using AlbeRio; 
 using AlbeRio.Service;
-using AlbeRio.ADG;
 using ObreVia;
 
 using LandaTra;
@@ -106,13 +105,13 @@ namespace DaltaLor.Controllers
 
                 switch (infoPipe.AppLicense.LicenseErrorReason)
                 {
-                    case CyviToBLBase.License.LicenseErrorReasons.LicenseExpired:
+                    case TopContractsBLBase.License.LicenseErrorReasons.LicenseExpired:
                         e = new ErrorDTO(new ExceptionDataContractReadLicenseExpired());
                         break;
-                    case CyviToBLBase.License.LicenseErrorReasons.LicenseWrongEdition:
+                    case TopContractsBLBase.License.LicenseErrorReasons.LicenseWrongEdition:
                         e = new ErrorDTO(new ExceptionDataContractReadLicenseWrongEdition());
                         break;
-                    case CyviToBLBase.License.LicenseErrorReasons.LicenseWrongOrganization:
+                    case TopContractsBLBase.License.LicenseErrorReasons.LicenseWrongOrganization:
                         e = new ErrorDTO(new ExceptionDataContractReadLicenseWrongOrganization());
                         break;
                     default:

@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using System.Web.Mvc;
 using AlbeRio;
-using CyviToBLBase;
+using TopContractsBLBase;
 using BelneVio;
 using BelneVio.Security;
 using AlveNia;

@@ -9,15 +9,15 @@ using System.Web;
 using System.Web.Mvc;
 using AlbeRio;
 using AlbeRio.Service;
-using CyviToBLBase;
+using TopContractsBLBase;
 using BelneVio;
 using ObreVia;
-using ObreVia.Diagnostics;
+using BelneVio.Diagnostics;
 using AlveNia;
 using AlveNia.Repository;
 using LandaTra;
 using ValriBex;
-using CyviToStorage;
+using TopContractsStorage;
 
 namespace DaltaLor.Controllers
 {

@@ -8,8 +8,7 @@ using AlbeRio.Service;
 using TopContractsBLBase;
 using BelneVio;
 using ObreVia;
-using ObreVia.Diagnostics;
-using ObreVia.SubSystemCategory.Category;
+using BelneVio.Diagnostics;
 using AlveNia;
 
 namespace DaltaLor.Controllers

@@ -10,7 +10,6 @@ using DaltaLor.ViewModels;
 using BelneVio;
 using BelneVio.Web;
 using BelneVio.Security;
-using DaltaLor.Helpers;
 using ValriBex;
 using AlbeRio;
 using Newtonsoft.Json;

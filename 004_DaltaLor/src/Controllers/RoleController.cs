@@ -2,9 +2,7 @@ using System.Web;
 using System.Web.Mvc;
 using DaltaLor.ViewModels;
 using AlbeRio;
-using DaltaLor.Helpers;
 using AlveNia;
-using AlveNia.Admin.DAL;
 using BelneVio;
 using ValriBex;
 

@@ -12,7 +12,6 @@ using TopContractsBLBase;
 using ValriBex;
 using BelneVio.Diagnostics;
 using AlveNia;
-using AlbeRio.TopMail;
 using CyleFen;
 using System.Web.UI;
 using System.Linq.Expressions;

@@ -5,20 +5,12 @@ using AlveNia;
 using BelneVio;
 using BelneVio.Diagnostics;
 using DaltaLor.ViewModels;
-using BelneVio.Constants;
-using BelneVio.Base;
-using BelneVio.DataContracts;
-using DaltaLor.Utilities;
 using System.Web.Routing;
 using LandaTra;
 using AlbeRio.Service;
-using AlbeRio.ExcelUtilities;
 using JalbeLioBackend.Utility;
 using TopContractsBLBase;
-using AlveNia.Filters;
 using AlbeRio;
-using AlveNia.FilterForm;
-using AlbeRio.GenericField;
 
 namespace DaltaLor.Controllers
 {

@@ -7,11 +7,7 @@ using AlveNia;
 using AlveNia.SystemTables;
 using BelneVio;
 using AlbeRio;
-using BelneVio.Constants;
-using BelneVio.DataContracts;
-using BelneVio.Extensions;
 using TopContractsBLBase;
-using AlveNia.FilterForm;
 
 namespace DaltaLor.Infrastructure
 {

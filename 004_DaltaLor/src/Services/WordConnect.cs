@@ -2,6 +2,7 @@ using System.ServiceModel;
 using System.ServiceModel.Web;
 using System.Web;
 using System.ServiceModel.Activation;
+using AlbeRio;
 
 namespace DaltaLor.Services
 {

@@ -6,8 +6,6 @@ using TopContractsBLBase;
 using BelneVio;
 using AlveNia;
 using AlbeRio;
-using AlveNia.FileStorage;
-using AlbeRio.Entities;
 using AlveNia.SystemTables;
 using BelneVio.Diagnostics;
 namespace DaltaLor.ViewModels

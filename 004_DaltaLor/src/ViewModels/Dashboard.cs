@@ -8,6 +8,7 @@ namespace DaltaLor.ViewModels
     using AlbeRio;
     using BelneVio;
     using AlveNia;
+    using AlveNia.DasboardTables;
 
     /// <summary>
     /// Page model for the dashboard: the user's recent contracts, gauge data and the chart XML

@@ -7,7 +7,7 @@ namespace DaltaLor.ViewModels
     using System.Configuration;
     using System.Linq;
     using System.Web;
-    using CyviToBLBase;
+    using TopContractsBLBase;
     using BelneVio;
     using BelneVio.Diagnostics;
     using BelneVio.Security;
@@ -97,7 +97,7 @@ namespace DaltaLor.ViewModels
         {  
             // The session key "InfoPipe" is the one other page models read their context from;
             // replacing it resets that state.
-            HttpContext.Current.Session["InfoPipe"] = new CyviToBLBase.InfoPipe(HttpContext.Current, Login.IsWebHosted());
+            HttpContext.Current.Session["InfoPipe"] = new TopContractsBLBase.InfoPipe(HttpContext.Current, Login.IsWebHosted());
         }
 
         public static void InitInfoPipeWithImpersonation()
@@ -106,7 +106,7 @@ namespace DaltaLor.ViewModels
             // The environment variables must be set before InfoPipe is built so its constructor
             // can pick them up.
             impersonatedAccessIdentifier(Username);
-            HttpContext.Current.Session["InfoPipe"] = new CyviToBLBase.InfoPipe(HttpContext.Current, Login.IsWebHosted());
+            HttpContext.Current.Session["InfoPipe"] = new TopContractsBLBase.InfoPipe(HttpContext.Current, Login.IsWebHosted());
         }
 
         public static bool IsWebHosted()

@@ -268,12 +268,12 @@ namespace DaltaLor.ViewModels
             return this.sysTablesManager.SaveTable(this.InfoPipe, this.TableEntries);
         }
 
-        public int SaveSysTableCascadeDelete(CyviToBLBase.InfoPipe infoPipe)
+        public int SaveSysTableCascadeDelete(TopContractsBLBase.InfoPipe infoPipe)
         {
             return this.sysTablesManager.SaveTableCascadeDelete(infoPipe, this.TableEntries);
         }
 
-        public void SaveAppPrefs(CyviToBLBase.InfoPipe infoPipe, AppPrefsDto appPrefsDto)
+        public void SaveAppPrefs(TopContractsBLBase.InfoPipe infoPipe, AppPrefsDto appPrefsDto)
         {
             this.sysTablesManager.SaveAppPrefs(infoPipe, appPrefsDto);
         }
@@ -281,7 +281,7 @@ namespace DaltaLor.ViewModels
         /// <summary>
         /// Saves through the same manager call as SaveAppPrefs.
         /// </summary>
-        public void SaveApplications(CyviToBLBase.InfoPipe infoPipe, AppPrefsDto appPrefsDto)
+        public void SaveApplications(TopContractsBLBase.InfoPipe infoPipe, AppPrefsDto appPrefsDto)
         {
             this.sysTablesManager.SaveAppPrefs(infoPipe, appPrefsDto);
         }

@@ -4,6 +4,7 @@ using AlbeRio;
 using BelneVio;
 using AlveNia;
 using AlveNia.Models;
+using AlveNia.SystemTables;
 
 namespace DaltaLor.ViewModels
 {
