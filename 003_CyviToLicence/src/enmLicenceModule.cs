@@ -19,6 +19,25 @@ namespace CyviTo.Licence
         Designer = 11,
         Multilingual = 12,
         SDK = 13,
-        ElectronicSigning = 14
+        ElectronicSigning = 14,
+        Base_License = 15,
+        Bookmarks = 16,
+        ContractTypeManagement = 17,
+        ELibrary = 18,
+        EntitlementReports = 19,
+        FulfillmentReports = 20,
+        SystemTablesManagement = 21,
+        Todos = 22,
+        eDashboard = 23,
+        eSearch = 24,
+        eSummaryCatalog = 25,
+        // Other names callers use for the modules above.
+        Alerts = Alert,
+        Dashboards = Dashboard,
+        AdvancedSearch = ParamBasedSearch,
+        SearchInsideFiles = SearchInFiles,
+        MultiUserRoles = RolesBasedAuth,
+        ApplicationsTracking = AppsIntegration,
+        DigitallySign = ElectronicSigning
     }
 }

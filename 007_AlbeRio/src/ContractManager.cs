@@ -1,6 +1,5 @@
 using ClosedXML.Excel;
 using DocumentFormat.OpenXml.Packaging;
-using LicHandler;
 using OpenXMLManager;
 using System;
 using System.Collections.Generic;

@@ -8,9 +8,7 @@ using CyviTo.Licence;
 using CyleFen;
 using AlveNia.SystemTables;
 using BelneVio.Diagnostics;
-using BelneVio.SearchParse.Tags;
-using BelneVio.SearchParse;
-using CyviToBLBase;
+using TopContractsBLBase;
 
 namespace AlbeRio
 {

@@ -7,7 +7,7 @@ using System.IO;
 using System.Xml;
 using AlveNia;
 using BelneVio;
-using CyviToStorage;
+using TopContractsStorage;
 using System.Globalization;
 using ClosedXML.Excel;
 using ValriBex;

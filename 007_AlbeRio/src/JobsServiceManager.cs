@@ -1,24 +1,12 @@
-using AODL.Document.SpreadsheetDocuments;
 using ClosedXML.Excel;
 using System;
 using BelneVio;
-using CyviToBLBase;
+using TopContractsBLBase;
 using AlveNia;
-using AlveNia.Enums;
-using AlveNia.Log;
 using AlveNia.Models;
-using AlveNia.Models.ContractModels;
-using AlveNia.Models.ExportModels;
-using AlveNia.Queries;
 using AlveNia.Repository;
 using CyleFen;
-using CyleFen.Models;
-using CyleFen.Models.DW;
-using CyviToLicence;
-using LandaTra.Entities;
-using LandaTra.Senders;
-using CyviToStorage;
-using DaltaLorResources;
+using TopContractsStorage;
 using AlbeRio.Service;
 
 namespace AlbeRio

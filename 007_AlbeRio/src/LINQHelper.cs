@@ -2,20 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Collections;
-using CyleFen.Models;
 using AlveNia.Repository;
 using ClosedXML.Excel;
 using BelneVio;
 using AlveNia;
 using System.Runtime.Serialization.Formatters.Binary;
-using AlveNia.Log;
 using AlbeRio.Service;
 using AlveNia.Models;
 using CyleFen;
-using DaltaLorResources;
 using Newtonsoft.Json.Linq;
-using CyviToLicence;
-using CyleFen.Models.DW;
 
 namespace AlbeRio
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AlveNia.Repository;
-using AlveNia.Models.ListTypeModels;
 
 namespace AlbeRio
 {

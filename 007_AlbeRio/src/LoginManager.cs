@@ -1,10 +1,6 @@
 using AlveNia;
 using AlveNia.Models;
-using AlveNia.Models.Users;
-using AlveNia.Log;
-using AlveNia.Models.ContractModels;
 using AlveNia.Repository;
-using AlveNia.Queries;
 
 namespace AlbeRio
 {

@@ -1,6 +1,5 @@
 using BelneVio;
 using AlveNia;
-using AlveNia.Models.MessageTypeModels;
 using AlveNia.Repository;
 using System.Collections.Generic;
 using System;

@@ -2,10 +2,7 @@ using System.Data.SqlClient;
 using BelneVio;
 using AlveNia.Repository;
 using CyleFen;
-using CyleFen.Models.DW;
-using DaltaLorResources;
 using AlveNia;
-using DaltaLorResources.Resources;
 
 namespace AlbeRio
 {

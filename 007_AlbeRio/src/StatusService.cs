@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using AlveNia;
 using System.Linq;
 using System;
-using AlbeRio.Helperclasses;
 
 namespace AlbeRio
 {

@@ -4,9 +4,6 @@ using System.Linq;
 
 using BelneVio;
 using AlveNia;
-using TopContractsRes10;
-using TopContractsStorage10;
-using Resources;
 using AlveNia.SystemTables;
 using TopContractsBLBase;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using CyviToBLBase;
+using TopContractsBLBase;
 using AlveNia;
 using BelneVio;
 using BelneVio.Diagnostics;

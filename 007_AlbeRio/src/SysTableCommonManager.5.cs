@@ -4,18 +4,13 @@ using System.Collections.Generic;
 using BelneVio;
 using AlveNia;
 using AlveNia.SystemTables;
-using AlveNia.Lists;
 using AlveNia.DasboardTables;
-using AlveNia.Apps;
 using BelneVio.Diagnostics;
 using CyviTo.Licence;
 using System.Text.RegularExpressions;
-using CyviToBLBase;
+using TopContractsBLBase;
 using System.Data;
-using CyleFen;
-using AlveNia.Licences;
-using AlveNia.Reporting;
-using CyviToStorage;
+using TopContractsStorage;
 using ValriBex;
 using System.Web.Caching;
 using System.Web;
@@ -54,7 +49,7 @@ namespace AlbeRio
             return DataHandler.GetSelectorFieldValues(selectorFid, infoPipe.CultureIdentifier);
         }
 
-        public static List<UserUiPref> GetUserUiPrefs(long userId, int type, string Name )
+        public static List<CyleFen.UserUiPref> GetUserUiPrefs(long userId, int type, string Name )
         {
             return new UserUiPrefs(userId, type, Name);
         }

@@ -4,27 +4,21 @@ using System.Linq;
 
 using System.Data;
 using AlveNia.SystemTables;
-using CyviToBLBase;
+using AlveNia.DasboardTables;
+using TopContractsBLBase;
 using BelneVio;
 using AlveNia;
 using BelneVio.Diagnostics;
 using ValriBex;
-using CyleFen;
 using LandaTra;
-using CyviToStorage.Blobs;
-using CyviToBLBase.Licencing;
 using System.Net.Mail;
-using CyviTo.Licence.Licencing;
 using AlveNia.Models.DashboardButtonModels;
-using AlveNia.Models.ExportModels;
 using System.Web;
 using System.Globalization;
 using System.Threading;
 using Newtonsoft.Json.Linq;
-using BelneVio.SyncServices;
 using JalbeLioBackend.Utility;
 using System.Transactions;
-using JalbeLioBackend.Utility.RestSharpExtended;
 using Newtonsoft.Json;
 
 namespace AlbeRio

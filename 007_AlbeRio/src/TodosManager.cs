@@ -5,6 +5,7 @@ using BelneVio;
 using BelneVio.Diagnostics;
 using AlveNia;
 using AlveNia.Models;
+using AlveNia.SystemTables;
 
 namespace AlbeRio
 {

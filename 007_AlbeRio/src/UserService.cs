@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using AlveNia;
 using AlveNia.Models;
-using AlveNia.Repository.IRepository;
 using AlveNia.Repository;
 
 namespace AlbeRio

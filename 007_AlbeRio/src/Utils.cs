@@ -7,10 +7,8 @@ using System.Xml.Serialization;
 using System.Web;
 using AlveNia;
 using System.Data;
-using BelneVio.Caching;
 using System.Text;
 using BelneVio;
-using AlveNia.WebServicesEntities;
 using BelneVio.Diagnostics;
 using TopContractsBLBase;
 

@@ -15,8 +15,33 @@ namespace TopContractsBLBase
         /// Static, so every License instance in the process reads the same licence data.
         /// </summary>
         private static AppLicence _AppLicense { get; set; }
+
+        /// <summary>
+        /// The licence the installation was given: read from the key in the organization's
+        /// settings (K1). With no key, or one that does not read, it is an empty licence, which
+        /// names no organization and so fails the check below.
+        /// </summary>
+        private static AppLicence AppLicense
+        {
+            get
+            {
+                return _AppLicense ?? new AppLicence();
+            }
+        }
+
         public License(AppPrefs appPrefs)
         {
+            if (_AppLicense == null && !string.IsNullOrEmpty(appPrefs.K1))
+            {
+                try
+                {
+                    _AppLicense = AppLicence.GetLicence(appPrefs.K1);
+                }
+                catch (Exception ex)
+                {
+                    Logger.WriteExceptionError("License - CTOR()", ex, "The licence key could not be read");
+                }
+            }
             Guid orgIdentifier = appPrefs.OrganizationIdentifier;
             // The licence must name the same organization ID and exact name as the preferences.
             // Otherwise it is rejected before the expiry check runs.
@@ -125,7 +150,7 @@ namespace TopContractsBLBase
             AllowEntities = AllowEntityTypesTree = AllowLinkBetweenContracts = AllowMultipleLanguages = AllowOrganizationTree = true;
         }
 
-        public void AdjustRoleToLicense(ref Role role)
+        public void AdjustRoleToLicense(ref AlveNia.SystemTables.Role role)
         {
             if (!IsVaildModule(enmLicenceModule.AppsIntegration))
             {
@@ -139,7 +164,11 @@ namespace TopContractsBLBase
             None,
             Expired,
             WrongOrganization,
-            WrongEdition
+            WrongEdition,
+            ExpiredOrInactive = Expired,
+            LicenseExpired = Expired,
+            LicenseWrongOrganization = WrongOrganization,
+            LicenseWrongEdition = WrongEdition
         }
 
         /// <summary>

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using CyviToBLBase;
+using TopContractsBLBase;
 using BelneVio;
 using AlveNia;
 using AlveNia.Models.CategoryModels;
