@@ -393,7 +393,7 @@ namespace AlbeRio
                     // Entity lookup fields are not searchable directly. Their linked entity's
                     // default fields are listed instead, under the lookup field's ID with the
                     // original field ID kept.
-                    if (f.FieldType != (long)enmFieldDataTypes.EntityLookup)
+                    if (f.FieldType != (long)FieldTypes.EntityLink)
                         items.Add(new FieldSearchItem() { FieldID = Convert.ToInt64(f.ID), FieldType = (int)f.FieldType, FieldGroupId = f.FieldGroupID });
                     if ((Convert.ToInt64(f.LinkedEntityID)) != 0)
                     {
@@ -424,7 +424,7 @@ namespace AlbeRio
             {
                 foreach (Field f in group.GroupFields.Entries)
                 {
-                    if (f.FieldType != (long)enmFieldDataTypes.EntityLookup)
+                    if (f.FieldType != (long)FieldTypes.EntityLink)
                         items.Add(new FieldSearchItem() { FieldID = Convert.ToInt64(f.ID), FieldType = (int)f.FieldType, FieldGroupId = f.FieldGroupID });
                     if ((Convert.ToInt64(f.LinkedEntityID)) != 0)
                     {
@@ -766,7 +766,7 @@ namespace AlbeRio
             SysTableCommonManager mgr = new SysTableCommonManager();
 
             // -1 is passed through to the entity-table lookup as given.
-            List<SysTableEntryBaseOfBase> values = mgr.GetEntityTable(EntityTables.CatalogGroups, CultureID, false, true, false, -1);
+            List<SysTableEntryBaseOfBase> values = mgr.GetEntityTable(EntityTables.EntityFields, CultureID, false, true, false, -1);
 
             List<FieldSearchItem> items = new List<FieldSearchItem>();
             foreach (FieldGroup group in values.Cast<FieldGroup>())

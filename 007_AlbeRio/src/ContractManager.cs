@@ -183,11 +183,11 @@ namespace AlbeRio
                     }
                     break;
 
-                case ExternalFilesStatus.ResponseStatus.NoKeyExist:
-                case ExternalFilesStatus.ResponseStatus.NoPermission:
-                case ExternalFilesStatus.ResponseStatus.UnknownError:
-                case ExternalFilesStatus.ResponseStatus.UnableToConnect:
-                case ExternalFilesStatus.ResponseStatus.NoFilesExists:
+                case ExternalFilesStatus.ResponseStatus.FolderNotFound:
+                case ExternalFilesStatus.ResponseStatus.FailedAuthentication:
+                case ExternalFilesStatus.ResponseStatus.FailedUnknownReason:
+                case ExternalFilesStatus.ResponseStatus.FailedRequestTimedOut:
+                case null:
                 default:
                     break;
             }
@@ -257,13 +257,13 @@ namespace AlbeRio
                 throw new ExceptionSecurityContractReadUserLacksPermissions();
             if (role.ViewActivities == false && role.DeleteActivities == false && role.EditActivities == false && role.AddActivities == false)
             {
-                List<long> listAllEventsFromCatalog = SelectedContract.ContractFieldGroups.SelectMany(x => x.ContractFields).Where(x => x.FieldType == FieldTypes.VerEvent).Select(x => x.LinkedEventID).ToList();
+                List<long> listAllEventsFromCatalog = SelectedContract.ContractFieldGroups.SelectMany(x => x.ContractFields).Where(x => x.FieldType == FieldTypes.EventLink).Select(x => x.LinkedEventID).ToList();
                 Logger.WriteGeneralVerbose("ContractManager-InitContractRoles", "Initializing linked events when permission to events is false");
                 SelectedContract.ContractActivities = SelectedContract.ContractActivities.Where(x => listAllEventsFromCatalog.Any(y => y == x.EntryId)).ToList();
             }
             if (role.ViewDocs == false && role.DeleteDocs == false && role.EditDocs == false && role.AddDocs == false)
             {
-                List<long> listAllDocumentsFromCatalog = SelectedContract.ContractFieldGroups.SelectMany(x => x.ContractFields).Where(x => x.FieldType == FieldTypes.VerDocument).Select(x => x.LinkedDocumentID).ToList();
+                List<long> listAllDocumentsFromCatalog = SelectedContract.ContractFieldGroups.SelectMany(x => x.ContractFields).Where(x => x.FieldType == FieldTypes.DocumentLink).Select(x => x.LinkedDocumentID).ToList();
                 Logger.WriteGeneralVerbose("ContractManager-InitContractRoles", "Initializing linked documents when permission to documents is false");
                 SelectedContract.ContractDocs = SelectedContract.ContractDocs.Where(x => listAllDocumentsFromCatalog.Any(y => y == x.EntryId)).ToList();
             }
@@ -273,7 +273,7 @@ namespace AlbeRio
 
             if (role.ViewAuth == false && role.EditAuth == false)
             {
-                List<long> listAllUsersFromCatalog = SelectedContract.ContractFieldGroups.SelectMany(x => x.ContractFields).Where(x => x.FieldType == FieldTypes.VerUser).Select(x => x.LinkedUserID).ToList();
+                List<long> listAllUsersFromCatalog = SelectedContract.ContractFieldGroups.SelectMany(x => x.ContractFields).Where(x => x.FieldType == FieldTypes.UserLink).Select(x => x.LinkedUserID).ToList();
                 Logger.WriteGeneralVerbose("ContractManager-InitContractRoles", "Initializing linked users when permission to users is false");
                 SelectedContract.ContractUsers = SelectedContract.ContractUsers.Where(x => listAllUsersFromCatalog.Any(y => y == x.EntryId)).ToList();
             }
@@ -1004,14 +1004,14 @@ namespace AlbeRio
             #region delete Child Contracts
             if (ContractToSave.Deleted)
             {
-                long parentContractTypeID = Utilities.GetParentContractTypeIDByContractTypeID(ContractToSave.Properties.ContractTypeID);
+                long parentContractTypeID = AlveNia.Utilities.GetParentContractTypeIDByContractTypeID(ContractToSave.Properties.ContractTypeID);
 
                 if (ContractToSave.ChildContracts != null && ContractToSave.ChildContracts.Count > 0)
                 {
                     foreach (var childContract in ContractToSave.ChildContracts)
                     {
                         childContract.Deleted = true;
-                        long childContractTypeID = Utilities.GetParentContractTypeIDByContractTypeID(childContract.ContractTypeID);
+                        long childContractTypeID = AlveNia.Utilities.GetParentContractTypeIDByContractTypeID(childContract.ContractTypeID);
 
                         if (new CategoryService().IsAutoDeleteCategoryChild(parentContractTypeID, childContractTypeID))
                             childContract.CascadeDeleteChilds = true;
@@ -1150,7 +1150,7 @@ namespace AlbeRio
             oDContracts.InitCatalogRecord(catalogRecord.ID, InfoPipe);
 
             SysTableCommonManager Manager = new SysTableCommonManager();
-            var fieldsGroups = Manager.GetSystemTable(SysTables.FieldGroup, InfoPipe, false, true, false);
+            var fieldsGroups = Manager.GetSystemTable(SysTables.Fields, InfoPipe, false, true, false);
 
             for (int i = catalogRecord.ContractFieldGroups.Count - 1; i >= 0 ; i--)
             {
@@ -1279,20 +1279,20 @@ namespace AlbeRio
 
                 //replace primary tags
                 var status = (from st in AlveNia.SystemTables.Statuses.Get().Entries where st.ID == contract.Properties.StatusID select st.EntryTexts[cultureID].DescShort).First();
-                wordTransformation.ReplaceHyperLinks(OpenXMLManager.TagType.Status, status);
+                wordTransformation.ReplaceHyperLinks(OpenXMLManager.TagType.ContractStatus, status);
                 var contractype = (from ct in AlveNia.SystemTables.ContractTypes.Get().Entries where ct.ID == contract.Properties.ContractTypeID select ct.EntryTexts[cultureID].DescShort).First();
-                wordTransformation.ReplaceHyperLinks(OpenXMLManager.TagType.Type, contractype);
+                wordTransformation.ReplaceHyperLinks(OpenXMLManager.TagType.ContractType, contractype);
 
-                wordTransformation.ReplaceHyperLinks(OpenXMLManager.TagType.ColectiveID, contract.Properties.ContractID.ToString());
-                wordTransformation.ReplaceHyperLinks(OpenXMLManager.TagType.Title, contract.Properties.Name);
-                wordTransformation.ReplaceHyperLinks(OpenXMLManager.TagType.Description, contract.Properties.Description);
+                wordTransformation.ReplaceHyperLinks(OpenXMLManager.TagType.ContractID, contract.Properties.ContractID.ToString());
+                wordTransformation.ReplaceHyperLinks(OpenXMLManager.TagType.ContractTitle, contract.Properties.Name);
+                wordTransformation.ReplaceHyperLinks(OpenXMLManager.TagType.ContractDescription, contract.Properties.Description);
 
                 foreach (OpenXMLManager.Tag tagField in wordTransformation.Tags.Where(t => t.Type == OpenXMLManager.TagType.Field))
                 {
                     var group = contract.ContractFieldGroups.FirstOrDefault(cfg => cfg.EntryId == Convert.ToInt32(tagField.Attributes.First(tg => tg.Key == "GroupID").Value));
                     if (group != null)
                     {
-                        var cachedGroup = new AlbeRio.Service.FieldGroupsOfItemsService().GetFieldGroupModels().SingleOrDefault(fgl => fgl.EntryId == group.EntryId);
+                        var cachedGroup = new AlbeRio.FieldGroupsOfItemsService().GetFieldGroupModels().SingleOrDefault(fgl => fgl.EntryId == group.EntryId);
                         long fieldId = Convert.ToInt32(tagField.Attributes.First(tg => tg.Key == "FieldID").Value);
                         long catalogFieldId = Convert.ToInt32(tagField.Attributes.First(tg => tg.Key == "CatalogFieldID").Value);
                         string fieldValueForCell = GetFieldValueForTableCell(fieldId, catalogFieldId, ref contract, ref cachedGroup, ref group, cultureID);
@@ -1301,12 +1301,12 @@ namespace AlbeRio
                     }
                 }
 
-                foreach (OpenXMLManager.Tag tagGroup in wordTransformation.Tags.Where(t => t.Type == OpenXMLManager.TagType.Group))
+                foreach (OpenXMLManager.Tag tagGroup in wordTransformation.Tags.Where(t => t.Type == OpenXMLManager.TagType.ContractGroup))
                 {
                     var group = contract.ContractFieldGroups.FirstOrDefault(cfg => cfg.EntryId == Convert.ToInt32(tagGroup.Attributes.First(tg => tg.Key == "ID").Value));
                     if (group != null)
                     {
-                        var cachedGroup = new AlbeRio.Service.FieldGroupsOfItemsService().GetFieldGroupModels().SingleOrDefault(fgl => fgl.EntryId == group.EntryId);
+                        var cachedGroup = new AlbeRio.FieldGroupsOfItemsService().GetFieldGroupModels().SingleOrDefault(fgl => fgl.EntryId == group.EntryId);
                         Dictionary<long, long> fieldIds = new Dictionary<long, long>();
                         bool allFields = true;
                         var cachedFields = cachedGroup.Fields.OrderBy(fld => fld.FieldName).ToList();
@@ -1404,7 +1404,7 @@ namespace AlbeRio
                                     {
                                         switch (fldType)
                                         {
-                                            case BelneVio.FieldTypes.SmlSelectList:
+                                            case BelneVio.FieldTypes.ListSingle:
                                                 if (!String.IsNullOrEmpty(grpFldVal.FieldValue))
                                                 {
                                                     CyleFen.FieldListItem fli = AlveNia.SystemTables.FieldListItem.GetEfFieldListItemByID(Convert.ToInt64(grpFldVal.FieldValue));
@@ -1416,10 +1416,10 @@ namespace AlbeRio
                                                     }
                                                 }
                                                 break;
-                                            case BelneVio.FieldTypes.SmlBoolean:
+                                            case BelneVio.FieldTypes.Boolean:
                                                 valueToWrite = grpFldVal.FieldValue == "1" ? RscActions.ResourceManager.GetString("Yes", new CultureInfo(cultureID.Trim())) : RscActions.ResourceManager.GetString("No", new CultureInfo(cultureID.Trim()));
                                                 break;
-                                            case BelneVio.FieldTypes.VerUser:
+                                            case BelneVio.FieldTypes.UserLink:
                                                 if (grpFldVal.LinkedUserID > 0)
                                                 {
                                                     var user = AlveNia.SystemTables.User.GetUserById(grpFldVal.LinkedUserID);
@@ -1427,7 +1427,7 @@ namespace AlbeRio
                                                         valueToWrite = user.FullName;
                                                 }
                                                 break;
-                                            case BelneVio.FieldTypes.VerEvent:
+                                            case BelneVio.FieldTypes.EventLink:
                                                 if (grpFldVal.LinkedEventID > 0)
                                                 {
                                                     var linkedEvent = contract.ContractActivities.Single(usr => usr.EntryId == grpFldVal.LinkedEventID);
@@ -1474,7 +1474,7 @@ namespace AlbeRio
 
                                     switch (fldType)
                                     {
-                                        case BelneVio.FieldTypes.SmlSelectList:
+                                        case BelneVio.FieldTypes.ListSingle:
                                             if (!String.IsNullOrEmpty(grpFldVal.FieldValue))
                                             {
                                                 CyleFen.FieldListItem fli = AlveNia.SystemTables.FieldListItem.GetEfFieldListItemByID(Convert.ToInt64(grpFldVal.FieldValue));
@@ -1486,10 +1486,10 @@ namespace AlbeRio
                                                 }
                                             }
                                             break;
-                                        case BelneVio.FieldTypes.SmlBoolean:
+                                        case BelneVio.FieldTypes.Boolean:
                                             valueToWrite = grpFldVal.FieldValue == "1" ? RscActions.ResourceManager.GetString("Yes", new CultureInfo(cultureID.Trim())) : RscActions.ResourceManager.GetString("No", new CultureInfo(cultureID.Trim()));
                                             break;
-                                        case BelneVio.FieldTypes.VerUser:
+                                        case BelneVio.FieldTypes.UserLink:
                                             if (grpFldVal.LinkedUserID > 0)
                                             {
                                                 var user = AlveNia.SystemTables.User.GetUserById(grpFldVal.LinkedUserID);
@@ -1497,7 +1497,7 @@ namespace AlbeRio
                                                     valueToWrite = user.FullName;
                                             }
                                             break;
-                                        case BelneVio.FieldTypes.VerEvent:
+                                        case BelneVio.FieldTypes.EventLink:
                                             if (grpFldVal.LinkedEventID > 0)
                                             {
                                                 var linkedEvent = contract.ContractActivities.Single(usr => usr.EntryId == grpFldVal.LinkedEventID);
@@ -1578,7 +1578,7 @@ namespace AlbeRio
                                     {
                                         switch (fldType)
                                         {
-                                            case BelneVio.FieldTypes.SmlSelectList:
+                                            case BelneVio.FieldTypes.ListSingle:
                                                 if (!String.IsNullOrEmpty(grpFldVal.FieldValue))
                                                 {
                                                     CyleFen.FieldListItem fli = AlveNia.SystemTables.FieldListItem.GetEfFieldListItemByID(Convert.ToInt64(grpFldVal.FieldValue));
@@ -1590,10 +1590,10 @@ namespace AlbeRio
                                                     }
                                                 }
                                                 break;
-                                            case BelneVio.FieldTypes.SmlBoolean:
+                                            case BelneVio.FieldTypes.Boolean:
                                                 valueToWrite = grpFldVal.FieldValue == "1" ? RscActions.ResourceManager.GetString("Yes", new CultureInfo(cultureID.Trim())) : RscActions.ResourceManager.GetString("No", new CultureInfo(cultureID.Trim()));
                                                 break;
-                                            case BelneVio.FieldTypes.VerUser:
+                                            case BelneVio.FieldTypes.UserLink:
                                                 if (grpFldVal.LinkedUserID > 0)
                                                 {
                                                     var user = AlveNia.SystemTables.User.GetUserById(grpFldVal.LinkedUserID);
@@ -1601,7 +1601,7 @@ namespace AlbeRio
                                                         valueToWrite = user.FullName;
                                                 }
                                                 break;
-                                            case BelneVio.FieldTypes.VerEvent:
+                                            case BelneVio.FieldTypes.EventLink:
                                                 if (grpFldVal.LinkedEventID > 0)
                                                 {
                                                     var linkedEvent = contract.ContractActivities.Single(usr => usr.EntryId == grpFldVal.LinkedEventID);
@@ -1642,7 +1642,7 @@ namespace AlbeRio
 
                                     switch (fldType)
                                     {
-                                        case BelneVio.FieldTypes.SmlSelectList:
+                                        case BelneVio.FieldTypes.ListSingle:
                                             if (!String.IsNullOrEmpty(grpFldVal.FieldValue))
                                             {
                                                 CyleFen.FieldListItem fli = AlveNia.SystemTables.FieldListItem.GetEfFieldListItemByID(Convert.ToInt64(grpFldVal.FieldValue));
@@ -1654,10 +1654,10 @@ namespace AlbeRio
                                                 }
                                             }
                                             break;
-                                        case BelneVio.FieldTypes.SmlBoolean:
+                                        case BelneVio.FieldTypes.Boolean:
                                             valueToWrite = grpFldVal.FieldValue == "1" ? RscActions.ResourceManager.GetString("Yes", new CultureInfo(cultureID.Trim())) : RscActions.ResourceManager.GetString("No", new CultureInfo(cultureID.Trim()));
                                             break;
-                                        case BelneVio.FieldTypes.VerUser:
+                                        case BelneVio.FieldTypes.UserLink:
                                             if (grpFldVal.LinkedUserID > 0)
                                             {
                                                 var user = AlveNia.SystemTables.User.GetUserById(grpFldVal.LinkedUserID);
@@ -1665,7 +1665,7 @@ namespace AlbeRio
                                                     valueToWrite = user.FullName;
                                             }
                                             break;
-                                        case BelneVio.FieldTypes.VerEvent:
+                                        case BelneVio.FieldTypes.EventLink:
                                             if (grpFldVal.LinkedEventID > 0)
                                             {
                                                 var linkedEvent = contract.ContractActivities.Single(usr => usr.EntryId == grpFldVal.LinkedEventID);
@@ -1746,7 +1746,7 @@ namespace AlbeRio
                 {
                     switch (fldType)
                     {
-                        case BelneVio.FieldTypes.SmlSelectList:
+                        case BelneVio.FieldTypes.ListSingle:
                             if (!String.IsNullOrEmpty(grpFldVal.FieldValue))
                             {
                                 CyleFen.FieldListItem fli = AlveNia.SystemTables.FieldListItem.GetEfFieldListItemByID(Convert.ToInt64(grpFldVal.FieldValue));
@@ -1786,7 +1786,7 @@ namespace AlbeRio
 
                 switch (fldType)
                 {
-                    case BelneVio.FieldTypes.SmlSelectList:
+                    case BelneVio.FieldTypes.ListSingle:
                         if (!String.IsNullOrEmpty(grpFldVal.FieldValue))
                         {
                             CyleFen.FieldListItem fli = AlveNia.SystemTables.FieldListItem.GetEfFieldListItemByID(Convert.ToInt64(grpFldVal.FieldValue));
@@ -1798,10 +1798,10 @@ namespace AlbeRio
                             }
                         }
                         break;
-                    case BelneVio.FieldTypes.SmlBoolean:
+                    case BelneVio.FieldTypes.Boolean:
                         valueToWrite = grpFldVal.FieldValue == "1" ? RscActions.ResourceManager.GetString("Yes", new CultureInfo(cultureID.Trim())) : RscActions.ResourceManager.GetString("No", new CultureInfo(cultureID.Trim()));
                         break;
-                    case BelneVio.FieldTypes.VerUser:
+                    case BelneVio.FieldTypes.UserLink:
                         if (grpFldVal.LinkedUserID > 0)
                         {
                             var user = AlveNia.SystemTables.User.GetUserById(grpFldVal.LinkedUserID);
@@ -1809,7 +1809,7 @@ namespace AlbeRio
                                 valueToWrite = user.FullName;
                         }
                         break;
-                    case BelneVio.FieldTypes.VerEvent:
+                    case BelneVio.FieldTypes.EventLink:
                         if (grpFldVal.LinkedEventID > 0)
                         {
                             var linkedEvent = contract.ContractActivities.Single(usr => usr.EntryId == grpFldVal.LinkedEventID);
@@ -1925,8 +1925,8 @@ namespace AlbeRio
                     {
                         foreach (ChildContract child in contract.ChildContracts)
                         {
-                            long parentContractTypeID = Utilities.GetParentContractTypeIDByContractTypeID(contract.Properties.ContractTypeID);
-                            long childContractTypeID = Utilities.GetParentContractTypeIDByContractTypeID(child.ContractTypeID);
+                            long parentContractTypeID = AlveNia.Utilities.GetParentContractTypeIDByContractTypeID(contract.Properties.ContractTypeID);
+                            long childContractTypeID = AlveNia.Utilities.GetParentContractTypeIDByContractTypeID(child.ContractTypeID);
 
                             if (new CategoryService().IsAutoDeleteCategoryChild(parentContractTypeID, childContractTypeID))
                             {

@@ -309,11 +309,11 @@ namespace AlbeRio
                         fieldColumn++;
 
                         var fieldType = (FieldTypes)dataCell.FieldType;
-                        if (fieldType == FieldTypes.ListLinks || fieldType == FieldTypes.ListSingle)
+                        if (fieldType == FieldTypes.ListMultiple || fieldType == FieldTypes.ListSingle)
                         {
                             ws1.Cell(fieldNumber, fieldColumn).Value = dataCell.ListItemName;
                         }
-                        else if (fieldType == FieldTypes.Money)
+                        else if (fieldType == FieldTypes.Currency)
                         {
                             ws1.Cell(fieldNumber, fieldColumn).Value = dataCell.FieldValue;
                             if(dataCell.FieldCurrencyName != null)
@@ -324,7 +324,7 @@ namespace AlbeRio
                                 ws1.Cell(fieldNumber, fieldColumn).Style.NumberFormat.Format = "0.00 \"" + dataCell.FieldCurrencyName.Replace("\"", "") + "\"";
                             }
                         }
-                        else if (fieldType == FieldTypes.CalendarDate)
+                        else if (fieldType == FieldTypes.Date)
                         {
 
                             // Dates are stored as "yyyyMMdd" text, for example "20240131" becomes

@@ -33,7 +33,7 @@ namespace AlbeRio
 
         public XMLImportValidationResult ValidateContractTypeXMLData(ContractTypesXML transformedXMLData)
         {
-            XMLImportValidationResult importValidationResult = XMLImportValidationResult.Declined;
+            XMLImportValidationResult importValidationResult = XMLImportValidationResult.Invalid;
 
             if ((transformedXMLData != null) && (transformedXMLData.ContractType != null))
             {
@@ -45,11 +45,11 @@ namespace AlbeRio
 
                     if (!items.Any(x => x.ExternalID == transformedXMLData.ContractType.ExternalID))
                     {
-                        importValidationResult = XMLImportValidationResult.Successfull;
+                        importValidationResult = XMLImportValidationResult.Valid;
                     }
                     else // Contract type with the same Exernal ID already exist in the system
                     {
-                        importValidationResult = XMLImportValidationResult.ExternalEntityIDExist;
+                        importValidationResult = XMLImportValidationResult.DataAlreadyExist;
                         // A duplicate contract type throws; the result value set just before is
                         // never returned.
                         throw new ExceptionDataAdminImportContractTypeWithExtIDExist();
@@ -57,7 +57,7 @@ namespace AlbeRio
                 }
                 else
                 {
-                    importValidationResult = XMLImportValidationResult.Declined;
+                    importValidationResult = XMLImportValidationResult.Invalid;
                 }
             }
             return importValidationResult;
@@ -80,11 +80,11 @@ namespace AlbeRio
 
             // Validation throws on any missing or duplicate external ID, so this path saves only
             // after a successful check.
-            if ((ValidateContractTypeXMLData(transformedXMLData) == XMLImportValidationResult.Successfull) && (transformedXMLData != null))
+            if ((ValidateContractTypeXMLData(transformedXMLData) == XMLImportValidationResult.Valid) && (transformedXMLData != null))
             {
                 var saveList = ContractTypesXML.GetContractTypesToSave(transformedXMLData);
                 SysTableCommonManager tableManager = new SysTableCommonManager();
-                returnValue = tableManager.SaveTable(InfoPipe, saveList, SysTables.ContractType);
+                returnValue = tableManager.SaveTable(InfoPipe, saveList, SysTables.ContractTypes);
             }
 
             return returnValue;
@@ -142,7 +142,7 @@ namespace AlbeRio
 
         public XMLImportValidationResult ValidateFieldGroupXMLData(FieldGroupsXML transformedXMLData)
         {
-            XMLImportValidationResult importValidationResult = XMLImportValidationResult.Declined;
+            XMLImportValidationResult importValidationResult = XMLImportValidationResult.Invalid;
 
             if ((transformedXMLData != null) && (transformedXMLData.FieldGroup != null))
             {
@@ -158,21 +158,21 @@ namespace AlbeRio
 
                         if (!exists)
                         {
-                            importValidationResult = XMLImportValidationResult.Successfull;
+                            importValidationResult = XMLImportValidationResult.Valid;
                         }
                         else
                         {
-                            importValidationResult = XMLImportValidationResult.ExternalEntityIDExist;
+                            importValidationResult = XMLImportValidationResult.DataAlreadyExist;
                         }
                     }
                     else
                     {
-                        importValidationResult = XMLImportValidationResult.FormulaElementsWrongExternalId;
+                        importValidationResult = XMLImportValidationResult.RequiredDataNotExists;
                     }
                 }
                 else
                 {
-                    importValidationResult = XMLImportValidationResult.Declined;
+                    importValidationResult = XMLImportValidationResult.Invalid;
                 }
             }
             return importValidationResult;
@@ -223,7 +223,7 @@ namespace AlbeRio
                 // fields.
                 foreach (FieldInfo fldInfo in transformedXMLData.FieldGroup.Fields)
                 {
-                    if (fldInfo.FieldType == (int)FieldTypes.FieldList)
+                    if (fldInfo.FieldType == (int)FieldTypes.ListSingle)
                     {
                         foreach (ListItemInfo item in fldInfo.FieldListItems)
                         {
@@ -234,7 +234,7 @@ namespace AlbeRio
                             }
                         }
                     }
-                    else if (fldInfo.FieldType == (int)FieldTypes.ReferenceToCatalog)
+                    else if (fldInfo.FieldType == (int)FieldTypes.EntityLink)
                     {
                         if (string.IsNullOrEmpty(fldInfo.LinkedCatalogID))
                         {
@@ -290,9 +290,9 @@ namespace AlbeRio
             {
                 // Only catalog-reference, formula and entity-status fields have dependencies to
                 // check against existing data.
-                foreach (FieldInfo fldInfo in transformedXMLData.FieldGroup.Fields.Where(fld => ((fld.FieldType == (int) FieldTypes.ReferenceToCatalog) || (fld.FieldType == (int)FieldTypes.Formula) || (fld.FieldType == (int)FieldTypes.EntityStatus))))
+                foreach (FieldInfo fldInfo in transformedXMLData.FieldGroup.Fields.Where(fld => ((fld.FieldType == (int) FieldTypes.EntityLink) || (fld.FieldType == (int)FieldTypes.CalculatedRealNumber) || (fld.FieldType == (int)FieldTypes.CalculatedDate))))
                 {
-                    if (fldInfo.FieldType == (int)FieldTypes.ReferenceToCatalog)
+                    if (fldInfo.FieldType == (int)FieldTypes.EntityLink)
                     {
                         List<AlveNia.Models.ItemTypeModels.ItemTypeViewModel> cItems = new CatalogItemTypeService().GetCategoryTypeModels();
 
@@ -303,7 +303,7 @@ namespace AlbeRio
                         }
                     }
 
-                    if ((fldInfo.FieldType == (int)FieldTypes.Formula) || (fldInfo.FieldType == (int)FieldTypes.EntityStatus))
+                    if ((fldInfo.FieldType == (int)FieldTypes.CalculatedRealNumber) || (fldInfo.FieldType == (int)FieldTypes.CalculatedDate))
                     {
                         if (!string.IsNullOrEmpty(fldInfo.Formula))
                         {
@@ -354,7 +354,7 @@ namespace AlbeRio
                     throw new ExceptionDataAdminImportFieldWithExtIDExist();
                 }
 
-                if ((!alreadyExists) && (fldInfo.FieldType == (int)FieldTypes.FieldList))
+                if ((!alreadyExists) && (fldInfo.FieldType == (int)FieldTypes.ListSingle))
                 {
                     foreach (ListItemInfo item in fldInfo.FieldListItems)
                     {
@@ -479,11 +479,11 @@ namespace AlbeRio
 
             FieldGroupsXML transformedXMLData = GetFieldGroupFromXML(XmlText);
 
-            if ((ValidateFieldGroupXMLData(transformedXMLData) == XMLImportValidationResult.Successfull) && (transformedXMLData != null))
+            if ((ValidateFieldGroupXMLData(transformedXMLData) == XMLImportValidationResult.Valid) && (transformedXMLData != null))
             {
                 var saveList = FieldGroupsXML.GetFieldGroupsToSave(transformedXMLData);
                 SysTableCommonManager tableManager = new SysTableCommonManager();
-                returnValue = tableManager.SaveTable(InfoPipe, saveList, SysTables.FieldGroup);
+                returnValue = tableManager.SaveTable(InfoPipe, saveList, SysTables.Fields);
 
                 // Formula fields are decoded only after the group has been saved.
                 FieldGroupsXML.DecodeFormulaFields(transformedXMLData);
@@ -543,7 +543,7 @@ namespace AlbeRio
 
         public XMLImportValidationResult ValidateCatalogXMLData(ref CatalogsXML transformedXMLData)
         {
-            XMLImportValidationResult importValidationResult = XMLImportValidationResult.Declined;
+            XMLImportValidationResult importValidationResult = XMLImportValidationResult.Invalid;
 
             if (transformedXMLData != null)
             {
@@ -555,16 +555,16 @@ namespace AlbeRio
                     {
                         if (!CatalogDataExisting(ref transformedXMLData))
                         {
-                            importValidationResult = XMLImportValidationResult.Successfull;
+                            importValidationResult = XMLImportValidationResult.Valid;
                         }
                         else
                         {
-                            importValidationResult = XMLImportValidationResult.ExternalEntityIDExist;
+                            importValidationResult = XMLImportValidationResult.DataAlreadyExist;
                         }
                     }
                     else
                     {
-                        importValidationResult = XMLImportValidationResult.Declined;
+                        importValidationResult = XMLImportValidationResult.Invalid;
                     }
                 }
                 else
@@ -599,7 +599,7 @@ namespace AlbeRio
 
                 if (isExternalIDValid)
                 {
-                    foreach (FieldInfo fldInfo in transformedXMLData.CatalogFieldGroup.Fields.Where(fld => (fld.FieldType == (int)FieldTypes.FieldList)))
+                    foreach (FieldInfo fldInfo in transformedXMLData.CatalogFieldGroup.Fields.Where(fld => (fld.FieldType == (int)FieldTypes.ListSingle)))
                     {
                         if (fldInfo.FieldListItems != null)
                         {
@@ -677,11 +677,11 @@ namespace AlbeRio
 
             CatalogsXML transformedXMLData = GetCatalogFromXML(XmlText);
 
-            if ((ValidateCatalogXMLData(ref transformedXMLData) == XMLImportValidationResult.Successfull) && (transformedXMLData != null))
+            if ((ValidateCatalogXMLData(ref transformedXMLData) == XMLImportValidationResult.Valid) && (transformedXMLData != null))
             {
                 SysTableCommonManager tableManager = new SysTableCommonManager();
                 var saveList = CatalogsXML.GetCatalogsToSave(transformedXMLData);
-                returnValue = tableManager.SaveEntityTable(InfoPipe, saveList, null, EntityTables.Entity);
+                returnValue = tableManager.SaveEntityTable(InfoPipe, saveList, null, EntityTables.Entities);
                 
                 // The catalog must already be stored, by the save above, before its field group,
                 // default fields and records can be saved against it.
@@ -689,10 +689,10 @@ namespace AlbeRio
                 {
                     var saveCatalogEntitiesFieldsList = CatalogsXML.GetCatalogsDTOForSavingCatalogFields(transformedXMLData);
                     var catalogFieldsList = CatalogsXML.GetCatalogFieldGroupToSave(transformedXMLData);
-                    returnValue = tableManager.SaveEntityTable(InfoPipe, catalogFieldsList, saveCatalogEntitiesFieldsList, EntityTables.FieldGroup);
+                    returnValue = tableManager.SaveEntityTable(InfoPipe, catalogFieldsList, saveCatalogEntitiesFieldsList, EntityTables.EntityFields);
 
                     var saveCatalogDefaultEntityFieldList = CatalogsXML.GetCatalogWithDefaultFields(transformedXMLData);
-                    returnValue = tableManager.SaveEntityTable(InfoPipe, saveCatalogDefaultEntityFieldList, null, EntityTables.Entity);
+                    returnValue = tableManager.SaveEntityTable(InfoPipe, saveCatalogDefaultEntityFieldList, null, EntityTables.Entities);
 
                     if (IncludeData)
                     {
@@ -1007,7 +1007,7 @@ namespace AlbeRio
 
             bool isFirstList = true;
 
-            foreach (var field in objCatalog.CatalogFieldGroup.Fields.Where(x => x.FieldType == (byte) FieldTypes.FieldList || x.FieldType == (byte) FieldTypes.MultiSelectFieldList))
+            foreach (var field in objCatalog.CatalogFieldGroup.Fields.Where(x => x.FieldType == (byte) FieldTypes.ListSingle || x.FieldType == (byte) FieldTypes.ListMultiple))
             {
 
                 FieldInfo plist = field;
@@ -1270,7 +1270,7 @@ namespace AlbeRio
             if (new CatalogItemTypeService().GetCategoryTypeModels().Any(x => x.ExternalID == objCatalog.Catalog.ExternalID) == false)
             {
                 var saveList = CatalogsXML.GetCatalogsToSave(objCatalog);
-                returnValue = tableManager.SaveEntityTable(InfoPipe, saveList, null, EntityTables.Entity);
+                returnValue = tableManager.SaveEntityTable(InfoPipe, saveList, null, EntityTables.Entities);
             }
 
             if (new CatalogItemTypeService().GetCategoryTypeModels().Any(x => x.ExternalID == objCatalog.Catalog.ExternalID))
@@ -1279,14 +1279,14 @@ namespace AlbeRio
                 {
                     var saveCatalogEntitiesFieldsList = CatalogsXML.GetCatalogsDTOForSavingCatalogFields(objCatalog);
                     var catalogFieldsList = CatalogsXML.GetCatalogFieldGroupToSave(objCatalog);
-                    returnValue = tableManager.SaveEntityTable(InfoPipe, catalogFieldsList, saveCatalogEntitiesFieldsList, EntityTables.FieldGroup);
+                    returnValue = tableManager.SaveEntityTable(InfoPipe, catalogFieldsList, saveCatalogEntitiesFieldsList, EntityTables.EntityFields);
                 }
 
                 if (objCatalog.DefaultEntityFields.Count > 0)
                 {
                     var saveCatalogDefaultEntityFieldList = CatalogsXML.GetCatalogWithDefaultFields(objCatalog);
 
-                    returnValue = tableManager.SaveEntityTable(InfoPipe, saveCatalogDefaultEntityFieldList, null, EntityTables.Entity);
+                    returnValue = tableManager.SaveEntityTable(InfoPipe, saveCatalogDefaultEntityFieldList, null, EntityTables.Entities);
                 }
 
                 // Records are saved only when data import was asked for.
@@ -1326,20 +1326,20 @@ namespace AlbeRio
 
             // Same flow as the XML catalog import, but it starts from an already built
             // CatalogsXML.
-            if ((ValidateCatalogXMLData(ref transformedXMLData) == XMLImportValidationResult.Successfull) && (transformedXMLData != null))
+            if ((ValidateCatalogXMLData(ref transformedXMLData) == XMLImportValidationResult.Valid) && (transformedXMLData != null))
             {
                 SysTableCommonManager tableManager = new SysTableCommonManager();
                 var saveList = CatalogsXML.GetCatalogsToSave(transformedXMLData);
-                returnValue = tableManager.SaveEntityTable(InfoPipe, saveList, null, EntityTables.Entity);
+                returnValue = tableManager.SaveEntityTable(InfoPipe, saveList, null, EntityTables.Entities);
 
                 if (new CatalogItemTypeService().GetCategoryTypeModels().Any(x => x.ExternalID == transformedXMLData.Catalog.ExternalID))
                 {
                     var saveCatalogEntitiesFieldsList = CatalogsXML.GetCatalogsDTOForSavingCatalogFields(transformedXMLData);
                     var catalogFieldsList = CatalogsXML.GetCatalogFieldGroupToSave(transformedXMLData);
-                    returnValue = tableManager.SaveEntityTable(InfoPipe, catalogFieldsList, saveCatalogEntitiesFieldsList, EntityTables.FieldGroup);
+                    returnValue = tableManager.SaveEntityTable(InfoPipe, catalogFieldsList, saveCatalogEntitiesFieldsList, EntityTables.EntityFields);
 
                     var saveCatalogDefaultEntityFieldList = CatalogsXML.GetCatalogWithDefaultFields(transformedXMLData);
-                    returnValue = tableManager.SaveEntityTable(InfoPipe, saveCatalogDefaultEntityFieldList, null, EntityTables.Entity);
+                    returnValue = tableManager.SaveEntityTable(InfoPipe, saveCatalogDefaultEntityFieldList, null, EntityTables.Entities);
 
                     if (IncludeData)
                     {

@@ -76,7 +76,7 @@ namespace AlbeRio
                         // still holds the full set, robots included.
                         oSysTableEntries = ((Users)systemTableData).Entries.Where(x=> x.IsRobot == false).Cast<SysTableEntryBaseOfBase>().ToList();
                         break;
-                    case SysTables.UsersProfile:
+                    case SysTables.UserPrefs:
                         if (InfoPipe.AppLicense.AllowMultipleLanguages)
                         {
                             systemTableData = SystemTables.Users.Get(null);
@@ -97,7 +97,7 @@ namespace AlbeRio
                         systemTableData = SystemTables.Units.Get(IncludeInactiveEntries, UseDisplayOrder, IncludeAllLanguages, CultureID);
                         oSysTableEntries = ((Units)systemTableData).Entries.Cast<SysTableEntryBaseOfBase>().ToList();
                         break;
-                    case SysTables.FieldGroups:
+                    case SysTables.Fields:
                         // Field groups are kept in a local variable so their formulas can be
                         // changed by reference before they are stored as systemTableData.
                         FieldGroups oFG = SystemTables.FieldGroups.Get(categoryID, IncludeInactiveEntries, UseDisplayOrder, IncludeAllLanguages, CultureID);
@@ -114,7 +114,7 @@ namespace AlbeRio
                         oSysTableEntries = ((Applications)systemTableData).Entries.Cast<SysTableEntryBaseOfBase>().ToList();
                         break;
 
-                    case SysTables.SaveSearchs:
+                    case SysTables.SavedSearches:
                         // Saved searches are read for the current user, so they depend on
                         // InfoPipe.User being set.
                         systemTableData = AlveNia.DasboardTables.SaveSearchs.Get(InfoPipe.User, IncludeInactiveEntries, UseDisplayOrder, IncludeAllLanguages, CultureID);
@@ -155,14 +155,14 @@ namespace AlbeRio
             {
                 switch (EntityTableType)
                 {
-                    case EntityTables.ContractTypes:
+                    case EntityTables.Entities:
 
                         entityTableData = SystemTables.ContractTypes.GetWithoutParentContractTypeID(IncludeInactiveEntries, UseDisplayOrder, IncludeAllLanguages, CultureID);
                         oEntityTableEntries = ((ContractTypes)entityTableData).Entries.Cast<SysTableEntryBaseOfBase>().ToList();
 
                         break;
 
-                    case EntityTables.FieldGroups:
+                    case EntityTables.EntityFields:
 
                         entityTableData = SystemTables.FieldGroups.GetFieldGroupsOfCatalogs(IncludeInactiveEntries, UseDisplayOrder, IncludeAllLanguages, CultureID);
                         oEntityTableEntries = ((FieldGroups)entityTableData).Entries.Cast<SysTableEntryBaseOfBase>().ToList();

@@ -76,7 +76,7 @@ namespace AlbeRio
             DashboardButtonService dashboardButtonService = new DashboardButtonService();
             switch (SystemTableType)
             {
-                case SysTables.SupportedApplication:
+                case SysTables.Applications:
                     foreach (SysTableEntryBaseOfBase ent in EntriesToSave)
                     {
                         AlveNia.Application entry = (AlveNia.Application)ent;
@@ -124,7 +124,7 @@ namespace AlbeRio
                         }
                     }
                     break;
-                case SysTables.ItemTypes:
+                case SysTables.ContractTypes:
                     // This is a shallow copy of the cached list taken before merging. The catch
                     // block puts it back, so a failed save leaves the cache without the unsaved
                     // edits.
@@ -805,7 +805,7 @@ namespace AlbeRio
                         }
                     }
                     break;
-                case SysTables.FieldGroups:
+                case SysTables.Fields:
                     foreach (SysTableEntryBaseOfBase ent in EntriesToSave)
                     {
                         AlveNia.SystemTables.FieldGroup entry = (AlveNia.SystemTables.FieldGroup)ent;
@@ -999,7 +999,7 @@ namespace AlbeRio
                     // four are refreshed after any saved change.
                     if (count > 0)
                     {
-                        AlbeRio.Service.AdvancedSearchService advanceSearchservice = new AlbeRio.Service.AdvancedSearchService();
+                        AlbeRio.AdvancedSearchService advanceSearchservice = new AlbeRio.AdvancedSearchService();
                         advanceSearchservice.RefreshCache();
                         AlbeRio.Service.CategoryService categoryService = new AlbeRio.Service.CategoryService();
                         ItemTypeService itemTypeService = new ItemTypeService();
@@ -1010,7 +1010,7 @@ namespace AlbeRio
                         fieldGroupsOfItemsService.RefreshCache(cultureService.CurrentCultureID);
                     }
                     return count;
-                case SysTables.MSOfficeTemplates:
+                case SysTables.MSOfficeInfo:
                     foreach (SysTableEntryBaseOfBase ent in EntriesToSave)
                     {
                         AlveNia.MSOfficeTemplate entry = (AlveNia.MSOfficeTemplate)ent;
@@ -1025,7 +1025,7 @@ namespace AlbeRio
                     // refresh.
                     return handler.Save((AlveNia.MSOfficeTemplates)systemTableData, (long)InfoPipe.User.ID, InfoPipe.CultureIdentifier);
 
-                case SysTables.SaveSearchs:
+                case SysTables.SavedSearches:
                     foreach (SysTableEntryBaseOfBase ent in EntriesToSave)
                     {
                         AlveNia.DasboardTables.SaveSearch entry = (AlveNia.DasboardTables.SaveSearch)ent;
@@ -1052,7 +1052,7 @@ namespace AlbeRio
                     count = handler.Save((AlveNia.DasboardTables.SaveSearchs)systemTableData, (int)InfoPipe.User.ID);
                     if (count > 0)
                     {
-                        AlbeRio.Service.AdvancedSearchService advanceSearchservice = new AlbeRio.Service.AdvancedSearchService();
+                        AlbeRio.AdvancedSearchService advanceSearchservice = new AlbeRio.AdvancedSearchService();
                         advanceSearchservice.RefreshCache();
                     }
                     return count;

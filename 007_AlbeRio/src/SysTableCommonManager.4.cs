@@ -190,7 +190,7 @@ namespace AlbeRio
 
             switch (EntityTableType)
             {
-                case EntityTables.Catalog:
+                case EntityTables.Entities:
                     foreach (ContractType entry in EntriesToSave.Cast<ContractType>())
                     {
                         // Request to save an existing catalog (or an existing catalog)
@@ -258,7 +258,7 @@ namespace AlbeRio
                     }
                     break;
 
-                case EntityTables.CatalogField:
+                case EntityTables.EntityFields:
                     foreach (FieldGroup entry in EntriesToSave.Cast<FieldGroup>())
                     {
                         // Request to save an existing catalog (or an existing catalog)
@@ -458,8 +458,8 @@ namespace AlbeRio
             {
                 if (fg != null && fg.GroupFields != null)
                 {
-                    foreach (Field fld in fg.GroupFields.Entries.Where(fld => fld.FieldType == (short)FieldTypes.FieldReference
-                                                                            || fld.FieldType == (short)FieldTypes.EntityReference))
+                    foreach (Field fld in fg.GroupFields.Entries.Where(fld => fld.FieldType == (short)FieldTypes.CalculatedRealNumber
+                                                                            || fld.FieldType == (short)FieldTypes.CalculatedDate))
                     {
                         // Transform the formula only if it has content
                         string tempFormula = fld.Formula;

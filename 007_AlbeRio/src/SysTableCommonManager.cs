@@ -350,7 +350,7 @@ namespace AlbeRio
 
                         break;
 
-                    case SysTables.MyUser:
+                    case SysTables.UserPrefs:
                         if (InfoPipe.AppLicense.AllowMultipleLanguages)
                         {
                             systemTableData = Users.Get(null);
@@ -378,7 +378,7 @@ namespace AlbeRio
                         resultList = (from SysTableEntryBaseOfBase ent in ((Units)systemTableData).Entries select ent).ToList();
                         break;
 
-                    case SysTables.FieldGroups:
+                    case SysTables.Fields:
                         {
                             // Field groups are read into a local first so that
                             // TransformCalcFieldFormula can replace the object by reference before
@@ -401,14 +401,14 @@ namespace AlbeRio
                         resultList = (from SysTableEntryBaseOfBase ent in ((AlveNia.Applications)systemTableData).Entries select ent).ToList();
                         break;
 
-                    case SysTables.MSOfficeTemplates:
+                    case SysTables.MSOfficeInfo:
                         // Office templates are selected by the calling user only. The inactive,
                         // language and order flags are not passed.
                         systemTableData = MSOfficeTemplates.Get(InfoPipe.User);
                         resultList = (from SysTableEntryBaseOfBase ent in ((MSOfficeTemplates)systemTableData).Entries select ent).ToList();
                         break;
 
-                    case SysTables.SaveSearchs:
+                    case SysTables.SavedSearches:
                         // Saved searches are scoped to the calling user and get all of the reading
                         // options. The final argument is always false from this path.
                         systemTableData = SaveSearchs.Get(InfoPipe.User, IncludeInactiveEntries, UseDisplayOrder, IncludeAllLanguages, CultureID, false);

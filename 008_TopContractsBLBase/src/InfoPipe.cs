@@ -455,7 +455,7 @@ namespace TopContractsBLBase
 
         public bool IsItemTypeMaps(enmItemTypeMapping itemTypeMapping, long categoryID)
         {
-            return Utilities.IsItemTypeMap(itemTypeMapping, categoryID);
+            return AlveNia.Utilities.IsItemTypeMap(itemTypeMapping, categoryID);
         }
     }
 }

@@ -42,7 +42,8 @@ namespace BelneVio
         Applications = 12,
         Languages = 13,
         MSOfficeInfo = 14,
-        SavedSearches = 15
+        SavedSearches = 15,
+        Units = 16
     }
 
     #endregion
@@ -74,7 +75,11 @@ namespace BelneVio
         /// <summary>
         /// The entity records table
         /// </summary>
-        EntityRecords = 2
+        EntityRecords = 2,
+        /// <summary>
+        /// The contract types an entity's records may be parented to
+        /// </summary>
+        EntityRecordParentContractTypes = 3
     }
 
     public enum DefaultValues

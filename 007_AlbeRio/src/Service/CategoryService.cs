@@ -122,7 +122,7 @@ namespace AlbeRio.Service
                         ContractTypesToSave = ContractTypesXML.GetContractTypesToSave(item, ContractDetailBundleID);
 
                         SysTableCommonManager sysTableCommonManager = new SysTableCommonManager();
-                        savedDatabaseRowCount += sysTableCommonManager.SaveTable(infoPipe, ContractTypesToSave, SysTables.ContractTypesTable);
+                        savedDatabaseRowCount += sysTableCommonManager.SaveTable(infoPipe, ContractTypesToSave, SysTables.ContractTypes);
                     }
                 }
             }
@@ -137,7 +137,7 @@ namespace AlbeRio.Service
                         SysTableCommonManager sysTableCommonManager = new SysTableCommonManager();
                         // Unlike the contract type loop, this assigns rather than adds, so the
                         // count keeps only the last save.
-                        savedDatabaseRowCount = sysTableCommonManager.SaveTable(infoPipe, FieldGroupsToSave, SysTables.FieldGroupsTable);
+                        savedDatabaseRowCount = sysTableCommonManager.SaveTable(infoPipe, FieldGroupsToSave, SysTables.Fields);
                         // Formula fields are decoded only after the group rows have been saved.
                         FieldGroupsXML.DecodeFormulaFields(item);
                     }
