@@ -861,7 +861,7 @@ namespace AlbeRio
                     Permissions p = null;
                     // The full contract is loaded unpaged so all documents are available. External
                     // documents are processed before the docs are handed to the result.
-                    AlveNia.Contract c = ContractManager.GetContract(SearchContract.ContractID, InfoPipe, new ContractSectionPaging().SetDontPage(), ref r, ref p, ContractSections.All);
+                    AlveNia.Contract c = ContractManager.GetContract(SearchContract.ContractID, InfoPipe, new ContractSectionPaging().SetDontPage(), out r, out p, ContractSections.All);
                     ContractManager.ProcessExternalDocs(ref c);
 
                     // Send to Results List

@@ -132,7 +132,7 @@ namespace AlbeRio
             Logger.WriteGeneralVerbose("ContractManager-GetContractItem", "Initializing Item#{0}", contractID);
             if (InfoPipe == null)
                 throw new ExceptionSecurityContractIdentifyChannel();
-            if (!Contract.ContractExists(contractID))
+            if (!AlveNia.Contract.ContractExists(contractID))
                 throw new ExceptionDataContractReadNoSuchContract();
 
             Logger.WriteGeneralVerbose("ContractManager-GetContractItem", "Initializing Item#{0} with an empty item", contractID);
@@ -1278,9 +1278,9 @@ namespace AlbeRio
                 OpenXMLManager.AnalyzedWordDoc wordTransformation = new OpenXMLManager.AnalyzedWordDoc(ref wordDoc);
 
                 //replace primary tags
-                var status = (from st in AlveNia.SystemTables.Statuses.Get().Entries where st.ID == contract.Properties.StatusID select st.EntryTexts[cultureID].DescShort).First();
+                var status = (from st in AlveNia.SystemTables.Statuses.Get(true).Entries where st.ID == contract.Properties.StatusID select st.EntryTexts[cultureID].DescShort).First();
                 wordTransformation.ReplaceHyperLinks(OpenXMLManager.TagType.ContractStatus, status);
-                var contractype = (from ct in AlveNia.SystemTables.ContractTypes.Get().Entries where ct.ID == contract.Properties.ContractTypeID select ct.EntryTexts[cultureID].DescShort).First();
+                var contractype = (from ct in AlveNia.SystemTables.ContractTypes.Get(true).Entries where ct.ID == contract.Properties.ContractTypeID select ct.EntryTexts[cultureID].DescShort).First();
                 wordTransformation.ReplaceHyperLinks(OpenXMLManager.TagType.ContractType, contractype);
 
                 wordTransformation.ReplaceHyperLinks(OpenXMLManager.TagType.ContractID, contract.Properties.ContractID.ToString());
@@ -1331,11 +1331,11 @@ namespace AlbeRio
                             }
                         }
 
-                        bool exists = tagGroup.ParentElement.CheckExistanceInTable();
+                        bool exists = OpenXMLManager.Tag.CheckExistanceInTable(tagGroup.ParentElement);
                         DocumentFormat.OpenXml.Wordprocessing.Table myTable = null;
                         if (exists)
                         {
-                            myTable = tagGroup.ParentElement.GetTableElement();
+                            myTable = OpenXMLManager.Tag.GetTableElement(tagGroup.ParentElement);
                             var tableGrid = myTable.Elements<DocumentFormat.OpenXml.Wordprocessing.TableGrid>().ElementAt(0);
                             if (tableGrid != null)
                             {
@@ -1402,7 +1402,7 @@ namespace AlbeRio
                                     }
                                     else
                                     {
-                                        switch (fldType)
+                                        switch ((BelneVio.FieldTypes)fldType)
                                         {
                                             case BelneVio.FieldTypes.ListSingle:
                                                 if (!String.IsNullOrEmpty(grpFldVal.FieldValue))
@@ -1472,7 +1472,7 @@ namespace AlbeRio
                                     var grpFldVal = group.ContractFields.Single(c => c.EntryId == fieldId.Key);
                                     string valueToWrite = string.Empty;
 
-                                    switch (fldType)
+                                    switch ((BelneVio.FieldTypes)fldType)
                                     {
                                         case BelneVio.FieldTypes.ListSingle:
                                             if (!String.IsNullOrEmpty(grpFldVal.FieldValue))
@@ -1576,7 +1576,7 @@ namespace AlbeRio
                                     }
                                     else
                                     {
-                                        switch (fldType)
+                                        switch ((BelneVio.FieldTypes)fldType)
                                         {
                                             case BelneVio.FieldTypes.ListSingle:
                                                 if (!String.IsNullOrEmpty(grpFldVal.FieldValue))
@@ -1640,7 +1640,7 @@ namespace AlbeRio
                                     var grpFldVal = group.ContractFields.Single(c => c.EntryId == fieldId.Value);
                                     string valueToWrite = string.Empty;
 
-                                    switch (fldType)
+                                    switch ((BelneVio.FieldTypes)fldType)
                                     {
                                         case BelneVio.FieldTypes.ListSingle:
                                             if (!String.IsNullOrEmpty(grpFldVal.FieldValue))
@@ -1744,7 +1744,7 @@ namespace AlbeRio
                 }
                 else
                 {
-                    switch (fldType)
+                    switch ((BelneVio.FieldTypes)fldType)
                     {
                         case BelneVio.FieldTypes.ListSingle:
                             if (!String.IsNullOrEmpty(grpFldVal.FieldValue))
@@ -1784,7 +1784,7 @@ namespace AlbeRio
                 var fldType = cachedGroup.Fields.Single(c => c.EntryId == fieldId && c.AssociatedToFieldID == catalogFieldId).FieldType;
                 var grpFldVal = group.ContractFields.Single(c => c.EntryId == fieldId);
 
-                switch (fldType)
+                switch ((BelneVio.FieldTypes)fldType)
                 {
                     case BelneVio.FieldTypes.ListSingle:
                         if (!String.IsNullOrEmpty(grpFldVal.FieldValue))
@@ -1887,7 +1887,7 @@ namespace AlbeRio
 
             if (isQuarera)
             {
-                storageManager.GetFileInfos(contractID, null, null);
+                storageManager.GetFileInfos(contractID);
 
                 foundContractDocument = AlveNia.Contract.GetContractDocByDocumentID(docID);
 

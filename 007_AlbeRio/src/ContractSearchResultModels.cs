@@ -25,7 +25,7 @@ namespace AlbeRio
         /// Visibility is granted here; edit rights come from the caller and the user id is passed
         /// on to the base.
         /// </summary>
-        public ContractSearchResult(long ContractId, bool UserCanEditContract, long UserId) : base(ContractId, UserID: UserId)
+        public ContractSearchResult(long ContractId, bool UserCanEditContract, long UserId) : base(ContractId, UserId: UserId)
         {
             UserPermittedToView = true;
             UserPermittedToEdit = UserCanEditContract;

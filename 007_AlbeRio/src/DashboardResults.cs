@@ -5,7 +5,6 @@ using AlveNia;
 using BelneVio;
 using AlveNia.DasboardTables;
 using CyviTo.Licence;
-using CyleFen;
 using AlveNia.SystemTables;
 using BelneVio.Diagnostics;
 using TopContractsBLBase;

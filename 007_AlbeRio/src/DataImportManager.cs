@@ -1166,7 +1166,7 @@ namespace AlbeRio
                             // loop then takes that field's type, ID and external ID.
                             if (field.ID == 0 && !string.IsNullOrEmpty(wsData.Cell(1, i).GetString()))
                             {
-                                var systemField = Field.GetFieldByID(wsData.Cell(1, i).GetValue<Int64>());
+                                var systemField = AlveNia.SystemTables.Field.GetFieldByID(wsData.Cell(1, i).GetValue<Int64>());
                                 field.FieldType = systemField.FieldType;
                                 field.ID = systemField.ID.Value;
                                 field.ExternalID = systemField.ExternalID;
@@ -1212,7 +1212,7 @@ namespace AlbeRio
 
                                     if (!string.IsNullOrWhiteSpace(currencyName))
                                     {
-                                        var currencyObjects = Currencies.Get().Entries;
+                                        var currencyObjects = Currencies.Get(true).Entries;
                                         // The currency name is compared, without case and after
                                         // trimming, to the short text of each currency's first
                                         // entry text. When nothing matches, FieldCurrencyID stays

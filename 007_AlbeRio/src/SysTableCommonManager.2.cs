@@ -5,6 +5,7 @@ using System.Linq;
 using BelneVio;
 using AlveNia;
 using AlveNia.SystemTables;
+using SystemTables = AlveNia.SystemTables;
 using TopContractsBLBase;
 
 namespace AlbeRio

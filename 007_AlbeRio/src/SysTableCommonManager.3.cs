@@ -51,7 +51,7 @@ namespace AlbeRio
                     if (sysTableType == SysTables.Organization)
                         GetOrganization(InfoPipe, true);
                     else
-                        GetSystemTable((SysTables)sysTableType, InfoPipe);
+                        GetSystemTable((SysTables)sysTableType, InfoPipe, true, true);
                 }
             }
             
@@ -537,7 +537,7 @@ namespace AlbeRio
                     foreach (AlveNia.SystemTables.User user in ((AlveNia.SystemTables.Users)systemTableData).Entries.Where(ent => !ent.Deleted))
                     {
                         //validation that usersLimitedRole flag is correct
-                        AlveNia.SystemTables.Role userLimitedRole = AlveNia.SystemTables.Roles.Get().Entries.Single(r => r.ID == user.DefaultRoleID);
+                        AlveNia.SystemTables.Role userLimitedRole = AlveNia.SystemTables.Roles.Get(true).Entries.Single(r => r.ID == user.DefaultRoleID);
                         // A restricted user may not have a default role that allows editing.
                         if (!user.Unrestricted && userLimitedRole.CanEdit)
                             throw new ExceptionDataAdminSaveRestrictedUserRole();

@@ -73,7 +73,7 @@ namespace AlbeRio
             {	
                 if (defaultCultureChaged)
                 {
-                    List<SysTableEntryBaseOfBase> listUser = this.GetSystemTableAsSysAdmin(SysTables.Users, InfoPipe);
+                    List<SysTableEntryBaseOfBase> listUser = this.GetSystemTableAsSysAdmin(SysTables.Users, InfoPipe, true, true);
                     foreach (AlveNia.SystemTables.User user in listUser)
                     {
                         user.DefaultCultureIdentifier = appPrefsDto.DefaultCulture;
@@ -162,7 +162,7 @@ namespace AlbeRio
                 if (this.EntityTableType != entityTableType || this.entityTableData == null
                     || this.EntityTableType != entityTableType)
                 {
-                    this.GetEntityTable(entityTableType.Value, InfoPipe);
+                    this.GetEntityTable(entityTableType.Value, InfoPipe, true, true);
                 }
             }
 
