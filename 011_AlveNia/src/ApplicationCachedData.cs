@@ -7,7 +7,6 @@ using System.Web.UI;
 using Newtonsoft.Json;
 using BelneVio.Configuration;
 using BelneVio.Diagnostics;
-using AlveNia.DataClasses;
 using CyleFen;
 using TopContractsStorage;
 using System.IO;
@@ -406,7 +405,7 @@ namespace AlveNia
         {
             if (context == null)
             {
-                context = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Tools.Utilities.getTestEnvName(contextOrConnectionString));
+                context = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(AlveNia.Utilities.getTestEnvName(contextOrConnectionString));
             }
         }
 
