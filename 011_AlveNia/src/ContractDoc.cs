@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Xml.Serialization;
 
 namespace AlveNia
@@ -24,6 +25,21 @@ namespace AlveNia
         [XmlIgnore]
         public string FileUrl { get; set; }
 
+        [XmlIgnore]
+        public string FileType { get; set; }
+
+        [XmlIgnore]
+        public string DocText { get; set; }
+
+        [XmlIgnore]
+        public string FileDirectory { get; set; }
+
+        /// <summary>
+        /// Set for documents listed from an outside file system; not stored.
+        /// </summary>
+        [XmlIgnore]
+        public string FileSize { get; set; }
+
         public ContractDoc() { }
 
         internal ContractDoc(CyleFen.ContractDoc efContractDoc, object contextOrConnectionString = null)
@@ -33,6 +49,18 @@ namespace AlveNia
             this.DocDescription = efContractDoc.DocDescription;
             this.FileName = efContractDoc.FileName;
             this.ExternalID = efContractDoc.ExternalID;
+            this.FileType = efContractDoc.FileType;
+            this.DocText = efContractDoc.DocText;
+            this.FileDirectory = efContractDoc.FileDirectory;
+        }
+
+        /// <summary>
+        /// The name of the contract's document stored under the file name, or null.
+        /// </summary>
+        public static string GetDocNameByFileNameFileDiretory(long ContractID, string FileName, object contextOrConnectionString = null)
+        {
+            CyleFen.TopContractsV01Entities context = contextOrConnectionString is CyleFen.TopContractsV01Entities ? (CyleFen.TopContractsV01Entities)contextOrConnectionString : new CyleFen.TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            return context.ContractDocs.Where(d => d.ContractID == ContractID && d.FileName == FileName).Select(d => d.DocName).FirstOrDefault();
         }
 
         protected override Exception UpdateEntityInherited(ref CyleFen.ContractDoc efContractDoc, long ParentID)
@@ -43,6 +71,9 @@ namespace AlveNia
                 efContractDoc.DocDescription = this.DocDescription;
                 efContractDoc.FileName = this.FileName;
                 efContractDoc.ExternalID = this.ExternalID;
+                efContractDoc.FileType = this.FileType;
+                efContractDoc.DocText = this.DocText;
+                efContractDoc.FileDirectory = this.FileDirectory;
             }
             catch (Exception e)
             {

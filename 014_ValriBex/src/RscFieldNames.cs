@@ -130,5 +130,90 @@ namespace ValriBex {
                 return ResourceManager.GetString("UserRole", resourceCulture);
             }
         }
+    
+
+        public static string Catalogue {
+            get {
+                return ResourceManager.GetString("Catalogue", resourceCulture);
+            }
+        }
+
+        public static string DisplayOrder {
+            get {
+                return ResourceManager.GetString("DisplayOrder", resourceCulture);
+            }
+        }
+
+        public static string EntityFieldAllowEditInContract {
+            get {
+                return ResourceManager.GetString("EntityFieldAllowEditInContract", resourceCulture);
+            }
+        }
+
+        public static string EntityFieldMakeCopyInContract {
+            get {
+                return ResourceManager.GetString("EntityFieldMakeCopyInContract", resourceCulture);
+            }
+        }
+
+        public static string EntityFieldUseAsSelector {
+            get {
+                return ResourceManager.GetString("EntityFieldUseAsSelector", resourceCulture);
+            }
+        }
+
+        public static string External_ID {
+            get {
+                return ResourceManager.GetString("External_ID", resourceCulture);
+            }
+        }
+
+        public static string FieldGroupID {
+            get {
+                return ResourceManager.GetString("FieldGroupID", resourceCulture);
+            }
+        }
+
+        public static string FieldID {
+            get {
+                return ResourceManager.GetString("FieldID", resourceCulture);
+            }
+        }
+
+        public static string FieldType {
+            get {
+                return ResourceManager.GetString("FieldType", resourceCulture);
+            }
+        }
+
+        public static string Fields {
+            get {
+                return ResourceManager.GetString("Fields", resourceCulture);
+            }
+        }
+
+        public static string FieldsList {
+            get {
+                return ResourceManager.GetString("FieldsList", resourceCulture);
+            }
+        }
+
+        public static string Inactive {
+            get {
+                return ResourceManager.GetString("Inactive", resourceCulture);
+            }
+        }
+
+        public static string LongDescription {
+            get {
+                return ResourceManager.GetString("LongDescription", resourceCulture);
+            }
+        }
+
+        public static string ShortDescription {
+            get {
+                return ResourceManager.GetString("ShortDescription", resourceCulture);
+            }
+        }
     }
 }

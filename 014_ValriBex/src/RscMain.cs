@@ -46,5 +46,24 @@ namespace ValriBex {
                 return ResourceManager.GetString("ErrorCalculatingFieldValue", resourceCulture);
             }
         }
+    
+
+        public static string CatalogueStructure {
+            get {
+                return ResourceManager.GetString("CatalogueStructure", resourceCulture);
+            }
+        }
+
+        public static string ExportData {
+            get {
+                return ResourceManager.GetString("ExportData", resourceCulture);
+            }
+        }
+
+        public static string FilesContent {
+            get {
+                return ResourceManager.GetString("FilesContent", resourceCulture);
+            }
+        }
     }
 }
