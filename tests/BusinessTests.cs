@@ -1,0 +1,137 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Security.Principal;
+using System.Threading;
+using System.Web;
+using System.Web.SessionState;
+using AlbeRio;
+using AlveNia;
+using BelneVio;
+using CyleFen;
+using CyviTo.Licence;
+using TopContractsBLBase;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The business layer's jobs, called as the web application calls them, on a fresh organization
+    /// of the SQLite database. The licence is set by the test itself: no key is made.
+    /// </summary>
+    public class BusinessTests
+    {
+        readonly Guid org = Guid.NewGuid();
+        readonly string access;
+        readonly long userID, roleID, limitedRoleID, categoryID, typeID, statusID, groupID, fieldID;
+
+        public BusinessTests()
+        {
+            TestDatabase.EnsureCreated();
+            Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
+            access = "ann" + org;
+            using (var context = new TopContractsV01Entities())
+            {
+                if (!context.Languages.Any(l => l.CultureId == "en-US"))
+                    context.Languages.Add(new CyleFen.Language { CultureId = "en-US", OrganizationIdentifier = org, Locked = true, LanguageName = "English", LocationName = "US", LanguageNameAtLanguage = "English", LocationNameAtLanguage = "US" });
+                context.AppSettings.Add(new AppSetting { OrganizationIdentifier = org, OrganizationName = "Org", LicenseKey = Guid.NewGuid(), DefaultCulture = "en-US" });
+                var role = new CyleFen.Role { OrganizationIdentifier = org, EditFields = false, ViewProperties = true, EditProperties = true, ViewActivities = true, EditActivities = true, AddActivities = true, ViewTodos = true, EditTodos = true, AddTodos = true, DeleteTodos = true, ViewAuth = true, EditAuth = true, ViewDocs = true };
+                var limited = new CyleFen.Role { OrganizationIdentifier = org, EditFields = true, ViewProperties = false, EditProperties = false };
+                var user = new CyleFen.User { OrganizationIdentifier = org, AccessIdentifier = access, FirstName = "Ann", LastName = "Lee", UICutlture = "en-US", Unrestricted = true, AddContracts = true, DeleteContracts = true, SysAdmin = true, Role = role };
+                var category = new CyleFen.ContractType { OrganizationIdentifier = org, ExternalID = "CAT" + org, DateCreated = DateTime.Now };
+                var type = new CyleFen.ContractType { OrganizationIdentifier = org, ExternalID = "LEASE" + org, DateCreated = DateTime.Now };
+                var status = new CyleFen.Status { OrganizationIdentifier = org, IsMappedToAll = true };
+                var group = new CyleFen.FieldGroup { OrganizationIdentifier = org, RolesVisibility = 1, ContractTypeVisibility = 1 };
+                var field = new CyleFen.Field { OrganizationIdentifier = org, FieldGroup = group, FieldType = (byte)FieldTypes.Text, DisplayOrder = 1 };
+                role.RolesLNGs.Add(new RolesLNG { CultureId = "en-US", DescShort = "Owner", OrganizationIdentifier = org });
+                limited.RolesLNGs.Add(new RolesLNG { CultureId = "en-US", DescShort = "Reader", OrganizationIdentifier = org });
+                category.ContractTypesLNGs.Add(new ContractTypesLNG { CultureId = "en-US", DescShort = "Leases", NameInPlural = "Leases", OrganizationIdentifier = org });
+                type.ContractTypesLNGs.Add(new ContractTypesLNG { CultureId = "en-US", DescShort = "Lease", NameInPlural = "Leases", OrganizationIdentifier = org });
+                status.StatusesLNGs.Add(new StatusesLNG { CultureId = "en-US", DescShort = "Open", OrganizationIdentifier = org });
+                group.FieldGroupsLNGs.Add(new FieldGroupsLNG { CultureId = "en-US", DescShort = "Terms", OrganizationIdentifier = org });
+                field.FieldsLNGs.Add(new FieldsLNG { CultureId = "en-US", DescShort = "Premises", OrganizationIdentifier = org });
+                context.ContractTypes.Add(category);
+                context.SaveChanges();
+                type.ParentContractTypeID = category.ContractTypeID;
+                context.Roles.Add(limited);
+                context.Users.Add(user);
+                context.ContractTypes.Add(type);
+                context.Statuses.Add(status);
+                context.Fields.Add(field);
+                context.SaveChanges();
+                userID = user.UserID; roleID = role.RoleID; limitedRoleID = limited.RoleID; categoryID = category.ContractTypeID;
+                typeID = type.ContractTypeID; statusID = status.StatusID; groupID = group.FieldGroupID; fieldID = field.FieldID;
+                user.DefaultRoleID = roleID;
+                context.SaveChanges();
+            }
+        }
+
+        /// <summary>
+        /// Sets the licence the installation holds (null for none), as the product would after
+        /// reading its key.
+        /// </summary>
+        static void SetLicence(AppLicence licence)
+        {
+            typeof(License).GetProperty("_AppLicense", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, licence);
+        }
+
+        AppLicence ValidLicence()
+        {
+            var licence = new AppLicence { OrganizationID = org.ToString(), OrganizationName = "Org", ExpiryDate = DateTime.Now.AddYears(1), MaxContracts = 1000, MaxEditingUsers = 100, MaxViewingUsers = 100 };
+            foreach (enmLicenceModule module in Enum.GetValues(typeof(enmLicenceModule)))
+                licence.Modules.Add(new LicenceModule { ModuleType = module });
+            return licence;
+        }
+
+        /// <summary>
+        /// The per-request context for the signed-in user, built as the web application's module
+        /// builds it, and kept in the session where the managers look for it.
+        /// </summary>
+        InfoPipe SignIn(string identity)
+        {
+            var httpContext = new HttpContext(new HttpRequest("", "http://127.0.0.1/Dashboard", ""), new HttpResponse(TextWriter.Null));
+            httpContext.User = new GenericPrincipal(new GenericIdentity(identity), new string[0]);
+            SessionStateUtility.AddHttpSessionStateToContext(httpContext, new HttpSessionStateContainer("s", new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+            var infoPipe = new InfoPipe(httpContext, false);
+            httpContext.Session["InfoPipe"] = infoPipe;
+            return infoPipe;
+        }
+
+        InfoPipe SignInLicensed()
+        {
+            SetLicence(ValidLicence());
+            return SignIn(access);
+        }
+
+        [Fact]
+        public void WithNoLicenceKeyTheLicenceIsInvalidAndNoUserIsLoaded()
+        {
+            SetLicence(null);
+            InfoPipe infoPipe = SignIn(access);
+            Assert.False(infoPipe.AppLicense.LicenseValid);
+            Assert.Equal(License.LicenseErrorReasons.WrongOrganization, infoPipe.AppLicense.LicenseErrorReason);
+            Assert.Null(infoPipe.User);
+            Assert.Equal("Invalid", infoPipe.LicenseName);
+        }
+
+        [Fact]
+        public void ContractIsSavedAndReadBack()
+        {
+            InfoPipe infoPipe = SignInLicensed();
+            long id = ContractManager.CreateContract(infoPipe, "Lease Haifa", typeID, statusID);
+            AlveNia.Contract contract = ContractManager.GetContract(id, infoPipe, new ContractSectionPaging().SetDontPage(), out var role, out var permissions);
+            var group = new ContractFieldGroup { New = true, EntryId = groupID };
+            group.ContractFields.Add(new AlveNia.ContractField { New = true, EntryId = fieldID, FieldValue = "Haifa office" });
+            contract.ContractFieldGroups.Add(group);
+            ContractManager.SaveContract(contract, infoPipe);
+
+            AlveNia.Contract read = ContractManager.GetContract(id, infoPipe, new ContractSectionPaging().SetDontPage(), out role, out permissions);
+            Assert.Equal("Lease Haifa", read.Properties.Name);
+            Assert.Equal("Haifa office", read.ContractFieldGroups.Single().ContractFields.Single().FieldValue);
+            Assert.Equal(roleID, role.ID);
+        }
+    }
+}
