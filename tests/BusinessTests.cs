@@ -133,5 +133,94 @@ namespace Tests
             Assert.Equal("Haifa office", read.ContractFieldGroups.Single().ContractFields.Single().FieldValue);
             Assert.Equal(roleID, role.ID);
         }
+
+        long SaveLease(InfoPipe infoPipe, string name, string premises)
+        {
+            long id = ContractManager.CreateContract(infoPipe, name, typeID, statusID);
+            AlveNia.Contract contract = ContractManager.GetContract(id, infoPipe, new ContractSectionPaging().SetDontPage(), out var role, out var permissions);
+            var group = new ContractFieldGroup { New = true, EntryId = groupID };
+            group.ContractFields.Add(new AlveNia.ContractField { New = true, EntryId = fieldID, FieldValue = premises });
+            contract.ContractFieldGroups.Add(group);
+            return ContractManager.SaveContract(contract, infoPipe);
+        }
+
+        [Fact]
+        public void ContractIsFoundByAFieldValue()
+        {
+            InfoPipe infoPipe = SignInLicensed();
+            string premises = "Dock " + org;
+            long id = SaveLease(infoPipe, "Lease Ashdod", premises);
+
+            var found = new ContractFinder().RunSimpleSearch(infoPipe, false, premises, 0, 0, 10).Key;
+            Assert.Equal(new[] { id }, found.Select(m => m.ID));
+        }
+
+        [Fact]
+        public void ContractRulesRefuseAReaderNotListedAndASaveWithNoOwner()
+        {
+            InfoPipe infoPipe = SignInLicensed();
+            long id = SaveLease(infoPipe, "Lease Eilat", "Pier");
+            using (var context = new TopContractsV01Entities())
+            {
+                context.Users.Add(new CyleFen.User { OrganizationIdentifier = org, AccessIdentifier = "bob" + org, FirstName = "Bob", LastName = "Roe", UICutlture = "en-US", DefaultRoleID = limitedRoleID });
+                context.SaveChanges();
+            }
+            InfoPipe other = SignIn("bob" + org);
+            Assert.Throws<ExceptionSecurityContractReadUserNotListed>(() => ContractManager.GetContract(id, other, new ContractSectionPaging().SetDontPage(), out var role, out var permissions));
+
+            AlveNia.Contract contract = ContractManager.GetContract(id, infoPipe, new ContractSectionPaging().SetDontPage(), out var r, out var p);
+            contract.ContractUsers.ForEach(u => u.Deleted = true);
+            Assert.Throws<ExceptionDataContractSaveNoOwner>(() => ContractManager.SaveContract(contract, infoPipe));
+        }
+
+        [Fact]
+        public void StatusIsAddedAndListed()
+        {
+            InfoPipe infoPipe = SignInLicensed();
+            var status = new AlveNia.SystemTables.Status { New = true, IsMappedToAll = true, ExternalID = "SIGNED" + org };
+            status.EntryTexts.Add("en-US", new SysTableEntryText { DescShort = "Signed " + org });
+            new SysTableCommonManager().SaveTable(infoPipe, new List<SysTableEntryBaseOfBase> { status }, SysTables.Statuses);
+
+            var listed = new SysTableCommonManager().GetSystemTable(SysTables.Statuses, infoPipe, false, false).Cast<AlveNia.SystemTables.Status>();
+            Assert.Contains(listed, s => s.ExternalID == "SIGNED" + org && s.EntryTexts["en-US"].DescShort == "Signed " + org);
+        }
+
+        [Fact]
+        public void AlertIsListedDismissedAndRecreated()
+        {
+            InfoPipe infoPipe = SignInLicensed();
+            long contractID = SaveLease(infoPipe, "Lease Tiberias", "Shore");
+            long doneTodoID;
+            using (var context = new TopContractsV01Entities())
+            {
+                var activity = new CyleFen.ContractActivity { ContractID = contractID, ActivityName = "Renewal", ActivityStart = DateTime.Today, UpdateDate = DateTime.Now, UpdateUserID = userID, OrganizationIdentifier = org };
+                var todo = new CyleFen.ContractTodo { ContractID = contractID, ContractActivity = activity, MsgTypeID = 1, TodoDate = DateTime.Today, UpdateDate = DateTime.Now, UpdateUserID = userID, OrganizationIdentifier = org };
+                context.ContractTodos.Add(todo);
+                context.SaveChanges();
+                var done = new CyleFen.DoneTodo { OrganizationIdentifier = org, OriginalTodoID = todo.TodoID, ActivityID = activity.ActivityID, TodoTypeID = 1, MsgTypeID = 1, UserID = userID, DoneDate = DateTime.Now };
+                context.DoneTodos.Add(done);
+                context.SaveChanges();
+                doneTodoID = done.DoneTodoID;
+            }
+            var todos = new TodosManager();
+            Assert.Equal(new[] { doneTodoID }, todos.GetDoneTodos(infoPipe, true).Select(t => t.DoneTodoID));
+
+            todos.DoneTodoDissmiss(doneTodoID);
+            Assert.Empty(todos.GetDoneTodos(infoPipe, true));
+
+            long newTodoID = todos.RecreateTodoForFuture(infoPipe, doneTodoID, DateTime.Today.AddDays(7));
+            using (var context = new TopContractsV01Entities())
+                Assert.Equal(DateTime.Today.AddDays(7), context.ContractTodos.Single(t => t.TodoID == newTodoID).TodoDate);
+        }
+
+        [Fact]
+        public void AlerterIsActivatedThenPolled()
+        {
+            var jobs = new JobsServiceManager();
+            Guid jobKey = Guid.NewGuid();
+            Assert.Equal(-1, jobs.PollAlerter(org, jobKey));
+            jobs.ActivateAlerter(org, jobKey);
+            Assert.True(jobs.PollAlerter(org, jobKey) > 0);
+        }
     }
 }

@@ -82,7 +82,7 @@ namespace AlbeRio
         /// </summary>
         public void RemoveStartingWith(string keyPrefix)
         {
-            IDictionaryEnumerator enum1 = HttpContext.Current.Cache.GetEnumerator();
+            IDictionaryEnumerator enum1 = _cache.GetEnumerator();
 
             while (enum1.MoveNext())
             {
@@ -100,7 +100,7 @@ namespace AlbeRio
 
         public void RemoveAll()
         {
-            IDictionaryEnumerator enum1 = HttpContext.Current.Cache.GetEnumerator();
+            IDictionaryEnumerator enum1 = _cache.GetEnumerator();
 
             while (enum1.MoveNext())
             {
