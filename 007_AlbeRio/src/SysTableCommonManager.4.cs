@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using CyviToBLBase;
+using TopContractsBLBase;
 using AlveNia;
 using BelneVio;
 using BelneVio.Diagnostics;
@@ -73,7 +73,7 @@ namespace AlbeRio
             {	
                 if (defaultCultureChaged)
                 {
-                    List<SysTableEntryBaseOfBase> listUser = this.GetSystemTableAsSysAdmin(SysTables.Users, InfoPipe);
+                    List<SysTableEntryBaseOfBase> listUser = this.GetSystemTableAsSysAdmin(SysTables.Users, InfoPipe, true, true);
                     foreach (AlveNia.SystemTables.User user in listUser)
                     {
                         user.DefaultCultureIdentifier = appPrefsDto.DefaultCulture;
@@ -162,7 +162,7 @@ namespace AlbeRio
                 if (this.EntityTableType != entityTableType || this.entityTableData == null
                     || this.EntityTableType != entityTableType)
                 {
-                    this.GetEntityTable(entityTableType.Value, InfoPipe);
+                    this.GetEntityTable(entityTableType.Value, InfoPipe, true, true);
                 }
             }
 
@@ -190,7 +190,7 @@ namespace AlbeRio
 
             switch (EntityTableType)
             {
-                case EntityTables.Catalog:
+                case EntityTables.Entities:
                     foreach (ContractType entry in EntriesToSave.Cast<ContractType>())
                     {
                         // Request to save an existing catalog (or an existing catalog)
@@ -258,7 +258,7 @@ namespace AlbeRio
                     }
                     break;
 
-                case EntityTables.CatalogField:
+                case EntityTables.EntityFields:
                     foreach (FieldGroup entry in EntriesToSave.Cast<FieldGroup>())
                     {
                         // Request to save an existing catalog (or an existing catalog)
@@ -458,8 +458,8 @@ namespace AlbeRio
             {
                 if (fg != null && fg.GroupFields != null)
                 {
-                    foreach (Field fld in fg.GroupFields.Entries.Where(fld => fld.FieldType == (short)FieldTypes.FieldReference
-                                                                            || fld.FieldType == (short)FieldTypes.EntityReference))
+                    foreach (Field fld in fg.GroupFields.Entries.Where(fld => fld.FieldType == (short)FieldTypes.CalculatedRealNumber
+                                                                            || fld.FieldType == (short)FieldTypes.CalculatedDate))
                     {
                         // Transform the formula only if it has content
                         string tempFormula = fld.Formula;
