@@ -118,7 +118,7 @@ namespace AlbeRio
         /// <returns>An unstructured list of system-table entries denoted as SysTableEntryBase. Using reflection any system-table type can be resolved
         /// back to its strong type, i.e. a system-table of type 'Statuses' will return 3 properties, ID, Name and Description</returns>
         public List<SysTableEntryBaseOfBase> GetSystemTableAsSysAdmin(SysTables SystemTableType, InfoPipe InfoPipe,
-                                                              bool IncludeAllLanguages, bool IncludeInactiveEntries,
+                                                              bool IncludeAllLanguages = false, bool IncludeInactiveEntries = true,
                                                               bool UseDisplayOrder = false)
         {
             // The flag is instance state, so one instance should serve one sys-admin read at a
@@ -137,7 +137,7 @@ namespace AlbeRio
 
 
         public List<SysTableEntryBaseOfBase> GetSystemTableAsSysAdmin(SysTables SystemTableType, InfoPipe InfoPipe, long categoryID,
-                                                             bool IncludeAllLanguages, bool IncludeInactiveEntries,
+                                                             bool IncludeAllLanguages = false, bool IncludeInactiveEntries = true,
                                                              bool UseDisplayOrder = false)
         {
             // Same pattern as the overload above: the flag stays set for exactly the duration of

@@ -43,7 +43,19 @@ namespace BelneVio
         Languages = 13,
         MSOfficeInfo = 14,
         SavedSearches = 15,
-        Units = 16
+        Units = 16,
+        /// <summary>
+        /// Tables the preferences page lists or hides by role and licence; none is read here
+        /// </summary>
+        KPIs = 17,
+        Alerts = 18,
+        ELibrary = 19,
+        Bookmarks = 20,
+        NotificationSubscriptions = 21,
+        Regions = 22,
+        KSIs = 23,
+        SubscriptionRecipients = 24,
+        ReportSubscriptions = 25
     }
 
     #endregion
@@ -79,7 +91,11 @@ namespace BelneVio
         /// <summary>
         /// The contract types an entity's records may be parented to
         /// </summary>
-        EntityRecordParentContractTypes = 3
+        EntityRecordParentContractTypes = 3,
+        /// <summary>
+        /// Another name the pages ask for the entities table by
+        /// </summary>
+        NotAssignedContractInstance = 4
     }
 
     public enum DefaultValues

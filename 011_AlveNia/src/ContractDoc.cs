@@ -40,6 +40,20 @@ namespace AlveNia
         [XmlIgnore]
         public string FileSize { get; set; }
 
+        /// <summary>
+        /// The MIME type a document is sent with, by its file extension (without the dot).
+        /// </summary>
+        public static readonly System.Collections.Generic.Dictionary<string, string> MIMETypesDictionary = new System.Collections.Generic.Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "pdf", "application/pdf" }, { "txt", "text/plain" }, { "csv", "text/csv" }, { "rtf", "application/rtf" },
+            { "htm", "text/html" }, { "html", "text/html" }, { "xml", "text/xml" }, { "zip", "application/zip" },
+            { "doc", "application/msword" }, { "docx", "application/vnd.openxmlformats-officedocument.wordprocessingml.document" },
+            { "xls", "application/vnd.ms-excel" }, { "xlsx", "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet" },
+            { "ppt", "application/vnd.ms-powerpoint" }, { "pptx", "application/vnd.openxmlformats-officedocument.presentationml.presentation" },
+            { "jpg", "image/jpeg" }, { "jpeg", "image/jpeg" }, { "png", "image/png" }, { "gif", "image/gif" }, { "bmp", "image/bmp" },
+            { "tif", "image/tiff" }, { "tiff", "image/tiff" }, { "msg", "application/vnd.ms-outlook" }, { "eml", "message/rfc822" }
+        };
+
         public ContractDoc() { }
 
         internal ContractDoc(CyleFen.ContractDoc efContractDoc, object contextOrConnectionString = null)

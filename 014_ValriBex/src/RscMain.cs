@@ -65,5 +65,23 @@ namespace ValriBex {
                 return ResourceManager.GetString("FilesContent", resourceCulture);
             }
         }
+
+        public static string ReportMailSubject {
+            get {
+                return ResourceManager.GetString("ReportMailSubject", resourceCulture);
+            }
+        }
+
+        public static string ReportMailBody {
+            get {
+                return ResourceManager.GetString("ReportMailBody", resourceCulture);
+            }
+        }
+
+        public static string ReportMailErrorSubject {
+            get {
+                return ResourceManager.GetString("ReportMailErrorSubject", resourceCulture);
+            }
+        }
     }
 }

@@ -665,7 +665,7 @@ namespace DaltaLor.Controllers
                 AlbeRio.ContractManager.SaveCatalogRecord(newContractCatalogRecord, infopipe);
                 CatalogService catalogService = new CatalogService();
                 catalogService.RefreshCache(newContractCatalogRecord.Properties.ContractTypeID);
-                SortedList<long, CatalogValueForCache> catalog = catalogService.GetSelectorFieldList(newContractCatalogRecord.Properties.ContractTypeID, "", false);
+                List<KeyValuePair<long, CatalogValueForCache>> catalog = catalogService.GetSelectorFieldList(newContractCatalogRecord.Properties.ContractTypeID, "", false);
                 return Json(catalog.LastOrDefault(), JsonRequestBehavior.AllowGet);
             }
             catch (Exception ex)

@@ -56,7 +56,7 @@ namespace DaltaLor.Controllers
                 js.MaxJsonLength = int.MaxValue;
 
                 ContentResult cr = null;
-                if (Utilities.IsCommonSystemTable(sysTable))
+                if (BelneVio.Utilities.IsCommonSystemTable(sysTable))
                     switch (sysTable)
                     {
                         case SysTables.MsgTypes:
@@ -65,7 +65,7 @@ namespace DaltaLor.Controllers
                             cr = new ContentResult { Content = js.Serialize(Messages), ContentType = @"application/json" };
 
                             return cr;
-                        case SysTables.Currencys:
+                        case SysTables.Currencies:
                             List<CurrencyDto> Currencys = CurrencyDto.CreateListFromCurrencys(p.TableEntries.Cast<Currency>().ToList());
 
                             cr = new ContentResult { Content = js.Serialize(Currencys), ContentType = @"application/json" };
@@ -79,14 +79,14 @@ namespace DaltaLor.Controllers
 
                             return cr;
 
-                        case SysTables.Role:
+                        case SysTables.Roles:
                             List<RoleDto> Roles = RoleDto.CreateListFromRole(p.TableEntries.Cast<Role>().ToList());
 
                             cr = new ContentResult { Content = js.Serialize(Roles), ContentType = @"application/json" };
 
                             return cr;
 
-                        case SysTables.FieldGroup:
+                        case SysTables.Fields:
                             List<FieldGroupDto> fg = FieldGroupDto.CreateListFromFieldGroups(p.TableEntries.Cast<FieldGroup>().ToList());
 
                             cr = new ContentResult { Content = js.Serialize(fg), ContentType = @"application/json" };
@@ -94,7 +94,7 @@ namespace DaltaLor.Controllers
                             return cr;
 
 
-                        case SysTables.Apps:
+                        case SysTables.Applications:
                             List<ApplicationDto> apps = ApplicationDto.CreateListFromApps(p.TableEntries.Cast<Application>().ToList());
 
                             cr = new ContentResult { Content = js.Serialize(apps), ContentType = @"application/json" };
@@ -102,7 +102,7 @@ namespace DaltaLor.Controllers
                             return cr;
 
 
-                        case SysTables.SearchDefs:
+                        case SysTables.SavedSearches:
                             List<SaveSearchDtos> savedSearches = SaveSearchDtos.CreateListFromSearchResult(p.TableEntries.Cast<SaveSearch>().ToList());
 
                             cr = new ContentResult { Content = js.Serialize(savedSearches), ContentType = @"application/json" };
@@ -143,7 +143,7 @@ namespace DaltaLor.Controllers
 
                         return Json(Users);
 
-                    case SysTables.Self:
+                    case SysTables.UserPrefs:
                         List<AlveNia.UserDto> Self
                             = AlveNia.UserDto.CreateListFromUsers(p.TableEntries.Cast<User>().ToList(), null);
 
@@ -165,7 +165,7 @@ namespace DaltaLor.Controllers
                         return Json(langs.Entries);
 
 
-                    case SysTables.MSOfficeTemplates:
+                    case SysTables.MSOfficeInfo:
                         List<MSOfficeTemplateDto> reports
                            = MSOfficeTemplateDto.CreateListFromReportsInfoes(p.TableEntries.Cast<MSOfficeTemplate>().ToList());
 
@@ -222,7 +222,7 @@ namespace DaltaLor.Controllers
                 if (EntityTableName == EntityTables.NotAssignedContractInstance.ToString())
                 {
                     entityTable =
-                        (EntityTables)Enum.Parse(typeof(EntityTables), EntityTables.InitContractInstance.ToString());
+                        (EntityTables)Enum.Parse(typeof(EntityTables), EntityTables.Entities.ToString());
                 }
                 else
                 {
@@ -241,14 +241,14 @@ namespace DaltaLor.Controllers
 
                 switch (entityTable)
                 {
-                    case EntityTables.InitContractInstance:
+                    case EntityTables.Entities:
                         List<EntitiesDto> Entities
                             = EntitiesDto.CreateListFromSysTableEntryBase(
                             p.TableEntries.Cast<ContractType>().ToList());
 
                         return Json(Entities);
                         
-                    case EntityTables.Fields:
+                    case EntityTables.EntityFields:
                         List<FieldGroupDto> fg = FieldGroupDto.CreateListFromFieldGroups(p.TableEntries.Cast<FieldGroup>().ToList());
 
                         return Json(fg);

@@ -392,7 +392,7 @@ namespace DaltaLor.Controllers
                     try
                     {
                         //doing report based on template type
-                        if (template.MSOfficeTemplateType == (int)MSOfficeTemplateTypes.Table)
+                        if (template.MSOfficeTemplateType == (int)enumMSOfficeTemplateType.Table)
                         {
                             workbook = importExport.ReportFromTableTemplate(workBookTemplate,listContractID,infoPipe,appRoot);
                         }

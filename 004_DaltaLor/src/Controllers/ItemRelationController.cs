@@ -54,7 +54,7 @@ namespace DaltaLor.Controllers
         [HttpPost]
         public JsonResult GetCategoryItemsByLinkTypeID(int linkTypeID, long categoryID)
         {
-            if (linkTypeID == (int)enmLinkType.Child)
+            if (linkTypeID == (int)enmLinkType.ChildItem)
             {
                 var categoryService = new CategoryService();
 

@@ -8,6 +8,7 @@ using DaltaLor.ViewModels;
 using AlbeRio;
 using TopContractsBLBase;
 using AlveNia;
+using AlveNia.SystemTables;
 using System.Web.Script.Serialization;
 using DaltaLor.Infrastructure;
 

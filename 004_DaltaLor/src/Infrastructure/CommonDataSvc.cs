@@ -20,64 +20,64 @@ namespace DaltaLor.Infrastructure
 
         public static List<SysTableEntryDisplayBase> GetContractTypes(InfoPipe InfoPipe)
         {
-            var SysTblList = systableMng.GetSystemTableAsSysAdmin(SysTables.ContractType, InfoPipe, false, false, true);
+            var SysTblList = systableMng.GetSystemTableAsSysAdmin(SysTables.ContractTypes, InfoPipe, false, false, true);
             return new List<SysTableEntryDisplayBase>(SysTblList.Select(ent => new SysTableEntryDisplayBase(ent)));
         }
 
         public static List<SysTableEntryDisplayBase> GetContractTypes(InfoPipe InfoPipe, long categoryID)
         {
-            var SysTblList = systableMng.GetSystemTableAsSysAdmin(SysTables.ContractType, InfoPipe, categoryID, false, false, true);
+            var SysTblList = systableMng.GetSystemTableAsSysAdmin(SysTables.ContractTypes, InfoPipe, categoryID, false, false, true);
             return new List<SysTableEntryDisplayBase>(SysTblList.Select(ent => new SysTableEntryDisplayBase(ent)));
         }
 
         public static List<SysTableEntryDisplayBase> GetCurrencies(InfoPipe InfoPipe)
         {
-            var SysTblList = systableMng.GetSystemTableAsSysAdmin(SysTables.Currency, InfoPipe, false, false, true);
+            var SysTblList = systableMng.GetSystemTableAsSysAdmin(SysTables.Currencies, InfoPipe, false, false, true);
             return new List<SysTableEntryDisplayBase>(SysTblList.Select(ent => new SysTableEntryDisplayBase(ent)));
         }
         public static List<SysTableEntryDisplayBase> GetEventTypes(InfoPipe InfoPipe)
         {
-            var SysTblList = systableMng.GetSystemTableAsSysAdmin(SysTables.EventType, InfoPipe, false, false, true);
+            var SysTblList = systableMng.GetSystemTableAsSysAdmin(SysTables.EventTypes, InfoPipe, false, false, true);
             return new List<SysTableEntryDisplayBase>(SysTblList.Select(ent => new SysTableEntryDisplayBase(ent)));
         }
 
         public static List<SysTableEntryDisplayBase> GetRoles(InfoPipe InfoPipe)
         {
-            var SysTblList = systableMng.GetSystemTableAsSysAdmin(SysTables.Role, InfoPipe, false, false, true);
+            var SysTblList = systableMng.GetSystemTableAsSysAdmin(SysTables.Roles, InfoPipe, false, false, true);
             return new List<SysTableEntryDisplayBase>(SysTblList.Select(ent => new RoleDisplay(ent as Role)));
         }
         public static List<SysTableEntryDisplayBase> GetStatuses(InfoPipe InfoPipe)
         {
-            var SysTblList = systableMng.GetSystemTableAsSysAdmin(SysTables.Status, InfoPipe, false, false, true);
+            var SysTblList = systableMng.GetSystemTableAsSysAdmin(SysTables.Statuses, InfoPipe, false, false, true);
             return new List<SysTableEntryDisplayBase>(SysTblList.Select(ent => new SysTableEntryDisplayBase(ent)));
         }
 
         public static List<SysTableEntryDisplayBase> GetStatuses(InfoPipe InfoPipe, long categoryID)
         {
-            var SysTblList = systableMng.GetSystemTableAsSysAdmin(SysTables.Status, InfoPipe, categoryID, false, false, true);
+            var SysTblList = systableMng.GetSystemTableAsSysAdmin(SysTables.Statuses, InfoPipe, categoryID, false, false, true);
             return new List<SysTableEntryDisplayBase>(SysTblList.Select(ent => new SysTableEntryDisplayBase(ent)));
         }
         public static List<SysTableEntryDisplayBase> GetMsgTypes(InfoPipe InfoPipe)
         {
-            var SysTblList = systableMng.GetSystemTableAsSysAdmin(SysTables.MessageType, InfoPipe, false, false, true);
+            var SysTblList = systableMng.GetSystemTableAsSysAdmin(SysTables.MsgTypes, InfoPipe, false, false, true);
             return new List<SysTableEntryDisplayBase>(SysTblList.Select(ent => new SysTableEntryDisplayBase(ent)));
         }
         public static List<SysTableEntryDisplayBase> GetUsers(InfoPipe InfoPipe)
         {
-            var SysTblList = systableMng.GetSystemTableAsSysAdmin(SysTables.User, InfoPipe, false, false, true);
+            var SysTblList = systableMng.GetSystemTableAsSysAdmin(SysTables.Users, InfoPipe, false, false, true);
             return new List<SysTableEntryDisplayBase>(SysTblList.Select(ent => new UserDisplay(ent as User)));
         }
 
 
         public static List<SysTableEntryDisplayBase> GetFieldGroups(InfoPipe InfoPipe)
         {
-            var SysTblList = systableMng.GetSystemTableAsSysAdmin(SysTables.FieldGroup, InfoPipe, false, false, true);
+            var SysTblList = systableMng.GetSystemTableAsSysAdmin(SysTables.Fields, InfoPipe, false, false, true);
             return new List<SysTableEntryDisplayBase>(SysTblList.Select(ent => new SysTableEntryDisplayBase(ent as FieldGroup)));
         }
 
         public static List<ApplicationsDisplay> GetApplications(InfoPipe InfoPipe)
         {
-            var SysTblList = systableMng.GetSystemTableAsSysAdmin(SysTables.Application, InfoPipe, false, false, true);
+            var SysTblList = systableMng.GetSystemTableAsSysAdmin(SysTables.Applications, InfoPipe, false, false, true);
             return new List<ApplicationsDisplay>(SysTblList.Select(ent => new ApplicationsDisplay((Application)ent)));
         }
     }

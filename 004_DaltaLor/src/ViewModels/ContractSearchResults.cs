@@ -54,7 +54,7 @@ namespace DaltaLor.ViewModels
             // One search phrase is added per parent contract type, using that type's searchable
             // fields in the user's default culture. AdvancedSearch must be assigned before this
             // runs.
-            foreach (long contractTypeID in Utilities.GetParentContractTypeList())
+            foreach (long contractTypeID in AlveNia.Utilities.GetParentContractTypeList())
             {
                 AdvancedSearch.AddPhrase(new SearchPhrase(ContractFinder.GetFieldsForSearch(contractTypeID, InfoPipe.User.DefaultCultureIdentifier)));
             }
@@ -154,7 +154,7 @@ namespace DaltaLor.ViewModels
             Users = sysTable.Cast<User>().ToList();
             Users.Insert(0, new User() { ID = -1, FullName = "" });
 
-            sysTable = sysTablesManager.GetSystemTableAsSysAdmin(SysTables.Entities, InfoPipe);
+            sysTable = sysTablesManager.GetSystemTableAsSysAdmin(SysTables.Fields, InfoPipe);
 
             // When no Entities table is returned, an empty list is still passed through the
             // category mapping, so FieldGroups is always assigned before the loop below.

@@ -145,7 +145,7 @@ namespace DaltaLor.ViewModels
                     // before being added.
                     switch (table)
                     {
-                        case SysTables.UserPreferences:
+                        case SysTables.UserPrefs:
                         case SysTables.Regions:
                         case SysTables.KSIs:
                         case SysTables.SubscriptionRecipients:
@@ -187,7 +187,7 @@ namespace DaltaLor.ViewModels
                     {
                         isHide = true;
                     }
-                    if (table == SysTables.UserPreferences || table == SysTables.ReportSubscriptions)
+                    if (table == SysTables.UserPrefs || table == SysTables.ReportSubscriptions)
                     {
                         if (!isHide)
                         {
@@ -212,14 +212,14 @@ namespace DaltaLor.ViewModels
             bool getManager = true;
             // Users and user preferences are loaded the same way as the default case; only app
             // preferences need extra setup.
-            if (SystemTableName == SysTables.Users.ToString() || SystemTableName == SysTables.UserPreferences.ToString())
+            if (SystemTableName == SysTables.Users.ToString() || SystemTableName == SysTables.UserPrefs.ToString())
             {
                 sysTablesManager = new SysTableCommonManager();
                 this.TableEntries = sysTablesManager.GetSystemTable(SystemTableName, this.InfoPipe, IncludeAllLanguages, IncludeInactiveEntries);
                 getManager = false;
             }
 
-            if (SystemTableName == SysTables.AppPreferences.ToString())
+            if (SystemTableName == SysTables.AppPrefs.ToString())
             {
                 sysTablesManager = new SysTableCommonManager();
                 // The manager needs AppPrefs scoped to the current organisation before it can read
@@ -239,7 +239,7 @@ namespace DaltaLor.ViewModels
         public void InitEntityRecords(long EntityId)
         {
             // Writes the field directly, so EntityTableTitle is not updated here.
-            this.entityTableName = EntityTables.Records.ToString();
+            this.entityTableName = EntityTables.EntityRecords.ToString();
             sysTablesManager = new SysTableCommonManager();
             // All three flags are true and the result is limited to the given entity ID.
             this.TableEntries = sysTablesManager.GetEntityTable(entityTableName, this.InfoPipe, true, true, true, EntityId);
@@ -247,7 +247,7 @@ namespace DaltaLor.ViewModels
 
         public void InitOrganization(bool includeAllLanguages)
         {
-            this.SystemTableName = SysTables.Organizations.ToString();
+            this.SystemTableName = SysTables.Organization.ToString();
             sysTablesManager = new SysTableCommonManager();
             this.TableEntries = sysTablesManager.GetOrganization(InfoPipe, includeAllLanguages);            
         }
