@@ -15,22 +15,47 @@ using CyleFen;
 using CyviTo.Licence;
 using TopContractsBLBase;
 using Xunit;
+using Xunit.Abstractions;
+
+// The business layer's caches start Mono's web runtime, which from then on answers
+// ConfigurationManager from the web configuration: these tests run after the others.
+[assembly: TestCollectionOrderer("Tests.BusinessTestsLast", "Tests")]
 
 namespace Tests
 {
+    public class BusinessTestsLast : ITestCollectionOrderer
+    {
+        public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> testCollections)
+        {
+            return testCollections.OrderBy(c => c.DisplayName.EndsWith("." + nameof(BusinessTests)));
+        }
+    }
+
     /// <summary>
     /// The business layer's jobs, called as the web application calls them, on a fresh organization
     /// of the SQLite database. The licence is set by the test itself: no key is made.
     /// </summary>
-    public class BusinessTests
+    public class BusinessTests : IDisposable
     {
+        static readonly Lazy<bool> created = new Lazy<bool>(() =>
+        {
+            File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TopContractsBusiness.db"));
+            TopContractsV01Entities.CreateDatabase("name=TopContractsV01EntitiesTestBE");
+            return true;
+        });
+
         readonly Guid org = Guid.NewGuid();
         readonly string access;
         readonly long userID, roleID, limitedRoleID, categoryID, typeID, statusID, groupID, fieldID;
 
+        /// <summary>
+        /// The layer reads the business tests' own database (set as the tests set it for the
+        /// process), so the organization sees only data the application made.
+        /// </summary>
         public BusinessTests()
         {
-            TestDatabase.EnsureCreated();
+            _ = created.Value;
+            BelneVio.Tests.SetConnectionString("name=TopContractsV01EntitiesTestBE");
             Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
             access = "ann" + org;
             using (var context = new TopContractsV01Entities())
@@ -67,6 +92,12 @@ namespace Tests
                 user.DefaultRoleID = roleID;
                 context.SaveChanges();
             }
+            ApplicationCachedData.reInitCacheData();
+        }
+
+        public void Dispose()
+        {
+            BelneVio.Tests.SetConnectionString("name=TopContractsV01Entities");
         }
 
         /// <summary>
@@ -221,6 +252,40 @@ namespace Tests
             Assert.Equal(-1, jobs.PollAlerter(org, jobKey));
             jobs.ActivateAlerter(org, jobKey);
             Assert.True(jobs.PollAlerter(org, jobKey) > 0);
+        }
+
+        [Fact]
+        public void CatalogIsExportedToExcelAndImportedBack()
+        {
+            InfoPipe infoPipe = SignInLicensed();
+            long catalogID, recordID;
+            using (var context = new TopContractsV01Entities())
+            {
+                var catalog = new CyleFen.ContractType { OrganizationIdentifier = org, ExternalID = "SUPPLIERS" + org, IsCatalog = true, DateCreated = DateTime.Now };
+                catalog.ContractTypesLNGs.Add(new ContractTypesLNG { CultureId = "en-US", DescShort = "Suppliers", NameInPlural = "Suppliers", OrganizationIdentifier = org });
+                var group = new CyleFen.FieldGroup { OrganizationIdentifier = org, RolesVisibility = 1, ContractTypeVisibility = 2, ExternalID = "SUPPLIER" + org };
+                group.FieldGroupsLNGs.Add(new FieldGroupsLNG { CultureId = "en-US", DescShort = "Supplier", OrganizationIdentifier = org });
+                var name = new CyleFen.Field { OrganizationIdentifier = org, FieldGroup = group, FieldType = (byte)FieldTypes.Text, DisplayOrder = 1, ExternalID = "SUPPLIERNAME" + org };
+                name.FieldsLNGs.Add(new FieldsLNG { CultureId = "en-US", DescShort = "Name", OrganizationIdentifier = org });
+                group.FieldGroupsContractTypesMAPs.Add(new FieldGroupsContractTypesMAP { ContractType = catalog, OrganizationIdentifier = org });
+                context.Fields.Add(name);
+                context.SaveChanges();
+                catalog.SelectorFieldID = name.FieldID;
+                var record = new CyleFen.Contract { OrganizationIdentifier = org, Name = "", ContractTypeID = catalog.ContractTypeID, DateCreated = DateTime.Now, ContractUpdateDetail = new ContractUpdateDetail { UpdateDate = DateTime.Now, UpdateUserID = userID } };
+                record.ContractFields.Add(new CyleFen.ContractField { OrganizationIdentifier = org, FieldGroupID = group.FieldGroupID, FieldID = name.FieldID, RecordCounter = 1, FieldValue = "Acme" });
+                context.Contracts.Add(record);
+                context.SaveChanges();
+                catalogID = catalog.ContractTypeID; recordID = record.ContractID;
+            }
+            ApplicationCachedData.reInitCacheData();
+            var file = new MemoryStream();
+            new DataExportManager().GetCatalogExcelWorkSheet(catalogID, true, "en-US").SaveAs(file);
+            var workbook = new ClosedXML.Excel.XLWorkbook(file);
+            Assert.Equal("Acme", workbook.Worksheet("Export Data").Cell(2, 2).GetString());
+
+            new DataImportManager().ImportCatalogFromExcel(infoPipe, workbook, false);
+            var catalogs = new CatalogItemTypeService().GetCategoryTypeModels().Where(c => c.ExternalID == "SUPPLIERS" + org);
+            Assert.Equal(new[] { catalogID }, catalogs.Select(c => c.ContractTypeID));
         }
     }
 }
