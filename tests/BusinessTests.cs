@@ -287,5 +287,17 @@ namespace Tests
             var catalogs = new CatalogItemTypeService().GetCategoryTypeModels().Where(c => c.ExternalID == "SUPPLIERS" + org);
             Assert.Equal(new[] { catalogID }, catalogs.Select(c => c.ContractTypeID));
         }
+
+        [Fact]
+        public void WordAddInPollsTheBookmarksAddedOnce()
+        {
+            var service = new WordService();
+            Assert.True(service.AddBookmark("Premises", "Haifa office"));
+            Assert.False(service.AddBookmark("", "no bookmark"));
+
+            var command = Assert.Single(new WordService().PollCommands());
+            Assert.Equal(new[] { "AddBookmark", "Premises", "Haifa office" }, new[] { command.Command, command.BookmarkId, command.Content });
+            Assert.Empty(new WordService().PollCommands());
+        }
     }
 }
