@@ -40,7 +40,7 @@ namespace DralaLix
 				FieldValue = cFld.FieldValue;
 			}
 			this.FieldType = cFld.FieldType;
-			this.ExternalID = Field.GetFieldExternalID(cFld.EntryId);
+			this.ExternalID = AlveNia.SystemTables.Field.GetFieldExternalID(cFld.EntryId);
 						 // Copied even when ignoreValue is set, so the counter and its format are
 						 // always loaded.
 						 this.FieldValueNumeric = cFld.FieldValueNumeric;

@@ -31,7 +31,7 @@ namespace DralaLix
 					 : (cFld.FieldValue == "0" ? false : true);
 		 }
 			this.FieldType = cFld.FieldType;
-			this.ExternalID = Field.GetFieldExternalID(cFld.EntryId);
+			this.ExternalID = AlveNia.SystemTables.Field.GetFieldExternalID(cFld.EntryId);
 		}
 
 		/// <summary>

@@ -40,7 +40,7 @@ namespace DralaLix
 					Convert.ToInt64(cFld.FieldValue) : 0);
 			}
 			this.FieldType = cFld.FieldType;
-			this.ExternalID = Field.GetFieldExternalID(cFld.EntryId);
+			this.ExternalID = AlveNia.SystemTables.Field.GetFieldExternalID(cFld.EntryId);
 
 			this.FieldCurrencyID = cFld.FieldCurrencyID;
 		}

@@ -28,7 +28,7 @@ namespace DralaLix
 				FieldValue = (((!String.IsNullOrEmpty(cFld.FieldValue)) && (!(cFld.FieldValue.ToLower().Contains("error")))) ? Convert.ToInt64(cFld.FieldValue) : 0);
 			}
 			this.FieldType = cFld.FieldType;
-			this.ExternalID = Field.GetFieldExternalID(cFld.EntryId);
+			this.ExternalID = AlveNia.SystemTables.Field.GetFieldExternalID(cFld.EntryId);
 		}
 
 		/// <summary>

@@ -10,8 +10,6 @@ using AlbeRio;
 using AlveNia;
 using AlveNia.Models.EventTypeModels;
 using CyleFen;
-using CyleFen.CatalogFieldEnums;
-using CyleFen.Collections.EntityCollections;
 using BelneVio;
 using BelneVio.Diagnostics;
 using YAXLib;

@@ -1,4 +1,3 @@
-using ValriBex.ResourceManagers;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -101,7 +101,7 @@ namespace DralaLix
             get
             {
                 if (!String.IsNullOrEmpty(FieldValue))
-                    return Utilities.GetCDataText(FieldValue);
+                    return BelneVio.Utilities.GetCDataText(FieldValue);
                 else return null;
             }
             set
@@ -346,7 +346,7 @@ namespace DralaLix
             get
             {
                 if (!String.IsNullOrEmpty(_IsSelectorFieldValue))
-                    return Utilities.GetCDataText(_IsSelectorFieldValue);
+                    return BelneVio.Utilities.GetCDataText(_IsSelectorFieldValue);
                 else return null;
             }
             set
@@ -437,7 +437,7 @@ namespace DralaLix
                     if (this.CatalogFieldType == FieldTypes.Text || this.CatalogFieldType == FieldTypes.EditableList)
                     {
                         if (!IsSelectorField)
-                            return Utilities.GetCDataText(FieldValue);
+                            return BelneVio.Utilities.GetCDataText(FieldValue);
                     }
                 }
                 return FieldValue;

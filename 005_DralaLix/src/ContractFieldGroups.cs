@@ -10,10 +10,10 @@ namespace DralaLix
         /// GroupID must match exactly one group in sourceContract; SingleOrDefault throws if two
         /// groups share the id and yields null, so a NullReferenceException, if none does.
         /// </summary>
-        public void AddFieldValuesForSingleRecordGroup(long GroupID, ref Contract sourceContract)
+        public void AddFieldValuesForSingleRecordGroup(long GroupID, ref AlveNia.Contract sourceContract)
         {
             //retrieve all fields from the single record group
-            foreach (ContractField field in sourceContract.ContractFieldGroups.SingleOrDefault(fg => fg.EntryId == GroupID).ContractFields.ToList())
+            foreach (AlveNia.ContractField field in sourceContract.ContractFieldGroups.SingleOrDefault(fg => fg.EntryId == GroupID).ContractFields.ToList())
             {
             }
         }
@@ -22,20 +22,20 @@ namespace DralaLix
         /// A null FieldIDsToModify selects every field in the group, while an empty list selects
         /// none.
         /// </summary>
-        public void ModifyFieldValuesForSingleRecordGroup(long GroupID, ref Contract sourceContract, List<long> FieldIDsToModify = null)
+        public void ModifyFieldValuesForSingleRecordGroup(long GroupID, ref AlveNia.Contract sourceContract, List<long> FieldIDsToModify = null)
         {
             if (FieldIDsToModify != null)
             {
                 if (FieldIDsToModify.Count > 0)
                 {
-                    foreach (ContractField field in sourceContract.ContractFieldGroups.SingleOrDefault(fg => fg.EntryId == GroupID).ContractFields.ToList())
+                    foreach (AlveNia.ContractField field in sourceContract.ContractFieldGroups.SingleOrDefault(fg => fg.EntryId == GroupID).ContractFields.ToList())
                     {
                     }
                 }
             }
             else
             {
-                foreach (ContractField field in sourceContract.ContractFieldGroups.SingleOrDefault(fg => fg.EntryId == GroupID).ContractFields.ToList())
+                foreach (AlveNia.ContractField field in sourceContract.ContractFieldGroups.SingleOrDefault(fg => fg.EntryId == GroupID).ContractFields.ToList())
                 {
                 }
             }
@@ -45,7 +45,7 @@ namespace DralaLix
         /// Clears values in place and never removes fields. A null FieldIDsToModify clears every
         /// field in the group; an empty list clears nothing.
         /// </summary>
-        public void RemoveFieldValuesForSingleRecordGroup(long GroupID, ref Contract sourceContract, List<long> FieldIDsToModify = null)
+        public void RemoveFieldValuesForSingleRecordGroup(long GroupID, ref AlveNia.Contract sourceContract, List<long> FieldIDsToModify = null)
         {
             if (FieldIDsToModify != null)
             {
@@ -53,7 +53,7 @@ namespace DralaLix
                 {
                     // ToList takes a snapshot, so the loop is unaffected if the group's field list
                     // changes while it runs.
-                    foreach (ContractField field in sourceContract.ContractFieldGroups.SingleOrDefault(fg => fg.EntryId == GroupID).ContractFields.ToList())
+                    foreach (AlveNia.ContractField field in sourceContract.ContractFieldGroups.SingleOrDefault(fg => fg.EntryId == GroupID).ContractFields.ToList())
                     {
                         // Ids are matched against ContractField.EntryId; ids that match no field
                         // are ignored, and duplicates have no extra effect.
@@ -66,7 +66,7 @@ namespace DralaLix
             }
             else
             {
-                foreach (ContractField field in sourceContract.ContractFieldGroups.SingleOrDefault(fg => fg.EntryId == GroupID).ContractFields.ToList())
+                foreach (AlveNia.ContractField field in sourceContract.ContractFieldGroups.SingleOrDefault(fg => fg.EntryId == GroupID).ContractFields.ToList())
                 {
                     field.FieldValue = string.Empty;
                 }
@@ -78,15 +78,15 @@ namespace DralaLix
         /// by DeleteRecordOfFieldsFromGroup, those fields are reused as record 1 instead of new
         /// ones being created.
         /// </summary>
-        public void AddNewRecordOfFieldsInGroup(long GroupID, ref Contract sourceContract)
+        public void AddNewRecordOfFieldsInGroup(long GroupID, ref AlveNia.Contract sourceContract)
         {
-            List<ContractField> newFields = new List<ContractField>();
+            List<AlveNia.ContractField> newFields = new List<AlveNia.ContractField>();
 
             // Max throws InvalidOperationException if the group has no fields, so the group must
             // contain at least one field.
             long maxRecordCounter = sourceContract.ContractFieldGroups.SingleOrDefault(fg => fg.EntryId == GroupID).ContractFields.Max(fld => fld.RecordCounter);
 
-            foreach (ContractField field in sourceContract.ContractFieldGroups.SingleOrDefault(fg => fg.EntryId == GroupID).ContractFields.ToList())
+            foreach (AlveNia.ContractField field in sourceContract.ContractFieldGroups.SingleOrDefault(fg => fg.EntryId == GroupID).ContractFields.ToList())
             {
                 // -999999 is the value DeleteRecordOfFieldsFromGroup writes when it empties the
                 // last record. If it is the highest counter in the group, no live record remains.
@@ -96,7 +96,7 @@ namespace DralaLix
                 }
                 else
                 {
-                    ContractField newField = new ContractField();
+                    AlveNia.ContractField newField = new AlveNia.ContractField();
                     // New record number is one above the current highest: with records 1 to 3
                     // present, new fields get RecordCounter 4.
                     newField.RecordCounter = maxRecordCounter + 1L;
@@ -115,20 +115,20 @@ namespace DralaLix
         /// This overload narrows the fields to those whose RecordCounter equals RecordCounter. A
         /// null list selects all of them and an empty list selects none.
         /// </summary>
-        public void ModifyFieldValuesForSingleRecordGroup(long GroupID, long RecordCounter, ref Contract sourceContract, List<long> FieldIDsToModify = null)
+        public void ModifyFieldValuesForSingleRecordGroup(long GroupID, long RecordCounter, ref AlveNia.Contract sourceContract, List<long> FieldIDsToModify = null)
         {
             if (FieldIDsToModify != null)
             {
                 if (FieldIDsToModify.Count > 0)
                 {
-                    foreach (ContractField field in sourceContract.ContractFieldGroups.SingleOrDefault(fg => fg.EntryId == GroupID).ContractFields.Where(fld => fld.RecordCounter == RecordCounter).ToList())
+                    foreach (AlveNia.ContractField field in sourceContract.ContractFieldGroups.SingleOrDefault(fg => fg.EntryId == GroupID).ContractFields.Where(fld => fld.RecordCounter == RecordCounter).ToList())
                     {
                     }
                 }
             }
             else
             {
-                foreach (ContractField field in sourceContract.ContractFieldGroups.SingleOrDefault(fg => fg.EntryId == GroupID).ContractFields.Where(fld => fld.RecordCounter == RecordCounter).ToList())
+                foreach (AlveNia.ContractField field in sourceContract.ContractFieldGroups.SingleOrDefault(fg => fg.EntryId == GroupID).ContractFields.Where(fld => fld.RecordCounter == RecordCounter).ToList())
                 {
                 }
             }
@@ -139,9 +139,9 @@ namespace DralaLix
         /// when record 1 is the only one, its fields are blanked and marked rather than flagged
         /// Deleted.
         /// </summary>
-        public void DeleteRecordOfFieldsFromGroup(long GroupID, long RecordCounterValue, ref Contract sourceContract)
+        public void DeleteRecordOfFieldsFromGroup(long GroupID, long RecordCounterValue, ref AlveNia.Contract sourceContract)
         {
-            foreach (ContractField field in sourceContract.ContractFieldGroups.SingleOrDefault(fg => fg.EntryId == GroupID).ContractFields.Where(fld => fld.RecordCounter == RecordCounterValue).ToList())
+            foreach (AlveNia.ContractField field in sourceContract.ContractFieldGroups.SingleOrDefault(fg => fg.EntryId == GroupID).ContractFields.Where(fld => fld.RecordCounter == RecordCounterValue).ToList())
             {
                 // The highest counter is recalculated for each field. Fields still unchanged keep
                 // the maximum at 1 until the last of them has been marked, so every field of a

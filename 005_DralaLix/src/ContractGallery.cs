@@ -4,7 +4,6 @@ namespace DralaLix
     using System.Collections.Generic;
     using AlbeRio;
     using AlveNia;
-    using CyviToBLBase;
 
     /// <summary>
     /// Business-layer gallery, converted to and from AlveNia.ContractGallery. Deleted, New

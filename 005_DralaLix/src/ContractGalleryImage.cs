@@ -2,7 +2,6 @@ namespace DralaLix
 {
     using System;
     using System.Collections.Generic;
-    using CyviToBLBase;
 
     /// <summary>
     /// Business-layer image, converted to and from AlveNia.ContractGalleryImage. Deleted, New

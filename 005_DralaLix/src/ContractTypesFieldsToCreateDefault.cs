@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using AlveNia;
+using AlveNia.SystemTables;
 
 namespace DralaLix
 {

@@ -7,7 +7,6 @@ using AlveNia.Models;
 using Ned = System.Xml.Serialization.XmlElementAttribute;
 using Nee = System.Xml.Serialization.XmlIgnoreAttribute;
 using YAXLib;
-using ValriBex.Resources;
 using System.Resources;
 
 namespace DralaLix

@@ -37,7 +37,7 @@ namespace DralaLix
 			get
 			{
 				// Looks the ID up on every read, including during serialization.
-				return Currency.GetCurrencyExternalID(FieldCurrencyID);
+				return AlveNia.SystemTables.Currency.GetCurrencyExternalID(FieldCurrencyID);
 			}
 			set
 			{
@@ -66,7 +66,7 @@ namespace DralaLix
 				}
 			}
 			this.FieldType = cFld.FieldType;
-			this.ExternalID = Field.GetFieldExternalID(cFld.EntryId);
+			this.ExternalID = AlveNia.SystemTables.Field.GetFieldExternalID(cFld.EntryId);
 			this.FieldCurrencyID = cFld.FieldCurrencyID;
 		}
 

@@ -1,7 +1,6 @@
 using System;
-using BelneVio.Constants;
-using BelneVio.Exceptions;
 using AlveNia;
+using AlveNia.SystemTables;
 using AlveNia.Models;
 
 namespace DralaLix

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using BelneVio.Constants;
 using AlveNia;
+using AlveNia.SystemTables;
 using System.Xml.Serialization;
 using And = System.Xml.Serialization.XmlAttributeAttribute;
 using Nee = System.Xml.Serialization.XmlIgnoreAttribute;

@@ -45,7 +45,7 @@ namespace DralaLix
 			// DisplayValue.
 			this._ContractDocsPointer = ContractDocsPointer;
 			this.FieldType = cFld.FieldType;
-			this.ExternalID = Field.GetFieldExternalID(cFld.EntryId);
+			this.ExternalID = AlveNia.SystemTables.Field.GetFieldExternalID(cFld.EntryId);
 		}
 
 		/// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using AlveNia;
+using AlveNia.SystemTables;
 
 namespace DralaLix
 {

@@ -72,7 +72,7 @@ namespace DralaLix
 			// Keeps the caller's list itself, so events added to it later are found.
 			this._ContractEventsPointer = ContractEventsPointer;
 			this.FieldType = cFld.FieldType;
-			this.ExternalID = Field.GetFieldExternalID(cFld.EntryId);
+			this.ExternalID = AlveNia.SystemTables.Field.GetFieldExternalID(cFld.EntryId);
 		}
 
 		/// <summary>

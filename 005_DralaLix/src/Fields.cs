@@ -182,7 +182,7 @@ namespace DralaLix
         public static Field PrepareTextFieldForTest(ref int newFieldID, bool Inactive = false, bool Locked = false)
         {
             var record = prepareFieldForTest("Text Field", ref newFieldID, Inactive, Locked);
-            record.FieldType = Convert.ToByte(CommonEnums.FieldTypes.Text);
+            record.FieldType = Convert.ToByte(FieldTypes.Text);
 
             return record;
         }
@@ -190,7 +190,7 @@ namespace DralaLix
         public static Field PrepareTextAreaFieldForTest(ref int newFieldID, bool Inactive = false, bool Locked = false)
         {
             var record = prepareFieldForTest("TextArea Field", ref newFieldID, Inactive, Locked);
-            record.FieldType = Convert.ToByte(CommonEnums.FieldTypes.TextArea);
+            record.FieldType = Convert.ToByte(FieldTypes.TextArea);
 
             return record;
         }
@@ -198,7 +198,7 @@ namespace DralaLix
         public static Field PrepareDateFieldForTest(ref int newFieldID, bool Inactive = false, bool Locked = false)
         {
             var record = prepareFieldForTest("Date Field", ref newFieldID, Inactive, Locked);
-            record.FieldType = Convert.ToByte(CommonEnums.FieldTypes.Date);
+            record.FieldType = Convert.ToByte(FieldTypes.Date);
 
             return record;
         }
@@ -206,7 +206,7 @@ namespace DralaLix
         public static Field prepareNumericFieldForTest(ref int newFieldID, bool Inactive = false, bool Locked = false)
         {
             var record = prepareFieldForTest("Numeric Field", ref newFieldID, Inactive, Locked);
-            record.FieldType = Convert.ToByte(CommonEnums.FieldTypes.Number);
+            record.FieldType = Convert.ToByte(FieldTypes.Number);
 
             return record;
         }
@@ -214,7 +214,7 @@ namespace DralaLix
         public static Field prepareListSingleFieldForTest(ref int newFieldID, FieldListItems fieldListItems, bool Inactive = false, bool Locked = false)
         {
             var record = prepareFieldForTest("List Field", ref newFieldID, Inactive, Locked);
-            record.FieldType = Convert.ToByte(CommonEnums.FieldTypes.List);
+            record.FieldType = Convert.ToByte(FieldTypes.List);
 
             // Each list item is pointed at the newly assigned field ID; the items are changed in
             // place, not copied.
@@ -234,7 +234,7 @@ namespace DralaLix
         public static Field prepareBooleanFieldForTest(ref int newFieldID, bool Inactive = false, bool Locked = false)
         {
             var record = prepareFieldForTest("Boolean Field", ref newFieldID, Inactive, Locked);
-            record.FieldType = Convert.ToByte(CommonEnums.FieldTypes.Boolean);
+            record.FieldType = Convert.ToByte(FieldTypes.Boolean);
 
             return record;
         }
@@ -242,7 +242,7 @@ namespace DralaLix
         public static Field prepareEventFieldForTest(ref int newFieldID, bool Inactive = false, bool Locked = false)
         {
             var record = prepareFieldForTest("Event Field", ref newFieldID, Inactive, Locked);
-            record.FieldType = Convert.ToByte(CommonEnums.FieldTypes.EventType);
+            record.FieldType = Convert.ToByte(FieldTypes.EventType);
 
             return record;
         }
@@ -250,7 +250,7 @@ namespace DralaLix
         public static Field prepareUserFieldForTest(ref int newFieldID, bool Inactive = false, bool Locked = false)
         {
             var record = prepareFieldForTest("User Field", ref newFieldID, Inactive, Locked);
-            record.FieldType = Convert.ToByte(CommonEnums.FieldTypes.User);
+            record.FieldType = Convert.ToByte(FieldTypes.User);
 
             return record;
         }
@@ -258,7 +258,7 @@ namespace DralaLix
         public static Field prepareDocumentFieldForTest(ref int newFieldID, bool Inactive = false, bool Locked = false)
         {
             var record = prepareFieldForTest("Document Field", ref newFieldID, Inactive, Locked);
-            record.FieldType = Convert.ToByte(CommonEnums.FieldTypes.Document);
+            record.FieldType = Convert.ToByte(FieldTypes.Document);
 
             return record;
         }
@@ -266,7 +266,7 @@ namespace DralaLix
         public static Field prepareCurrencyFieldForTest(ref int newFieldID, bool Inactive = false, bool Locked = false)
         {
             var record = prepareFieldForTest("Currency Field", ref newFieldID, Inactive, Locked);
-            record.FieldType = Convert.ToByte(CommonEnums.FieldTypes.Currency);
+            record.FieldType = Convert.ToByte(FieldTypes.Currency);
 
             return record;
         }
@@ -274,7 +274,7 @@ namespace DralaLix
         public static Field prepareAutonumberFieldForTest(ref int newFieldID, string Prefix, string Suffix, byte PaddingZeroCount, bool Inactive = false, bool Locked = false)
         {
             var record = prepareFieldForTest("Autonumber Field", ref newFieldID, Inactive, Locked);
-            record.FieldType = Convert.ToByte(CommonEnums.FieldTypes.AutoNumber);
+            record.FieldType = Convert.ToByte(FieldTypes.AutoNumber);
             // Display format has the form prefix + "num=" + padding + "suf=" + suffix, for example
             // "INV" with 4 and "X" gives "INVnum=4suf=X".
             record.DisplayFormat = Prefix + "num=" + PaddingZeroCount + "suf=" + Suffix;
@@ -284,7 +284,7 @@ namespace DralaLix
         public static Field prepareCatalogFieldForTest(ref int newFieldID, long? LinkedEntityID, bool Inactive = false, bool Locked = false)
         {
             var record = prepareFieldForTest("Catalog Field", ref newFieldID, Inactive, Locked);
-            record.FieldType = Convert.ToByte(CommonEnums.FieldTypes.Catalog);
+            record.FieldType = Convert.ToByte(FieldTypes.Catalog);
             record.LinkedEntityID = LinkedEntityID;
             
             return record;
@@ -293,7 +293,7 @@ namespace DralaLix
         public static Field prepareCalculatedRealNumberFieldForTest(ref int newFieldID, string Formula, bool Inactive = false, bool Locked = false)
         {
             var record = prepareFieldForTest("Calculated Real Field", ref newFieldID, Inactive, Locked);
-            record.FieldType = Convert.ToByte(CommonEnums.FieldTypes.CalculatedRealNumber);
+            record.FieldType = Convert.ToByte(FieldTypes.CalculatedRealNumber);
             record.Formula = Formula;
 
             return record;
@@ -306,7 +306,7 @@ namespace DralaLix
         public static Field prepareCalculatedCurrencyFieldWithFixedCurrencyForTest(ref int newFieldID, long CurrencyID, string Formula, bool Inactive = false, bool Locked = false)
         {
             var record = prepareFieldForTest("Calculated Currency Field", ref newFieldID, Inactive, Locked);
-            record.FieldType = Convert.ToByte(CommonEnums.FieldTypes.CalculatedCurrency);
+            record.FieldType = Convert.ToByte(FieldTypes.CalculatedCurrency);
             record.Formula = Formula;
             record.MandatoryCurrencyID = CurrencyID;
             return record;
@@ -315,7 +315,7 @@ namespace DralaLix
         public static Field prepareCalculatedCurrencyFieldWithFormulaFieldForTest(ref int newFieldID, long CurrencyFieldID, string Formula, bool Inactive = false, bool Locked = false)
         {
             var record = prepareFieldForTest("Calculated Currency Field", ref newFieldID, Inactive, Locked);
-            record.FieldType = Convert.ToByte(CommonEnums.FieldTypes.CalculatedCurrency);
+            record.FieldType = Convert.ToByte(FieldTypes.CalculatedCurrency);
             record.Formula = Formula;
             record.FieldIDForCurrency = CurrencyFieldID;
 

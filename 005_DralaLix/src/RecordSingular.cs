@@ -43,7 +43,7 @@ namespace DralaLix
         }
 
 
-        public RecordSingular(List<ContractDoc> ContractDocsPointer, List<ContractActivity> ContractEventsPointer, List<ContractField> contractFields, long GroupID)
+        public RecordSingular(List<ContractDoc> ContractDocsPointer, List<ContractActivity> ContractEventsPointer, List<AlveNia.ContractField> contractFields, long GroupID)
         {
             _fields = new Dictionary<FieldIDs, ContractField>();
 
@@ -225,7 +225,7 @@ namespace DralaLix
         /// This builds a new record, not this instance, with the same type mapping as the
         /// constructor. The true flag passed to each field asks for a blank field for a new entry.
         /// </summary>
-        internal RecordSingular CreateEmptyRecord(List<ContractField> contractFields, long GroupID,
+        internal RecordSingular CreateEmptyRecord(List<AlveNia.ContractField> contractFields, long GroupID,
             List<ContractDoc> ContractDocsPointer, List<ContractActivity> ContractEventsPointer)
         {
             var rec = new RecordSingular();

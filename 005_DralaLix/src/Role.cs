@@ -8,7 +8,7 @@ namespace DralaLix
     /// (descriptions, order, external ID, the New, Deleted, Inactive and Locked states). The flags
     /// are nullable, so a role can hold null, true or false for each one.
     /// </summary>
-    public class Role : BelneVio.SystemTableRecord
+    public class Role : SystemTableRecord
     {
         #region fields
         public bool? ViewProperties { get; set; }

@@ -36,7 +36,7 @@ namespace DralaLix
 				}
 			 }
 			this.FieldType = cFld.FieldType;
-			this.ExternalID = Field.GetFieldExternalID(cFld.EntryId);
+			this.ExternalID = AlveNia.SystemTables.Field.GetFieldExternalID(cFld.EntryId);
 		}
 
 		/// <summary>

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Reflection;
 using DralaLix;
 using ZalraNor;
-using CyviToBLBase;
+using TopContractsBLBase;
 using BelneVio.Diagnostics;
 
 namespace ZalraNor

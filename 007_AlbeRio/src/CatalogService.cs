@@ -29,7 +29,7 @@ namespace AlbeRio
         /// <param name="searchText">过滤与searchText相同的项</param>
         /// <param name="exactMatch">是否精确匹配</param>
         /// <returns>返回 List&lt;KeyValuePair&gt; </returns>
-        public List<KeyValuePair<long, CatalogValueForCache>> GetSelectorFieldList(long CatalogContractTypeID, string searchText, bool exactMatch = false)
+        public List<KeyValuePair<long, CatalogValueForCache>> GetSelectorFieldList(long CatalogContractTypeID, string searchText = null, bool exactMatch = false)
         {
             List<KeyValuePair<long, CatalogValueForCache>> Catalogs = _cacheService.Get<List<KeyValuePair<long, CatalogValueForCache>>>(_catalogCachKey + CatalogContractTypeID);
             // An empty list is not kept as cached; each call reloads it from the repository.

@@ -23,7 +23,7 @@ namespace AlbeRio
             _cacheService = new CacheService();
         }
 
-        public List<KeyValuePair<long, string>> GetCurrencyNames(string searchText)
+        public List<KeyValuePair<long, string>> GetCurrencyNames(string searchText = null)
         {
             List<KeyValuePair<long, string>> currencyTypes = _cacheService.Get<List<KeyValuePair<long, string>>>(CacheKeyWithCulture);
 

@@ -31,7 +31,7 @@ namespace AlbeRio
         /// <param name="searchText">过滤与searchText相同的项</param>
         /// <param name="exactMatch">是否精确匹配</param>
         /// <returns>返回 List&lt;KeyValuePair&gt; </returns>
-        public List<KeyValuePair<long, string>> GetFieldValueList(long FieldID, string searchText, bool exactMatch = false)
+        public List<KeyValuePair<long, string>> GetFieldValueList(long FieldID, string searchText = null, bool exactMatch = false)
         {
             List<KeyValuePair<long, string>> listTypeValues = _cacheService.Get<List<KeyValuePair<long, string>>>(_listTypeFieldCacheKey + FieldID);
             // An empty cached list is treated as a miss, so fields without values hit the

@@ -577,7 +577,17 @@ namespace BelneVio
         Datetime = Date,
         GroupTime = Time,
         GroupDocument = DocumentLink,
-        Event = EventLink
+        Event = EventLink,
+        EventType = EventLink,
+        User = UserLink,
+        Document = DocumentLink,
+        Catalog = EntityLink,
+        Numeric = Integer,
+        CalculatedPercentage = CalculatedRealNumber,
+        EditableList = TextArea,
+        // Set only in code: a catalog sub-field (it has no type of its own), and no known type
+        CatalogSingleSelect = 41,
+        Other = 0
     }
 
     #endregion
