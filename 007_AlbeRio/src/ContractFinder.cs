@@ -6,14 +6,11 @@ using System.Web.UI.WebControls;
 using System.Data;
 using System.Data.SqlClient;
 using AlveNia;
-using AlveNia.QueryGeneric;
 using BelneVio;
 using System.Xml.Linq;
 using BelneVio.Diagnostics;
-using Telerik.Web.UI;
 using System.Globalization;
 using System.ComponentModel.DataAnnotations;
-using AlbeRio.Security;
 using AlveNia.SystemTables;
 using ValriBex;
 using TopContractsStorage;
@@ -396,7 +393,7 @@ namespace AlbeRio
                     // Entity lookup fields are not searchable directly. Their linked entity's
                     // default fields are listed instead, under the lookup field's ID with the
                     // original field ID kept.
-                    if (f.FieldType != (long)enmFieldDataTypes.EntityLookup)
+                    if (f.FieldType != (long)FieldTypes.EntityLink)
                         items.Add(new FieldSearchItem() { FieldID = Convert.ToInt64(f.ID), FieldType = (int)f.FieldType, FieldGroupId = f.FieldGroupID });
                     if ((Convert.ToInt64(f.LinkedEntityID)) != 0)
                     {
@@ -427,7 +424,7 @@ namespace AlbeRio
             {
                 foreach (Field f in group.GroupFields.Entries)
                 {
-                    if (f.FieldType != (long)enmFieldDataTypes.EntityLookup)
+                    if (f.FieldType != (long)FieldTypes.EntityLink)
                         items.Add(new FieldSearchItem() { FieldID = Convert.ToInt64(f.ID), FieldType = (int)f.FieldType, FieldGroupId = f.FieldGroupID });
                     if ((Convert.ToInt64(f.LinkedEntityID)) != 0)
                     {
@@ -769,7 +766,7 @@ namespace AlbeRio
             SysTableCommonManager mgr = new SysTableCommonManager();
 
             // -1 is passed through to the entity-table lookup as given.
-            List<SysTableEntryBaseOfBase> values = mgr.GetEntityTable(EntityTables.CatalogGroups, CultureID, false, true, false, -1);
+            List<SysTableEntryBaseOfBase> values = mgr.GetEntityTable(EntityTables.EntityFields, CultureID, false, true, false, -1);
 
             List<FieldSearchItem> items = new List<FieldSearchItem>();
             foreach (FieldGroup group in values.Cast<FieldGroup>())
@@ -864,7 +861,7 @@ namespace AlbeRio
                     Permissions p = null;
                     // The full contract is loaded unpaged so all documents are available. External
                     // documents are processed before the docs are handed to the result.
-                    AlveNia.Contract c = ContractManager.GetContract(SearchContract.ContractID, InfoPipe, new ContractSectionPaging().SetDontPage(), ref r, ref p, ContractSections.All);
+                    AlveNia.Contract c = ContractManager.GetContract(SearchContract.ContractID, InfoPipe, new ContractSectionPaging().SetDontPage(), out r, out p, ContractSections.All);
                     ContractManager.ProcessExternalDocs(ref c);
 
                     // Send to Results List

@@ -1,6 +1,5 @@
 using ClosedXML.Excel;
 using DocumentFormat.OpenXml.Packaging;
-using LicHandler;
 using OpenXMLManager;
 using System;
 using System.Collections.Generic;
@@ -133,7 +132,7 @@ namespace AlbeRio
             Logger.WriteGeneralVerbose("ContractManager-GetContractItem", "Initializing Item#{0}", contractID);
             if (InfoPipe == null)
                 throw new ExceptionSecurityContractIdentifyChannel();
-            if (!Contract.ContractExists(contractID))
+            if (!AlveNia.Contract.ContractExists(contractID))
                 throw new ExceptionDataContractReadNoSuchContract();
 
             Logger.WriteGeneralVerbose("ContractManager-GetContractItem", "Initializing Item#{0} with an empty item", contractID);
@@ -184,11 +183,11 @@ namespace AlbeRio
                     }
                     break;
 
-                case ExternalFilesStatus.ResponseStatus.NoKeyExist:
-                case ExternalFilesStatus.ResponseStatus.NoPermission:
-                case ExternalFilesStatus.ResponseStatus.UnknownError:
-                case ExternalFilesStatus.ResponseStatus.UnableToConnect:
-                case ExternalFilesStatus.ResponseStatus.NoFilesExists:
+                case ExternalFilesStatus.ResponseStatus.FolderNotFound:
+                case ExternalFilesStatus.ResponseStatus.FailedAuthentication:
+                case ExternalFilesStatus.ResponseStatus.FailedUnknownReason:
+                case ExternalFilesStatus.ResponseStatus.FailedRequestTimedOut:
+                case null:
                 default:
                     break;
             }
@@ -258,13 +257,13 @@ namespace AlbeRio
                 throw new ExceptionSecurityContractReadUserLacksPermissions();
             if (role.ViewActivities == false && role.DeleteActivities == false && role.EditActivities == false && role.AddActivities == false)
             {
-                List<long> listAllEventsFromCatalog = SelectedContract.ContractFieldGroups.SelectMany(x => x.ContractFields).Where(x => x.FieldType == FieldTypes.VerEvent).Select(x => x.LinkedEventID).ToList();
+                List<long> listAllEventsFromCatalog = SelectedContract.ContractFieldGroups.SelectMany(x => x.ContractFields).Where(x => x.FieldType == FieldTypes.EventLink).Select(x => x.LinkedEventID).ToList();
                 Logger.WriteGeneralVerbose("ContractManager-InitContractRoles", "Initializing linked events when permission to events is false");
                 SelectedContract.ContractActivities = SelectedContract.ContractActivities.Where(x => listAllEventsFromCatalog.Any(y => y == x.EntryId)).ToList();
             }
             if (role.ViewDocs == false && role.DeleteDocs == false && role.EditDocs == false && role.AddDocs == false)
             {
-                List<long> listAllDocumentsFromCatalog = SelectedContract.ContractFieldGroups.SelectMany(x => x.ContractFields).Where(x => x.FieldType == FieldTypes.VerDocument).Select(x => x.LinkedDocumentID).ToList();
+                List<long> listAllDocumentsFromCatalog = SelectedContract.ContractFieldGroups.SelectMany(x => x.ContractFields).Where(x => x.FieldType == FieldTypes.DocumentLink).Select(x => x.LinkedDocumentID).ToList();
                 Logger.WriteGeneralVerbose("ContractManager-InitContractRoles", "Initializing linked documents when permission to documents is false");
                 SelectedContract.ContractDocs = SelectedContract.ContractDocs.Where(x => listAllDocumentsFromCatalog.Any(y => y == x.EntryId)).ToList();
             }
@@ -274,7 +273,7 @@ namespace AlbeRio
 
             if (role.ViewAuth == false && role.EditAuth == false)
             {
-                List<long> listAllUsersFromCatalog = SelectedContract.ContractFieldGroups.SelectMany(x => x.ContractFields).Where(x => x.FieldType == FieldTypes.VerUser).Select(x => x.LinkedUserID).ToList();
+                List<long> listAllUsersFromCatalog = SelectedContract.ContractFieldGroups.SelectMany(x => x.ContractFields).Where(x => x.FieldType == FieldTypes.UserLink).Select(x => x.LinkedUserID).ToList();
                 Logger.WriteGeneralVerbose("ContractManager-InitContractRoles", "Initializing linked users when permission to users is false");
                 SelectedContract.ContractUsers = SelectedContract.ContractUsers.Where(x => listAllUsersFromCatalog.Any(y => y == x.EntryId)).ToList();
             }
@@ -1005,14 +1004,14 @@ namespace AlbeRio
             #region delete Child Contracts
             if (ContractToSave.Deleted)
             {
-                long parentContractTypeID = Utilities.GetParentContractTypeIDByContractTypeID(ContractToSave.Properties.ContractTypeID);
+                long parentContractTypeID = AlveNia.Utilities.GetParentContractTypeIDByContractTypeID(ContractToSave.Properties.ContractTypeID);
 
                 if (ContractToSave.ChildContracts != null && ContractToSave.ChildContracts.Count > 0)
                 {
                     foreach (var childContract in ContractToSave.ChildContracts)
                     {
                         childContract.Deleted = true;
-                        long childContractTypeID = Utilities.GetParentContractTypeIDByContractTypeID(childContract.ContractTypeID);
+                        long childContractTypeID = AlveNia.Utilities.GetParentContractTypeIDByContractTypeID(childContract.ContractTypeID);
 
                         if (new CategoryService().IsAutoDeleteCategoryChild(parentContractTypeID, childContractTypeID))
                             childContract.CascadeDeleteChilds = true;
@@ -1151,7 +1150,7 @@ namespace AlbeRio
             oDContracts.InitCatalogRecord(catalogRecord.ID, InfoPipe);
 
             SysTableCommonManager Manager = new SysTableCommonManager();
-            var fieldsGroups = Manager.GetSystemTable(SysTables.FieldGroup, InfoPipe, false, true, false);
+            var fieldsGroups = Manager.GetSystemTable(SysTables.Fields, InfoPipe, false, true, false);
 
             for (int i = catalogRecord.ContractFieldGroups.Count - 1; i >= 0 ; i--)
             {
@@ -1279,9 +1278,9 @@ namespace AlbeRio
                 OpenXMLManager.AnalyzedWordDoc wordTransformation = new OpenXMLManager.AnalyzedWordDoc(ref wordDoc);
 
                 //replace primary tags
-                var status = (from st in AlveNia.SystemTables.Statuses.Get().Entries where st.ID == contract.Properties.StatusID select st.EntryTexts[cultureID].DescShort).First();
+                var status = (from st in AlveNia.SystemTables.Statuses.Get(true).Entries where st.ID == contract.Properties.StatusID select st.EntryTexts[cultureID].DescShort).First();
                 wordTransformation.ReplaceHyperLinks(OpenXMLManager.TagType.ContractStatus, status);
-                var contractype = (from ct in AlveNia.SystemTables.ContractTypes.Get().Entries where ct.ID == contract.Properties.ContractTypeID select ct.EntryTexts[cultureID].DescShort).First();
+                var contractype = (from ct in AlveNia.SystemTables.ContractTypes.Get(true).Entries where ct.ID == contract.Properties.ContractTypeID select ct.EntryTexts[cultureID].DescShort).First();
                 wordTransformation.ReplaceHyperLinks(OpenXMLManager.TagType.ContractType, contractype);
 
                 wordTransformation.ReplaceHyperLinks(OpenXMLManager.TagType.ContractID, contract.Properties.ContractID.ToString());
@@ -1293,7 +1292,7 @@ namespace AlbeRio
                     var group = contract.ContractFieldGroups.FirstOrDefault(cfg => cfg.EntryId == Convert.ToInt32(tagField.Attributes.First(tg => tg.Key == "GroupID").Value));
                     if (group != null)
                     {
-                        var cachedGroup = new AlbeRio.Service.FieldGroupsOfItemsService().GetFieldGroupModels().SingleOrDefault(fgl => fgl.EntryId == group.EntryId);
+                        var cachedGroup = new AlbeRio.FieldGroupsOfItemsService().GetFieldGroupModels().SingleOrDefault(fgl => fgl.EntryId == group.EntryId);
                         long fieldId = Convert.ToInt32(tagField.Attributes.First(tg => tg.Key == "FieldID").Value);
                         long catalogFieldId = Convert.ToInt32(tagField.Attributes.First(tg => tg.Key == "CatalogFieldID").Value);
                         string fieldValueForCell = GetFieldValueForTableCell(fieldId, catalogFieldId, ref contract, ref cachedGroup, ref group, cultureID);
@@ -1307,7 +1306,7 @@ namespace AlbeRio
                     var group = contract.ContractFieldGroups.FirstOrDefault(cfg => cfg.EntryId == Convert.ToInt32(tagGroup.Attributes.First(tg => tg.Key == "ID").Value));
                     if (group != null)
                     {
-                        var cachedGroup = new AlbeRio.Service.FieldGroupsOfItemsService().GetFieldGroupModels().SingleOrDefault(fgl => fgl.EntryId == group.EntryId);
+                        var cachedGroup = new AlbeRio.FieldGroupsOfItemsService().GetFieldGroupModels().SingleOrDefault(fgl => fgl.EntryId == group.EntryId);
                         Dictionary<long, long> fieldIds = new Dictionary<long, long>();
                         bool allFields = true;
                         var cachedFields = cachedGroup.Fields.OrderBy(fld => fld.FieldName).ToList();
@@ -1403,9 +1402,9 @@ namespace AlbeRio
                                     }
                                     else
                                     {
-                                        switch (fldType)
+                                        switch ((BelneVio.FieldTypes)fldType)
                                         {
-                                            case BelneVio.FieldTypes.SmlSelectList:
+                                            case BelneVio.FieldTypes.ListSingle:
                                                 if (!String.IsNullOrEmpty(grpFldVal.FieldValue))
                                                 {
                                                     CyleFen.FieldListItem fli = AlveNia.SystemTables.FieldListItem.GetEfFieldListItemByID(Convert.ToInt64(grpFldVal.FieldValue));
@@ -1417,10 +1416,10 @@ namespace AlbeRio
                                                     }
                                                 }
                                                 break;
-                                            case BelneVio.FieldTypes.SmlBoolean:
+                                            case BelneVio.FieldTypes.Boolean:
                                                 valueToWrite = grpFldVal.FieldValue == "1" ? RscActions.ResourceManager.GetString("Yes", new CultureInfo(cultureID.Trim())) : RscActions.ResourceManager.GetString("No", new CultureInfo(cultureID.Trim()));
                                                 break;
-                                            case BelneVio.FieldTypes.VerUser:
+                                            case BelneVio.FieldTypes.UserLink:
                                                 if (grpFldVal.LinkedUserID > 0)
                                                 {
                                                     var user = AlveNia.SystemTables.User.GetUserById(grpFldVal.LinkedUserID);
@@ -1428,7 +1427,7 @@ namespace AlbeRio
                                                         valueToWrite = user.FullName;
                                                 }
                                                 break;
-                                            case BelneVio.FieldTypes.VerEvent:
+                                            case BelneVio.FieldTypes.EventLink:
                                                 if (grpFldVal.LinkedEventID > 0)
                                                 {
                                                     var linkedEvent = contract.ContractActivities.Single(usr => usr.EntryId == grpFldVal.LinkedEventID);
@@ -1473,9 +1472,9 @@ namespace AlbeRio
                                     var grpFldVal = group.ContractFields.Single(c => c.EntryId == fieldId.Key);
                                     string valueToWrite = string.Empty;
 
-                                    switch (fldType)
+                                    switch ((BelneVio.FieldTypes)fldType)
                                     {
-                                        case BelneVio.FieldTypes.SmlSelectList:
+                                        case BelneVio.FieldTypes.ListSingle:
                                             if (!String.IsNullOrEmpty(grpFldVal.FieldValue))
                                             {
                                                 CyleFen.FieldListItem fli = AlveNia.SystemTables.FieldListItem.GetEfFieldListItemByID(Convert.ToInt64(grpFldVal.FieldValue));
@@ -1487,10 +1486,10 @@ namespace AlbeRio
                                                 }
                                             }
                                             break;
-                                        case BelneVio.FieldTypes.SmlBoolean:
+                                        case BelneVio.FieldTypes.Boolean:
                                             valueToWrite = grpFldVal.FieldValue == "1" ? RscActions.ResourceManager.GetString("Yes", new CultureInfo(cultureID.Trim())) : RscActions.ResourceManager.GetString("No", new CultureInfo(cultureID.Trim()));
                                             break;
-                                        case BelneVio.FieldTypes.VerUser:
+                                        case BelneVio.FieldTypes.UserLink:
                                             if (grpFldVal.LinkedUserID > 0)
                                             {
                                                 var user = AlveNia.SystemTables.User.GetUserById(grpFldVal.LinkedUserID);
@@ -1498,7 +1497,7 @@ namespace AlbeRio
                                                     valueToWrite = user.FullName;
                                             }
                                             break;
-                                        case BelneVio.FieldTypes.VerEvent:
+                                        case BelneVio.FieldTypes.EventLink:
                                             if (grpFldVal.LinkedEventID > 0)
                                             {
                                                 var linkedEvent = contract.ContractActivities.Single(usr => usr.EntryId == grpFldVal.LinkedEventID);
@@ -1577,9 +1576,9 @@ namespace AlbeRio
                                     }
                                     else
                                     {
-                                        switch (fldType)
+                                        switch ((BelneVio.FieldTypes)fldType)
                                         {
-                                            case BelneVio.FieldTypes.SmlSelectList:
+                                            case BelneVio.FieldTypes.ListSingle:
                                                 if (!String.IsNullOrEmpty(grpFldVal.FieldValue))
                                                 {
                                                     CyleFen.FieldListItem fli = AlveNia.SystemTables.FieldListItem.GetEfFieldListItemByID(Convert.ToInt64(grpFldVal.FieldValue));
@@ -1591,10 +1590,10 @@ namespace AlbeRio
                                                     }
                                                 }
                                                 break;
-                                            case BelneVio.FieldTypes.SmlBoolean:
+                                            case BelneVio.FieldTypes.Boolean:
                                                 valueToWrite = grpFldVal.FieldValue == "1" ? RscActions.ResourceManager.GetString("Yes", new CultureInfo(cultureID.Trim())) : RscActions.ResourceManager.GetString("No", new CultureInfo(cultureID.Trim()));
                                                 break;
-                                            case BelneVio.FieldTypes.VerUser:
+                                            case BelneVio.FieldTypes.UserLink:
                                                 if (grpFldVal.LinkedUserID > 0)
                                                 {
                                                     var user = AlveNia.SystemTables.User.GetUserById(grpFldVal.LinkedUserID);
@@ -1602,7 +1601,7 @@ namespace AlbeRio
                                                         valueToWrite = user.FullName;
                                                 }
                                                 break;
-                                            case BelneVio.FieldTypes.VerEvent:
+                                            case BelneVio.FieldTypes.EventLink:
                                                 if (grpFldVal.LinkedEventID > 0)
                                                 {
                                                     var linkedEvent = contract.ContractActivities.Single(usr => usr.EntryId == grpFldVal.LinkedEventID);
@@ -1641,9 +1640,9 @@ namespace AlbeRio
                                     var grpFldVal = group.ContractFields.Single(c => c.EntryId == fieldId.Value);
                                     string valueToWrite = string.Empty;
 
-                                    switch (fldType)
+                                    switch ((BelneVio.FieldTypes)fldType)
                                     {
-                                        case BelneVio.FieldTypes.SmlSelectList:
+                                        case BelneVio.FieldTypes.ListSingle:
                                             if (!String.IsNullOrEmpty(grpFldVal.FieldValue))
                                             {
                                                 CyleFen.FieldListItem fli = AlveNia.SystemTables.FieldListItem.GetEfFieldListItemByID(Convert.ToInt64(grpFldVal.FieldValue));
@@ -1655,10 +1654,10 @@ namespace AlbeRio
                                                 }
                                             }
                                             break;
-                                        case BelneVio.FieldTypes.SmlBoolean:
+                                        case BelneVio.FieldTypes.Boolean:
                                             valueToWrite = grpFldVal.FieldValue == "1" ? RscActions.ResourceManager.GetString("Yes", new CultureInfo(cultureID.Trim())) : RscActions.ResourceManager.GetString("No", new CultureInfo(cultureID.Trim()));
                                             break;
-                                        case BelneVio.FieldTypes.VerUser:
+                                        case BelneVio.FieldTypes.UserLink:
                                             if (grpFldVal.LinkedUserID > 0)
                                             {
                                                 var user = AlveNia.SystemTables.User.GetUserById(grpFldVal.LinkedUserID);
@@ -1666,7 +1665,7 @@ namespace AlbeRio
                                                     valueToWrite = user.FullName;
                                             }
                                             break;
-                                        case BelneVio.FieldTypes.VerEvent:
+                                        case BelneVio.FieldTypes.EventLink:
                                             if (grpFldVal.LinkedEventID > 0)
                                             {
                                                 var linkedEvent = contract.ContractActivities.Single(usr => usr.EntryId == grpFldVal.LinkedEventID);
@@ -1745,9 +1744,9 @@ namespace AlbeRio
                 }
                 else
                 {
-                    switch (fldType)
+                    switch ((BelneVio.FieldTypes)fldType)
                     {
-                        case BelneVio.FieldTypes.SmlSelectList:
+                        case BelneVio.FieldTypes.ListSingle:
                             if (!String.IsNullOrEmpty(grpFldVal.FieldValue))
                             {
                                 CyleFen.FieldListItem fli = AlveNia.SystemTables.FieldListItem.GetEfFieldListItemByID(Convert.ToInt64(grpFldVal.FieldValue));
@@ -1785,9 +1784,9 @@ namespace AlbeRio
                 var fldType = cachedGroup.Fields.Single(c => c.EntryId == fieldId && c.AssociatedToFieldID == catalogFieldId).FieldType;
                 var grpFldVal = group.ContractFields.Single(c => c.EntryId == fieldId);
 
-                switch (fldType)
+                switch ((BelneVio.FieldTypes)fldType)
                 {
-                    case BelneVio.FieldTypes.SmlSelectList:
+                    case BelneVio.FieldTypes.ListSingle:
                         if (!String.IsNullOrEmpty(grpFldVal.FieldValue))
                         {
                             CyleFen.FieldListItem fli = AlveNia.SystemTables.FieldListItem.GetEfFieldListItemByID(Convert.ToInt64(grpFldVal.FieldValue));
@@ -1799,10 +1798,10 @@ namespace AlbeRio
                             }
                         }
                         break;
-                    case BelneVio.FieldTypes.SmlBoolean:
+                    case BelneVio.FieldTypes.Boolean:
                         valueToWrite = grpFldVal.FieldValue == "1" ? RscActions.ResourceManager.GetString("Yes", new CultureInfo(cultureID.Trim())) : RscActions.ResourceManager.GetString("No", new CultureInfo(cultureID.Trim()));
                         break;
-                    case BelneVio.FieldTypes.VerUser:
+                    case BelneVio.FieldTypes.UserLink:
                         if (grpFldVal.LinkedUserID > 0)
                         {
                             var user = AlveNia.SystemTables.User.GetUserById(grpFldVal.LinkedUserID);
@@ -1810,7 +1809,7 @@ namespace AlbeRio
                                 valueToWrite = user.FullName;
                         }
                         break;
-                    case BelneVio.FieldTypes.VerEvent:
+                    case BelneVio.FieldTypes.EventLink:
                         if (grpFldVal.LinkedEventID > 0)
                         {
                             var linkedEvent = contract.ContractActivities.Single(usr => usr.EntryId == grpFldVal.LinkedEventID);
@@ -1926,8 +1925,8 @@ namespace AlbeRio
                     {
                         foreach (ChildContract child in contract.ChildContracts)
                         {
-                            long parentContractTypeID = Utilities.GetParentContractTypeIDByContractTypeID(contract.Properties.ContractTypeID);
-                            long childContractTypeID = Utilities.GetParentContractTypeIDByContractTypeID(child.ContractTypeID);
+                            long parentContractTypeID = AlveNia.Utilities.GetParentContractTypeIDByContractTypeID(contract.Properties.ContractTypeID);
+                            long childContractTypeID = AlveNia.Utilities.GetParentContractTypeIDByContractTypeID(child.ContractTypeID);
 
                             if (new CategoryService().IsAutoDeleteCategoryChild(parentContractTypeID, childContractTypeID))
                             {

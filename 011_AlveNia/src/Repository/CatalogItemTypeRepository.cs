@@ -1,44 +1,34 @@
 using System.Collections.Generic;
-using System.Linq;
 using System.Data.Entity;
-
-using CyleFen;
+using System.Linq;
 using AlveNia.Models.ItemTypeModels;
 using AlveNia.RepositoryUtility;
+using CyleFen;
 
 namespace AlveNia.Repository
 {
     /// <summary>
-    /// Catalog types (the contract types marked IsCatalog) in the current culture.
+    /// Reads the contract types flagged IsCatalog.
     /// </summary>
     public class CatalogItemTypeRepository
     {
         public List<KeyValuePair<long, string>> GetCategoryTypeNames()
         {
-            return GetCategoryTypeModels().Select(x => new KeyValuePair<long, string>(x.ContractTypeID, x.DescShort)).ToList();
+            using (TopContractsV01Entities context = new TopContractsV01Entities())
+            {
+                return context.ContractTypesLNGs.AsNoTracking()
+                    .Where(x => x.ContractType.IsCatalog == true && x.CultureId.Trim() == CultureRepositoryUtility.CurrentCultureID)
+                    .OrderBy(x => x.ContractType.DisplayOrder)
+                    .Select(x => new { ID = x.ContractTypeID, Name = x.DescShort }).AsEnumerable()
+                    .Select(x => new KeyValuePair<long, string>(x.ID, x.Name)).ToList();
+            }
         }
 
         public List<ItemTypeViewModel> GetCategoryTypeModels()
         {
             using (TopContractsV01Entities context = new TopContractsV01Entities())
             {
-                IQueryable<ContractTypesLNG> query = context.ContractTypesLNGs.AsNoTracking()
-                    .Where(x => x.ContractType.IsCatalog == true && x.CultureId.Trim() == CultureRepositoryUtility.CurrentCultureID)
-                    .OrderBy(x => x.ContractType.DisplayOrder);
-
-                return query.Select(x => new ItemTypeViewModel
-                {
-                    ContractTypeID = x.ContractTypeID,
-                    DescShort = x.DescShort,
-                    DescLong = x.DescLong,
-                    NameInPlural = x.NameInPlural,
-                    ExternalID = x.ContractType.ExternalID,
-                    Inactive = x.ContractType.Inactive,
-                    DisplayOrder = x.ContractType.DisplayOrder,
-                    IsCatalog = true,
-                    SelectorFieldID = x.ContractType.SelectorFieldID,
-                    ParentContractTypeID = x.ContractType.ParentContractTypeID
-                }).ToList();
+                return ItemTypeRepository.GetModels(context, context.ContractTypesLNGs.Where(x => x.ContractType.IsCatalog == true));
             }
         }
     }
