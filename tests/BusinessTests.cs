@@ -18,7 +18,8 @@ using Xunit;
 using Xunit.Abstractions;
 
 // The business layer's caches start Mono's web runtime, which from then on answers
-// ConfigurationManager from the web configuration: these tests run after the others.
+// ConfigurationManager from the web configuration: these tests, and the extensions tests that use
+// the layer too, run after the others.
 [assembly: TestCollectionOrderer("Tests.BusinessTestsLast", "Tests")]
 
 namespace Tests
@@ -27,7 +28,7 @@ namespace Tests
     {
         public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> testCollections)
         {
-            return testCollections.OrderBy(c => c.DisplayName.EndsWith("." + nameof(BusinessTests)));
+            return testCollections.OrderBy(c => c.DisplayName.EndsWith("." + nameof(BusinessTests)) || c.DisplayName.EndsWith("." + nameof(ExtensionsTests)));
         }
     }
 

@@ -1,0 +1,180 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Security.Principal;
+using System.Threading;
+using System.Web;
+using System.Web.SessionState;
+using AlbeRio;
+using AlveNia;
+using BelneVio;
+using CyleFen;
+using CyviTo.Licence;
+using DralaLix;
+using Microsoft.CSharp;
+using TopContractsBLBase;
+using Xunit;
+using ZalraNor;
+
+namespace Tests
+{
+    /// <summary>
+    /// The service objects (DralaLix) made from a stored contract, and the action extensions
+    /// (ZalraNor) run on its save, on the extensions tests' own SQLite database (set as the tests
+    /// set it for the process). The licence is set by the test itself: no key is made.
+    /// </summary>
+    public class ExtensionsTests : IDisposable
+    {
+        static readonly Lazy<bool> created = new Lazy<bool>(() =>
+        {
+            File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TopContractsExtensions.db"));
+            TopContractsV01Entities.CreateDatabase("name=TopContractsV01EntitiesTestME");
+            return true;
+        });
+
+        readonly Guid org = Guid.NewGuid();
+        readonly long userID, roleID, groupID, fieldID;
+        readonly InfoPipe infoPipe;
+        readonly AlveNia.Contract stored;
+
+        public ExtensionsTests()
+        {
+            _ = created.Value;
+            BelneVio.Tests.SetConnectionString("name=TopContractsV01EntitiesTestME");
+            Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
+            long typeID, statusID;
+            using (var context = new TopContractsV01Entities())
+            {
+                if (!context.Languages.Any(l => l.CultureId == "en-US"))
+                    context.Languages.Add(new CyleFen.Language { CultureId = "en-US", OrganizationIdentifier = org, Locked = true, LanguageName = "English", LocationName = "US", LanguageNameAtLanguage = "English", LocationNameAtLanguage = "US" });
+                context.AppSettings.Add(new AppSetting { OrganizationIdentifier = org, OrganizationName = "Org", LicenseKey = Guid.NewGuid(), DefaultCulture = "en-US" });
+                var role = new CyleFen.Role { OrganizationIdentifier = org, EditFields = false, ViewProperties = true, EditProperties = true, ViewActivities = true, ViewTodos = true, ViewAuth = true, EditAuth = true, ViewDocs = true };
+                var user = new CyleFen.User { OrganizationIdentifier = org, AccessIdentifier = "eve" + org, FirstName = "Eve", LastName = "Stone", UICutlture = "en-US", Unrestricted = true, AddContracts = true, Role = role };
+                var type = new CyleFen.ContractType { OrganizationIdentifier = org, ExternalID = "LEASE" + org, DateCreated = DateTime.Now };
+                var status = new CyleFen.Status { OrganizationIdentifier = org, IsMappedToAll = true };
+                var group = new CyleFen.FieldGroup { OrganizationIdentifier = org, RolesVisibility = 1, ContractTypeVisibility = 1 };
+                var field = new CyleFen.Field { OrganizationIdentifier = org, FieldGroup = group, FieldType = (byte)FieldTypes.Text, DisplayOrder = 1, ExternalID = "PREMISES" + org };
+                group.FieldGroupsLNGs.Add(new FieldGroupsLNG { CultureId = "en-US", DescShort = "Terms", OrganizationIdentifier = org });
+                field.FieldsLNGs.Add(new FieldsLNG { CultureId = "en-US", DescShort = "Premises", OrganizationIdentifier = org });
+                context.Users.Add(user);
+                context.ContractTypes.Add(type);
+                context.Statuses.Add(status);
+                context.Fields.Add(field);
+                context.SaveChanges();
+                userID = user.UserID; roleID = role.RoleID; typeID = type.ContractTypeID; statusID = status.StatusID;
+                groupID = group.FieldGroupID; fieldID = field.FieldID;
+                user.DefaultRoleID = roleID;
+                context.SaveChanges();
+            }
+            // As the administration pages do after a field group is saved.
+            new FieldGroupsOfItemsService().RefreshCache("en-US");
+            ApplicationCachedData.reInitCacheData();
+
+            var licence = new AppLicence { OrganizationID = org.ToString(), OrganizationName = "Org", ExpiryDate = DateTime.Now.AddYears(1), MaxContracts = 1000, MaxEditingUsers = 100, MaxViewingUsers = 100 };
+            foreach (enmLicenceModule module in Enum.GetValues(typeof(enmLicenceModule)))
+                licence.Modules.Add(new LicenceModule { ModuleType = module });
+            typeof(License).GetProperty("_AppLicense", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, licence);
+            var httpContext = new HttpContext(new HttpRequest("", "http://127.0.0.1/Dashboard", ""), new HttpResponse(TextWriter.Null));
+            httpContext.User = new GenericPrincipal(new GenericIdentity("eve" + org), new string[0]);
+            SessionStateUtility.AddHttpSessionStateToContext(httpContext, new HttpSessionStateContainer("s", new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+            infoPipe = new InfoPipe(httpContext, false);
+            httpContext.Session["InfoPipe"] = infoPipe;
+
+            long id = ContractManager.CreateContract(infoPipe, "Lease Acre", typeID, statusID);
+            stored = ContractManager.GetContract(id, infoPipe, new ContractSectionPaging().SetDontPage(), out var r, out var p);
+            var fields = new ContractFieldGroup { New = true, EntryId = groupID };
+            fields.ContractFields.Add(new AlveNia.ContractField { New = true, EntryId = fieldID, FieldValue = "Old port" });
+            stored.ContractFieldGroups.Add(fields);
+            ContractManager.SaveContract(stored, infoPipe);
+            stored = ContractManager.GetContract(id, infoPipe, new ContractSectionPaging().SetDontPage(), out r, out p);
+        }
+
+        public void Dispose()
+        {
+            BelneVio.Tests.SetConnectionString("name=TopContractsV01Entities");
+        }
+
+        [Fact]
+        public void ServiceContractCarriesTheStoredFieldsAndUsers()
+        {
+            var contract = new DralaLix.Contract(stored);
+
+            Assert.Equal("Lease Acre", contract.ContractProperties.Name);
+            var field = (TextField)contract.MultipleRecordGroups[groupID].Records.Single().Value[fieldID];
+            Assert.Equal("Old port", field.FieldValue);
+            Assert.Equal("PREMISES" + org, field.ExternalID);
+            var user = contract.ContractUsers.Single();
+            Assert.Equal(userID, user.UserId);
+            Assert.Equal(roleID, user.RoleID);
+
+            AlveNia.Contract back = contract.GetDALContractObject();
+            Assert.Equal("Old port", back.ContractFieldGroups.Single().ContractFields.Single(f => f.EntryId == fieldID).FieldValue);
+            Assert.Equal(userID, back.ContractUsers.Single().EntryId);
+        }
+
+        const string extensionSource = @"
+using System;
+using System.Collections.Generic;
+using DralaLix;
+
+public class ClosedLeaseGuard : ContractExtensionBase
+{
+    public ClosedLeaseGuard() : base(new Guid(""6f1c2d3e-4a5b-4c6d-8e7f-9a0b1c2d3e4f""), ""Closed lease guard"", 1, ""he-IL"", new List<string> { ""he-IL"", ""en-US"" }) { }
+
+    public override bool BeforeModifyContract(Guid processID, Guid? ParentProcessID, ExecutionInfo exInfo, ref Contract ContractToModify)
+    {
+        if (!base.BeforeModifyContract(processID, ParentProcessID, exInfo, ref ContractToModify))
+            return false;
+        if (ContractToModify.ContractProperties.Name.StartsWith(""Closed""))
+        {
+            SetErrorMessage(""Closed leases stay as they are"", ""en-US"");
+            SetErrorMessage(""חוזה סגור אינו משתנה"", ""he-IL"");
+            return false;
+        }
+        SetCompletionMessage(""Checked for "" + exInfo.User.FirstName, ""en-US"");
+        SetCompletionMessage(""נבדק עבור "" + exInfo.User.FirstName, ""he-IL"");
+        return true;
+    }
+}";
+
+        [Fact]
+        public void ExtensionFromTheFolderRunsOnASaveAndAnswersInTheUsersCulture()
+        {
+            // With no private bin path (a console or test host) the manager reads the assemblies
+            // under the application's base folder.
+            string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ActionExtensions");
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var options = new CompilerParameters(new[] { "System.dll", "System.Core.dll", typeof(ContractExtensionBase).Assembly.Location, typeof(InfoPipe).Assembly.Location },
+                    Path.Combine(folder, "ClosedLeaseGuard.dll"));
+                CompilerResults compiled = new CSharpCodeProvider().CompileAssemblyFromSource(options, extensionSource);
+                Assert.Empty(compiled.Errors);
+
+                var manager = new ActionExtensionsManager();
+                Assert.Contains(ActionParts.BeforeModifyContract, manager.ImplementedActionParts);
+                Assert.DoesNotContain(ActionParts.BeforeDeleteContract, manager.ImplementedActionParts);
+
+                var exInfo = new ExecutionInfo(infoPipe);
+                var contract = new DralaLix.Contract(stored);
+                Assert.True(manager.BeforeModifyContract(Guid.NewGuid(), null, exInfo, ref contract));
+                Assert.Equal("Checked for Eve", manager.GetCompletionMessages(infoPipe.User.DefaultCultureIdentifier).Single().Value.ActionExtensionMessageParts.Single().Message);
+                Assert.Null(manager.GetErrorMessages(infoPipe.User.DefaultCultureIdentifier));
+
+                contract.ContractProperties.Name = "Closed lease";
+                manager = new ActionExtensionsManager();
+                Assert.False(manager.BeforeModifyContract(Guid.NewGuid(), null, exInfo, ref contract));
+                var error = manager.GetErrorMessages("en-US").Single().Value;
+                Assert.Equal("Closed lease guard", error.ActionExtensionName);
+                Assert.Equal(new[] { "Closed leases stay as they are" }, error.ActionExtensionMessageParts.Select(m => m.Message));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+    }
+}
