@@ -291,7 +291,7 @@ namespace DaltaLor.Controllers
                     "Contract #{0} is being deleted by {1}",
                     ContractID,
                     userName);
-                Contracts me = new Contracts();
+                ObreVia.Contracts me = new ObreVia.Contracts();
                 ActionResultsWithID TrioOfResults = me.DeleteContract(ContractOfUser.InfoPipe, ContractID);
                 if (TrioOfResults.HasErrors)
                 {

@@ -140,7 +140,7 @@ namespace DaltaLor.Controllers
         public ActionResult CreateContract(string ContractName, int ContractTypeID, int ContractStatusID, List<ContractDoc> contractDocs)
         {
             InfoPipe infoPipe = (InfoPipe)HttpContext.Session["InfoPipe"];
-            var contracts = new Contracts();
+            var contracts = new ObreVia.Contracts();
             try
             {
                 ActionResultsWithID result = contracts.CreateContract(infoPipe, ContractName, ContractTypeID, ContractStatusID, null);
@@ -595,11 +595,11 @@ namespace DaltaLor.Controllers
                 return Json(new
                 {
                     AdvanceSearchPhrase = new ContractSearchResults(HttpContext, "").AdvancedSearch,
-                    CacheTimeFlags = Utils.GetCacheTimeFlags(),
+                    CacheTimeFlags = AlbeRio.Utils.GetCacheTimeFlags(),
                     SavedSearches = ApplicationCachedData.SavedSearches,
-                    WordTemplates = Utils.GetDocTemplatesName(),
+                    WordTemplates = AlbeRio.Utils.GetDocTemplatesName(),
                     NewSearch = new AdvanceSearchPhrase(),
-                    NewSearchItem = new FieldSearchItem()
+                    NewSearchItem = new BelneVio.FieldSearchItem()
                 });
             }
             catch (Exception ex)
@@ -614,7 +614,7 @@ namespace DaltaLor.Controllers
         [HttpPost]
         public ActionResult GetCacheTimeFlags()
         {
-            return Json(Utils.GetCacheTimeFlags());
+            return Json(AlbeRio.Utils.GetCacheTimeFlags());
         }
 
         [HttpPost]

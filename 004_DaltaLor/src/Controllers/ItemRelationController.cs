@@ -114,7 +114,7 @@ namespace DaltaLor.Controllers
             {
                 var infoPipe = (InfoPipe)HttpContext.Session["InfoPipe"];
 
-                var contracts = new Contracts();
+                var contracts = new ObreVia.Contracts();
                 contracts.AddLinkExistItem(infoPipe, linkTypeID, categoryID, sourceItemID, targetItemID);
 
                 return Json(true, JsonRequestBehavior.AllowGet);
@@ -158,7 +158,7 @@ namespace DaltaLor.Controllers
 
             ContractManager cntManager = new ContractManager();
 
-            Contracts contracts = new Contracts();
+            ObreVia.Contracts contracts = new ObreVia.Contracts();
 
             try
             {
