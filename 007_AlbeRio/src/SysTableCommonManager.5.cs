@@ -49,7 +49,7 @@ namespace AlbeRio
             return DataHandler.GetSelectorFieldValues(selectorFid, infoPipe.CultureIdentifier);
         }
 
-        public static List<CyleFen.UserUiPref> GetUserUiPrefs(long userId, int type, string Name )
+        public static List<UserUiPref> GetUserUiPrefs(long userId, int type, string Name )
         {
             return new UserUiPrefs(userId, type, Name);
         }

@@ -6,12 +6,13 @@ namespace AlveNia
     /// <summary>
     /// A user's stored interface preferences of one type and name (a page's layout, for example).
     /// </summary>
-    public class UserUiPrefs : List<CyleFen.UserUiPref>
+    public class UserUiPrefs : List<UserUiPref>
     {
         public UserUiPrefs(long UserID, int Type, string Name, object contextOrConnectionString = null)
         {
             CyleFen.TopContractsV01Entities context = contextOrConnectionString is CyleFen.TopContractsV01Entities ? (CyleFen.TopContractsV01Entities)contextOrConnectionString : new CyleFen.TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
-            AddRange(context.UserUiPrefs.Where(p => p.UserId == UserID && p.Type == Type && p.Name == Name).ToList());
+            AddRange(context.UserUiPrefs.Where(p => p.UserId == UserID && p.Type == Type && p.Name == Name).ToList()
+                .Select(p => new UserUiPref() { UserId = UserID, Type = p.Type, Name = p.Name, Data = p.Data, OrganizationIdentifier = p.OrganizationIdentifier }));
         }
     }
 }
