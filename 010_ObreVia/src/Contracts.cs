@@ -3,7 +3,7 @@ using System.ServiceModel;
 using DralaLix;
 using ZalraNor;
 using AlbeRio;
-using CyviToBLBase;
+using TopContractsBLBase;
 using BelneVio;
 using AlveNia;
 using CyleFen;
@@ -11,6 +11,10 @@ using ValriBex;
 
 namespace ObreVia
 {
+    [System.ServiceModel.Activation.AspNetCompatibilityRequirements(RequirementsMode = System.ServiceModel.Activation.AspNetCompatibilityRequirementsMode.Allowed)]
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerCall)]
+    [ServiceContract]
+    [XmlSerializerFormat(SupportFaults = true)]
     public partial class Contracts : TestsUtilities
     {
         #region Contracts-JalbeLio-Actions-Extension
@@ -31,6 +35,7 @@ namespace ObreVia
         /// The content argument is never passed on; the contract is always loaded with paging
         /// switched off, whatever sections are requested.
         /// </summary>
+        [OperationContract, FaultContract(typeof(Error))]
         public AlveNia.Contract ReadContract(string accessIdentifier, long ID, ContractSections content = (ContractSections.ContractProperties | ContractSections.Notes | ContractSections.EventLog | ContractSections.Authorization | ContractSections.MajorTasks | ContractSections.Artifacts))
         {
             // Sets infoPipe for the caller, so the User check that follows tests the identity
@@ -62,6 +67,7 @@ namespace ObreVia
         /// list Contract
         /// </returns>
         /// ------------------------------------------------------------
+        [OperationContract, FaultContract(typeof(Error))]
         public List<AlveNia.Contract> ReadMultipleContracts(string accessIdentifier, List<long> IDs)
         {
             // Authentication is checked once for the whole list, not once per ID.
@@ -107,6 +113,7 @@ namespace ObreVia
         /// Contract
         /// </returns>
         /// ------------------------------------------------------------
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.Contract GetContract(string accessIdentifier, long ContractID, ContractSections content = (ContractSections.ContractProperties | ContractSections.Notes | ContractSections.EventLog | ContractSections.Authorization | ContractSections.MajorTasks | ContractSections.Artifacts))
         {
             // Authentication happens inside ReadContract, so a failed login surfaces here as the
@@ -123,6 +130,7 @@ namespace ObreVia
         /// list Contract
         /// </returns>
         /// ------------------------------------------------------------
+        [OperationContract, FaultContract(typeof(Error))]
         public List<DralaLix.Contract> GetMultipleContracts(string accessIdentifier, List<long> ContractID)
         {
             List<DralaLix.Contract> conList;
@@ -156,6 +164,7 @@ namespace ObreVia
         /// List of Contract IDs
         /// </returns>
         /// ------------------------------------------------------------
+        [OperationContract, FaultContract(typeof(Error))]
         public List<long> AdvSearchContracts(string accessIdentifier, AdvanceSearchPhrase AdvancedSearchPhrase, string SearchInsideFilesText=null)
         {
             // Stays null only if the authentication check throws; otherwise it holds whatever the
@@ -183,6 +192,7 @@ namespace ObreVia
         /// <summary>
         /// Needs no accessIdentifier and does no authentication check, unlike the read methods.
         /// </summary>
+        [OperationContract]
         public long ExistingContractsCount()
         {
             return AlveNia.Contracts.ExistingContractsCount(null);
@@ -224,6 +234,7 @@ namespace ObreVia
         /// and Current Contract Role and permissions
         /// </summary>
         /// ------------------------------------------------------------
+        [OperationContract]
         public List<DralaLix.ContractUser> GetAllContractUsers(long ContractID, string CultureIdentifier)
         {
             // No accessIdentifier is taken and no authentication check is made; the caller
@@ -250,6 +261,7 @@ namespace ObreVia
         /// </summary>
         /// ------------------------------------------------------------
 
+        [OperationContract, FaultContract(typeof(Error))]
         public List<DralaLix.ContractPropertiesWithContractInfo> ReadContractProperties(string accessIdentifier)
         {
 

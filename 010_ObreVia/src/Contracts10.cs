@@ -5,9 +5,9 @@ using System.ServiceModel;
 using DralaLix;
 using ZalraNor;
 using AlbeRio;
-using CyviToBLBase;
+using TopContractsBLBase;
 using BelneVio;
-using ObreVia.Diagnostics;
+using BelneVio.Diagnostics;
 using AlveNia;
 using ValriBex;
 
@@ -213,6 +213,7 @@ namespace ObreVia
         /// the result with Contract ID changed.
         /// </returns>
         /// ------------------------------------------------------------
+        [OperationContract, FaultContract(typeof(Error))]
         public ActionResultsWithID SaveContract(string accessIdentifier, DralaLix.Contract ContractToSave, Guid? ParentProcessID)
         {
             impersonatedAccessIdentifier(accessIdentifier);

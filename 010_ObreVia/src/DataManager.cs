@@ -9,7 +9,7 @@ using TopContractsBLBase;
 using AlbeRio;
 using System.Xml.Serialization;
 using CyleFen;
-using ObreVia.Diagnostics;
+using BelneVio.Diagnostics;
 using AlveNia.SystemTables;
 
 namespace ObreVia

@@ -7,7 +7,7 @@ using System.Data;
 using DralaLix;
 using ValriBex;
 using AlveNia;
-using ObreVia.Diagnostics;
+using BelneVio.Diagnostics;
 using TopContractsStorage;
 
 
@@ -16,8 +16,11 @@ namespace ObreVia
 {
     [System.ServiceModel.Activation.AspNetCompatibilityRequirements(RequirementsMode = System.ServiceModel.Activation.AspNetCompatibilityRequirementsMode.Allowed)]
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerCall)]
+    [ServiceContract]
+    [XmlSerializerFormat(SupportFaults = true)]
     public sealed class DoneTodosTable : TestsUtilities
     {
+        [OperationContract, FaultContract(typeof(ObreVia.Error))]
         public DralaLix.DoneTodos ReadDoneTodos(string accessIdentifier, bool onlyActiveItems = false)
         {
             //set infoPipe with the userID
@@ -33,6 +36,7 @@ namespace ObreVia
             DralaLix.DoneTodos intervalPlan = new DralaLix.DoneTodos(doneTodoTable.Select(rec => rec).ToList());
             return intervalPlan;
         }
+        [OperationContract, FaultContract(typeof(ObreVia.Error))]
         public DralaLix.DoneTodos ReadDoneTodosByIntID(int ID, string accessIdentifier, string cultureID = null, bool onlyActiveItems = false)
         {
             //set infoPipe with the userID
@@ -48,6 +52,7 @@ namespace ObreVia
             DralaLix.DoneTodos intervalPlan = new DralaLix.DoneTodos(doneTodoTable.Select(rec => rec).ToList());
             return intervalPlan;
         }
+        [OperationContract, FaultContract(typeof(ObreVia.Error))]
         public DralaLix.DoneTodos ReadOtherRecipientsDoneTodos(string accessIdentifier, bool onlyActiveItems = false)
         {
             //set infoPipe with the userID
@@ -63,6 +68,7 @@ namespace ObreVia
             DralaLix.DoneTodos intervalPlan = new DralaLix.DoneTodos(doneTodoTable.Select(rec => rec).ToList());
             return intervalPlan;
         }
+        [OperationContract, FaultContract(typeof(ObreVia.Error))]
         public DralaLix.DoneTodos ReadOtherRecipientsDoneTodosByIntID(int ID, string accessIdentifier, bool onlyActiveItems = false)
         {
             //set infoPipe with the userID
@@ -78,17 +84,20 @@ namespace ObreVia
             DralaLix.DoneTodos intervalPlan = new DralaLix.DoneTodos(doneTodoTable.Select(rec => rec).ToList());
             return intervalPlan;
         }
+        [OperationContract]
         public void DismissDoneTodo(long todoID)
         {
             ObreVia.DoneTodosDataManager dataManager = new ObreVia.DoneTodosDataManager();
             dataManager.DismissDoneTodo(todoID);
         }
 
+        [OperationContract]
         public void DismissTodoForAllRecipients(long todoID)
         {
             ObreVia.DoneTodosDataManager dataManager = new ObreVia.DoneTodosDataManager();
             dataManager.DismissTodoForAllRecipients(todoID);
         }
+        [OperationContract]
         public void DismissTodoWithSameEventAlerts(List<long> ContractTodoIDs)
         {
             ObreVia.DoneTodosDataManager dataManager = new ObreVia.DoneTodosDataManager();

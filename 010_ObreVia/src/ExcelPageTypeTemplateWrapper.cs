@@ -228,7 +228,7 @@ namespace ObreVia
         /// negative numbers are the keys that the reading constructor searches for. The group entry
         /// ids written into the key cells become the group keys.
         /// </summary>
-        public ExcelPageTypeTemplateWrapper(List<long> listItemIDs, CyviToBLBase.InfoPipe infoPipe, XLWorkbook workbook) : base(infoPipe)
+        public ExcelPageTypeTemplateWrapper(List<long> listItemIDs, TopContractsBLBase.InfoPipe infoPipe, XLWorkbook workbook) : base(infoPipe)
         {
             TemplateWorksheet = workbook.AddWorksheet("ReportTemplate-Paged");
             // Sheet direction follows the current culture.
@@ -287,7 +287,7 @@ namespace ObreVia
         /// ProcessException instead of being thrown. keysAvailable is set only at the end of the
         /// try block, so it stays false after a failure.
         /// </summary>
-        public ExcelPageTypeTemplateWrapper(IXLWorksheet worksheet, string appRootUrl, CyviToBLBase.InfoPipe infoPipe) : base(appRootUrl, infoPipe)
+        public ExcelPageTypeTemplateWrapper(IXLWorksheet worksheet, string appRootUrl, TopContractsBLBase.InfoPipe infoPipe) : base(appRootUrl, infoPipe)
         {
             try
             {
@@ -731,12 +731,12 @@ namespace ObreVia
                 if (objContract.Properties.DateCreated != null)
                 {
                     TemplateWorksheet.Cell((int)DateCreatedRow, VerticalIDsColumn + 4).Value =  objContract.Properties.DateCreated.Value; //"Created On"
-                    TemplateWorksheet.Cell((int)DateCreatedRow, VerticalIDsColumn + 4).DataType = XLCellValues.DateTime;
+                    TemplateWorksheet.Cell((int)DateCreatedRow, VerticalIDsColumn + 4).DataType = XLDataType.DateTime;
                 }
             if (DateChangedRow != null)
             {
                 TemplateWorksheet.Cell((int)DateChangedRow, VerticalIDsColumn + 4).Value = objContract.Properties.UpdateDate; //"Changed On");
-                TemplateWorksheet.Cell((int)DateChangedRow, VerticalIDsColumn + 4).DataType = XLCellValues.DateTime;
+                TemplateWorksheet.Cell((int)DateChangedRow, VerticalIDsColumn + 4).DataType = XLDataType.DateTime;
             }
 
         }
@@ -1042,14 +1042,14 @@ namespace ObreVia
                         if (fieldValue.ValueNumeric != null)
                         {
                             objCell.Value = fieldValue.ValueNumeric;
-                            objCell.DataType = XLCellValues.Number;
+                            objCell.DataType = XLDataType.Number;
                             if (fieldValue.NumberFormat != null)
                                 objCell.Style.NumberFormat.Format = fieldValue.NumberFormat;
                         }
                         else if (fieldValue.ValueDate != null)
                         {
                             objCell.Value = fieldValue.ValueDate;
-                            objCell.DataType = XLCellValues.DateTime;
+                            objCell.DataType = XLDataType.DateTime;
                         }
                         else if (!string.IsNullOrWhiteSpace(fieldValue.ValueText))
                             objCell.Value = fieldValue.ValueText;
@@ -1088,14 +1088,14 @@ namespace ObreVia
                             if (fieldValue.ValueNumeric != null)
                             {
                                 objCell.Value = fieldValue.ValueNumeric;
-                                objCell.DataType = XLCellValues.Number;
+                                objCell.DataType = XLDataType.Number;
                                 if (fieldValue.NumberFormat != null)
                                     objCell.Style.NumberFormat.Format = fieldValue.NumberFormat;
                             }
                             else if (fieldValue.ValueDate != null)
                             {
                                 objCell.Value = fieldValue.ValueDate;
-                                objCell.DataType = XLCellValues.DateTime;
+                                objCell.DataType = XLDataType.DateTime;
                             }
                             else if (!string.IsNullOrWhiteSpace(fieldValue.ValueText))
                                 objCell.Value = fieldValue.ValueText;

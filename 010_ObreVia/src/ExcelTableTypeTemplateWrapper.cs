@@ -651,7 +651,7 @@ namespace ObreVia
 				if (objContract.Properties.DateCreated != null)
 				{
 					TemplateWorksheet.Cell(startRow, (int)DateCreatedColumn).Value = objContract.Properties.DateCreated.Value;
-					TemplateWorksheet.Cell(startRow, (int)DateCreatedColumn).DataType = XLCellValues.DateTime;
+					TemplateWorksheet.Cell(startRow, (int)DateCreatedColumn).DataType = XLDataType.DateTime;
 				}
 			}
 			
@@ -660,7 +660,7 @@ namespace ObreVia
 				if (objContract.Properties.UpdateDate != null)
 				{
 					TemplateWorksheet.Cell(startRow, (int)DateChangedColumn).Value = objContract.Properties.UpdateDate;
-					TemplateWorksheet.Cell(startRow, (int)DateChangedColumn).DataType = XLCellValues.DateTime;
+					TemplateWorksheet.Cell(startRow, (int)DateChangedColumn).DataType = XLDataType.DateTime;
 				}
 			}
 			// Properties take exactly one row per item, whereas the list sections below can take
@@ -1028,7 +1028,7 @@ namespace ObreVia
 									if (value.ValueNumeric != null)
 									{
 										TemplateWorksheet.Cell(tmpStartRow, (int)fldKvp.Value).Value = value.ValueNumeric;
-										TemplateWorksheet.Cell(tmpStartRow, (int)fldKvp.Value).DataType = XLCellValues.Number;
+										TemplateWorksheet.Cell(tmpStartRow, (int)fldKvp.Value).DataType = XLDataType.Number;
 
 										if (value.NumberFormat != null)
 											TemplateWorksheet.Cell(tmpStartRow, (int)fldKvp.Value).Style.NumberFormat.Format = value.NumberFormat;
@@ -1036,7 +1036,7 @@ namespace ObreVia
 									else if (value.ValueDate != null)
 									{
 										TemplateWorksheet.Cell(tmpStartRow, (int)fldKvp.Value).Value = value.ValueDate;
-										TemplateWorksheet.Cell(tmpStartRow, (int)fldKvp.Value).DataType = XLCellValues.DateTime;
+										TemplateWorksheet.Cell(tmpStartRow, (int)fldKvp.Value).DataType = XLDataType.DateTime;
 									}
 									else if (!string.IsNullOrWhiteSpace(value.ValueText))
 									{

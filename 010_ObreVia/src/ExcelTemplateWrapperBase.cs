@@ -218,11 +218,11 @@ namespace ObreVia
             public float? ValueNumeric { get; private set; }
             public string ValueText { get; private set; }
             public DateTime? ValueDate { get; private set;}
-            public XLCellValues CellDataType { get; private set; }
+            public XLDataType CellDataType { get; private set; }
             public string NumberFormat { get; private set; }
             public ExcelFieldValue(ExcelTemplateWrapperBase container, Contract objContract, ContractField field)
             {
-                this.CellDataType = XLCellValues.Text;
+                this.CellDataType = XLDataType.Text;
                 var isOK = false;
                 if (field.FieldType == FieldTypes.ComboBox || field.FieldType == FieldTypes.ComboBoxEditable)
                 {
@@ -315,7 +315,7 @@ namespace ObreVia
                         // float keeps about 7 significant digits, so large or precise values are
                         // rounded.
                         this.ValueNumeric = float.Parse(field.FieldValue);
-                        this.CellDataType = XLCellValues.Number;
+                        this.CellDataType = XLDataType.Number;
                         // Thousands separators and up to four optional decimals: 1234.5 shows as
                         // 1,234.5.
                         this.NumberFormat = "#,##0.####";
@@ -328,7 +328,7 @@ namespace ObreVia
                     if (!string.IsNullOrWhiteSpace(field.FieldValue) && !string.IsNullOrWhiteSpace(field.FieldValue))
                     {
                         this.ValueNumeric = float.Parse(field.FieldValue);
-                        this.CellDataType = XLCellValues.Number;
+                        this.CellDataType = XLDataType.Number;
                         // Amounts always show two decimals, e.g. 1234.5 shows as 1,234.50,
                         // followed by the quoted currency when one is set.
                         this.NumberFormat = "#,##0.00";
@@ -351,7 +351,7 @@ namespace ObreVia
                         // Dates are parsed with the user's culture, so day and month order follows
                         // that user's setting; unparsable text throws.
                         this.ValueDate = DateTime.Parse(field.FieldValue, new CultureInfo(container.CultureIdentifier));
-                        this.CellDataType = XLCellValues.DateTime;
+                        this.CellDataType = XLDataType.DateTime;
                     }
                     isOK = true;
                 }

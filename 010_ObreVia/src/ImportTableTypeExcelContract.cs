@@ -15,7 +15,7 @@ using DralaLix;
 using BelneVio;
 
 using AlbeRio;
-using CyviToBLBase;
+using TopContractsBLBase;
 
 using AlveNia.Models.ItemTypeModels;
 using AlveNia.DynamicRelations;
@@ -24,11 +24,11 @@ using CyleFen;
 
 using LandaTra;
 
-using CyviToStorage;
+using TopContractsStorage;
 
 using ValriBex;
 
-using ObreVia.Diagnostics;
+using BelneVio.Diagnostics;
 
 using ClosedXML.Excel;
 
@@ -943,7 +943,7 @@ namespace ObreVia
                 relatedItemsWS.Add(wsImport.Range(tempCell.Address.RowNumber, 1, lastRowOneLower, lastColumnOfTemplate));
             }
 
-            ObreVia.Diagnostics.Logger.WriteGeneralVerbose("ObreVia-ImportTableTypeExcelContract-ImportTableTypeContractExcel", "Reading {0} items from the file", new object[] { relatedItemsWS.Count() });
+            BelneVio.Diagnostics.Logger.WriteGeneralVerbose("ObreVia-ImportTableTypeExcelContract-ImportTableTypeContractExcel", "Reading {0} items from the file", new object[] { relatedItemsWS.Count() });
 
             ContractManager mgr = new ContractManager();
             int contractCountTotal = mgr.GetContractsCountTotal();

@@ -7,7 +7,6 @@ using System.ServiceModel;
 using AlbeRio;
 using AlveNia;
 using BelneVio;
-using ObreVia.Diagnostics;
 
 using DralaLix;
 using AlveNia.SystemTables;
@@ -25,11 +24,14 @@ namespace ObreVia
 {
     [AspNetCompatibilityRequirements(RequirementsMode = AspNetCompatibilityRequirementsMode.Allowed)]
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerCall)]
+    [ServiceContract]
+    [XmlSerializerFormat(SupportFaults = true)]
     public sealed class SystemTables : TestsUtilities
     {
         #region Read data functions ----------
 
         #region Common sys table functions
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.SystemTable ReadSysTable(CommonTables commonTable, String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -41,12 +43,13 @@ namespace ObreVia
 
             DataManager dataManager = new DataManager();
 
-            ObreVia.Diagnostics.Logger.WriteGeneralInformation("ObreVia.SystemTables - ReadSysTable", "Reading records for table {0}; by user {1}.", new String[] { commonTable.ToString(), infoPipe.User.ID.ToString() });
+            BelneVio.Diagnostics.Logger.WriteGeneralInformation("ObreVia.SystemTables - ReadSysTable", "Reading records for table {0}; by user {1}.", new String[] { commonTable.ToString(), infoPipe.User.ID.ToString() });
             List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTable(infoPipe, (SysTables)Enum.Parse(typeof(SysTables), commonTable.ToString()), IncludeInactiveEntries);
             DralaLix.SystemTable result = new SystemTable(commonTable.ToString(), infoPipe.User.DefaultCultureIdentifier, source);
             return result;
         }
 
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.SystemTable ReadSysTableRecordByIntID(int ID, CommonTables commonTable, String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -58,12 +61,13 @@ namespace ObreVia
 
             DataManager dataManager = new DataManager();
 
-            ObreVia.Diagnostics.Logger.WriteGeneralInformation("ObreVia.SystemTables - ReadSysTableRecordByIntID", "Reading records for table {0}; by user {1}.", new String[] { commonTable.ToString(), infoPipe.User.ID.ToString() });
+            BelneVio.Diagnostics.Logger.WriteGeneralInformation("ObreVia.SystemTables - ReadSysTableRecordByIntID", "Reading records for table {0}; by user {1}.", new String[] { commonTable.ToString(), infoPipe.User.ID.ToString() });
             List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByIntID(ID, infoPipe, (SysTables)Enum.Parse(typeof(SysTables), commonTable.ToString()), IncludeInactiveEntries);
             DralaLix.SystemTable result = new SystemTable(commonTable.ToString(), infoPipe.User.DefaultCultureIdentifier, source);
             return result;
         }
 
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.SystemTable ReadSysTableRecordByExtID(String externalID, CommonTables commonTable, String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -75,7 +79,7 @@ namespace ObreVia
 
             DataManager dataManager = new DataManager();
 
-            ObreVia.Diagnostics.Logger.WriteGeneralInformation("ObreVia.SystemTables - ReadSysTableRecordByExtID", "Reading records for table {0}; by user {1}.", new String[] { commonTable.ToString(), infoPipe.User.ID.ToString() });
+            BelneVio.Diagnostics.Logger.WriteGeneralInformation("ObreVia.SystemTables - ReadSysTableRecordByExtID", "Reading records for table {0}; by user {1}.", new String[] { commonTable.ToString(), infoPipe.User.ID.ToString() });
             List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByExtID(externalID, infoPipe, (SysTables)Enum.Parse(typeof(SysTables), commonTable.ToString()), IncludeInactiveEntries);
             DralaLix.SystemTable result = new SystemTable(commonTable.ToString(), infoPipe.User.DefaultCultureIdentifier, source);
             return result;
@@ -83,6 +87,7 @@ namespace ObreVia
         #endregion
 
         #region Currencies functions
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.Currencies ReadCurrencies(String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -104,6 +109,7 @@ namespace ObreVia
             return result;
         }
 
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.Currencies ReadCurrenciesByIntID(int ID, String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -125,6 +131,7 @@ namespace ObreVia
             return result;
         }
 
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.Currencies ReadCurrenciesByExtID(String externalID, String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -148,6 +155,7 @@ namespace ObreVia
         #endregion
 
         #region Currency rates functions
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.CurrencyRates ReadCurrencyRates(String accessIdentifier, String cultureID = null)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -168,6 +176,7 @@ namespace ObreVia
 
             return result;
         }
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.CurrencyRates ReadCurrencyRatesByIntID(int ID, String accessIdentifier)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -187,6 +196,7 @@ namespace ObreVia
 
             return result;
         }
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.CurrencyRates ReadCurrencyRatesByCurrencyID(long currencyID, String accessIdentifier)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -211,6 +221,7 @@ namespace ObreVia
         #endregion
 
         #region Organization functions
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.Organization ReadOrganization(String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -232,6 +243,7 @@ namespace ObreVia
             return result;
         }
 
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.Organization ReadOrganizationByIntID(int ID, String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -253,6 +265,7 @@ namespace ObreVia
             return result;
         }
 
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.Organization ReadOrganizationByExtID(String externalID, String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -276,6 +289,7 @@ namespace ObreVia
         #endregion
 
         #region Roles functions
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.Roles ReadRoles(String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -297,6 +311,7 @@ namespace ObreVia
             return result;
         }
 
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.Roles ReadRolesByIntID(int ID, String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -318,6 +333,7 @@ namespace ObreVia
             return result;
         }
 
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.Roles ReadRolesByExtID(String externalID, String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -346,6 +362,7 @@ namespace ObreVia
         /// <param name="accessIdentifier">to authenticate</param>
         /// <param name="IncludeInactiveEntries">flag for inactive role list</param>
         /// <returns></returns>
+        [OperationContract, FaultContract(typeof(Error))]
         public bool IsMasterRoleExist(List<long> roleIds, String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             //default value is false
@@ -446,6 +463,7 @@ namespace ObreVia
         #endregion
 
         #region Message types functions
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.MsgTypes ReadMsgTypes(String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -467,6 +485,7 @@ namespace ObreVia
             return result;
         }
 
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.MsgTypes ReadMsgTypesByIntID(int ID, String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -488,6 +507,7 @@ namespace ObreVia
             return result;
         }
 
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.MsgTypes ReadMsgTypesByExtID(String externalID, String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -511,6 +531,7 @@ namespace ObreVia
         #endregion
 
         #region Users functions
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.Users ReadUsers(String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -532,6 +553,7 @@ namespace ObreVia
             return result;
         }
 
+        [OperationContract]
         public DralaLix.Users ReadUsersByUnitID(long UnitID, String cultureID, bool IncludeInactiveEntries = false)
         {
             DataManager dataManager = new DataManager();
@@ -546,6 +568,7 @@ namespace ObreVia
             return result;
         }
 
+        [OperationContract]
         public DralaLix.User ReadUserByIntID(int ID, String cultureID)
         {
             DataManager dataManager = new DataManager();
@@ -559,6 +582,7 @@ namespace ObreVia
             return result;
         }
 
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.User ReadUserByAccessIdentifier(String accessIdentifierToSearch, String cultureID)
         {
             DataManager dataManager = new DataManager();
@@ -572,6 +596,7 @@ namespace ObreVia
             return result;
         }
 
+        [OperationContract]
         public DralaLix.Users ReadMultipleUserByIntID(List<long> UserIDs, String cultureID, bool IncludeInactiveEntries = false)
         {
             DataManager dataManager = new DataManager();
@@ -585,6 +610,7 @@ namespace ObreVia
 
             return result;
 		}
+				[OperationContract, FaultContract(typeof(Error))]
 				public DralaLix.Users ReadMultipleUserByAccessIdentifier(List<string> UserAccessIdentifiers, String accessIdentifier, String cultureID, bool IncludeInactiveEntries = false)
         {
             DataManager dataManager = new DataManager();
@@ -599,6 +625,7 @@ namespace ObreVia
             return result;
         }
 
+        [OperationContract]
         public DralaLix.Users ReadUsersOfMultipleUnits(List<long> UnitIDs, String cultureID, bool IncludeInactiveEntries = false)
         {
             DataManager dataManager = new DataManager();
@@ -615,6 +642,7 @@ namespace ObreVia
 		#endregion
 
         #region Field Groups ----------
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.FieldGroups ReadFieldGroups(String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -636,6 +664,7 @@ namespace ObreVia
             return result;
         }
 
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.FieldGroups ReadFieldGroupsByIntID(int ID, String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -657,6 +686,7 @@ namespace ObreVia
             return result;
         }
 
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.FieldGroups ReadFieldGroupsByExtID(String externalID, String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -678,6 +708,7 @@ namespace ObreVia
             return result;
         }
 
+        [OperationContract]
         public Boolean CheckFieldGroupExistance(String ExternalId)
         {
             DataManager dataManager = new DataManager();
@@ -690,6 +721,7 @@ namespace ObreVia
         #endregion
 
         #region Catalogs ----------
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.Catalogs ReadCatalogs(String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -711,6 +743,7 @@ namespace ObreVia
             return result;
         }
 
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.Catalogs ReadCatalogsByIntID(int ID, String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -732,6 +765,7 @@ namespace ObreVia
             return result;
         }
 
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.Catalogs ReadCatalogsByExtID(String externalID, String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -755,6 +789,7 @@ namespace ObreVia
         #endregion        
 
         #region Catalog fields ---------- 
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.FieldGroups ReadCatalogFieldGroups(String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -776,6 +811,7 @@ namespace ObreVia
             return result;
         }
 
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.FieldGroups ReadCatalogFieldGroupsByCatalogID(int ID, String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -943,6 +979,7 @@ namespace ObreVia
         #endregion
 
         #region Common sys table function
+        [OperationContract, FaultContract(typeof(Error))]
         public int WriteSysTable(DralaLix.SystemTable Table, String accessIdentifier)
         {
             CommonTables t;
@@ -966,12 +1003,12 @@ namespace ObreVia
             int result = 0;
             try
             {
-                ObreVia.Diagnostics.Logger.WriteGeneralInformation("ObreVia.SystemTables - WriteSysTable", "Saving records of table {0}; {1} records are being deleted, {2} records are being added; by user {3}.", new String[] { Table.TableName, Table.Records.Count(tmp => tmp.Deleted == true).ToString(), Table.Records.Count(tmp => tmp.New == true).ToString(), infoPipe.User.ID.ToString() });
+                BelneVio.Diagnostics.Logger.WriteGeneralInformation("ObreVia.SystemTables - WriteSysTable", "Saving records of table {0}; {1} records are being deleted, {2} records are being added; by user {3}.", new String[] { Table.TableName, Table.Records.Count(tmp => tmp.Deleted == true).ToString(), Table.Records.Count(tmp => tmp.New == true).ToString(), infoPipe.User.ID.ToString() });
                 result = dataManager.SaveCommonSystemTable(recordsToProcess, infoPipe, (SysTables)Enum.Parse(typeof(SysTables), t.ToString()), true);
             }
             catch (Exception e)
             {
-                ObreVia.Diagnostics.Logger.WriteExceptionCritical("Failing to save system table records", e);
+                BelneVio.Diagnostics.Logger.WriteExceptionCritical("Failing to save system table records", e);
                 throw new FaultException<Error>(new Error(ErrorCodes.Unknown), BelneVio.Diagnostics.Logger.GetErrorsText(e), new FaultCode(ErrorCodes.Unknown.ToString()));
             }
 
@@ -980,6 +1017,7 @@ namespace ObreVia
         #endregion
 
         #region Currencies function
+        [OperationContract, FaultContract(typeof(Error))]
         public int WriteCurrencies(DralaLix.Currencies Table, String accessIdentifier)
         {
             string cultureID = Table.CultureIdentifier;
@@ -1006,6 +1044,7 @@ namespace ObreVia
         #endregion
 
         #region Currency rates function
+        [OperationContract, FaultContract(typeof(Error))]
         public int WriteCurrencyRates(DralaLix.CurrencyRates Table, String accessIdentifier)
         {
             string cultureID = Table.CultureIdentifier;
@@ -1032,6 +1071,7 @@ namespace ObreVia
         #endregion
 
         #region Organization function        
+        [OperationContract, FaultContract(typeof(Error))]
         public int WriteOrganization(DralaLix.Organization Table, String accessIdentifier)
         {
             string cultureID = Table.CultureIdentifier;
@@ -1058,6 +1098,7 @@ namespace ObreVia
         #endregion
 
         #region Roles function
+        [OperationContract, FaultContract(typeof(Error))]
         public int WriteRoles(DralaLix.Roles Table, String accessIdentifier)
         {
             string cultureID = Table.CultureIdentifier;
@@ -1084,6 +1125,7 @@ namespace ObreVia
         #endregion
 
         #region Message types function
+        [OperationContract, FaultContract(typeof(Error))]
         public int WriteMsgTypes(DralaLix.MsgTypes Table, String accessIdentifier)
         {
             String cultureID = Table.CultureIdentifier;
@@ -1110,6 +1152,7 @@ namespace ObreVia
         #endregion
 
         #region Users function
+        [OperationContract, FaultContract(typeof(Error))]
         public int WriteUsers(DralaLix.Users Table, String accessIdentifier)
         {
             String cultureID = Table.CultureIdentifier;
@@ -1136,6 +1179,7 @@ namespace ObreVia
         #endregion
 
         #region Field functions
+        [OperationContract, FaultContract(typeof(Error))]
         public int WriteFieldGroups(DralaLix.FieldGroups Table, String accessIdentifier)
         {
             string cultureID = Table.CultureIdentifier;
@@ -1161,6 +1205,7 @@ namespace ObreVia
         #endregion
 
         #region Catalogs function
+        [OperationContract, FaultContract(typeof(Error))]
         public int WriteCatalogs(DralaLix.Catalogs Table, String accessIdentifier)
         {
             string cultureID = Table.CultureIdentifier;
@@ -1186,6 +1231,7 @@ namespace ObreVia
         #endregion
 
         #region Catalog fields functions
+        [OperationContract, FaultContract(typeof(Error))]
         public int WriteCatalogFieldGroups(DralaLix.FieldGroups Table, DralaLix.Catalogs catalogs, String accessIdentifier)
         {
             string cultureID = Table.CultureIdentifier;
@@ -1214,6 +1260,7 @@ namespace ObreVia
         #endregion
 
         #region Catalog records function
+        [OperationContract, FaultContract(typeof(Error))]
         public String SyncCataloguesRecords(String catalogueDef, String catalogueSync, String accessIdentifier, String cultureID)
         {
             DataManager dataManager = new DataManager();
@@ -1242,6 +1289,7 @@ namespace ObreVia
         #endregion
         
         #region ContractType for import/export
+        [OperationContract]
         public void ExportContractType(long ContractTypeId, string FileName)
         {
             DataExportManager DataExport = new DataExportManager();
@@ -1249,6 +1297,7 @@ namespace ObreVia
             DataExport.ExportContractType(ContractTypeId, FileName);
         }
 
+        [OperationContract]
         public void ValidateContractTypeXml(string FileName)
         {
             DataImportManager DataImport = new DataImportManager();
@@ -1257,6 +1306,7 @@ namespace ObreVia
             DataImport.ValidateExternalIDsInXML(ContractXMLData);
         }
 
+        [OperationContract]
         public ContractTypesXML GetContractTypeFromXML(string FileName)
         {
             DataImportManager DataImport = new DataImportManager();
@@ -1265,6 +1315,7 @@ namespace ObreVia
             return DataImport.GetContractTypeFromXML(StrContract);
         }
 
+        [OperationContract]
         public int ImportContractType(string FileName)
         {
             if (!FileName.ToLower().Contains(".xml"))
@@ -1279,12 +1330,14 @@ namespace ObreVia
             return ContractTypeId;
         }
 
+        [OperationContract]
         public long GetLastContractTypeCreated()
         {
             SysTableCommonManager Manager = new SysTableCommonManager();
             return Manager.GetLastContractTypeCreated();
         }
 
+        [OperationContract]
         public string GetStringFromContractTypeXML(ContractTypesXML ContractXMLData)
         {
             StringWriter stringwriter = new System.IO.StringWriter();
@@ -1295,6 +1348,7 @@ namespace ObreVia
             return strData;
         }
 
+        [OperationContract]
         public void SaveContractTypeBackToXML(ContractTypesXML ContractXMLData, string FileName)
         {
             string strData = GetStringFromContractTypeXML(ContractXMLData);
@@ -1307,12 +1361,14 @@ namespace ObreVia
         #endregion
 
         #region FieldGroup For import/export
+        [OperationContract]
         public void ExportFieldGroup(long FieldGroupId, string FileName)
         {
             DataExportManager DataExport = new DataExportManager();
 
             DataExport.ExportFieldGroup(FieldGroupId, FileName);
         }
+        [OperationContract]
         public int ImportFieldGroup(string FileName)
         {
             if (!FileName.ToLower().Contains(".xml"))
@@ -1327,12 +1383,14 @@ namespace ObreVia
 
             return fieldGroupId;
         }
+        [OperationContract]
         public long GetLastFieldGroupCreated()
         {
             SysTableCommonManager Manager = new SysTableCommonManager();
             return Manager.GetLastContractTypeCreated();
         }
 
+        [OperationContract]
         public void ValidateFieldGroupXml(string FileName)
         {
             DataImportManager DataImport = new DataImportManager();
@@ -1341,6 +1399,7 @@ namespace ObreVia
             DataImport.ValidateExternalIDsInXML(FieldGroupXMLData);
         }
 
+        [OperationContract]
         public FieldGroupsXML GetFieldGroupFromXML(string FileName)
         {
             DataImportManager DataImport = new DataImportManager();
@@ -1349,6 +1408,7 @@ namespace ObreVia
             return DataImport.GetFieldGroupFromXML(StrFieldGroup);
         }
 
+        [OperationContract]
         public string GetStringFromFieldGroupXML(FieldGroupsXML FieldGroupXMLData)
         {
             StringWriter stringwriter = new System.IO.StringWriter();
@@ -1359,6 +1419,7 @@ namespace ObreVia
             return strData;
         }
 
+        [OperationContract]
         public void SaveFieldGroupBackToXML(FieldGroupsXML FieldGroupXMLData, string FileName)
         {
             string strData = GetStringFromFieldGroupXML(FieldGroupXMLData);
@@ -1371,6 +1432,7 @@ namespace ObreVia
         #endregion
 
         #region Catalogs For import/export
+        [OperationContract]
         public void ExportCatalog(long CatalogId, string FileName, bool IncludeData, string CultureId)
         {
             DataExportManager DataExport = new DataExportManager();
@@ -1378,12 +1440,14 @@ namespace ObreVia
             DataExport.ExportCatalog(CatalogId, IncludeData, FileName, CultureId);
         }
 
+        [OperationContract]
         public long GetLastCatalogCreated()
         {
             SysTableCommonManager Manager = new SysTableCommonManager();
             return Manager.GetLastCatalogCreated();
         }
 
+        [OperationContract]
         public int ImportCatalog(string FileName, bool IncludeData)
         {
             if (!FileName.ToLower().Contains(".xml"))
@@ -1399,12 +1463,14 @@ namespace ObreVia
             return Result;
         }
 
+        [OperationContract]
         public CatalogsXML GetCatalogFromXML(string FileName)
         {
             DataImportManager DataImport = new DataImportManager();
             return DataImport.TranformCatalogsXML(FileName);
         }
 
+        [OperationContract]
         public String GetStringFromImportedXML(string FileName)
         {
             if (!FileName.ToLower().Contains(".xml"))

@@ -2,7 +2,7 @@ using System;
 using DralaLix;
 using TopContractsBLBase;
 using BelneVio;
-using ObreVia.Diagnostics;
+using BelneVio.Diagnostics;
 
 using TopContractsStorage;
 
@@ -27,7 +27,7 @@ namespace ObreVia
 
             try
             {
-                string GuidKey = DateTime.Now.ToString("yyyyssddmmMMhh");
+                string GuidKey = DateTime.Now.ToString("yyyyssddmmMMHH");
                 string token = BelneVio.Security.Cryptography.Encrypt(GuidKey);
                 Environment.SetEnvironmentVariable
                     ("98F4B44F-1365-4B56-9B03-DFC0616FF429"
