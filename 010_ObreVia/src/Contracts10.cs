@@ -128,7 +128,7 @@ namespace ObreVia
         /// the result with Contract ID changed.
         /// </returns>
         /// ------------------------------------------------------------
-        public ActionResultsWithID SaveContract(InfoPipe InfoPipe, AlveNia.Contract ContractToSave, Guid? ParentProcessID)
+        public ActionResultsWithID SaveContract(InfoPipe InfoPipe, AlveNia.Contract ContractToSave, Guid? ParentProcessID = null)
         {
             Guid actionMethodExecutionId = Guid.NewGuid();
             ExecutionInfo execInfo = new ExecutionInfo(InfoPipe);
@@ -214,7 +214,7 @@ namespace ObreVia
         /// </returns>
         /// ------------------------------------------------------------
         [OperationContract, FaultContract(typeof(Error))]
-        public ActionResultsWithID SaveContract(string accessIdentifier, DralaLix.Contract ContractToSave, Guid? ParentProcessID)
+        public ActionResultsWithID SaveContract(string accessIdentifier, DralaLix.Contract ContractToSave, Guid? ParentProcessID = null)
         {
             impersonatedAccessIdentifier(accessIdentifier);
             if (infoPipe.User == null)
@@ -245,7 +245,7 @@ namespace ObreVia
         /// <param name="ContractID"></param>
         /// <param name="ParentProcessID"></param>
         /// ------------------------------------------------------------
-        public ActionResultsWithID DeleteContract(InfoPipe infoPipe, long ContractID, Guid? ParentProcessID)
+        public ActionResultsWithID DeleteContract(InfoPipe infoPipe, long ContractID, Guid? ParentProcessID = null)
         {
             ExecutionInfo execInfo = new ExecutionInfo(infoPipe);
             Guid actionMethodExecutionId = Guid.NewGuid();
