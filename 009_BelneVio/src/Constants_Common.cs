@@ -172,6 +172,18 @@ namespace BelneVio
         BasicInformation = Properties,
         PropertiesDetails = Fields,
         PropSheetCover = Properties | Fields,
+        // The names ObreVia's services and Excel reports give the same sections.
+        ContractProperties = Properties,
+        Notes = Properties,
+        Event = Events,
+        EventLog = Events,
+        Alert = Alerts,
+        MajorTasks = Alerts,
+        Authorization = AuthorizedEntities,
+        Files = Documents,
+        Artifacts = Documents,
+        FieldGroup = Fields,
+        Relations = ParantContract | ChildContract,
         /// <summary>
         /// All must be updated whenever a section flag is added, or the new section will be left
         /// out of All.
