@@ -105,7 +105,11 @@ namespace BelneVio
         /// The fields list
         /// </summary>
         [XmlEnum("3")]
-        FieldsList = 3
+        FieldsList = 3,
+        // The names the catalogue sync (ObreVia's DataManager and SystemTables) uses.
+        FieldSystemID = ExternalID,
+        FieldsContainer = FieldsList,
+        FieldType = FieldsList
     }
 
     /// <summary>
@@ -127,7 +131,11 @@ namespace BelneVio
         /// The fields list
         /// </summary>
         [XmlEnum("3")]
-        FieldsList = 3
+        FieldsList = 3,
+        // The names the catalogue sync (ObreVia's DataManager) uses.
+        DateFieldsContainer = UpdateDate,
+        FieldSystemID = ExternalID,
+        FieldsContainer = FieldsList
     }
 
     /// <summary>
