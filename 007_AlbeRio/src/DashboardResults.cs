@@ -5,12 +5,9 @@ using AlveNia;
 using BelneVio;
 using AlveNia.DasboardTables;
 using CyviTo.Licence;
-using CyleFen;
 using AlveNia.SystemTables;
 using BelneVio.Diagnostics;
-using BelneVio.SearchParse.Tags;
-using BelneVio.SearchParse;
-using CyviToBLBase;
+using TopContractsBLBase;
 
 namespace AlbeRio
 {
