@@ -2,7 +2,6 @@ using System;
 using AlbeRio;
 using AlveNia;
 using BelneVio;
-using AlveNia.Models.WorkflowJobModels;
 
 namespace ObreVia
 {

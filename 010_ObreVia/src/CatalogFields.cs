@@ -1,15 +1,3 @@
-using CyleFen;
-using AlveNia.Filtering.Models;
-using AlbeRio;
-using AlveNia.Models;
-using AlveNia.Filtering.DatabaseServices;
-using AlveNia.Filtering;
-using AlveNia.Filtering.ModelYielders;
-using AlveNia.Models.ContractModels;
-using AlveNia.Models.ItemTypeModels;
-using AlveNia.Attributes;
-
-
 namespace ObreVia
 {
     /// <summary>

@@ -8,7 +8,6 @@ using AlveNia;
 using TopContractsBLBase;
 using AlbeRio;
 using System.Xml.Serialization;
-using CyleFen;
 using BelneVio.Diagnostics;
 using AlveNia.SystemTables;
 

@@ -13,18 +13,18 @@ namespace ObreVia
             todosTableManager = new AlbeRio.TodosManager();
         }
 
-        internal List<AlveNia.DoneTodoDto> GetDoneTodoRecordByIntID(int ID, TopContractsBLBase.InfoPipe infoPipe, bool onlyActiveItems = false)
+        internal List<AlveNia.SystemTables.DoneTodoDto> GetDoneTodoRecordByIntID(int ID, TopContractsBLBase.InfoPipe infoPipe, bool onlyActiveItems = false)
         {
             intIdForFilter = ID;
             return GetDoneTodoTable(infoPipe, onlyActiveItems);
         }
 
-        internal List<AlveNia.DoneTodoDto> GetDoneTodoTable(TopContractsBLBase.InfoPipe infoPipe, bool onlyActiveItems = false)
+        internal List<AlveNia.SystemTables.DoneTodoDto> GetDoneTodoTable(TopContractsBLBase.InfoPipe infoPipe, bool onlyActiveItems = false)
         {
-            List<AlveNia.DoneTodoDto> returnTodoList = new List<AlveNia.DoneTodoDto>();
+            List<AlveNia.SystemTables.DoneTodoDto> returnTodoList = new List<AlveNia.SystemTables.DoneTodoDto>();
             try
             {
-                List<AlveNia.DoneTodoDto> doneTodoList = todosTableManager.GetDoneTodos(infoPipe, onlyActiveItems);
+                List<AlveNia.SystemTables.DoneTodoDto> doneTodoList = todosTableManager.GetDoneTodos(infoPipe, onlyActiveItems);
                 returnTodoList.AddRange(doneTodoList.Where(itm => intIdForFilter != null ? itm.DoneTodoID == intIdForFilter : true));
                 return returnTodoList;
             }
@@ -34,18 +34,18 @@ namespace ObreVia
             }
         }
 
-        internal List<AlveNia.DoneTodoDto> GetOtherRecipientsDoneTodoRecordByIntID(int ID, TopContractsBLBase.InfoPipe infoPipe, bool onlyActiveItems = false)
+        internal List<AlveNia.SystemTables.DoneTodoDto> GetOtherRecipientsDoneTodoRecordByIntID(int ID, TopContractsBLBase.InfoPipe infoPipe, bool onlyActiveItems = false)
         {
             intIdForFilter = ID;
             return GetOtherRecipientsDoneTodoTable(infoPipe, onlyActiveItems);
         }
 
-        internal List<AlveNia.DoneTodoDto> GetOtherRecipientsDoneTodoTable(TopContractsBLBase.InfoPipe infoPipe, bool onlyActiveItems = false)
+        internal List<AlveNia.SystemTables.DoneTodoDto> GetOtherRecipientsDoneTodoTable(TopContractsBLBase.InfoPipe infoPipe, bool onlyActiveItems = false)
         {
-            List<AlveNia.DoneTodoDto> returnTodoList = new List<AlveNia.DoneTodoDto>();
+            List<AlveNia.SystemTables.DoneTodoDto> returnTodoList = new List<AlveNia.SystemTables.DoneTodoDto>();
             try
             {
-                List<AlveNia.DoneTodoDto> doneTodoList = todosTableManager.GetDoneTodosOfOtherRecipients(infoPipe, onlyActiveItems);
+                List<AlveNia.SystemTables.DoneTodoDto> doneTodoList = todosTableManager.GetDoneTodosOfOtherRecipients(infoPipe, onlyActiveItems);
                 returnTodoList.AddRange(doneTodoList.Where(itm => intIdForFilter != null ? itm.DoneTodoID == intIdForFilter : true));
                 return returnTodoList;
             }

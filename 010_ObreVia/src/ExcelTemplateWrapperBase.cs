@@ -14,7 +14,6 @@ using AlveNia.Models.ContractFieldGroupModels;
 using ValriBex;
 
 using ClosedXML.Excel;
-using AlveNia.Models.UserModels;
 using AlveNia.Models.CurrencyModels;
 
 namespace ObreVia

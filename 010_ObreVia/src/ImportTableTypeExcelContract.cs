@@ -18,7 +18,6 @@ using AlbeRio;
 using TopContractsBLBase;
 
 using AlveNia.Models.ItemTypeModels;
-using AlveNia.DynamicRelations;
 
 using CyleFen;
 

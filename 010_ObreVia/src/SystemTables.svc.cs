@@ -12,8 +12,6 @@ using DralaLix;
 using AlveNia.SystemTables;
 using BelneVio.Diagnostics;
 using System.Linq.Expressions;
-using AlbeRio.SystemTableManagers;
-using AlveNia.General;
 using System.Data;
 using System.IO;
 using System.Xml.Schema;
