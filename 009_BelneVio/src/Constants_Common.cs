@@ -43,7 +43,13 @@ namespace BelneVio
         Languages = 13,
         MSOfficeInfo = 14,
         SavedSearches = 15,
-        Units = 16
+        Units = 16,
+        // The names ObreVia's services use; a unit is read from the organization tree.
+        Currency = Currencies,
+        MsgType = MsgTypes,
+        Role = Roles,
+        FieldGroup = Fields,
+        Unit = Organization
     }
 
     #endregion
@@ -79,7 +85,11 @@ namespace BelneVio
         /// <summary>
         /// The contract types an entity's records may be parented to
         /// </summary>
-        EntityRecordParentContractTypes = 3
+        EntityRecordParentContractTypes = 3,
+        /// <summary>
+        /// A catalogue with its records, as the catalogue sync reads it (the catalogue type by its ID)
+        /// </summary>
+        Catalogue = EntityRecordParentContractTypes
     }
 
     public enum DefaultValues
@@ -236,7 +246,12 @@ namespace BelneVio
         SameContract = MainGroup,
         OneLineBelowBranch = OtherGroup,
         BranchToParentContract = Parent,
-        SubordinatesContract = Children
+        SubordinatesContract = Children,
+        // The regions of the older field reference {g.ID.Name} that ObreVia's TestsUtilities writes.
+        GENERAL_INFO = 4,
+        TIME_INFO = 5,
+        PAYMENTS_INFO = 6,
+        CUSTOM_INFO = 7
     }
 
     #endregion
@@ -583,6 +598,24 @@ namespace BelneVio
         ListBox = ListSingle,
         MultiList = ListMultiple,
         MultipleLookup = ListMultiple,
+        // The names ObreVia's Excel reports and import give the field types.
+        TextBox = Text,
+        TextBoxMultiline = TextArea,
+        ComboBox = ListSingle,
+        ComboBoxEditable = ListSingle,
+        CheckBox = Boolean,
+        Decimal = Real,
+        Percent = Real,
+        Rate = Real,
+        Amount = Currency,
+        ServiceCost = Currency,
+        EventList = EventLink,
+        UserRole = UserLink,
+        DocumentsList = DocumentLink,
+        SingleValueSelectorContracts = Text,
+        SingleValueSelectorNonContracts = Text,
+        StripListFieldContracts = ListSingle,
+        StripListFieldNonContracts = ListSingle,
         PlainText = Text,
         CultureText = Text,
         SingleString = Text,

@@ -82,7 +82,7 @@ namespace ObreVia
 
             conList = new List<AlveNia.Contract>();
 
-            SystemTables.Role myrole;
+            AlveNia.SystemTables.Role myrole;
 
             Permissions myPermissions;
 
@@ -96,7 +96,7 @@ namespace ObreVia
 
                 myPermissions = null;
 
-                conList.Add(ContractManager.GetContract(ID, infoPipe, new ContractSectionPaging().SetDontPage(), ref myrole, ref myPermissions));
+                conList.Add(ContractManager.GetContract(ID, infoPipe, new ContractSectionPaging().SetDontPage(), out myrole, out myPermissions));
             }
 
             return conList;

@@ -106,7 +106,7 @@ namespace ObreVia
                 List<SysTableEntryBaseOfBase> resultsList = null;
                 // Organization is not a common system table; it is read through GetOrganization in
                 // the else branch.
-                if (Utilities.IsCommonSystemTable(sysTable))
+                if (BelneVio.Utilities.IsCommonSystemTable(sysTable))
                 {
                     resultsList = sysTablesManager.GetSystemTable(sysTable, infoPipe, false, includeInactiveEntries, true);
 

@@ -28,7 +28,7 @@ namespace ObreVia
 
             if ((infoPipe.User == null))
             {
-                throw new System.ServiceModel.FaultException<ObreVia.Error>(new ObreVia.Error(DralaLix.ErrorCodes.AuthenticationFailed), "Authentication failed", new System.ServiceModel.FaultCode(ErrorCodes.AuthenticationFailed.ToString()));
+                throw new System.ServiceModel.FaultException<ObreVia.Error>(new ObreVia.Error(ErrorCodes.AuthenticationFailed), "Authentication failed", new System.ServiceModel.FaultCode(ErrorCodes.AuthenticationFailed.ToString()));
             }
             ObreVia.DoneTodosDataManager dataManager = new ObreVia.DoneTodosDataManager();
             var doneTodoTable = dataManager.GetDoneTodoTable(infoPipe, onlyActiveItems);
@@ -44,7 +44,7 @@ namespace ObreVia
 
             if ((infoPipe.User == null))
             {
-                throw new System.ServiceModel.FaultException<ObreVia.Error>(new ObreVia.Error(DralaLix.ErrorCodes.AuthenticationFailed), "Authentication failed", new System.ServiceModel.FaultCode(ErrorCodes.AuthenticationFailed.ToString()));
+                throw new System.ServiceModel.FaultException<ObreVia.Error>(new ObreVia.Error(ErrorCodes.AuthenticationFailed), "Authentication failed", new System.ServiceModel.FaultCode(ErrorCodes.AuthenticationFailed.ToString()));
             }
             ObreVia.DoneTodosDataManager dataManager = new ObreVia.DoneTodosDataManager();
             var doneTodoTable = dataManager.GetDoneTodoRecordByIntID(ID, infoPipe, onlyActiveItems);
@@ -60,7 +60,7 @@ namespace ObreVia
 
             if ((infoPipe.User == null))
             {
-                throw new System.ServiceModel.FaultException<ObreVia.Error>(new ObreVia.Error(DralaLix.ErrorCodes.AuthenticationFailed), "Authentication failed", new System.ServiceModel.FaultCode(ErrorCodes.AuthenticationFailed.ToString()));
+                throw new System.ServiceModel.FaultException<ObreVia.Error>(new ObreVia.Error(ErrorCodes.AuthenticationFailed), "Authentication failed", new System.ServiceModel.FaultCode(ErrorCodes.AuthenticationFailed.ToString()));
             }
             ObreVia.DoneTodosDataManager dataManager = new ObreVia.DoneTodosDataManager();
             var doneTodoTable = dataManager.GetOtherRecipientsDoneTodoTable(infoPipe, onlyActiveItems);
@@ -76,7 +76,7 @@ namespace ObreVia
 
             if ((infoPipe.User == null))
             {
-                throw new System.ServiceModel.FaultException<ObreVia.Error>(new ObreVia.Error(DralaLix.ErrorCodes.AuthenticationFailed), "Authentication failed", new System.ServiceModel.FaultCode(ErrorCodes.AuthenticationFailed.ToString()));
+                throw new System.ServiceModel.FaultException<ObreVia.Error>(new ObreVia.Error(ErrorCodes.AuthenticationFailed), "Authentication failed", new System.ServiceModel.FaultCode(ErrorCodes.AuthenticationFailed.ToString()));
             }
             ObreVia.DoneTodosDataManager dataManager = new ObreVia.DoneTodosDataManager();
             var doneTodoTable = dataManager.GetOtherRecipientsDoneTodoRecordByIntID(ID, infoPipe, onlyActiveItems);

@@ -9,7 +9,6 @@ using ValriBex;
 using System.Threading;
 using System.Globalization;
 using ClosedXML.Excel;
-using CyleFen;
 using AlveNia;
 using AlveNia.Models;
 using AlveNia.Models.ContractFieldGroupModels;
@@ -127,7 +126,7 @@ namespace ObreVia
         {
             XLWorkbook workBookReport = new XLWorkbook();
                 var templateWorksheet = workBookTemplate.Worksheets.FirstOrDefault();
-                using (var workSheetInWorkBookReport= templateWorksheet.CopyTo(workBookReport, RscMain.ReportTableTypeWorksheetName))
+                var workSheetInWorkBookReport= templateWorksheet.CopyTo(workBookReport, RscMain.ReportTableTypeWorksheetName);
                 {
 
                     workSheetInWorkBookReport.RightToLeft = Thread.CurrentThread.CurrentCulture.TextInfo.IsRightToLeft;

@@ -19,8 +19,6 @@ using TopContractsBLBase;
 
 using AlveNia.Models.ItemTypeModels;
 
-using CyleFen;
-
 using LandaTra;
 
 using TopContractsStorage;

@@ -43,7 +43,7 @@ namespace ObreVia
 
             BelneVio.Diagnostics.Logger.WriteGeneralInformation("ObreVia.SystemTables - ReadSysTable", "Reading records for table {0}; by user {1}.", new String[] { commonTable.ToString(), infoPipe.User.ID.ToString() });
             List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTable(infoPipe, (SysTables)Enum.Parse(typeof(SysTables), commonTable.ToString()), IncludeInactiveEntries);
-            DralaLix.SystemTable result = new SystemTable(commonTable.ToString(), infoPipe.User.DefaultCultureIdentifier, source);
+            DralaLix.SystemTable result = new DralaLix.SystemTable(commonTable.ToString(), infoPipe.User.DefaultCultureIdentifier, source);
             return result;
         }
 
@@ -61,7 +61,7 @@ namespace ObreVia
 
             BelneVio.Diagnostics.Logger.WriteGeneralInformation("ObreVia.SystemTables - ReadSysTableRecordByIntID", "Reading records for table {0}; by user {1}.", new String[] { commonTable.ToString(), infoPipe.User.ID.ToString() });
             List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByIntID(ID, infoPipe, (SysTables)Enum.Parse(typeof(SysTables), commonTable.ToString()), IncludeInactiveEntries);
-            DralaLix.SystemTable result = new SystemTable(commonTable.ToString(), infoPipe.User.DefaultCultureIdentifier, source);
+            DralaLix.SystemTable result = new DralaLix.SystemTable(commonTable.ToString(), infoPipe.User.DefaultCultureIdentifier, source);
             return result;
         }
 
@@ -79,7 +79,7 @@ namespace ObreVia
 
             BelneVio.Diagnostics.Logger.WriteGeneralInformation("ObreVia.SystemTables - ReadSysTableRecordByExtID", "Reading records for table {0}; by user {1}.", new String[] { commonTable.ToString(), infoPipe.User.ID.ToString() });
             List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByExtID(externalID, infoPipe, (SysTables)Enum.Parse(typeof(SysTables), commonTable.ToString()), IncludeInactiveEntries);
-            DralaLix.SystemTable result = new SystemTable(commonTable.ToString(), infoPipe.User.DefaultCultureIdentifier, source);
+            DralaLix.SystemTable result = new DralaLix.SystemTable(commonTable.ToString(), infoPipe.User.DefaultCultureIdentifier, source);
             return result;
         }
         #endregion
@@ -101,7 +101,7 @@ namespace ObreVia
             List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTable(infoPipe, SysTables.Currency, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.Currencies result = new Currencies(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.Currencies result = new DralaLix.Currencies(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as CurrencyDto).ToList());
 
             return result;
@@ -123,7 +123,7 @@ namespace ObreVia
             List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByIntID(ID, infoPipe, SysTables.Currency, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.Currencies result = new Currencies(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.Currencies result = new DralaLix.Currencies(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as CurrencyDto).ToList());
 
             return result;
@@ -145,7 +145,7 @@ namespace ObreVia
             List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByExtID(externalID, infoPipe, SysTables.Currency, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.Currencies result = new Currencies(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.Currencies result = new DralaLix.Currencies(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as CurrencyDto).ToList());
 
             return result;
@@ -169,7 +169,7 @@ namespace ObreVia
             List<CurrencyRateDto> source = dataManager.GetCurrencyRateSystemTable(infoPipe, false);
 
             // Create Presentation object
-            DralaLix.CurrencyRates result = new CurrencyRates(cultureID, source.Select(rec => rec
+            DralaLix.CurrencyRates result = new DralaLix.CurrencyRates(cultureID, source.Select(rec => rec
                 as CurrencyRateDto).ToList());
 
             return result;
@@ -190,7 +190,7 @@ namespace ObreVia
             List<CurrencyRateDto> source = dataManager.GetCurrencyRateRecordByIntID(ID, infoPipe, false);
 
             // Create Presentation object
-            DralaLix.CurrencyRates result = new CurrencyRates(infoPipe.User.DefaultCultureIdentifier, source.Select(rec => rec as CurrencyRateDto).ToList());
+            DralaLix.CurrencyRates result = new DralaLix.CurrencyRates(infoPipe.User.DefaultCultureIdentifier, source.Select(rec => rec as CurrencyRateDto).ToList());
 
             return result;
         }
@@ -210,7 +210,7 @@ namespace ObreVia
             List<CurrencyRateDto> source = dataManager.GetCurrencyRateRecordByCurrencyId(currencyID, infoPipe, false);
 
             // Create Presentation object
-            DralaLix.CurrencyRates result = new CurrencyRates(infoPipe.User.DefaultCultureIdentifier, source.Select(rec => rec
+            DralaLix.CurrencyRates result = new DralaLix.CurrencyRates(infoPipe.User.DefaultCultureIdentifier, source.Select(rec => rec
                 as CurrencyRateDto).ToList());
 
             return result;
@@ -235,7 +235,7 @@ namespace ObreVia
             List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTable(infoPipe, SysTables.Unit, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.Organization result = new Organization(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.Organization result = new DralaLix.Organization(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as AlveNia.UnitDto).ToList());
 
             return result;
@@ -257,7 +257,7 @@ namespace ObreVia
             List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByIntID(ID, infoPipe, SysTables.Unit, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.Organization result = new Organization(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.Organization result = new DralaLix.Organization(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as AlveNia.UnitDto).ToList());
 
             return result;
@@ -279,7 +279,7 @@ namespace ObreVia
             List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByExtID(externalID, infoPipe, SysTables.Unit, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.Organization result = new Organization(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.Organization result = new DralaLix.Organization(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as AlveNia.UnitDto).ToList());
 
             return result;
@@ -303,7 +303,7 @@ namespace ObreVia
             List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTable(infoPipe, SysTables.Role, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.Roles result = new Roles(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.Roles result = new DralaLix.Roles(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as RoleDto).ToList());
 
             return result;
@@ -325,7 +325,7 @@ namespace ObreVia
             List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByIntID(ID, infoPipe, SysTables.Role, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.Roles result = new Roles(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.Roles result = new DralaLix.Roles(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as RoleDto).ToList());
 
             return result;
@@ -347,7 +347,7 @@ namespace ObreVia
             List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByExtID(externalID, infoPipe, SysTables.Role, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.Roles result = new Roles(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.Roles result = new DralaLix.Roles(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as RoleDto).ToList());
 
             return result;
@@ -477,7 +477,7 @@ namespace ObreVia
             List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTable(infoPipe, SysTables.MsgType, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.MsgTypes result = new MsgTypes(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.MsgTypes result = new DralaLix.MsgTypes(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as AlveNia.MsgTypeDto).ToList());
 
             return result;
@@ -499,7 +499,7 @@ namespace ObreVia
             List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByIntID(ID, infoPipe, SysTables.MsgType, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.MsgTypes result = new MsgTypes(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.MsgTypes result = new DralaLix.MsgTypes(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as AlveNia.MsgTypeDto).ToList());
 
             return result;
@@ -521,7 +521,7 @@ namespace ObreVia
             List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByExtID(externalID, infoPipe, SysTables.MsgType, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.MsgTypes result = new MsgTypes(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.MsgTypes result = new DralaLix.MsgTypes(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as AlveNia.MsgTypeDto).ToList());
 
             return result;
@@ -545,7 +545,7 @@ namespace ObreVia
             List<UserDto> source = dataManager.GetUserSystemTable(infoPipe, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.Users result = new Users(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.Users result = new DralaLix.Users(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as UserDto).ToList());
 
             return result;
@@ -560,7 +560,7 @@ namespace ObreVia
             List<UserDto> source = dataManager.GetUsersByUnitID(UnitID, cultureID, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.Users result = new Users(cultureID,
+            DralaLix.Users result = new DralaLix.Users(cultureID,
                 source.Select(rec => rec as UserDto).ToList());
 
             return result;
@@ -575,7 +575,7 @@ namespace ObreVia
             UserDto source = dataManager.GetUserRecordByIntID(ID, cultureID);
 
             // Create Presentation object
-            DralaLix.User result = new User(source);
+            DralaLix.User result = new DralaLix.User(source);
 
             return result;
         }
@@ -589,7 +589,7 @@ namespace ObreVia
             UserDto source = dataManager.GetUserRecordByAccessIdentifier(accessIdentifierToSearch, cultureID, false);
 
             // Create Presentation object
-            DralaLix.User result = new User(source);
+            DralaLix.User result = new DralaLix.User(source);
 
             return result;
         }
@@ -603,7 +603,7 @@ namespace ObreVia
             List<UserDto> source = dataManager.GetMultipleUsersByID(UserIDs, cultureID,IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.Users result = new Users(cultureID,
+            DralaLix.Users result = new DralaLix.Users(cultureID,
                 source.Select(rec => rec as UserDto).ToList());
 
             return result;
@@ -617,7 +617,7 @@ namespace ObreVia
             List<UserDto> source = dataManager.GetMultipleUsersByAccessIdentifier(UserAccessIdentifiers, cultureID, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.Users result = new Users(cultureID,
+            DralaLix.Users result = new DralaLix.Users(cultureID,
                 source.Select(rec => rec as UserDto).ToList());
 
             return result;
@@ -632,7 +632,7 @@ namespace ObreVia
             List<UserDto> source = dataManager.GetUsersOfMultipleUnits(UnitIDs, cultureID, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.Users result = new Users(cultureID,
+            DralaLix.Users result = new DralaLix.Users(cultureID,
                 source.Select(rec => rec as UserDto).ToList());
 
             return result;
@@ -656,7 +656,7 @@ namespace ObreVia
             List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTable(infoPipe, SysTables.FieldGroup, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.FieldGroups result = new FieldGroups(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.FieldGroups result = new DralaLix.FieldGroups(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as FieldGroupDto).ToList());
 
             return result;
@@ -678,7 +678,7 @@ namespace ObreVia
             List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByIntID(ID, infoPipe, SysTables.FieldGroup, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.FieldGroups result = new FieldGroups(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.FieldGroups result = new DralaLix.FieldGroups(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as FieldGroupDto).ToList());
 
             return result;
@@ -700,7 +700,7 @@ namespace ObreVia
             List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByExtID(externalID, infoPipe, SysTables.FieldGroup, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.FieldGroups result = new FieldGroups(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.FieldGroups result = new DralaLix.FieldGroups(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as FieldGroupDto).ToList());
 
             return result;
@@ -735,7 +735,7 @@ namespace ObreVia
             List<SysTableEntryBaseDto> source = dataManager.GetCommonEntityTable(infoPipe, CommonEntityTables.Entities, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.Catalogs result = new Catalogs(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.Catalogs result = new DralaLix.Catalogs(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as EntitiesDto).ToList());
 
             return result;
@@ -757,7 +757,7 @@ namespace ObreVia
             List<SysTableEntryBaseDto> source = dataManager.GetEntityTableRecordByIntID(ID, infoPipe, CommonEntityTables.Entities, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.Catalogs result = new Catalogs(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.Catalogs result = new DralaLix.Catalogs(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as EntitiesDto).ToList());
 
             return result;
@@ -779,7 +779,7 @@ namespace ObreVia
             List<SysTableEntryBaseDto> source = dataManager.GetEntityTableRecordByExtID(externalID, infoPipe, CommonEntityTables.Entities, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.Catalogs result = new Catalogs(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.Catalogs result = new DralaLix.Catalogs(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as EntitiesDto).ToList());
 
             return result;
@@ -803,7 +803,7 @@ namespace ObreVia
             List<SysTableEntryBaseDto> source = dataManager.GetCommonEntityTable(infoPipe, CommonEntityTables.EntityFields, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.FieldGroups result = new FieldGroups(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.FieldGroups result = new DralaLix.FieldGroups(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as FieldGroupDto).ToList());
 
             return result;
@@ -825,7 +825,7 @@ namespace ObreVia
             List<SysTableEntryBaseDto> source = dataManager.GetCatalogFieldGroupByCatalogID(ID, infoPipe, CommonEntityTables.EntityFields, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.FieldGroups result = new FieldGroups(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.FieldGroups result = new DralaLix.FieldGroups(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as FieldGroupDto).ToList());
 
             return result;
@@ -861,7 +861,7 @@ namespace ObreVia
             }
             if (Table is DralaLix.Currencies)
             {
-                Currencies t = Table as Currencies;
+                DralaLix.Currencies t = Table as DralaLix.Currencies;
                 if (t.Records == null)
                 {
                     throw new FaultException<Error>(new Error(ErrorCodes.NoDataToWrite), "Records cannot be null", new FaultCode(ErrorCodes.NoDataToWrite.ToString()));
@@ -874,7 +874,7 @@ namespace ObreVia
             }
             if (Table is DralaLix.Organization)
             {
-                Organization t = Table as Organization;
+                DralaLix.Organization t = Table as DralaLix.Organization;
                 if (t.Records == null)
                 {
                     throw new FaultException<Error>(new Error(ErrorCodes.NoDataToWrite), "Records cannot be null", new FaultCode(ErrorCodes.NoDataToWrite.ToString()));
@@ -1270,7 +1270,7 @@ namespace ObreVia
             BelneVio.EntityTables entityTable = (BelneVio.EntityTables)Enum.Parse(typeof(BelneVio.EntityTables), BelneVio.EntityTables.Catalogue.ToString());
             SysTableCommonManager sysTableCommonManager = new SysTableCommonManager();
             List<EntityRecordDtos> ExistingRecordDtos = new List<EntityRecordDtos>();
-            List<BelneVio.SysTableEntryBaseOfBase> ExistingRecord = sysTableCommonManager.GetEntityTable(entityTable, cultureId: cultureID, isActive: true, bIncludeInactiveEntries: true, BAddAdditionalEntries: true, CatalogueTypeId: Convert.ToInt64(catalogueDefinition.Catalog.id));
+            List<BelneVio.SysTableEntryBaseOfBase> ExistingRecord = sysTableCommonManager.GetEntityTable(entityTable, CultureID: cultureID, IncludeAllLanguages: true, IncludeInactiveEntries: true, EntityID: Convert.ToInt64(catalogueDefinition.Catalog.id));
             ExistingRecordDtos = EntityRecordDtos.CreateListFromSysTableEntryBase(ExistingRecord.Cast<AlveNia.SystemTables.ContractType>().ToList(), infoPipe.AppPrefs.OrganizationIdentifier, Convert.ToInt32(infoPipe.User.ID.Value));
 
             String result = String.Empty;

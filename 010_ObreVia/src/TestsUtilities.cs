@@ -38,7 +38,7 @@ namespace ObreVia
                     , AccessIdentifier
                     );
                 Logger.WriteGeneralInformation("ObreVia.TestsUtilities - impersonatedAccessIdentifier", "Initializing Infopipe");
-                infoPipe = new InfoPipe(null, false);
+                infoPipe = new InfoPipe((string)null, false);
                 return true;
             }
             catch (Exception)

@@ -5,7 +5,7 @@ namespace ValriBex {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    public class RscMain {
+    public partial class RscMain {
         
         private static global::System.Resources.ResourceManager resourceMan;
         
