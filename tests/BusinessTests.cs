@@ -18,8 +18,8 @@ using Xunit;
 using Xunit.Abstractions;
 
 // The business layer's caches start Mono's web runtime, which from then on answers
-// ConfigurationManager from the web configuration: these tests, and the extensions tests that use
-// the layer too, run after the others.
+// ConfigurationManager from the web configuration: these tests, and the extensions and services
+// tests that use the layer too, run after the others.
 [assembly: TestCollectionOrderer("Tests.BusinessTestsLast", "Tests")]
 
 namespace Tests
@@ -28,7 +28,7 @@ namespace Tests
     {
         public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> testCollections)
         {
-            return testCollections.OrderBy(c => c.DisplayName.EndsWith("." + nameof(BusinessTests)) || c.DisplayName.EndsWith("." + nameof(ExtensionsTests)));
+            return testCollections.OrderBy(c => c.DisplayName.EndsWith("." + nameof(BusinessTests)) || c.DisplayName.EndsWith("." + nameof(ExtensionsTests)) || c.DisplayName.EndsWith("." + nameof(ServicesTests)));
         }
     }
 

@@ -115,7 +115,7 @@ namespace Tests
             Assert.Equal(userID, back.ContractUsers.Single().EntryId);
         }
 
-        const string extensionSource = @"
+        internal const string extensionSource = @"
 using System;
 using System.Collections.Generic;
 using DralaLix;

@@ -39,6 +39,10 @@ namespace ObreVia
                     );
                 Logger.WriteGeneralInformation("ObreVia.TestsUtilities - impersonatedAccessIdentifier", "Initializing Infopipe");
                 infoPipe = new InfoPipe((string)null, false);
+                // As the web application's module does for a signed-in request: the managers read
+                // the caller's culture from the thread.
+                if (infoPipe.CultureInfo != null)
+                    System.Threading.Thread.CurrentThread.CurrentCulture = System.Threading.Thread.CurrentThread.CurrentUICulture = infoPipe.CultureInfo;
                 return true;
             }
             catch (Exception)

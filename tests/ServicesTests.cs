@@ -1,0 +1,291 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Security.Principal;
+using System.ServiceModel;
+using System.Threading;
+using System.Web;
+using System.Web.SessionState;
+using AlbeRio;
+using BelneVio;
+using ClosedXML.Excel;
+using CyleFen;
+using CyviTo.Licence;
+using Microsoft.CSharp;
+using ObreVia;
+using TopContractsBLBase;
+using TopContractsStorage;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The client side of ObreVia's SystemTables service, as a program on this machine declares it.
+    /// </summary>
+    [ServiceContract(Name = "SystemTables")]
+    [XmlSerializerFormat(SupportFaults = true)]
+    public interface ISystemTablesClient
+    {
+        [OperationContract, FaultContract(typeof(Error))]
+        DralaLix.SystemTable ReadSysTable(CommonTables commonTable, string accessIdentifier, bool IncludeInactiveEntries);
+    }
+
+    /// <summary>
+    /// ObreVia's jobs (services, Excel report and import, alerter) on a fresh organization of the
+    /// services tests' own SQLite database (set as the tests set it for the process). The licence
+    /// is set by the test itself: no key is made.
+    /// </summary>
+    public class ServicesTests : IDisposable
+    {
+        static readonly Lazy<bool> created = new Lazy<bool>(() =>
+        {
+            File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TopContractsServices.db"));
+            TopContractsV01Entities.CreateDatabase("name=TopContractsV01EntitiesTestSE");
+            return true;
+        });
+
+        readonly Guid org = Guid.NewGuid();
+        readonly string access;
+        readonly long userID, typeID, statusID, groupID, fieldID, msgTypeID;
+
+        public ServicesTests()
+        {
+            // Once a request context exists, Mono's System.Web reads configuration from a web root
+            // (none here), so the test project's own settings are read first.
+            _ = BelneVio.Configuration.ConfigurationProvider.Default;
+            _ = created.Value;
+            BelneVio.Tests.SetConnectionString("name=TopContractsV01EntitiesTestSE");
+            // A service call leaves its caller's impersonation in the process for a few seconds:
+            // the sign-ins here are the web application's, with no impersonation.
+            Environment.SetEnvironmentVariable("98F4B44F-1365-4B56-9B03-DFC0616FF429", null);
+            Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
+            access = "dan" + org;
+            using (var context = new TopContractsV01Entities())
+            {
+                if (!context.Languages.Any(l => l.CultureId == "en-US"))
+                    context.Languages.Add(new CyleFen.Language { CultureId = "en-US", OrganizationIdentifier = org, Locked = true, LanguageName = "English", LocationName = "US", LanguageNameAtLanguage = "English", LocationNameAtLanguage = "US" });
+                context.AppSettings.Add(new AppSetting { OrganizationIdentifier = org, OrganizationName = "Org", LicenseKey = Guid.NewGuid(), DefaultCulture = "en-US" });
+                var role = new CyleFen.Role { OrganizationIdentifier = org, EditFields = false, ViewProperties = true, EditProperties = true, ViewActivities = true, EditActivities = true, AddActivities = true, ViewTodos = true, EditTodos = true, AddTodos = true, DeleteTodos = true, ViewAuth = true, EditAuth = true, ViewDocs = true };
+                var user = new CyleFen.User { OrganizationIdentifier = org, AccessIdentifier = access, FirstName = "Dan", LastName = "Oz", eMail1 = "dan@example.test", UICutlture = "en-US", Unrestricted = true, AddContracts = true, DeleteContracts = true, SysAdmin = true, Role = role };
+                var category = new CyleFen.ContractType { OrganizationIdentifier = org, ExternalID = "CAT" + org, DateCreated = DateTime.Now };
+                var type = new CyleFen.ContractType { OrganizationIdentifier = org, ExternalID = "LEASE" + org, DateCreated = DateTime.Now, IsVisibleViewProperty = 1 };
+                var status = new CyleFen.Status { OrganizationIdentifier = org, IsMappedToAll = true };
+                var group = new CyleFen.FieldGroup { OrganizationIdentifier = org, RolesVisibility = 1, ContractTypeVisibility = 1 };
+                var field = new CyleFen.Field { OrganizationIdentifier = org, FieldGroup = group, FieldType = (byte)FieldTypes.Text, DisplayOrder = 1 };
+                var msgType = new CyleFen.MsgType { OrganizationIdentifier = org, IncludeNameSubject = true };
+                role.RolesLNGs.Add(new RolesLNG { CultureId = "en-US", DescShort = "Owner", OrganizationIdentifier = org });
+                category.ContractTypesLNGs.Add(new ContractTypesLNG { CultureId = "en-US", DescShort = "Leases " + org, NameInPlural = "Leases", OrganizationIdentifier = org });
+                type.ContractTypesLNGs.Add(new ContractTypesLNG { CultureId = "en-US", DescShort = "Lease " + org, NameInPlural = "Leases", OrganizationIdentifier = org });
+                status.StatusesLNGs.Add(new StatusesLNG { CultureId = "en-US", DescShort = "Open " + org, OrganizationIdentifier = org });
+                group.FieldGroupsLNGs.Add(new FieldGroupsLNG { CultureId = "en-US", DescShort = "Terms", OrganizationIdentifier = org });
+                field.FieldsLNGs.Add(new FieldsLNG { CultureId = "en-US", DescShort = "Premises", OrganizationIdentifier = org });
+                context.ContractTypes.Add(category);
+                context.SaveChanges();
+                type.ParentContractTypeID = category.ContractTypeID;
+                context.Users.Add(user);
+                context.ContractTypes.Add(type);
+                context.Statuses.Add(status);
+                context.Fields.Add(field);
+                context.MsgTypes.Add(msgType);
+                context.SaveChanges();
+                user.DefaultRoleID = role.RoleID;
+                context.SaveChanges();
+                userID = user.UserID; typeID = type.ContractTypeID; statusID = status.StatusID; groupID = group.FieldGroupID; fieldID = field.FieldID; msgTypeID = msgType.MsgTypeID;
+            }
+            var licence = new AppLicence { OrganizationID = org.ToString(), OrganizationName = "Org", ExpiryDate = DateTime.Now.AddYears(1), MaxContracts = 100000, MaxEditingUsers = 100, MaxViewingUsers = 100 };
+            foreach (enmLicenceModule module in Enum.GetValues(typeof(enmLicenceModule)))
+                licence.Modules.Add(new LicenceModule { ModuleType = module });
+            typeof(License).GetProperty("_AppLicense", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, licence);
+            // The tables the reports read are cached across organizations: start from the database.
+            new CacheService().LastAppRestarted = org.ToString();
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("98F4B44F-1365-4B56-9B03-DFC0616FF429", null);
+            BelneVio.Tests.SetConnectionString("name=TopContractsV01Entities");
+        }
+
+        /// <summary>
+        /// The signed-in user's context, as the web application's module builds it.
+        /// </summary>
+        InfoPipe SignIn()
+        {
+            var httpContext = new HttpContext(new HttpRequest("", "http://127.0.0.1/Dashboard", ""), new HttpResponse(TextWriter.Null));
+            httpContext.User = new GenericPrincipal(new GenericIdentity(access), new string[0]);
+            SessionStateUtility.AddHttpSessionStateToContext(httpContext, new HttpSessionStateContainer("s", new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+            var infoPipe = new InfoPipe(httpContext, false);
+            httpContext.Session["InfoPipe"] = infoPipe;
+            return infoPipe;
+        }
+
+        long SaveLease(InfoPipe infoPipe, string name, string premises)
+        {
+            long id = ContractManager.CreateContract(infoPipe, name, typeID, statusID);
+            AlveNia.Contract contract = ContractManager.GetContract(id, infoPipe, new ContractSectionPaging().SetDontPage(), out var role, out var permissions);
+            var group = new AlveNia.ContractFieldGroup { New = true, EntryId = groupID };
+            group.ContractFields.Add(new AlveNia.ContractField { New = true, EntryId = fieldID, FieldValue = premises });
+            contract.ContractFieldGroups.Add(group);
+            return ContractManager.SaveContract(contract, infoPipe);
+        }
+
+        [Fact]
+        public void SystemTableIsReadThroughTheServiceWithTheCallersAccessIdentifier()
+        {
+            DralaLix.SystemTable statuses = null;
+            FaultException<Error> fault = null;
+            // Mono's WCF leaves an ambient transaction on the thread that opens a service host,
+            // which breaks the database work done there later: host and client get a thread of
+            // their own.
+            var thread = new Thread(() =>
+            {
+                var address = new Uri("http://127.0.0.1:47180/SystemTables.svc");
+                using (var host = new ServiceHost(typeof(SystemTables), address))
+                {
+                    host.AddServiceEndpoint(typeof(SystemTables), new BasicHttpBinding(), "");
+                    host.Open();
+                    var factory = new ChannelFactory<ISystemTablesClient>(new BasicHttpBinding(), new EndpointAddress(address));
+                    ISystemTablesClient client = factory.CreateChannel();
+                    statuses = client.ReadSysTable(CommonTables.Statuses, access, false);
+                    try { client.ReadSysTable(CommonTables.Statuses, "nobody" + org, false); }
+                    catch (FaultException<Error> e) { fault = e; }
+                    factory.Close();
+                }
+            });
+            thread.Start();
+            thread.Join();
+
+            Assert.Contains(statuses.Records, r => r.ShortDescription == "Open " + org);
+            Assert.Equal((int)ErrorCodes.AuthenticationFailed, fault.Detail.Code);
+        }
+
+        [Fact]
+        public void ContractSaveRejectedByAnExtensionGivesItsMessageBack()
+        {
+            long id = SaveLease(SignIn(), "Closed lease Dor", "Beach");
+            string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ActionExtensions");
+            Directory.CreateDirectory(folder);
+            try
+            {
+                var options = new CompilerParameters(new[] { "System.dll", "System.Core.dll", typeof(DralaLix.ContractExtensionBase).Assembly.Location, typeof(InfoPipe).Assembly.Location },
+                    Path.Combine(folder, "ClosedLeaseGuard.dll"));
+                Assert.Empty(new CSharpCodeProvider().CompileAssemblyFromSource(options, ExtensionsTests.extensionSource).Errors);
+                // The service's manager reads the extensions folder when it is made.
+                Contracts.ActExtManager = new ZalraNor.ActionExtensionsManager();
+
+                var service = new Contracts();
+                DralaLix.Contract contract = service.GetContract(access, id);
+                contract.ContractProperties.Description = "Moved";
+                ActionResultsWithID result = service.SaveContract(access, contract);
+
+                Assert.Equal(-1, result.ResultID);
+                Assert.Contains("Closed leases stay as they are", result.ErrorMessagesText());
+                using (var context = new TopContractsV01Entities())
+                    Assert.Null(context.Contracts.Single(c => c.ContractID == id).Description);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+                Contracts.ActExtManager = new ZalraNor.ActionExtensionsManager();
+            }
+        }
+
+        [Fact]
+        public void ExcelReportIsFilledFromATableTemplate()
+        {
+            InfoPipe infoPipe = SignIn();
+            long id = SaveLease(infoPipe, "Lease Acre", "Old port");
+            var template = new XLWorkbook();
+            IXLWorksheet sheet = template.AddWorksheet("Template");
+            // Section keys on row 2 (properties -100, then the field group), field keys on row 3,
+            // names on row 6; data from row 7 on.
+            sheet.Cell(2, 2).Value = -100;
+            sheet.Cell(2, 5).Value = groupID;
+            sheet.Cell(3, 2).Value = -101;
+            sheet.Cell(3, 3).Value = -103;
+            sheet.Cell(3, 4).Value = -106;
+            sheet.Cell(3, 5).Value = fieldID;
+            sheet.Cell(6, 2).Value = "ID";
+
+            XLWorkbook report = new ExcelTemplatedReporter().ReportFromTableTemplate(template, new List<long> { id }, infoPipe, "http://127.0.0.1/");
+            var stream = new MemoryStream();
+            report.SaveAs(stream);
+            IXLWorksheet read = new XLWorkbook(stream).Worksheet(1);
+
+            // The four key rows are gone: names on row 2, the contract on row 3.
+            Assert.Equal("ID", read.Cell(2, 2).GetString());
+            Assert.Equal(id.ToString(), read.Cell(3, 2).GetString());
+            Assert.Equal("Lease Acre", read.Cell(3, 3).GetString());
+            Assert.Equal("http://127.0.0.1/Contract/ViewMode?contractID=" + id, read.Cell(3, 3).Hyperlink.ExternalAddress.ToString());
+            Assert.Equal("Open " + org, read.Cell(3, 4).GetString());
+            Assert.Equal("Old port", read.Cell(3, 5).GetString());
+        }
+
+        [Fact]
+        public void ItemsAreImportedFromAnExcelTable()
+        {
+            InfoPipe infoPipe = SignIn();
+            var book = new XLWorkbook();
+            IXLWorksheet sheet = book.AddWorksheet("Items");
+            sheet.Cell(2, 2).Value = -100;
+            sheet.Cell(2, 5).Value = -600;
+            sheet.Cell(3, 2).Value = -103;
+            sheet.Cell(3, 3).Value = -105;
+            sheet.Cell(3, 4).Value = -106;
+            sheet.Cell(3, 5).Value = -603;
+            foreach (int row in new[] { 7, 8 })
+            {
+                sheet.Cell(row, 2).Value = "Imported " + row + " " + org;
+                sheet.Cell(row, 3).Value = "Lease " + org;
+                sheet.Cell(row, 4).Value = "Open " + org;
+            }
+            string fileName = org + ".xlsx";
+            Directory.CreateDirectory(new StorageManager().TempFilePath);
+            book.SaveAs(Path.Combine(new StorageManager().TempFilePath, fileName));
+
+            var results = new ImportTableTypeExcelContract().ImportTableTypeContractExcel(infoPipe, fileName);
+
+            Assert.All(results, r => Assert.True(r.IsSuccess, r.Message));
+            using (var context = new TopContractsV01Entities())
+            {
+                var imported = context.Contracts.Where(c => c.OrganizationIdentifier == org).OrderBy(c => c.Name).ToList();
+                Assert.Equal(new[] { "Imported 7 " + org, "Imported 8 " + org }, imported.Select(c => c.Name));
+                Assert.All(imported, c => Assert.Equal(typeID, c.ContractTypeID));
+                Assert.All(imported, c => Assert.Equal(statusID, c.StatusID));
+            }
+        }
+
+        [Fact]
+        public void AlertIsComposedInTheRecipientsCultureAndMailed()
+        {
+            InfoPipe infoPipe = SignIn();
+            long contractID = SaveLease(infoPipe, "Lease Jaffa", "Clock tower");
+            long recipientID;
+            using (var context = new TopContractsV01Entities())
+            {
+                if (!context.Languages.Any(l => l.CultureId == "en-GB"))
+                    context.Languages.Add(new CyleFen.Language { CultureId = "en-GB", OrganizationIdentifier = org, Locked = true, LanguageName = "English", LocationName = "UK", LanguageNameAtLanguage = "English", LocationNameAtLanguage = "UK" });
+                var recipient = new CyleFen.User { OrganizationIdentifier = org, AccessIdentifier = "eve" + org, FirstName = "Eve", LastName = "Gold", eMail1 = "eve@example.test", UICutlture = "en-GB" };
+                context.Users.Add(recipient);
+                context.SaveChanges();
+                recipientID = recipient.UserID;
+            }
+            var alerter = new Alerter();
+            var message = alerter.CreateMessage(org, recipientID, msgTypeID, "Renewal", "Sign again", new DateTime(2027, 3, 21), contractID);
+            Assert.Contains("Renewal", message.Subject);
+            Assert.Contains("21/03/2027", message.Subject);
+            Assert.Contains("Lease Jaffa", message.Subject);
+
+            using (var sink = new SmtpSink(42525))
+            {
+                alerter.SendEmailToUser(org, recipientID, message.Subject, message.Body);
+                Assert.Contains("eve@example.test", sink.Recipients);
+                Assert.Contains("21/03/2027", sink.Data);
+            }
+        }
+    }
+}
