@@ -394,8 +394,8 @@ namespace TopContractsBLBase
                 setFields();
                 List<SysTableEntryBaseOfBase> roles = null;
                 // Requests to the windows-services test page load roles with the second and third
-                // Get flags off. Every other page turns them on.
-                if (currentHttpContext.Request.Url.LocalPath.ToLower().IndexOf("/test/tstwindowsservices.aspx") >= 0)
+                // Get flags off. Every other page, and machine access (no request), turns them on.
+                if (currentHttpContext != null && currentHttpContext.Request.Url.LocalPath.ToLower().IndexOf("/test/tstwindowsservices.aspx") >= 0)
                 {
                     roles = AlveNia.SystemTables.Roles.Get(true, false, false, User.DefaultCultureIdentifier, null).Entries.Cast<SysTableEntryBaseOfBase>().ToList<SysTableEntryBaseOfBase>();
                 }
