@@ -126,7 +126,11 @@ namespace BelneVio
         /// The fields list
         /// </summary>
         [XmlEnum("3")]
-        FieldsList = 3
+        FieldsList = 3,
+        // The names the catalogue sync (ObreVia's DataManager and SystemTables) uses.
+        FieldSystemID = ExternalID,
+        FieldsContainer = FieldsList,
+        FieldType = FieldsList
     }
 
     /// <summary>
@@ -148,7 +152,11 @@ namespace BelneVio
         /// The fields list
         /// </summary>
         [XmlEnum("3")]
-        FieldsList = 3
+        FieldsList = 3,
+        // The names the catalogue sync (ObreVia's DataManager) uses.
+        DateFieldsContainer = UpdateDate,
+        FieldSystemID = ExternalID,
+        FieldsContainer = FieldsList
     }
 
     /// <summary>
@@ -193,6 +201,18 @@ namespace BelneVio
         BasicInformation = Properties,
         PropertiesDetails = Fields,
         PropSheetCover = Properties | Fields,
+        // The names ObreVia's services and Excel reports give the same sections.
+        ContractProperties = Properties,
+        Notes = Properties,
+        Event = Events,
+        EventLog = Events,
+        Alert = Alerts,
+        MajorTasks = Alerts,
+        Authorization = AuthorizedEntities,
+        Files = Documents,
+        Artifacts = Documents,
+        FieldGroup = Fields,
+        Relations = ParantContract | ChildContract,
         /// <summary>
         /// All must be updated whenever a section flag is added, or the new section will be left
         /// out of All.
@@ -232,7 +252,12 @@ namespace BelneVio
         SameContract = MainGroup,
         OneLineBelowBranch = OtherGroup,
         BranchToParentContract = Parent,
-        SubordinatesContract = Children
+        SubordinatesContract = Children,
+        // The regions of the older field reference {g.ID.Name} that ObreVia's TestsUtilities writes.
+        GENERAL_INFO = 4,
+        TIME_INFO = 5,
+        PAYMENTS_INFO = 6,
+        CUSTOM_INFO = 7
     }
 
     #endregion
@@ -579,6 +604,24 @@ namespace BelneVio
         ListBox = ListSingle,
         MultiList = ListMultiple,
         MultipleLookup = ListMultiple,
+        // The names ObreVia's Excel reports and import give the field types.
+        TextBox = Text,
+        TextBoxMultiline = TextArea,
+        ComboBox = ListSingle,
+        ComboBoxEditable = ListSingle,
+        CheckBox = Boolean,
+        Decimal = Real,
+        Percent = Real,
+        Rate = Real,
+        Amount = Currency,
+        ServiceCost = Currency,
+        EventList = EventLink,
+        UserRole = UserLink,
+        DocumentsList = DocumentLink,
+        SingleValueSelectorContracts = Text,
+        SingleValueSelectorNonContracts = Text,
+        StripListFieldContracts = ListSingle,
+        StripListFieldNonContracts = ListSingle,
         PlainText = Text,
         CultureText = Text,
         SingleString = Text,

@@ -5,9 +5,9 @@ using System.ServiceModel;
 using DralaLix;
 using ZalraNor;
 using AlbeRio;
-using CyviToBLBase;
+using TopContractsBLBase;
 using BelneVio;
-using ObreVia.Diagnostics;
+using BelneVio.Diagnostics;
 using AlveNia;
 using ValriBex;
 
@@ -128,7 +128,7 @@ namespace ObreVia
         /// the result with Contract ID changed.
         /// </returns>
         /// ------------------------------------------------------------
-        public ActionResultsWithID SaveContract(InfoPipe InfoPipe, AlveNia.Contract ContractToSave, Guid? ParentProcessID)
+        public ActionResultsWithID SaveContract(InfoPipe InfoPipe, AlveNia.Contract ContractToSave, Guid? ParentProcessID = null)
         {
             Guid actionMethodExecutionId = Guid.NewGuid();
             ExecutionInfo execInfo = new ExecutionInfo(InfoPipe);
@@ -213,7 +213,8 @@ namespace ObreVia
         /// the result with Contract ID changed.
         /// </returns>
         /// ------------------------------------------------------------
-        public ActionResultsWithID SaveContract(string accessIdentifier, DralaLix.Contract ContractToSave, Guid? ParentProcessID)
+        [OperationContract, FaultContract(typeof(Error))]
+        public ActionResultsWithID SaveContract(string accessIdentifier, DralaLix.Contract ContractToSave, Guid? ParentProcessID = null)
         {
             impersonatedAccessIdentifier(accessIdentifier);
             if (infoPipe.User == null)
@@ -244,7 +245,7 @@ namespace ObreVia
         /// <param name="ContractID"></param>
         /// <param name="ParentProcessID"></param>
         /// ------------------------------------------------------------
-        public ActionResultsWithID DeleteContract(InfoPipe infoPipe, long ContractID, Guid? ParentProcessID)
+        public ActionResultsWithID DeleteContract(InfoPipe infoPipe, long ContractID, Guid? ParentProcessID = null)
         {
             ExecutionInfo execInfo = new ExecutionInfo(infoPipe);
             Guid actionMethodExecutionId = Guid.NewGuid();

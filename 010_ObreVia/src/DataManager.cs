@@ -8,8 +8,7 @@ using AlveNia;
 using TopContractsBLBase;
 using AlbeRio;
 using System.Xml.Serialization;
-using CyleFen;
-using ObreVia.Diagnostics;
+using BelneVio.Diagnostics;
 using AlveNia.SystemTables;
 
 namespace ObreVia
@@ -107,7 +106,7 @@ namespace ObreVia
                 List<SysTableEntryBaseOfBase> resultsList = null;
                 // Organization is not a common system table; it is read through GetOrganization in
                 // the else branch.
-                if (Utilities.IsCommonSystemTable(sysTable))
+                if (BelneVio.Utilities.IsCommonSystemTable(sysTable))
                 {
                     resultsList = sysTablesManager.GetSystemTable(sysTable, infoPipe, false, includeInactiveEntries, true);
 
@@ -119,7 +118,7 @@ namespace ObreVia
                                                                        .Where(it => extIdForFilter != null ? it.ExternalID == extIdForFilter : true));
 
                             break;
-                        case SysTables.Currency:
+                        case SysTables.Currencies:
                             List<CurrencyDto> currencyDtoList = CurrencyDto.CreateListFromCurrencys(resultsList.Cast<Currency>().ToList());
                             retDto.AddRange(currencyDtoList.Where(itm => intIdForFilter == null ? true : itm.ID == intIdForFilter)
                                                                        .Where(it => extIdForFilter != null ? it.ExternalID == extIdForFilter : true));
@@ -129,7 +128,7 @@ namespace ObreVia
                             retDto.AddRange(roleDtoList.Where(itm => intIdForFilter == null ? true : itm.ID == intIdForFilter)
                                                                        .Where(it => extIdForFilter != null ? it.ExternalID == extIdForFilter : true));
                             break;
-                        case SysTables.FieldGroup:
+                        case SysTables.Fields:
                             List<FieldGroupDto> FieldGroupDtoList = FieldGroupDto.CreateListFromFieldGroups(resultsList.Cast<FieldGroup>().ToList());
                             retDto.AddRange(FieldGroupDtoList.Where(itm => intIdForFilter == null ? true : itm.ID == intIdForFilter)
                                                                       .Where(it => extIdForFilter != null ? it.ExternalID == extIdForFilter : true));
@@ -519,7 +518,7 @@ namespace ObreVia
                 case SysTables.ContractTypes:   //Contract Types entries need Fields and FieldGroups set for saving while the Dto does not contain those properties
                     resultsList = ContractType.GetListFromDto(dtoTable,infoPipe.User.DefaultCultureIdentifier);
                     break;
-                case SysTables.Currency:
+                case SysTables.Currencies:
                     List<CurrencyDto> currencyList = new List<CurrencyDto>();
                     currencyList.AddRange(dtoTable.Cast<CurrencyDto>());
                     // A Currency holds MoveToEurDate, which the DTO lacks. Building DAL objects
@@ -542,7 +541,7 @@ namespace ObreVia
                     msgTypelist.AddRange(dtoTable.Cast<MsgTypeDto>());
                     resultsList = MsgType.GetListFromDto(msgTypelist,infoPipe.User.DefaultCultureIdentifier);
                     break;
-                case SysTables.FieldGroup: //FieldGroup entries need all their extra fields set for saving while the Dto does not contain those property
+                case SysTables.Fields: //FieldGroup entries need all their extra fields set for saving while the Dto does not contain those property
                     List<FieldGroupDto> fldGroupCategorylist = new List<FieldGroupDto>();
                     fldGroupCategorylist.AddRange(dtoTable.Cast<FieldGroupDto>());
                     resultsList = FieldGroup.GetListFromDto(fldGroupCategorylist,infoPipe.User.DefaultCultureIdentifier);
@@ -551,7 +550,7 @@ namespace ObreVia
 
             // FieldGroup saves go through the cascade delete path, and this method reports 1
             // whatever that call did.
-            if (sysTable == SysTables.FieldGroup)
+            if (sysTable == SysTables.Fields)
             {
                 sysTablesManager.SaveTableCascadeDelete(infoPipe, resultsList);
                 return 1;
@@ -712,7 +711,7 @@ namespace ObreVia
                 case SysTables.MsgTypes:
                     retRecord = new MsgType(recordDto);
                     break;
-                case SysTables.Currency:
+                case SysTables.Currencies:
                     retRecord = new Currency(recordDto);
                     break;
                 case SysTables.Roles:

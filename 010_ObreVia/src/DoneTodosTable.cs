@@ -7,7 +7,7 @@ using System.Data;
 using DralaLix;
 using ValriBex;
 using AlveNia;
-using ObreVia.Diagnostics;
+using BelneVio.Diagnostics;
 using TopContractsStorage;
 
 
@@ -16,8 +16,11 @@ namespace ObreVia
 {
     [System.ServiceModel.Activation.AspNetCompatibilityRequirements(RequirementsMode = System.ServiceModel.Activation.AspNetCompatibilityRequirementsMode.Allowed)]
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerCall)]
+    [ServiceContract]
+    [XmlSerializerFormat(SupportFaults = true)]
     public sealed class DoneTodosTable : TestsUtilities
     {
+        [OperationContract, FaultContract(typeof(ObreVia.Error))]
         public DralaLix.DoneTodos ReadDoneTodos(string accessIdentifier, bool onlyActiveItems = false)
         {
             //set infoPipe with the userID
@@ -25,7 +28,7 @@ namespace ObreVia
 
             if ((infoPipe.User == null))
             {
-                throw new System.ServiceModel.FaultException<ObreVia.Error>(new ObreVia.Error(DralaLix.ErrorCodes.AuthenticationFailed), "Authentication failed", new System.ServiceModel.FaultCode(ErrorCodes.AuthenticationFailed.ToString()));
+                throw new System.ServiceModel.FaultException<ObreVia.Error>(new ObreVia.Error(ErrorCodes.AuthenticationFailed), "Authentication failed", new System.ServiceModel.FaultCode(ErrorCodes.AuthenticationFailed.ToString()));
             }
             ObreVia.DoneTodosDataManager dataManager = new ObreVia.DoneTodosDataManager();
             var doneTodoTable = dataManager.GetDoneTodoTable(infoPipe, onlyActiveItems);
@@ -33,6 +36,7 @@ namespace ObreVia
             DralaLix.DoneTodos intervalPlan = new DralaLix.DoneTodos(doneTodoTable.Select(rec => rec).ToList());
             return intervalPlan;
         }
+        [OperationContract, FaultContract(typeof(ObreVia.Error))]
         public DralaLix.DoneTodos ReadDoneTodosByIntID(int ID, string accessIdentifier, string cultureID = null, bool onlyActiveItems = false)
         {
             //set infoPipe with the userID
@@ -40,7 +44,7 @@ namespace ObreVia
 
             if ((infoPipe.User == null))
             {
-                throw new System.ServiceModel.FaultException<ObreVia.Error>(new ObreVia.Error(DralaLix.ErrorCodes.AuthenticationFailed), "Authentication failed", new System.ServiceModel.FaultCode(ErrorCodes.AuthenticationFailed.ToString()));
+                throw new System.ServiceModel.FaultException<ObreVia.Error>(new ObreVia.Error(ErrorCodes.AuthenticationFailed), "Authentication failed", new System.ServiceModel.FaultCode(ErrorCodes.AuthenticationFailed.ToString()));
             }
             ObreVia.DoneTodosDataManager dataManager = new ObreVia.DoneTodosDataManager();
             var doneTodoTable = dataManager.GetDoneTodoRecordByIntID(ID, infoPipe, onlyActiveItems);
@@ -48,6 +52,7 @@ namespace ObreVia
             DralaLix.DoneTodos intervalPlan = new DralaLix.DoneTodos(doneTodoTable.Select(rec => rec).ToList());
             return intervalPlan;
         }
+        [OperationContract, FaultContract(typeof(ObreVia.Error))]
         public DralaLix.DoneTodos ReadOtherRecipientsDoneTodos(string accessIdentifier, bool onlyActiveItems = false)
         {
             //set infoPipe with the userID
@@ -55,7 +60,7 @@ namespace ObreVia
 
             if ((infoPipe.User == null))
             {
-                throw new System.ServiceModel.FaultException<ObreVia.Error>(new ObreVia.Error(DralaLix.ErrorCodes.AuthenticationFailed), "Authentication failed", new System.ServiceModel.FaultCode(ErrorCodes.AuthenticationFailed.ToString()));
+                throw new System.ServiceModel.FaultException<ObreVia.Error>(new ObreVia.Error(ErrorCodes.AuthenticationFailed), "Authentication failed", new System.ServiceModel.FaultCode(ErrorCodes.AuthenticationFailed.ToString()));
             }
             ObreVia.DoneTodosDataManager dataManager = new ObreVia.DoneTodosDataManager();
             var doneTodoTable = dataManager.GetOtherRecipientsDoneTodoTable(infoPipe, onlyActiveItems);
@@ -63,6 +68,7 @@ namespace ObreVia
             DralaLix.DoneTodos intervalPlan = new DralaLix.DoneTodos(doneTodoTable.Select(rec => rec).ToList());
             return intervalPlan;
         }
+        [OperationContract, FaultContract(typeof(ObreVia.Error))]
         public DralaLix.DoneTodos ReadOtherRecipientsDoneTodosByIntID(int ID, string accessIdentifier, bool onlyActiveItems = false)
         {
             //set infoPipe with the userID
@@ -70,7 +76,7 @@ namespace ObreVia
 
             if ((infoPipe.User == null))
             {
-                throw new System.ServiceModel.FaultException<ObreVia.Error>(new ObreVia.Error(DralaLix.ErrorCodes.AuthenticationFailed), "Authentication failed", new System.ServiceModel.FaultCode(ErrorCodes.AuthenticationFailed.ToString()));
+                throw new System.ServiceModel.FaultException<ObreVia.Error>(new ObreVia.Error(ErrorCodes.AuthenticationFailed), "Authentication failed", new System.ServiceModel.FaultCode(ErrorCodes.AuthenticationFailed.ToString()));
             }
             ObreVia.DoneTodosDataManager dataManager = new ObreVia.DoneTodosDataManager();
             var doneTodoTable = dataManager.GetOtherRecipientsDoneTodoRecordByIntID(ID, infoPipe, onlyActiveItems);
@@ -78,17 +84,20 @@ namespace ObreVia
             DralaLix.DoneTodos intervalPlan = new DralaLix.DoneTodos(doneTodoTable.Select(rec => rec).ToList());
             return intervalPlan;
         }
+        [OperationContract]
         public void DismissDoneTodo(long todoID)
         {
             ObreVia.DoneTodosDataManager dataManager = new ObreVia.DoneTodosDataManager();
             dataManager.DismissDoneTodo(todoID);
         }
 
+        [OperationContract]
         public void DismissTodoForAllRecipients(long todoID)
         {
             ObreVia.DoneTodosDataManager dataManager = new ObreVia.DoneTodosDataManager();
             dataManager.DismissTodoForAllRecipients(todoID);
         }
+        [OperationContract]
         public void DismissTodoWithSameEventAlerts(List<long> ContractTodoIDs)
         {
             ObreVia.DoneTodosDataManager dataManager = new ObreVia.DoneTodosDataManager();

@@ -7,14 +7,11 @@ using System.ServiceModel;
 using AlbeRio;
 using AlveNia;
 using BelneVio;
-using ObreVia.Diagnostics;
 
 using DralaLix;
 using AlveNia.SystemTables;
 using BelneVio.Diagnostics;
 using System.Linq.Expressions;
-using AlbeRio.SystemTableManagers;
-using AlveNia.General;
 using System.Data;
 using System.IO;
 using System.Xml.Schema;
@@ -25,11 +22,14 @@ namespace ObreVia
 {
     [AspNetCompatibilityRequirements(RequirementsMode = AspNetCompatibilityRequirementsMode.Allowed)]
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerCall)]
+    [ServiceContract]
+    [XmlSerializerFormat(SupportFaults = true)]
     public sealed class SystemTables : TestsUtilities
     {
         #region Read data functions ----------
 
         #region Common sys table functions
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.SystemTable ReadSysTable(CommonTables commonTable, String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -41,12 +41,13 @@ namespace ObreVia
 
             DataManager dataManager = new DataManager();
 
-            ObreVia.Diagnostics.Logger.WriteGeneralInformation("ObreVia.SystemTables - ReadSysTable", "Reading records for table {0}; by user {1}.", new String[] { commonTable.ToString(), infoPipe.User.ID.ToString() });
+            BelneVio.Diagnostics.Logger.WriteGeneralInformation("ObreVia.SystemTables - ReadSysTable", "Reading records for table {0}; by user {1}.", new String[] { commonTable.ToString(), infoPipe.User.ID.ToString() });
             List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTable(infoPipe, (SysTables)Enum.Parse(typeof(SysTables), commonTable.ToString()), IncludeInactiveEntries);
-            DralaLix.SystemTable result = new SystemTable(commonTable.ToString(), infoPipe.User.DefaultCultureIdentifier, source);
+            DralaLix.SystemTable result = new DralaLix.SystemTable(commonTable.ToString(), infoPipe.User.DefaultCultureIdentifier, source);
             return result;
         }
 
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.SystemTable ReadSysTableRecordByIntID(int ID, CommonTables commonTable, String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -58,12 +59,13 @@ namespace ObreVia
 
             DataManager dataManager = new DataManager();
 
-            ObreVia.Diagnostics.Logger.WriteGeneralInformation("ObreVia.SystemTables - ReadSysTableRecordByIntID", "Reading records for table {0}; by user {1}.", new String[] { commonTable.ToString(), infoPipe.User.ID.ToString() });
+            BelneVio.Diagnostics.Logger.WriteGeneralInformation("ObreVia.SystemTables - ReadSysTableRecordByIntID", "Reading records for table {0}; by user {1}.", new String[] { commonTable.ToString(), infoPipe.User.ID.ToString() });
             List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByIntID(ID, infoPipe, (SysTables)Enum.Parse(typeof(SysTables), commonTable.ToString()), IncludeInactiveEntries);
-            DralaLix.SystemTable result = new SystemTable(commonTable.ToString(), infoPipe.User.DefaultCultureIdentifier, source);
+            DralaLix.SystemTable result = new DralaLix.SystemTable(commonTable.ToString(), infoPipe.User.DefaultCultureIdentifier, source);
             return result;
         }
 
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.SystemTable ReadSysTableRecordByExtID(String externalID, CommonTables commonTable, String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -75,14 +77,15 @@ namespace ObreVia
 
             DataManager dataManager = new DataManager();
 
-            ObreVia.Diagnostics.Logger.WriteGeneralInformation("ObreVia.SystemTables - ReadSysTableRecordByExtID", "Reading records for table {0}; by user {1}.", new String[] { commonTable.ToString(), infoPipe.User.ID.ToString() });
+            BelneVio.Diagnostics.Logger.WriteGeneralInformation("ObreVia.SystemTables - ReadSysTableRecordByExtID", "Reading records for table {0}; by user {1}.", new String[] { commonTable.ToString(), infoPipe.User.ID.ToString() });
             List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByExtID(externalID, infoPipe, (SysTables)Enum.Parse(typeof(SysTables), commonTable.ToString()), IncludeInactiveEntries);
-            DralaLix.SystemTable result = new SystemTable(commonTable.ToString(), infoPipe.User.DefaultCultureIdentifier, source);
+            DralaLix.SystemTable result = new DralaLix.SystemTable(commonTable.ToString(), infoPipe.User.DefaultCultureIdentifier, source);
             return result;
         }
         #endregion
 
         #region Currencies functions
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.Currencies ReadCurrencies(String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -95,15 +98,16 @@ namespace ObreVia
             DataManager dataManager = new DataManager();
 
             // Extract data from data source
-            List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTable(infoPipe, SysTables.Currency, IncludeInactiveEntries);
+            List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTable(infoPipe, SysTables.Currencies, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.Currencies result = new Currencies(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.Currencies result = new DralaLix.Currencies(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as CurrencyDto).ToList());
 
             return result;
         }
 
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.Currencies ReadCurrenciesByIntID(int ID, String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -116,15 +120,16 @@ namespace ObreVia
             DataManager dataManager = new DataManager();
 
             // Extract data from data source
-            List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByIntID(ID, infoPipe, SysTables.Currency, IncludeInactiveEntries);
+            List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByIntID(ID, infoPipe, SysTables.Currencies, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.Currencies result = new Currencies(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.Currencies result = new DralaLix.Currencies(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as CurrencyDto).ToList());
 
             return result;
         }
 
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.Currencies ReadCurrenciesByExtID(String externalID, String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -137,10 +142,10 @@ namespace ObreVia
             DataManager dataManager = new DataManager();
 
             // Extract data from data source
-            List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByExtID(externalID, infoPipe, SysTables.Currency, IncludeInactiveEntries);
+            List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByExtID(externalID, infoPipe, SysTables.Currencies, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.Currencies result = new Currencies(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.Currencies result = new DralaLix.Currencies(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as CurrencyDto).ToList());
 
             return result;
@@ -148,6 +153,7 @@ namespace ObreVia
         #endregion
 
         #region Currency rates functions
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.CurrencyRates ReadCurrencyRates(String accessIdentifier, String cultureID = null)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -163,11 +169,12 @@ namespace ObreVia
             List<CurrencyRateDto> source = dataManager.GetCurrencyRateSystemTable(infoPipe, false);
 
             // Create Presentation object
-            DralaLix.CurrencyRates result = new CurrencyRates(cultureID, source.Select(rec => rec
+            DralaLix.CurrencyRates result = new DralaLix.CurrencyRates(cultureID, source.Select(rec => rec
                 as CurrencyRateDto).ToList());
 
             return result;
         }
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.CurrencyRates ReadCurrencyRatesByIntID(int ID, String accessIdentifier)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -183,10 +190,11 @@ namespace ObreVia
             List<CurrencyRateDto> source = dataManager.GetCurrencyRateRecordByIntID(ID, infoPipe, false);
 
             // Create Presentation object
-            DralaLix.CurrencyRates result = new CurrencyRates(infoPipe.User.DefaultCultureIdentifier, source.Select(rec => rec as CurrencyRateDto).ToList());
+            DralaLix.CurrencyRates result = new DralaLix.CurrencyRates(infoPipe.User.DefaultCultureIdentifier, source.Select(rec => rec as CurrencyRateDto).ToList());
 
             return result;
         }
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.CurrencyRates ReadCurrencyRatesByCurrencyID(long currencyID, String accessIdentifier)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -202,7 +210,7 @@ namespace ObreVia
             List<CurrencyRateDto> source = dataManager.GetCurrencyRateRecordByCurrencyId(currencyID, infoPipe, false);
 
             // Create Presentation object
-            DralaLix.CurrencyRates result = new CurrencyRates(infoPipe.User.DefaultCultureIdentifier, source.Select(rec => rec
+            DralaLix.CurrencyRates result = new DralaLix.CurrencyRates(infoPipe.User.DefaultCultureIdentifier, source.Select(rec => rec
                 as CurrencyRateDto).ToList());
 
             return result;
@@ -211,6 +219,7 @@ namespace ObreVia
         #endregion
 
         #region Organization functions
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.Organization ReadOrganization(String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -223,15 +232,16 @@ namespace ObreVia
             DataManager dataManager = new DataManager();
 
             // Extract data from data source
-            List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTable(infoPipe, SysTables.Unit, IncludeInactiveEntries);
+            List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTable(infoPipe, SysTables.Organization, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.Organization result = new Organization(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.Organization result = new DralaLix.Organization(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as AlveNia.UnitDto).ToList());
 
             return result;
         }
 
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.Organization ReadOrganizationByIntID(int ID, String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -244,15 +254,16 @@ namespace ObreVia
             DataManager dataManager = new DataManager();
 
             // Extract data from data source
-            List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByIntID(ID, infoPipe, SysTables.Unit, IncludeInactiveEntries);
+            List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByIntID(ID, infoPipe, SysTables.Organization, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.Organization result = new Organization(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.Organization result = new DralaLix.Organization(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as AlveNia.UnitDto).ToList());
 
             return result;
         }
 
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.Organization ReadOrganizationByExtID(String externalID, String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -265,10 +276,10 @@ namespace ObreVia
             DataManager dataManager = new DataManager();
 
             // Extract data from data source
-            List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByExtID(externalID, infoPipe, SysTables.Unit, IncludeInactiveEntries);
+            List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByExtID(externalID, infoPipe, SysTables.Organization, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.Organization result = new Organization(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.Organization result = new DralaLix.Organization(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as AlveNia.UnitDto).ToList());
 
             return result;
@@ -276,6 +287,7 @@ namespace ObreVia
         #endregion
 
         #region Roles functions
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.Roles ReadRoles(String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -288,15 +300,16 @@ namespace ObreVia
             DataManager dataManager = new DataManager();
 
             // Extract data from data source
-            List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTable(infoPipe, SysTables.Role, IncludeInactiveEntries);
+            List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTable(infoPipe, SysTables.Roles, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.Roles result = new Roles(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.Roles result = new DralaLix.Roles(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as RoleDto).ToList());
 
             return result;
         }
 
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.Roles ReadRolesByIntID(int ID, String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -309,15 +322,16 @@ namespace ObreVia
             DataManager dataManager = new DataManager();
 
             // Extract data from data source
-            List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByIntID(ID, infoPipe, SysTables.Role, IncludeInactiveEntries);
+            List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByIntID(ID, infoPipe, SysTables.Roles, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.Roles result = new Roles(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.Roles result = new DralaLix.Roles(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as RoleDto).ToList());
 
             return result;
         }
 
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.Roles ReadRolesByExtID(String externalID, String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -330,10 +344,10 @@ namespace ObreVia
             DataManager dataManager = new DataManager();
 
             // Extract data from data source
-            List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByExtID(externalID, infoPipe, SysTables.Role, IncludeInactiveEntries);
+            List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByExtID(externalID, infoPipe, SysTables.Roles, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.Roles result = new Roles(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.Roles result = new DralaLix.Roles(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as RoleDto).ToList());
 
             return result;
@@ -346,6 +360,7 @@ namespace ObreVia
         /// <param name="accessIdentifier">to authenticate</param>
         /// <param name="IncludeInactiveEntries">flag for inactive role list</param>
         /// <returns></returns>
+        [OperationContract, FaultContract(typeof(Error))]
         public bool IsMasterRoleExist(List<long> roleIds, String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             //default value is false
@@ -446,6 +461,7 @@ namespace ObreVia
         #endregion
 
         #region Message types functions
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.MsgTypes ReadMsgTypes(String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -458,15 +474,16 @@ namespace ObreVia
             DataManager dataManager = new DataManager();
 
             // Extract data from data source
-            List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTable(infoPipe, SysTables.MsgType, IncludeInactiveEntries);
+            List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTable(infoPipe, SysTables.MsgTypes, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.MsgTypes result = new MsgTypes(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.MsgTypes result = new DralaLix.MsgTypes(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as AlveNia.MsgTypeDto).ToList());
 
             return result;
         }
 
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.MsgTypes ReadMsgTypesByIntID(int ID, String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -479,15 +496,16 @@ namespace ObreVia
             DataManager dataManager = new DataManager();
 
             // Extract data from data source
-            List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByIntID(ID, infoPipe, SysTables.MsgType, IncludeInactiveEntries);
+            List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByIntID(ID, infoPipe, SysTables.MsgTypes, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.MsgTypes result = new MsgTypes(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.MsgTypes result = new DralaLix.MsgTypes(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as AlveNia.MsgTypeDto).ToList());
 
             return result;
         }
 
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.MsgTypes ReadMsgTypesByExtID(String externalID, String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -500,10 +518,10 @@ namespace ObreVia
             DataManager dataManager = new DataManager();
 
             // Extract data from data source
-            List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByExtID(externalID, infoPipe, SysTables.MsgType, IncludeInactiveEntries);
+            List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByExtID(externalID, infoPipe, SysTables.MsgTypes, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.MsgTypes result = new MsgTypes(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.MsgTypes result = new DralaLix.MsgTypes(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as AlveNia.MsgTypeDto).ToList());
 
             return result;
@@ -511,6 +529,7 @@ namespace ObreVia
         #endregion
 
         #region Users functions
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.Users ReadUsers(String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -526,12 +545,13 @@ namespace ObreVia
             List<UserDto> source = dataManager.GetUserSystemTable(infoPipe, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.Users result = new Users(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.Users result = new DralaLix.Users(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as UserDto).ToList());
 
             return result;
         }
 
+        [OperationContract]
         public DralaLix.Users ReadUsersByUnitID(long UnitID, String cultureID, bool IncludeInactiveEntries = false)
         {
             DataManager dataManager = new DataManager();
@@ -540,12 +560,13 @@ namespace ObreVia
             List<UserDto> source = dataManager.GetUsersByUnitID(UnitID, cultureID, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.Users result = new Users(cultureID,
+            DralaLix.Users result = new DralaLix.Users(cultureID,
                 source.Select(rec => rec as UserDto).ToList());
 
             return result;
         }
 
+        [OperationContract]
         public DralaLix.User ReadUserByIntID(int ID, String cultureID)
         {
             DataManager dataManager = new DataManager();
@@ -554,11 +575,12 @@ namespace ObreVia
             UserDto source = dataManager.GetUserRecordByIntID(ID, cultureID);
 
             // Create Presentation object
-            DralaLix.User result = new User(source);
+            DralaLix.User result = new DralaLix.User(source);
 
             return result;
         }
 
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.User ReadUserByAccessIdentifier(String accessIdentifierToSearch, String cultureID)
         {
             DataManager dataManager = new DataManager();
@@ -567,11 +589,12 @@ namespace ObreVia
             UserDto source = dataManager.GetUserRecordByAccessIdentifier(accessIdentifierToSearch, cultureID, false);
 
             // Create Presentation object
-            DralaLix.User result = new User(source);
+            DralaLix.User result = new DralaLix.User(source);
 
             return result;
         }
 
+        [OperationContract]
         public DralaLix.Users ReadMultipleUserByIntID(List<long> UserIDs, String cultureID, bool IncludeInactiveEntries = false)
         {
             DataManager dataManager = new DataManager();
@@ -580,11 +603,12 @@ namespace ObreVia
             List<UserDto> source = dataManager.GetMultipleUsersByID(UserIDs, cultureID,IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.Users result = new Users(cultureID,
+            DralaLix.Users result = new DralaLix.Users(cultureID,
                 source.Select(rec => rec as UserDto).ToList());
 
             return result;
 		}
+				[OperationContract, FaultContract(typeof(Error))]
 				public DralaLix.Users ReadMultipleUserByAccessIdentifier(List<string> UserAccessIdentifiers, String accessIdentifier, String cultureID, bool IncludeInactiveEntries = false)
         {
             DataManager dataManager = new DataManager();
@@ -593,12 +617,13 @@ namespace ObreVia
             List<UserDto> source = dataManager.GetMultipleUsersByAccessIdentifier(UserAccessIdentifiers, cultureID, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.Users result = new Users(cultureID,
+            DralaLix.Users result = new DralaLix.Users(cultureID,
                 source.Select(rec => rec as UserDto).ToList());
 
             return result;
         }
 
+        [OperationContract]
         public DralaLix.Users ReadUsersOfMultipleUnits(List<long> UnitIDs, String cultureID, bool IncludeInactiveEntries = false)
         {
             DataManager dataManager = new DataManager();
@@ -607,7 +632,7 @@ namespace ObreVia
             List<UserDto> source = dataManager.GetUsersOfMultipleUnits(UnitIDs, cultureID, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.Users result = new Users(cultureID,
+            DralaLix.Users result = new DralaLix.Users(cultureID,
                 source.Select(rec => rec as UserDto).ToList());
 
             return result;
@@ -615,6 +640,7 @@ namespace ObreVia
 		#endregion
 
         #region Field Groups ----------
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.FieldGroups ReadFieldGroups(String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -627,15 +653,16 @@ namespace ObreVia
             DataManager dataManager = new DataManager();
 
             // Extract data from data source
-            List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTable(infoPipe, SysTables.FieldGroup, IncludeInactiveEntries);
+            List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTable(infoPipe, SysTables.Fields, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.FieldGroups result = new FieldGroups(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.FieldGroups result = new DralaLix.FieldGroups(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as FieldGroupDto).ToList());
 
             return result;
         }
 
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.FieldGroups ReadFieldGroupsByIntID(int ID, String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -648,15 +675,16 @@ namespace ObreVia
             DataManager dataManager = new DataManager();
 
             // Extract data from data source
-            List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByIntID(ID, infoPipe, SysTables.FieldGroup, IncludeInactiveEntries);
+            List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByIntID(ID, infoPipe, SysTables.Fields, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.FieldGroups result = new FieldGroups(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.FieldGroups result = new DralaLix.FieldGroups(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as FieldGroupDto).ToList());
 
             return result;
         }
 
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.FieldGroups ReadFieldGroupsByExtID(String externalID, String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -669,15 +697,16 @@ namespace ObreVia
             DataManager dataManager = new DataManager();
 
             // Extract data from data source
-            List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByExtID(externalID, infoPipe, SysTables.FieldGroup, IncludeInactiveEntries);
+            List<SysTableEntryBaseDto> source = dataManager.GetCommonSystemTableRecordByExtID(externalID, infoPipe, SysTables.Fields, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.FieldGroups result = new FieldGroups(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.FieldGroups result = new DralaLix.FieldGroups(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as FieldGroupDto).ToList());
 
             return result;
         }
 
+        [OperationContract]
         public Boolean CheckFieldGroupExistance(String ExternalId)
         {
             DataManager dataManager = new DataManager();
@@ -690,6 +719,7 @@ namespace ObreVia
         #endregion
 
         #region Catalogs ----------
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.Catalogs ReadCatalogs(String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -705,12 +735,13 @@ namespace ObreVia
             List<SysTableEntryBaseDto> source = dataManager.GetCommonEntityTable(infoPipe, CommonEntityTables.Entities, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.Catalogs result = new Catalogs(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.Catalogs result = new DralaLix.Catalogs(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as EntitiesDto).ToList());
 
             return result;
         }
 
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.Catalogs ReadCatalogsByIntID(int ID, String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -726,12 +757,13 @@ namespace ObreVia
             List<SysTableEntryBaseDto> source = dataManager.GetEntityTableRecordByIntID(ID, infoPipe, CommonEntityTables.Entities, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.Catalogs result = new Catalogs(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.Catalogs result = new DralaLix.Catalogs(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as EntitiesDto).ToList());
 
             return result;
         }
 
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.Catalogs ReadCatalogsByExtID(String externalID, String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -747,7 +779,7 @@ namespace ObreVia
             List<SysTableEntryBaseDto> source = dataManager.GetEntityTableRecordByExtID(externalID, infoPipe, CommonEntityTables.Entities, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.Catalogs result = new Catalogs(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.Catalogs result = new DralaLix.Catalogs(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as EntitiesDto).ToList());
 
             return result;
@@ -755,6 +787,7 @@ namespace ObreVia
         #endregion        
 
         #region Catalog fields ---------- 
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.FieldGroups ReadCatalogFieldGroups(String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -770,12 +803,13 @@ namespace ObreVia
             List<SysTableEntryBaseDto> source = dataManager.GetCommonEntityTable(infoPipe, CommonEntityTables.EntityFields, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.FieldGroups result = new FieldGroups(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.FieldGroups result = new DralaLix.FieldGroups(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as FieldGroupDto).ToList());
 
             return result;
         }
 
+        [OperationContract, FaultContract(typeof(Error))]
         public DralaLix.FieldGroups ReadCatalogFieldGroupsByCatalogID(int ID, String accessIdentifier, bool IncludeInactiveEntries = false)
         {
             impersonatedAccessIdentifier(accessIdentifier);
@@ -791,7 +825,7 @@ namespace ObreVia
             List<SysTableEntryBaseDto> source = dataManager.GetCatalogFieldGroupByCatalogID(ID, infoPipe, CommonEntityTables.EntityFields, IncludeInactiveEntries);
 
             // Create Presentation object
-            DralaLix.FieldGroups result = new FieldGroups(infoPipe.User.DefaultCultureIdentifier,
+            DralaLix.FieldGroups result = new DralaLix.FieldGroups(infoPipe.User.DefaultCultureIdentifier,
                 source.Select(rec => rec as FieldGroupDto).ToList());
 
             return result;
@@ -827,7 +861,7 @@ namespace ObreVia
             }
             if (Table is DralaLix.Currencies)
             {
-                Currencies t = Table as Currencies;
+                DralaLix.Currencies t = Table as DralaLix.Currencies;
                 if (t.Records == null)
                 {
                     throw new FaultException<Error>(new Error(ErrorCodes.NoDataToWrite), "Records cannot be null", new FaultCode(ErrorCodes.NoDataToWrite.ToString()));
@@ -840,7 +874,7 @@ namespace ObreVia
             }
             if (Table is DralaLix.Organization)
             {
-                Organization t = Table as Organization;
+                DralaLix.Organization t = Table as DralaLix.Organization;
                 if (t.Records == null)
                 {
                     throw new FaultException<Error>(new Error(ErrorCodes.NoDataToWrite), "Records cannot be null", new FaultCode(ErrorCodes.NoDataToWrite.ToString()));
@@ -943,6 +977,7 @@ namespace ObreVia
         #endregion
 
         #region Common sys table function
+        [OperationContract, FaultContract(typeof(Error))]
         public int WriteSysTable(DralaLix.SystemTable Table, String accessIdentifier)
         {
             CommonTables t;
@@ -966,12 +1001,12 @@ namespace ObreVia
             int result = 0;
             try
             {
-                ObreVia.Diagnostics.Logger.WriteGeneralInformation("ObreVia.SystemTables - WriteSysTable", "Saving records of table {0}; {1} records are being deleted, {2} records are being added; by user {3}.", new String[] { Table.TableName, Table.Records.Count(tmp => tmp.Deleted == true).ToString(), Table.Records.Count(tmp => tmp.New == true).ToString(), infoPipe.User.ID.ToString() });
+                BelneVio.Diagnostics.Logger.WriteGeneralInformation("ObreVia.SystemTables - WriteSysTable", "Saving records of table {0}; {1} records are being deleted, {2} records are being added; by user {3}.", new String[] { Table.TableName, Table.Records.Count(tmp => tmp.Deleted == true).ToString(), Table.Records.Count(tmp => tmp.New == true).ToString(), infoPipe.User.ID.ToString() });
                 result = dataManager.SaveCommonSystemTable(recordsToProcess, infoPipe, (SysTables)Enum.Parse(typeof(SysTables), t.ToString()), true);
             }
             catch (Exception e)
             {
-                ObreVia.Diagnostics.Logger.WriteExceptionCritical("Failing to save system table records", e);
+                BelneVio.Diagnostics.Logger.WriteExceptionCritical("Failing to save system table records", e);
                 throw new FaultException<Error>(new Error(ErrorCodes.Unknown), BelneVio.Diagnostics.Logger.GetErrorsText(e), new FaultCode(ErrorCodes.Unknown.ToString()));
             }
 
@@ -980,6 +1015,7 @@ namespace ObreVia
         #endregion
 
         #region Currencies function
+        [OperationContract, FaultContract(typeof(Error))]
         public int WriteCurrencies(DralaLix.Currencies Table, String accessIdentifier)
         {
             string cultureID = Table.CultureIdentifier;
@@ -994,7 +1030,7 @@ namespace ObreVia
             int result = 0;
             try
             {
-                result = dataManager.SaveCommonSystemTable(recordsToProcess, infoPipe, SysTables.Currency, true);
+                result = dataManager.SaveCommonSystemTable(recordsToProcess, infoPipe, SysTables.Currencies, true);
             }
             catch (Exception e)
             {
@@ -1006,6 +1042,7 @@ namespace ObreVia
         #endregion
 
         #region Currency rates function
+        [OperationContract, FaultContract(typeof(Error))]
         public int WriteCurrencyRates(DralaLix.CurrencyRates Table, String accessIdentifier)
         {
             string cultureID = Table.CultureIdentifier;
@@ -1032,6 +1069,7 @@ namespace ObreVia
         #endregion
 
         #region Organization function        
+        [OperationContract, FaultContract(typeof(Error))]
         public int WriteOrganization(DralaLix.Organization Table, String accessIdentifier)
         {
             string cultureID = Table.CultureIdentifier;
@@ -1058,6 +1096,7 @@ namespace ObreVia
         #endregion
 
         #region Roles function
+        [OperationContract, FaultContract(typeof(Error))]
         public int WriteRoles(DralaLix.Roles Table, String accessIdentifier)
         {
             string cultureID = Table.CultureIdentifier;
@@ -1072,7 +1111,7 @@ namespace ObreVia
             int result = 0;
             try
             {
-                result = dataManager.SaveCommonSystemTable(recordsToProcess, infoPipe, SysTables.Role, true);
+                result = dataManager.SaveCommonSystemTable(recordsToProcess, infoPipe, SysTables.Roles, true);
             }
             catch (Exception e)
             {
@@ -1084,6 +1123,7 @@ namespace ObreVia
         #endregion
 
         #region Message types function
+        [OperationContract, FaultContract(typeof(Error))]
         public int WriteMsgTypes(DralaLix.MsgTypes Table, String accessIdentifier)
         {
             String cultureID = Table.CultureIdentifier;
@@ -1098,7 +1138,7 @@ namespace ObreVia
             int result = 0;
             try
             {
-                result = dataManager.SaveCommonSystemTable(recordsToProcess, infoPipe, SysTables.MsgType, true);
+                result = dataManager.SaveCommonSystemTable(recordsToProcess, infoPipe, SysTables.MsgTypes, true);
             }
             catch (Exception e)
             {
@@ -1110,6 +1150,7 @@ namespace ObreVia
         #endregion
 
         #region Users function
+        [OperationContract, FaultContract(typeof(Error))]
         public int WriteUsers(DralaLix.Users Table, String accessIdentifier)
         {
             String cultureID = Table.CultureIdentifier;
@@ -1136,6 +1177,7 @@ namespace ObreVia
         #endregion
 
         #region Field functions
+        [OperationContract, FaultContract(typeof(Error))]
         public int WriteFieldGroups(DralaLix.FieldGroups Table, String accessIdentifier)
         {
             string cultureID = Table.CultureIdentifier;
@@ -1150,7 +1192,7 @@ namespace ObreVia
             int result = 0;
             try
             {
-                result = dataManager.SaveCommonSystemTable(recordsToProcess, infoPipe, SysTables.FieldGroup, true);
+                result = dataManager.SaveCommonSystemTable(recordsToProcess, infoPipe, SysTables.Fields, true);
             }
             catch (Exception e)
             {
@@ -1161,6 +1203,7 @@ namespace ObreVia
         #endregion
 
         #region Catalogs function
+        [OperationContract, FaultContract(typeof(Error))]
         public int WriteCatalogs(DralaLix.Catalogs Table, String accessIdentifier)
         {
             string cultureID = Table.CultureIdentifier;
@@ -1186,6 +1229,7 @@ namespace ObreVia
         #endregion
 
         #region Catalog fields functions
+        [OperationContract, FaultContract(typeof(Error))]
         public int WriteCatalogFieldGroups(DralaLix.FieldGroups Table, DralaLix.Catalogs catalogs, String accessIdentifier)
         {
             string cultureID = Table.CultureIdentifier;
@@ -1214,6 +1258,7 @@ namespace ObreVia
         #endregion
 
         #region Catalog records function
+        [OperationContract, FaultContract(typeof(Error))]
         public String SyncCataloguesRecords(String catalogueDef, String catalogueSync, String accessIdentifier, String cultureID)
         {
             DataManager dataManager = new DataManager();
@@ -1222,10 +1267,10 @@ namespace ObreVia
 
             getErrorsInSync(catalogueDefinition, catalogueSyncData, accessIdentifier, cultureID);
 
-            BelneVio.EntityTables entityTable = (BelneVio.EntityTables)Enum.Parse(typeof(BelneVio.EntityTables), BelneVio.EntityTables.Catalogue.ToString());
+            BelneVio.EntityTables entityTable = (BelneVio.EntityTables)Enum.Parse(typeof(BelneVio.EntityTables), BelneVio.EntityTables.EntityRecordParentContractTypes.ToString());
             SysTableCommonManager sysTableCommonManager = new SysTableCommonManager();
             List<EntityRecordDtos> ExistingRecordDtos = new List<EntityRecordDtos>();
-            List<BelneVio.SysTableEntryBaseOfBase> ExistingRecord = sysTableCommonManager.GetEntityTable(entityTable, cultureId: cultureID, isActive: true, bIncludeInactiveEntries: true, BAddAdditionalEntries: true, CatalogueTypeId: Convert.ToInt64(catalogueDefinition.Catalog.id));
+            List<BelneVio.SysTableEntryBaseOfBase> ExistingRecord = sysTableCommonManager.GetEntityTable(entityTable, CultureID: cultureID, IncludeAllLanguages: true, IncludeInactiveEntries: true, EntityID: Convert.ToInt64(catalogueDefinition.Catalog.id));
             ExistingRecordDtos = EntityRecordDtos.CreateListFromSysTableEntryBase(ExistingRecord.Cast<AlveNia.SystemTables.ContractType>().ToList(), infoPipe.AppPrefs.OrganizationIdentifier, Convert.ToInt32(infoPipe.User.ID.Value));
 
             String result = String.Empty;
@@ -1242,6 +1287,7 @@ namespace ObreVia
         #endregion
         
         #region ContractType for import/export
+        [OperationContract]
         public void ExportContractType(long ContractTypeId, string FileName)
         {
             DataExportManager DataExport = new DataExportManager();
@@ -1249,6 +1295,7 @@ namespace ObreVia
             DataExport.ExportContractType(ContractTypeId, FileName);
         }
 
+        [OperationContract]
         public void ValidateContractTypeXml(string FileName)
         {
             DataImportManager DataImport = new DataImportManager();
@@ -1257,6 +1304,7 @@ namespace ObreVia
             DataImport.ValidateExternalIDsInXML(ContractXMLData);
         }
 
+        [OperationContract]
         public ContractTypesXML GetContractTypeFromXML(string FileName)
         {
             DataImportManager DataImport = new DataImportManager();
@@ -1265,6 +1313,7 @@ namespace ObreVia
             return DataImport.GetContractTypeFromXML(StrContract);
         }
 
+        [OperationContract]
         public int ImportContractType(string FileName)
         {
             if (!FileName.ToLower().Contains(".xml"))
@@ -1279,12 +1328,14 @@ namespace ObreVia
             return ContractTypeId;
         }
 
+        [OperationContract]
         public long GetLastContractTypeCreated()
         {
             SysTableCommonManager Manager = new SysTableCommonManager();
             return Manager.GetLastContractTypeCreated();
         }
 
+        [OperationContract]
         public string GetStringFromContractTypeXML(ContractTypesXML ContractXMLData)
         {
             StringWriter stringwriter = new System.IO.StringWriter();
@@ -1295,6 +1346,7 @@ namespace ObreVia
             return strData;
         }
 
+        [OperationContract]
         public void SaveContractTypeBackToXML(ContractTypesXML ContractXMLData, string FileName)
         {
             string strData = GetStringFromContractTypeXML(ContractXMLData);
@@ -1307,12 +1359,14 @@ namespace ObreVia
         #endregion
 
         #region FieldGroup For import/export
+        [OperationContract]
         public void ExportFieldGroup(long FieldGroupId, string FileName)
         {
             DataExportManager DataExport = new DataExportManager();
 
             DataExport.ExportFieldGroup(FieldGroupId, FileName);
         }
+        [OperationContract]
         public int ImportFieldGroup(string FileName)
         {
             if (!FileName.ToLower().Contains(".xml"))
@@ -1327,12 +1381,14 @@ namespace ObreVia
 
             return fieldGroupId;
         }
+        [OperationContract]
         public long GetLastFieldGroupCreated()
         {
             SysTableCommonManager Manager = new SysTableCommonManager();
             return Manager.GetLastContractTypeCreated();
         }
 
+        [OperationContract]
         public void ValidateFieldGroupXml(string FileName)
         {
             DataImportManager DataImport = new DataImportManager();
@@ -1341,6 +1397,7 @@ namespace ObreVia
             DataImport.ValidateExternalIDsInXML(FieldGroupXMLData);
         }
 
+        [OperationContract]
         public FieldGroupsXML GetFieldGroupFromXML(string FileName)
         {
             DataImportManager DataImport = new DataImportManager();
@@ -1349,6 +1406,7 @@ namespace ObreVia
             return DataImport.GetFieldGroupFromXML(StrFieldGroup);
         }
 
+        [OperationContract]
         public string GetStringFromFieldGroupXML(FieldGroupsXML FieldGroupXMLData)
         {
             StringWriter stringwriter = new System.IO.StringWriter();
@@ -1359,6 +1417,7 @@ namespace ObreVia
             return strData;
         }
 
+        [OperationContract]
         public void SaveFieldGroupBackToXML(FieldGroupsXML FieldGroupXMLData, string FileName)
         {
             string strData = GetStringFromFieldGroupXML(FieldGroupXMLData);
@@ -1371,6 +1430,7 @@ namespace ObreVia
         #endregion
 
         #region Catalogs For import/export
+        [OperationContract]
         public void ExportCatalog(long CatalogId, string FileName, bool IncludeData, string CultureId)
         {
             DataExportManager DataExport = new DataExportManager();
@@ -1378,12 +1438,14 @@ namespace ObreVia
             DataExport.ExportCatalog(CatalogId, IncludeData, FileName, CultureId);
         }
 
+        [OperationContract]
         public long GetLastCatalogCreated()
         {
             SysTableCommonManager Manager = new SysTableCommonManager();
             return Manager.GetLastCatalogCreated();
         }
 
+        [OperationContract]
         public int ImportCatalog(string FileName, bool IncludeData)
         {
             if (!FileName.ToLower().Contains(".xml"))
@@ -1399,12 +1461,14 @@ namespace ObreVia
             return Result;
         }
 
+        [OperationContract]
         public CatalogsXML GetCatalogFromXML(string FileName)
         {
             DataImportManager DataImport = new DataImportManager();
             return DataImport.TranformCatalogsXML(FileName);
         }
 
+        [OperationContract]
         public String GetStringFromImportedXML(string FileName)
         {
             if (!FileName.ToLower().Contains(".xml"))

@@ -2,7 +2,7 @@ using System;
 using DralaLix;
 using TopContractsBLBase;
 using BelneVio;
-using ObreVia.Diagnostics;
+using BelneVio.Diagnostics;
 
 using TopContractsStorage;
 
@@ -27,7 +27,7 @@ namespace ObreVia
 
             try
             {
-                string GuidKey = DateTime.Now.ToString("yyyyssddmmMMhh");
+                string GuidKey = DateTime.Now.ToString("yyyyssddmmMMHH");
                 string token = BelneVio.Security.Cryptography.Encrypt(GuidKey);
                 Environment.SetEnvironmentVariable
                     ("98F4B44F-1365-4B56-9B03-DFC0616FF429"
@@ -38,7 +38,11 @@ namespace ObreVia
                     , AccessIdentifier
                     );
                 Logger.WriteGeneralInformation("ObreVia.TestsUtilities - impersonatedAccessIdentifier", "Initializing Infopipe");
-                infoPipe = new InfoPipe(null, false);
+                infoPipe = new InfoPipe((string)null, false);
+                // As the web application's module does for a signed-in request: the managers read
+                // the caller's culture from the thread.
+                if (infoPipe.CultureInfo != null)
+                    System.Threading.Thread.CurrentThread.CurrentCulture = System.Threading.Thread.CurrentThread.CurrentUICulture = infoPipe.CultureInfo;
                 return true;
             }
             catch (Exception)
