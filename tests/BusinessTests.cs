@@ -28,7 +28,7 @@ namespace Tests
     {
         public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> testCollections)
         {
-            return testCollections.OrderBy(c => c.DisplayName.EndsWith("." + nameof(BusinessTests)) || c.DisplayName.EndsWith("." + nameof(ExtensionsTests)) || c.DisplayName.EndsWith("." + nameof(ServicesTests)));
+            return testCollections.OrderBy(c => c.DisplayName.EndsWith("." + nameof(BusinessTests)) || c.DisplayName.EndsWith("." + nameof(ExtensionsTests)) || c.DisplayName.EndsWith("." + nameof(ServicesTests)) || c.DisplayName.EndsWith("." + nameof(WebAppTests)));
         }
     }
 

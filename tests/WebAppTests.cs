@@ -1,0 +1,211 @@
+using System;
+using System.Collections.Specialized;
+using System.Configuration;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Security.Principal;
+using System.Threading;
+using System.Web;
+using System.Web.Mvc;
+using System.Web.Routing;
+using System.Web.Security;
+using System.Web.SessionState;
+using AlbeRio;
+using BelneVio;
+using CyleFen;
+using CyviTo.Licence;
+using DaltaLor.Controllers;
+using JalbeLioBackend.Utility.Models;
+using TopContractsBLBase;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The web application's jobs through its controllers, each action in a request of its own (a
+    /// session, the signed-in user), on a fresh organization of the web tests' own database; sign-in
+    /// goes through the sign-in stand-in on 127.0.0.1. The licence is set by the test itself.
+    /// </summary>
+    public class WebAppTests : IDisposable
+    {
+        static readonly Lazy<string> backend = new Lazy<string>(() =>
+        {
+            // Requests read the configuration as a web application does, from the web root: this folder.
+            string root = AppDomain.CurrentDomain.BaseDirectory;
+            File.Copy(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile, Path.Combine(root, "web.config"), true);
+            AppDomain.CurrentDomain.SetData(".appPath", root);
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
+            File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TopContractsWebApp.db"));
+            TopContractsV01Entities.CreateDatabase("name=TopContractsV01EntitiesTestWA");
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            string users = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "signin-users.txt");
+            File.WriteAllText(users, "");
+            new Thread(() => SignInBackend.Program.Main(new[] { users, port.ToString() })) { IsBackground = true }.Start();
+            Thread.Sleep(500);
+            RouteTable.Routes.Clear();
+            DaltaLor.MvcApplication.RegisterRoutes(RouteTable.Routes);
+            return "http://127.0.0.1:" + port + "/";
+        });
+
+        readonly Guid org = Guid.NewGuid();
+        readonly string email;
+        readonly long typeID, statusID;
+        HttpContext request;
+
+        public WebAppTests()
+        {
+            _ = BelneVio.Configuration.ConfigurationProvider.Default;
+            string backendUrl = backend.Value;
+            BelneVio.Tests.SetConnectionString("name=TopContractsV01EntitiesTestWA");
+            Environment.SetEnvironmentVariable("98F4B44F-1365-4B56-9B03-DFC0616FF429", null);
+            Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
+            email = "eve" + org.ToString("N") + "@example.test";
+            File.AppendAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "signin-users.txt"), email + "\tsecret1\t" + org + "\tOrg\tEve\t\n");
+            using (var context = new TopContractsV01Entities())
+            {
+                if (!context.Languages.Any(l => l.CultureId == "en-US"))
+                    context.Languages.Add(new CyleFen.Language { CultureId = "en-US", OrganizationIdentifier = org, Locked = true, LanguageName = "English", LocationName = "US", LanguageNameAtLanguage = "English", LocationNameAtLanguage = "US" });
+                context.AppSettings.Add(new AppSetting { OrganizationIdentifier = org, OrganizationName = "Org", LicenseKey = Guid.Empty, DefaultCulture = "en-US" });
+                var role = new CyleFen.Role { OrganizationIdentifier = org, EditFields = false, ViewProperties = true, EditProperties = true, ViewAuth = true, EditAuth = true };
+                var user = new CyleFen.User { OrganizationIdentifier = org, AccessIdentifier = email, FirstName = "Eve", LastName = "Ray", UICutlture = "en-US", Unrestricted = true, AddContracts = true, DeleteContracts = true, SysAdmin = true, Role = role };
+                var category = new CyleFen.ContractType { OrganizationIdentifier = org, ExternalID = "CAT" + org, DateCreated = DateTime.Now };
+                var type = new CyleFen.ContractType { OrganizationIdentifier = org, ExternalID = "LEASE" + org, DateCreated = DateTime.Now };
+                var status = new CyleFen.Status { OrganizationIdentifier = org, IsMappedToAll = true };
+                role.RolesLNGs.Add(new RolesLNG { CultureId = "en-US", DescShort = "Owner", OrganizationIdentifier = org });
+                category.ContractTypesLNGs.Add(new ContractTypesLNG { CultureId = "en-US", DescShort = "Leases", NameInPlural = "Leases", OrganizationIdentifier = org });
+                type.ContractTypesLNGs.Add(new ContractTypesLNG { CultureId = "en-US", DescShort = "Lease", NameInPlural = "Leases", OrganizationIdentifier = org });
+                status.StatusesLNGs.Add(new StatusesLNG { CultureId = "en-US", DescShort = "Open " + org, OrganizationIdentifier = org });
+                context.ContractTypes.Add(category);
+                context.SaveChanges();
+                type.ParentContractTypeID = category.ContractTypeID;
+                context.Users.Add(user);
+                context.ContractTypes.Add(type);
+                context.Statuses.Add(status);
+                context.SaveChanges();
+                user.DefaultRoleID = role.RoleID;
+                context.SaveChanges();
+                typeID = type.ContractTypeID; statusID = status.StatusID;
+            }
+            new CacheService().LastAppRestarted = org.ToString();
+            this.backendUrl = backendUrl;
+        }
+
+        readonly string backendUrl;
+
+        public void Dispose()
+        {
+            ConfigurationManager.AppSettings.Remove("CloudAppBackEndServiceBaseUrl");
+            SetLicence(null);
+            HttpContext.Current = null;
+            BelneVio.Tests.SetConnectionString("name=TopContractsV01Entities");
+        }
+
+        static void SetLicence(AppLicence licence)
+        {
+            typeof(License).GetProperty("_AppLicense", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, licence);
+        }
+
+        /// <summary>
+        /// A new request to the application, in the session of the one before it, carrying the
+        /// cookies the one before set; signed in as the user when asked.
+        /// </summary>
+        T Request<T>(string url, bool signedIn = false) where T : Controller, new()
+        {
+            HttpContext previous = request;
+            request = new HttpContext(new HttpRequest("", url, ""), new HttpResponse(TextWriter.Null));
+            SessionStateUtility.AddHttpSessionStateToContext(request, previous == null
+                ? new HttpSessionStateContainer("s", new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false)
+                : (IHttpSessionState)SessionStateUtility.GetHttpSessionStateFromContext(previous));
+            if (previous != null)
+                foreach (HttpCookie cookie in Cookies(previous.Request).Concat(Cookies(previous.Response)))
+                    request.Request.Cookies.Set(cookie);
+            request.User = new GenericPrincipal(new GenericIdentity(signedIn ? email : ""), new string[0]);
+            HttpContext.Current = request;
+            // The cloud backend the sign-in asks: the stand-in (the application reads it from its Web.config).
+            NameValueCollection settings = ConfigurationManager.AppSettings;
+            typeof(NameObjectCollectionBase).GetProperty("IsReadOnly", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(settings, false);
+            settings["CloudAppBackEndServiceBaseUrl"] = backendUrl;
+            if (signedIn && request.Session["InfoPipe"] == null)
+                DaltaLor.ViewModels.Login.InitInfoPipe();
+            var controller = new T();
+            var context = new HttpContextWrapper(request);
+            controller.ControllerContext = new ControllerContext(context, new RouteData(), controller);
+            controller.Url = new UrlHelper(new RequestContext(context, new RouteData()), RouteTable.Routes);
+            return controller;
+        }
+
+        /// <summary>
+        /// The cookies in the order they were set (the same name may come more than once).
+        /// </summary>
+        static HttpCookie[] Cookies(HttpRequest request) { return Cookies(request.Cookies); }
+        static HttpCookie[] Cookies(HttpResponse response) { return Cookies(response.Cookies); }
+        static HttpCookie[] Cookies(HttpCookieCollection cookies) { return Enumerable.Range(0, cookies.Count).Select(i => cookies[i]).ToArray(); }
+
+        ResponseModel<T> SignIn<T>(Func<LoginController, ActionResult> action)
+        {
+            return (ResponseModel<T>)((JsonResult)action(Request<LoginController>("https://127.0.0.1/Login/Authenticate"))).Data;
+        }
+
+        static object Member(object data, string name)
+        {
+            return data.GetType().GetProperty(name).GetValue(data);
+        }
+
+        [Fact]
+        public void SignInSetsTheFormsCookieAndWithNoLicenceKeyTheDashboardGivesTheLicenceMessage()
+        {
+            SetLicence(null);
+            Assert.False(SignIn<AuthUserModel>(c => c.Authenticate(email, "wrong1", false)).IsSuccess);
+            Assert.DoesNotContain(Cookies(request.Response), c => c.Name == FormsAuthentication.FormsCookieName);
+
+            Assert.True(SignIn<AuthUserModel>(c => c.Authenticate(email.ToUpper(), "secret1", false)).IsSuccess);
+            Assert.Contains(Cookies(request.Response), c => c.Name == FormsAuthentication.FormsCookieName && c.Value != "");
+
+            var redirect = (RedirectToRouteResult)Request<DashboardController>("http://127.0.0.1/", true).Normal(null);
+            var licenceError = new ExceptionDataContractReadLicenseWrongOrganization();
+            Assert.Equal("DisplayErrorExtended", redirect.RouteValues["action"]);
+            Assert.Equal(licenceError.ErrCause, redirect.RouteValues["ErrorCause"]);
+            Assert.Equal(licenceError.ErrAdvice, redirect.RouteValues["ErrorAdvice"]);
+        }
+
+        [Fact]
+        public void PasswordChangeRefusesAWeakPasswordAndTheNewOneSignsIn()
+        {
+            Assert.True(SignIn<AuthUserModel>(c => c.Authenticate(email, "secret1", false)).IsSuccess);
+            Assert.False(SignIn<bool>(c => c.SetNewPassword("letters", false)).IsSuccess);
+            Assert.True(SignIn<bool>(c => c.SetNewPassword("changed2", false)).IsSuccess);
+
+            Assert.False(SignIn<AuthUserModel>(c => c.Authenticate(email, "secret1", false)).IsSuccess);
+            Assert.True(SignIn<AuthUserModel>(c => c.Authenticate(email, "changed2", false)).IsSuccess);
+        }
+
+        [Fact]
+        public void BehindTheLicenceAContractIsCreatedSavedReadBackAndFound()
+        {
+            var licence = new AppLicence { OrganizationID = org.ToString(), OrganizationName = "Org", ExpiryDate = DateTime.Now.AddYears(1), MaxContracts = 1000, MaxEditingUsers = 10, MaxViewingUsers = 10 };
+            foreach (enmLicenceModule module in Enum.GetValues(typeof(enmLicenceModule)))
+                licence.Modules.Add(new LicenceModule { ModuleType = module });
+            SetLicence(licence);
+
+            var created = (string[])((JsonResult)Request<DashboardController>("http://127.0.0.1/Dashboard/CreateContract", true).CreateContract("Lease Jaffa", (int)typeID, (int)statusID, null)).Data;
+            long id = long.Parse(created[0].Split('=').Last());
+            var contract = (AlveNia.Contract)Member(((JsonResult)Request<ContractController>("http://127.0.0.1/Contract/GetData", true).GetData(id)).Data, "Contract");
+            contract.Properties.Name = "Lease Jaffa port " + org;
+            Assert.Equal(true, ((JsonResult)Request<ContractController>("http://127.0.0.1/Contract/SaveContract", true).SaveContract(contract)).Data);
+
+            contract = (AlveNia.Contract)Member(((JsonResult)Request<ContractController>("http://127.0.0.1/Contract/GetData", true).GetData(id)).Data, "Contract");
+            Assert.Equal("Lease Jaffa port " + org, contract.Properties.Name);
+            var found = Member(((JsonResult)Request<SearchController>("http://127.0.0.1/Search/GetSearchResults", true).GetSearchResults("Jaffa port " + org, false, 0, 0, 10)).Data, "rows");
+            Assert.Equal(new[] { id }, ((System.Collections.Generic.List<AlveNia.SearchItemMatch>)found).Select(m => m.ID));
+            string statuses = ((ContentResult)Request<ContractController>("http://127.0.0.1/Contract/SysTableGet", true).SysTableGet("Statuses")).Content;
+            Assert.Contains("Open " + org, statuses);
+        }
+    }
+}
