@@ -252,12 +252,7 @@ namespace BelneVio
         SameContract = MainGroup,
         OneLineBelowBranch = OtherGroup,
         BranchToParentContract = Parent,
-        SubordinatesContract = Children,
-        // The regions of the older field reference {g.ID.Name} that ObreVia's TestsUtilities writes.
-        GENERAL_INFO = 4,
-        TIME_INFO = 5,
-        PAYMENTS_INFO = 6,
-        CUSTOM_INFO = 7
+        SubordinatesContract = Children
     }
 
     #endregion
