@@ -3,35 +3,16 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Security.Principal;
 using System.Threading;
-using System.Web;
-using System.Web.SessionState;
 using AlbeRio;
 using AlveNia;
 using BelneVio;
 using CyleFen;
-using CyviTo.Licence;
 using TopContractsBLBase;
 using Xunit;
-using Xunit.Abstractions;
-
-// The business layer's caches start Mono's web runtime, which from then on answers
-// ConfigurationManager from the web configuration: these tests, and the extensions and services
-// tests that use the layer too, run after the others.
-[assembly: TestCollectionOrderer("Tests.BusinessTestsLast", "Tests")]
 
 namespace Tests
 {
-    public class BusinessTestsLast : ITestCollectionOrderer
-    {
-        public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> testCollections)
-        {
-            return testCollections.OrderBy(c => c.DisplayName.EndsWith("." + nameof(BusinessTests)) || c.DisplayName.EndsWith("." + nameof(ExtensionsTests)) || c.DisplayName.EndsWith("." + nameof(ServicesTests)) || c.DisplayName.EndsWith("." + nameof(WebAppTests)));
-        }
-    }
-
     /// <summary>
     /// The business layer's jobs, called as the web application calls them, on a fresh organization
     /// of the SQLite database. The licence is set by the test itself: no key is made.
@@ -94,6 +75,7 @@ namespace Tests
                 context.SaveChanges();
             }
             ApplicationCachedData.reInitCacheData();
+            TestRequest.SetValidLicence(org);
         }
 
         public void Dispose()
@@ -101,58 +83,30 @@ namespace Tests
             BelneVio.Tests.SetConnectionString("name=TopContractsV01Entities");
         }
 
-        /// <summary>
-        /// Sets the licence the installation holds (null for none), as the product would after
-        /// reading its key.
-        /// </summary>
-        static void SetLicence(AppLicence licence)
-        {
-            typeof(License).GetProperty("_AppLicense", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, licence);
-        }
-
-        AppLicence ValidLicence()
-        {
-            var licence = new AppLicence { OrganizationID = org.ToString(), OrganizationName = "Org", ExpiryDate = DateTime.Now.AddYears(1), MaxContracts = 1000, MaxEditingUsers = 100, MaxViewingUsers = 100 };
-            foreach (enmLicenceModule module in Enum.GetValues(typeof(enmLicenceModule)))
-                licence.Modules.Add(new LicenceModule { ModuleType = module });
-            return licence;
-        }
-
-        /// <summary>
-        /// The per-request context for the signed-in user, built as the web application's module
-        /// builds it, and kept in the session where the managers look for it.
-        /// </summary>
-        InfoPipe SignIn(string identity)
-        {
-            var httpContext = new HttpContext(new HttpRequest("", "http://127.0.0.1/Dashboard", ""), new HttpResponse(TextWriter.Null));
-            httpContext.User = new GenericPrincipal(new GenericIdentity(identity), new string[0]);
-            SessionStateUtility.AddHttpSessionStateToContext(httpContext, new HttpSessionStateContainer("s", new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
-            var infoPipe = new InfoPipe(httpContext, false);
-            httpContext.Session["InfoPipe"] = infoPipe;
-            return infoPipe;
-        }
-
-        InfoPipe SignInLicensed()
-        {
-            SetLicence(ValidLicence());
-            return SignIn(access);
-        }
-
         [Fact]
-        public void WithNoLicenceKeyTheLicenceIsInvalidAndNoUserIsLoaded()
+        public void WithNoLicenceKeyOrABadOneTheLicenceIsInvalidAndNoUserIsLoaded()
         {
-            SetLicence(null);
-            InfoPipe infoPipe = SignIn(access);
+            TestRequest.SetLicence(null);
+            InfoPipe infoPipe = TestRequest.SignIn(access);
             Assert.False(infoPipe.AppLicense.LicenseValid);
             Assert.Equal(License.LicenseErrorReasons.WrongOrganization, infoPipe.AppLicense.LicenseErrorReason);
             Assert.Null(infoPipe.User);
             Assert.Equal("Invalid", infoPipe.LicenseName);
+
+            using (var context = new TopContractsV01Entities())
+            {
+                context.AppSettings.Single(a => a.OrganizationIdentifier == org).K1 = "not a licence key";
+                context.SaveChanges();
+            }
+            infoPipe = TestRequest.SignIn(access);
+            Assert.False(infoPipe.AppLicense.LicenseValid);
+            Assert.Equal(License.LicenseErrorReasons.WrongOrganization, infoPipe.AppLicense.LicenseErrorReason);
         }
 
         [Fact]
         public void ContractIsSavedAndReadBack()
         {
-            InfoPipe infoPipe = SignInLicensed();
+            InfoPipe infoPipe = TestRequest.SignIn(access);
             long id = ContractManager.CreateContract(infoPipe, "Lease Haifa", typeID, statusID);
             AlveNia.Contract contract = ContractManager.GetContract(id, infoPipe, new ContractSectionPaging().SetDontPage(), out var role, out var permissions);
             var group = new ContractFieldGroup { New = true, EntryId = groupID };
@@ -179,7 +133,7 @@ namespace Tests
         [Fact]
         public void ContractIsFoundByAFieldValue()
         {
-            InfoPipe infoPipe = SignInLicensed();
+            InfoPipe infoPipe = TestRequest.SignIn(access);
             string premises = "Dock " + org;
             long id = SaveLease(infoPipe, "Lease Ashdod", premises);
 
@@ -190,14 +144,14 @@ namespace Tests
         [Fact]
         public void ContractRulesRefuseAReaderNotListedAndASaveWithNoOwner()
         {
-            InfoPipe infoPipe = SignInLicensed();
+            InfoPipe infoPipe = TestRequest.SignIn(access);
             long id = SaveLease(infoPipe, "Lease Eilat", "Pier");
             using (var context = new TopContractsV01Entities())
             {
                 context.Users.Add(new CyleFen.User { OrganizationIdentifier = org, AccessIdentifier = "bob" + org, FirstName = "Bob", LastName = "Roe", UICutlture = "en-US", DefaultRoleID = limitedRoleID });
                 context.SaveChanges();
             }
-            InfoPipe other = SignIn("bob" + org);
+            InfoPipe other = TestRequest.SignIn("bob" + org);
             Assert.Throws<ExceptionSecurityContractReadUserNotListed>(() => ContractManager.GetContract(id, other, new ContractSectionPaging().SetDontPage(), out var role, out var permissions));
 
             AlveNia.Contract contract = ContractManager.GetContract(id, infoPipe, new ContractSectionPaging().SetDontPage(), out var r, out var p);
@@ -208,7 +162,7 @@ namespace Tests
         [Fact]
         public void StatusIsAddedAndListed()
         {
-            InfoPipe infoPipe = SignInLicensed();
+            InfoPipe infoPipe = TestRequest.SignIn(access);
             var status = new AlveNia.SystemTables.Status { New = true, IsMappedToAll = true, ExternalID = "SIGNED" + org };
             status.EntryTexts.Add("en-US", new SysTableEntryText { DescShort = "Signed " + org });
             new SysTableCommonManager().SaveTable(infoPipe, new List<SysTableEntryBaseOfBase> { status }, SysTables.Statuses);
@@ -220,7 +174,7 @@ namespace Tests
         [Fact]
         public void AlertIsListedDismissedAndRecreated()
         {
-            InfoPipe infoPipe = SignInLicensed();
+            InfoPipe infoPipe = TestRequest.SignIn(access);
             long contractID = SaveLease(infoPipe, "Lease Tiberias", "Shore");
             long doneTodoID;
             using (var context = new TopContractsV01Entities())
@@ -258,7 +212,7 @@ namespace Tests
         [Fact]
         public void CatalogIsExportedToExcelAndImportedBack()
         {
-            InfoPipe infoPipe = SignInLicensed();
+            InfoPipe infoPipe = TestRequest.SignIn(access);
             long catalogID, recordID;
             using (var context = new TopContractsV01Entities())
             {
@@ -292,13 +246,13 @@ namespace Tests
         [Fact]
         public void WordAddInPollsTheBookmarksAddedOnce()
         {
-            var service = new WordService();
+            var service = new DaltaLor.Services.WordConnect();
             Assert.True(service.AddBookmark("Premises", "Haifa office"));
             Assert.False(service.AddBookmark("", "no bookmark"));
 
-            var command = Assert.Single(new WordService().PollCommands());
+            var command = Assert.Single(new DaltaLor.Services.WordConnect().PollCommands());
             Assert.Equal(new[] { "AddBookmark", "Premises", "Haifa office" }, new[] { command.Command, command.BookmarkId, command.Content });
-            Assert.Empty(new WordService().PollCommands());
+            Assert.Empty(new DaltaLor.Services.WordConnect().PollCommands());
         }
     }
 }
