@@ -3,16 +3,11 @@ using System.CodeDom.Compiler;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Security.Principal;
 using System.Threading;
-using System.Web;
-using System.Web.SessionState;
 using AlbeRio;
 using AlveNia;
 using BelneVio;
 using CyleFen;
-using CyviTo.Licence;
 using DralaLix;
 using Microsoft.CSharp;
 using TopContractsBLBase;
@@ -36,7 +31,7 @@ namespace Tests
         });
 
         readonly Guid org = Guid.NewGuid();
-        readonly long userID, roleID, groupID, fieldID;
+        readonly long userID, roleID, groupID, fieldID, berthFieldID, northID;
         readonly InfoPipe infoPipe;
         readonly AlveNia.Contract stored;
 
@@ -59,13 +54,17 @@ namespace Tests
                 var field = new CyleFen.Field { OrganizationIdentifier = org, FieldGroup = group, FieldType = (byte)FieldTypes.Text, DisplayOrder = 1, ExternalID = "PREMISES" + org };
                 group.FieldGroupsLNGs.Add(new FieldGroupsLNG { CultureId = "en-US", DescShort = "Terms", OrganizationIdentifier = org });
                 field.FieldsLNGs.Add(new FieldsLNG { CultureId = "en-US", DescShort = "Premises", OrganizationIdentifier = org });
+                var berth = new CyleFen.Field { OrganizationIdentifier = org, FieldGroup = group, FieldType = (byte)FieldTypes.ListSingle, DisplayOrder = 2 };
+                var north = new CyleFen.FieldListItem { OrganizationIdentifier = org, Field = berth, ExternalID = "NORTH" + org };
+                north.FieldListItemsLNGs.Add(new FieldListItemsLNG { CultureId = "en-US", DescShort = "North", OrganizationIdentifier = org });
+                context.FieldListItems.Add(north);
                 context.Users.Add(user);
                 context.ContractTypes.Add(type);
                 context.Statuses.Add(status);
                 context.Fields.Add(field);
                 context.SaveChanges();
                 userID = user.UserID; roleID = role.RoleID; typeID = type.ContractTypeID; statusID = status.StatusID;
-                groupID = group.FieldGroupID; fieldID = field.FieldID;
+                groupID = group.FieldGroupID; fieldID = field.FieldID; berthFieldID = berth.FieldID; northID = north.FieldListItemID;
                 user.DefaultRoleID = roleID;
                 context.SaveChanges();
             }
@@ -73,20 +72,14 @@ namespace Tests
             new FieldGroupsOfItemsService().RefreshCache("en-US");
             ApplicationCachedData.reInitCacheData();
 
-            var licence = new AppLicence { OrganizationID = org.ToString(), OrganizationName = "Org", ExpiryDate = DateTime.Now.AddYears(1), MaxContracts = 1000, MaxEditingUsers = 100, MaxViewingUsers = 100 };
-            foreach (enmLicenceModule module in Enum.GetValues(typeof(enmLicenceModule)))
-                licence.Modules.Add(new LicenceModule { ModuleType = module });
-            typeof(License).GetProperty("_AppLicense", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, licence);
-            var httpContext = new HttpContext(new HttpRequest("", "http://127.0.0.1/Dashboard", ""), new HttpResponse(TextWriter.Null));
-            httpContext.User = new GenericPrincipal(new GenericIdentity("eve" + org), new string[0]);
-            SessionStateUtility.AddHttpSessionStateToContext(httpContext, new HttpSessionStateContainer("s", new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
-            infoPipe = new InfoPipe(httpContext, false);
-            httpContext.Session["InfoPipe"] = infoPipe;
+            TestRequest.SetValidLicence(org);
+            infoPipe = TestRequest.SignIn("eve" + org);
 
             long id = ContractManager.CreateContract(infoPipe, "Lease Acre", typeID, statusID);
             stored = ContractManager.GetContract(id, infoPipe, new ContractSectionPaging().SetDontPage(), out var r, out var p);
             var fields = new ContractFieldGroup { New = true, EntryId = groupID };
             fields.ContractFields.Add(new AlveNia.ContractField { New = true, EntryId = fieldID, FieldValue = "Old port" });
+            fields.ContractFields.Add(new AlveNia.ContractField { New = true, EntryId = berthFieldID, FieldValue = northID.ToString() });
             stored.ContractFieldGroups.Add(fields);
             ContractManager.SaveContract(stored, infoPipe);
             stored = ContractManager.GetContract(id, infoPipe, new ContractSectionPaging().SetDontPage(), out r, out p);
@@ -106,6 +99,8 @@ namespace Tests
             var field = (TextField)contract.MultipleRecordGroups[groupID].Records.Single().Value[fieldID];
             Assert.Equal("Old port", field.FieldValue);
             Assert.Equal("PREMISES" + org, field.ExternalID);
+            var berth = (ListField)contract.MultipleRecordGroups[groupID].Records.Single().Value[berthFieldID];
+            Assert.Equal(new[] { "North", "NORTH" + org }, new[] { berth.DisplayValue, berth.ListItemExternalID });
             var user = contract.ContractUsers.Single();
             Assert.Equal(userID, user.UserId);
             Assert.Equal(roleID, user.RoleID);

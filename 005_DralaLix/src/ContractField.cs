@@ -395,7 +395,7 @@ namespace DralaLix
             {
                 // Only List-type catalog values are resolved. Convert.ToInt64 throws if FieldValue
                 // is not an integer.
-                if ((CatalogFieldType == FieldTypes.List) &&
+                if ((CatalogFieldType == FieldTypes.ListSingle) &&
                     (!String.IsNullOrEmpty(FieldValue)))
                     return AlveNia.SystemTables.FieldListItem.GetFieldListItemExternalID(Convert.ToInt64(FieldValue));
                 else return string.Empty;

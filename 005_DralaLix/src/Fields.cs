@@ -214,7 +214,7 @@ namespace DralaLix
         public static Field prepareListSingleFieldForTest(ref int newFieldID, FieldListItems fieldListItems, bool Inactive = false, bool Locked = false)
         {
             var record = prepareFieldForTest("List Field", ref newFieldID, Inactive, Locked);
-            record.FieldType = Convert.ToByte(FieldTypes.List);
+            record.FieldType = Convert.ToByte(FieldTypes.ListSingle);
 
             // Each list item is pointed at the newly assigned field ID; the items are changed in
             // place, not copied.

@@ -104,7 +104,7 @@ namespace DralaLix
                     case BelneVio.FieldTypes.Money:
                         _fields.Add(new FieldIDs() { FieldID = cFld.EntryId },  new CurrencyField(cFld));
                         break;
-                    case BelneVio.FieldTypes.List:
+                    case BelneVio.FieldTypes.ListSingle:
                         _fields.Add(new FieldIDs() { FieldID = cFld.EntryId }, new ListField(cFld));
                         break;
                     case BelneVio.FieldTypes.Boolean:
@@ -281,7 +281,7 @@ namespace DralaLix
                     case BelneVio.FieldTypes.Money:
                         rec._fields.Add(new FieldIDs() { FieldID = cFld.EntryId }, new CurrencyField(cFld, true));
                         break;
-                    case BelneVio.FieldTypes.List:
+                    case BelneVio.FieldTypes.ListSingle:
                         rec._fields.Add(new FieldIDs() { FieldID = cFld.EntryId }, new ListField(cFld, true));
                         break;
                     case BelneVio.FieldTypes.Boolean:
