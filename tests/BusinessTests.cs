@@ -107,14 +107,9 @@ namespace Tests
         public void ContractIsSavedAndReadBack()
         {
             InfoPipe infoPipe = TestRequest.SignIn(access);
-            long id = ContractManager.CreateContract(infoPipe, "Lease Haifa", typeID, statusID);
-            AlveNia.Contract contract = ContractManager.GetContract(id, infoPipe, new ContractSectionPaging().SetDontPage(), out var role, out var permissions);
-            var group = new ContractFieldGroup { New = true, EntryId = groupID };
-            group.ContractFields.Add(new AlveNia.ContractField { New = true, EntryId = fieldID, FieldValue = "Haifa office" });
-            contract.ContractFieldGroups.Add(group);
-            ContractManager.SaveContract(contract, infoPipe);
+            long id = SaveLease(infoPipe, "Lease Haifa", "Haifa office");
 
-            AlveNia.Contract read = ContractManager.GetContract(id, infoPipe, new ContractSectionPaging().SetDontPage(), out role, out permissions);
+            AlveNia.Contract read = ContractManager.GetContract(id, infoPipe, new ContractSectionPaging().SetDontPage(), out var role, out var permissions);
             Assert.Equal("Lease Haifa", read.Properties.Name);
             Assert.Equal("Haifa office", read.ContractFieldGroups.Single().ContractFields.Single().FieldValue);
             Assert.Equal(roleID, role.ID);
@@ -139,6 +134,23 @@ namespace Tests
 
             var found = new ContractFinder().RunSimpleSearch(infoPipe, false, premises, 0, 0, 10).Key;
             Assert.Equal(new[] { id }, found.Select(m => m.ID));
+        }
+
+        [Fact]
+        public void ContractIsCopiedWithItsFieldsAndItsEventsMovedByTheInterval()
+        {
+            InfoPipe infoPipe = TestRequest.SignIn(access);
+            long id = SaveLease(infoPipe, "Lease Nazareth", "Old town");
+            using (var context = new TopContractsV01Entities())
+            {
+                context.ContractActivities.Add(new CyleFen.ContractActivity { ContractID = id, ActivityName = "Renewal", ActivityStart = new DateTime(2030, 1, 31), UpdateDate = DateTime.Now, UpdateUserID = userID, OrganizationIdentifier = org });
+                context.SaveChanges();
+            }
+
+            long copyID = ContractManager.CloneContract(id, infoPipe, "Lease Nazareth 2", (int)typeID, (int)statusID, false, false, true, false, true, null, null, null, null, 1, (int)IntervalTypes.Months);
+            AlveNia.Contract copy = ContractManager.GetContract(copyID, infoPipe, new ContractSectionPaging().SetDontPage(), out var role, out var permissions);
+            Assert.Equal("Old town", copy.ContractFieldGroups.Single().ContractFields.Single().FieldValue);
+            Assert.Equal(new DateTime(2030, 2, 28), copy.ContractActivities.Single().ActivityStart);
         }
 
         [Fact]
