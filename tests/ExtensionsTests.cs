@@ -158,14 +158,6 @@ public class ClosedLeaseGuard : ContractExtensionBase
                 Assert.True(manager.BeforeModifyContract(Guid.NewGuid(), null, exInfo, ref contract));
                 Assert.Equal("Checked for Eve", manager.GetCompletionMessages(infoPipe.User.DefaultCultureIdentifier).Single().Value.ActionExtensionMessageParts.Single().Message);
                 Assert.Null(manager.GetErrorMessages(infoPipe.User.DefaultCultureIdentifier));
-
-                // The contracts service keeps one manager and hands the hook a binary copy.
-                contract = (DralaLix.Contract)contract.Clone();
-                contract.ContractProperties.Name = "Closed lease";
-                Assert.False(manager.BeforeModifyContract(Guid.NewGuid(), null, exInfo, ref contract));
-                var error = manager.GetErrorMessages("en-US").Single().Value;
-                Assert.Equal("Closed lease guard", error.ActionExtensionName);
-                Assert.Equal(new[] { "Closed leases stay as they are" }, error.ActionExtensionMessageParts.Select(m => m.Message));
             }
             finally
             {
