@@ -38,13 +38,6 @@ namespace Tests
     /// </summary>
     public class BusinessTests : IDisposable
     {
-        static readonly Lazy<bool> created = new Lazy<bool>(() =>
-        {
-            File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TopContractsBusiness.db"));
-            TopContractsV01Entities.CreateDatabase("name=TopContractsV01EntitiesTestBE");
-            return true;
-        });
-
         readonly Guid org = Guid.NewGuid();
         readonly string access;
         readonly long userID, roleID, limitedRoleID, categoryID, typeID, statusID, groupID, fieldID;
@@ -55,8 +48,7 @@ namespace Tests
         /// </summary>
         public BusinessTests()
         {
-            _ = created.Value;
-            BelneVio.Tests.SetConnectionString("name=TopContractsV01EntitiesTestBE");
+            TestDatabase.Use("TopContractsV01EntitiesTestBE", "TopContractsBusiness.db");
             Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
             access = "ann" + org;
             using (var context = new TopContractsV01Entities())
@@ -284,9 +276,14 @@ namespace Tests
             var workbook = new ClosedXML.Excel.XLWorkbook(file);
             Assert.Equal("Acme", workbook.Worksheet("Export Data").Cell(2, 2).GetString());
 
-            new DataImportManager().ImportCatalogFromExcel(infoPipe, workbook, false);
+            // A row whose record the catalogue doesn't hold comes in as a new record of it.
+            workbook.Worksheet("Export Data").Cell(2, 1).Value = recordID + 1000;
+            workbook.Worksheet("Export Data").Cell(2, 2).Value = "Globex";
+            new DataImportManager().ImportCatalogFromExcel(infoPipe, workbook, true);
             var catalogs = new CatalogItemTypeService().GetCategoryTypeModels().Where(c => c.ExternalID == "SUPPLIERS" + org);
             Assert.Equal(new[] { catalogID }, catalogs.Select(c => c.ContractTypeID));
+            using (var context = new TopContractsV01Entities())
+                Assert.Equal(new[] { "Acme", "Globex" }, context.ContractFields.Where(f => f.Contract.ContractTypeID == catalogID).OrderBy(f => f.ContractID).Select(f => f.FieldValue));
         }
 
         [Fact]

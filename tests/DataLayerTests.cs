@@ -30,7 +30,7 @@ namespace Tests
 
         public DataLayerTests()
         {
-            TestDatabase.EnsureCreated();
+            TestDatabase.Use();
             Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
             using (var context = new TopContractsV01Entities())
             {
@@ -63,12 +63,13 @@ namespace Tests
             }
         }
 
-        long SaveLease(string name)
+        long SaveLease(string name, params AlveNia.ContractField[] moreFields)
         {
             var contract = new AlveNia.Contract(org, name, typeID, statusID, userID, roleID);
             var group = new ContractFieldGroup { New = true, EntryId = groupID };
             group.ContractFields.Add(new AlveNia.ContractField { New = true, EntryId = nameFieldID, FieldValue = "Haifa office" });
             group.ContractFields.Add(new AlveNia.ContractField { New = true, EntryId = rentFieldID, FieldValue = "1200" });
+            group.ContractFields.AddRange(moreFields);
             contract.ContractFieldGroups.Add(group);
             return contract.Save((int)userID, false);
         }
@@ -87,12 +88,33 @@ namespace Tests
             Assert.Equal(roleID, user.RoleID);
             Assert.Contains(id, Contracts.GetAllContractsOfUser((int)userID));
 
+            // Sections left out (here the users, as for a role that may not edit them) stay as stored.
             read.ContractFieldGroups.Single().ContractFields.Single(f => f.EntryId == rentFieldID).FieldValue = "1300";
+            read.ContractUsers = null;
             read.Save((int)userID, false);
             var changed = new AlveNia.Contract(id, new ContractSectionPaging().SetDontPage(), userID, ContractSections.All);
             Assert.Equal(new[] { "Haifa office", "1300" }, changed.ContractFieldGroups.Single().ContractFields.Select(f => f.FieldValue));
+            Assert.Equal(userID, changed.ContractUsers.Single().EntryId);
 
             Assert.Throws<ExceptionDataContractReadNoSuchContract>(() => new AlveNia.Contract(id + 1000, new ContractSectionPaging().SetDontPage(), userID, ContractSections.All));
+        }
+
+        [Fact]
+        public void CalculatedFieldIsReadWithItsFormulaComputedFromTheContractsFields()
+        {
+            long yearlyFieldID;
+            using (var context = new TopContractsV01Entities())
+            {
+                var yearly = new CyleFen.Field { OrganizationIdentifier = org, FieldGroupID = groupID, FieldType = (byte)FieldTypes.CalculatedRealNumber, DisplayOrder = 3, Formula = "{{{Field." + rentFieldID + "}}} * 12" };
+                context.Fields.Add(yearly);
+                context.SaveChanges();
+                yearlyFieldID = yearly.FieldID;
+            }
+
+            long id = SaveLease("Lease with yearly rent", new AlveNia.ContractField { New = true, EntryId = yearlyFieldID });
+
+            var read = new AlveNia.Contract(id, new ContractSectionPaging().SetDontPage(), userID, ContractSections.Fields);
+            Assert.Equal("14400", read.ContractFieldGroups.Single().ContractFields.Single(f => f.EntryId == yearlyFieldID).FieldValue);
         }
 
         [Fact]

@@ -11,7 +11,7 @@ namespace Tests
     {
         public DataModelTests()
         {
-            TestDatabase.EnsureCreated();
+            TestDatabase.Use();
         }
 
         [Fact]

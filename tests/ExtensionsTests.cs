@@ -28,13 +28,6 @@ namespace Tests
     /// </summary>
     public class ExtensionsTests : IDisposable
     {
-        static readonly Lazy<bool> created = new Lazy<bool>(() =>
-        {
-            File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TopContractsExtensions.db"));
-            TopContractsV01Entities.CreateDatabase("name=TopContractsV01EntitiesTestME");
-            return true;
-        });
-
         readonly Guid org = Guid.NewGuid();
         readonly long userID, roleID, groupID, fieldID;
         readonly InfoPipe infoPipe;
@@ -42,8 +35,7 @@ namespace Tests
 
         public ExtensionsTests()
         {
-            _ = created.Value;
-            BelneVio.Tests.SetConnectionString("name=TopContractsV01EntitiesTestME");
+            TestDatabase.Use("TopContractsV01EntitiesTestME", "TopContractsExtensions.db");
             Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
             long typeID, statusID;
             using (var context = new TopContractsV01Entities())

@@ -41,13 +41,6 @@ namespace Tests
     /// </summary>
     public class ServicesTests : IDisposable
     {
-        static readonly Lazy<bool> created = new Lazy<bool>(() =>
-        {
-            File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TopContractsServices.db"));
-            TopContractsV01Entities.CreateDatabase("name=TopContractsV01EntitiesTestSE");
-            return true;
-        });
-
         readonly Guid org = Guid.NewGuid();
         readonly string access;
         readonly long userID, typeID, statusID, groupID, fieldID, msgTypeID;
@@ -57,8 +50,7 @@ namespace Tests
             // Once a request context exists, Mono's System.Web reads configuration from a web root
             // (none here), so the test project's own settings are read first.
             _ = BelneVio.Configuration.ConfigurationProvider.Default;
-            _ = created.Value;
-            BelneVio.Tests.SetConnectionString("name=TopContractsV01EntitiesTestSE");
+            TestDatabase.Use("TopContractsV01EntitiesTestSE", "TopContractsServices.db");
             // A service call leaves its caller's impersonation in the process for a few seconds:
             // the sign-ins here are the web application's, with no impersonation.
             Environment.SetEnvironmentVariable("98F4B44F-1365-4B56-9B03-DFC0616FF429", null);

@@ -39,8 +39,6 @@ namespace Tests
             File.Copy(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile, Path.Combine(root, "web.config"), true);
             AppDomain.CurrentDomain.SetData(".appPath", root);
             AppDomain.CurrentDomain.SetData(".appVPath", "/");
-            File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TopContractsWebApp.db"));
-            TopContractsV01Entities.CreateDatabase("name=TopContractsV01EntitiesTestWA");
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
@@ -63,7 +61,7 @@ namespace Tests
         {
             _ = BelneVio.Configuration.ConfigurationProvider.Default;
             string backendUrl = backend.Value;
-            BelneVio.Tests.SetConnectionString("name=TopContractsV01EntitiesTestWA");
+            TestDatabase.Use("TopContractsV01EntitiesTestWA", "TopContractsWebApp.db");
             Environment.SetEnvironmentVariable("98F4B44F-1365-4B56-9B03-DFC0616FF429", null);
             Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
             email = "eve" + org.ToString("N") + "@example.test";

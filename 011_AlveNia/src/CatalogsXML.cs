@@ -432,7 +432,7 @@ namespace AlveNia
                         // with stored IDs and stay unique within this batch.
                         dcount--;
                         Contract rECords = new Contract(OrganizationIdentifier, "", Convert.ToInt64(
-                                                        sysTableCatalogObj.ID), null, UserID, 0);
+                                                        sysTableCatalogObj.ID), null, UserID, 0, null);
                         rECords.ID = dcount;
                         rECords.New = true;
                         rECords.Deleted = false;

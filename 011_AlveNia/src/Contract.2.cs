@@ -193,6 +193,15 @@ namespace AlveNia
             return context.ContractUsers.Where(cu => cu.ContractID == ContractID).ToList().Select(cu => new ContractUser(cu, context)).ToList();
         }
 
+        /// <summary>
+        /// The contracts of a category: those whose contract type has it as parent.
+        /// </summary>
+        public static List<ContractInfo> GetContractsInfo(long categoryID, object contextOrConnectionString = null)
+        {
+            return getContext(contextOrConnectionString).Contracts.Where(c => c.ContractType.ParentContractTypeID == categoryID)
+                .Select(c => new ContractInfo() { ContractID = c.ContractID, Name = c.Name, ContractTypeID = c.ContractTypeID }).ToList();
+        }
+
         public List<ContractInfo> GetContractsInfo(List<long> ContractIDs, object contextOrConnectionString = null)
         {
             return getContext(contextOrConnectionString).Contracts.Where(c => ContractIDs.Contains(c.ContractID))

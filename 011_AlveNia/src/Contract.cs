@@ -44,7 +44,7 @@ namespace AlveNia
         /// A new contract of the given type, owned by the given user in the given role. It gets
         /// an ID when saved.
         /// </summary>
-        public Contract(Guid OrganizationIdentifier, string Name, long ContractTypeID, long? StatusID, long UserID, long RoleID, object contextOrConnectionString = null)
+        public Contract(Guid OrganizationIdentifier, string Name, long ContractTypeID, long? StatusID, long UserID, long RoleID)
             : this()
         {
             New = true;
@@ -58,12 +58,27 @@ namespace AlveNia
         }
 
         /// <summary>
+        /// A new record of a catalogue (as the catalogue import, sync and record dialog make one):
+        /// of the catalogue's type, owned by the given user, with the catalogue's field groups
+        /// holding an empty field each, to be filled. The access identifier and preferences are
+        /// not read.
+        /// </summary>
+        public Contract(Guid organizationID, string accessIdentifier, long contractTypeID, long? statusID, long ownerID, long id, object userPrefs)
+            : this(organizationID, null, contractTypeID, statusID, ownerID, 0)
+        {
+            ID = id;
+            CyleFen.TopContractsV01Entities context = getContext(null);
+            ContractFieldGroups.AddRange(context.FieldGroupsContractTypesMAPs.Where(m => m.ContractTypeID == contractTypeID).ToList()
+                .Select(m => new ContractFieldGroup(new SystemTables.FieldGroup(m.FieldGroup, context), context)));
+        }
+
+        /// <summary>
         /// Reads a stored contract with the requested sections. Sections left out stay empty.
         /// </summary>
         public Contract(long ContractID, ContractSectionPaging Paging, long? UserID, ContractSections Sections, string CultureIdentifier = null, object contextOrConnectionString = null)
             : this()
         {
-            CyleFen.TopContractsV01Entities context = contextOrConnectionString is CyleFen.TopContractsV01Entities ? (CyleFen.TopContractsV01Entities)contextOrConnectionString : new CyleFen.TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            CyleFen.TopContractsV01Entities context = getContext(contextOrConnectionString);
 
             CyleFen.Contract efContract = context.Contracts.SingleOrDefault(c => c.ContractID == ContractID);
             if (efContract == null)
@@ -102,7 +117,7 @@ namespace AlveNia
         /// </summary>
         public long Save(int UserID, bool AllowChangeAuditing, object contextOrConnectionString = null)
         {
-            CyleFen.TopContractsV01Entities context = contextOrConnectionString is CyleFen.TopContractsV01Entities ? (CyleFen.TopContractsV01Entities)contextOrConnectionString : new CyleFen.TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            CyleFen.TopContractsV01Entities context = getContext(contextOrConnectionString);
 
             CyleFen.Contract efContract;
             if (New)
@@ -140,29 +155,37 @@ namespace AlveNia
                 Properties.ContractID = ID;
             }
 
+            // A section left null (not read, or not the user's to change) stays as stored.
             Guid organization = Properties.OrganizationIdentifier;
             Exception e;
-            foreach (ContractFieldGroup group in ContractFieldGroups)
-                if ((e = group.UpdateEntity(ref context, efContract.ContractFields, context.ContractFields, ID, organization)) != null)
-                    throw e;
-            foreach (ContractUser user in ContractUsers)
-                if ((e = user.UpdateEntity(ref context, efContract.ContractUsers, context.ContractUsers, ID, organization)) != null)
-                    throw e;
-            foreach (ContractActivity activity in ContractActivities)
-                if ((e = activity.UpdateEntity(ref context, efContract.ContractActivities, context.ContractActivities, ID, organization)) != null)
-                    throw e;
-            foreach (ContractDoc doc in ContractDocs)
-                if ((e = doc.UpdateEntity(ref context, efContract.ContractDocs, context.ContractDocs, ID, organization)) != null)
-                    throw e;
-            foreach (ContractTodo todo in ContractTodos)
-                if ((e = todo.UpdateEntity(ref context, efContract.ContractTodos, context.ContractTodos, ID, organization)) != null)
-                    throw e;
-            foreach (ContractGallery gallery in ContractGalleries)
-                if ((e = gallery.UpdateEntity(ref context, efContract.ContractGalleries, context.ContractGalleries, ID, organization)) != null)
-                    throw e;
-            foreach (ContractApplication application in ContractApplications)
-                if ((e = application.UpdateEntity(ref context, efContract.ContractApplications, context.ContractApplications, ID, organization)) != null)
-                    throw e;
+            if (ContractFieldGroups != null)
+                foreach (ContractFieldGroup group in ContractFieldGroups)
+                    if ((e = group.UpdateEntity(ref context, efContract.ContractFields, context.ContractFields, ID, organization)) != null)
+                        throw e;
+            if (ContractUsers != null)
+                foreach (ContractUser user in ContractUsers)
+                    if ((e = user.UpdateEntity(ref context, efContract.ContractUsers, context.ContractUsers, ID, organization)) != null)
+                        throw e;
+            if (ContractActivities != null)
+                foreach (ContractActivity activity in ContractActivities)
+                    if ((e = activity.UpdateEntity(ref context, efContract.ContractActivities, context.ContractActivities, ID, organization)) != null)
+                        throw e;
+            if (ContractDocs != null)
+                foreach (ContractDoc doc in ContractDocs)
+                    if ((e = doc.UpdateEntity(ref context, efContract.ContractDocs, context.ContractDocs, ID, organization)) != null)
+                        throw e;
+            if (ContractTodos != null)
+                foreach (ContractTodo todo in ContractTodos)
+                    if ((e = todo.UpdateEntity(ref context, efContract.ContractTodos, context.ContractTodos, ID, organization)) != null)
+                        throw e;
+            if (ContractGalleries != null)
+                foreach (ContractGallery gallery in ContractGalleries)
+                    if ((e = gallery.UpdateEntity(ref context, efContract.ContractGalleries, context.ContractGalleries, ID, organization)) != null)
+                        throw e;
+            if (ContractApplications != null)
+                foreach (ContractApplication application in ContractApplications)
+                    if ((e = application.UpdateEntity(ref context, efContract.ContractApplications, context.ContractApplications, ID, organization)) != null)
+                        throw e;
 
             context.SaveChanges();
             New = false;
@@ -175,7 +198,7 @@ namespace AlveNia
         /// </summary>
         public static IEnumerable<Contract> GetRecordsOfCatalogType(long ContractTypeID, Guid OrganizationIdentifier, int UserID, object contextOrConnectionString = null)
         {
-            CyleFen.TopContractsV01Entities context = contextOrConnectionString is CyleFen.TopContractsV01Entities ? (CyleFen.TopContractsV01Entities)contextOrConnectionString : new CyleFen.TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            CyleFen.TopContractsV01Entities context = getContext(contextOrConnectionString);
             List<long> ids = context.Contracts.Where(c => c.ContractTypeID == ContractTypeID && c.OrganizationIdentifier == OrganizationIdentifier)
                                               .Select(c => c.ContractID).ToList();
             return ids.Select(id => new Contract(id, new ContractSectionPaging().SetDontPage(), UserID, ContractSections.Properties | ContractSections.Fields | ContractSections.AuthorizedEntities, null, context)).ToList();
@@ -186,7 +209,7 @@ namespace AlveNia
         /// </summary>
         public static IEnumerable<Contract> GetCatalogRecordsFromIDs(string CultureIdentifier, Guid OrganizationIdentifier, List<long> ContractIDs, object contextOrConnectionString = null)
         {
-            CyleFen.TopContractsV01Entities context = contextOrConnectionString is CyleFen.TopContractsV01Entities ? (CyleFen.TopContractsV01Entities)contextOrConnectionString : new CyleFen.TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            CyleFen.TopContractsV01Entities context = getContext(contextOrConnectionString);
             List<long> ids = context.Contracts.Where(c => ContractIDs.Contains(c.ContractID) && c.OrganizationIdentifier == OrganizationIdentifier)
                                               .Select(c => c.ContractID).ToList();
             return ids.Select(id => new Contract(id, new ContractSectionPaging().SetDontPage(), null, ContractSections.Properties | ContractSections.Fields | ContractSections.AuthorizedEntities, CultureIdentifier, context)).ToList();
