@@ -337,7 +337,7 @@ namespace ObreVia
                 #region Set "Authorized Users" on new child contract.
                 // Children are attached by saving ParentContractID on the new contract; other link
                 // types use a separate link record.
-                if (linkTypeID == enmLinkType.Children)
+                if (linkTypeID == enmLinkType.ChildItem)
                 {
                     DralaLix.Contract newChildContract = GetContract(infopipe.User.AccessIdentifier, rslts.ResultID);
 
@@ -351,9 +351,9 @@ namespace ObreVia
                     {
                         switch (authUsersTypeID)
                         {
-                            case enmAuthUserMapping.ParentContract:
+                            case enmAuthUserMapping.OnlyMe:
                                 break;
-                            case enmAuthUserMapping.IntersectionUsers:
+                            case enmAuthUserMapping.AllAuthUsersCurrentItem:
                                 // Parent users missing from the child are added with the same role
                                 // they hold in the parent.
                                 foreach (DralaLix.ContractUser sourceContractUser in parentContract.ContractUsers)
@@ -369,7 +369,7 @@ namespace ObreVia
                                     }
                                 }
                                 break;
-                            case enmAuthUserMapping.AllUsers:
+                            case enmAuthUserMapping.AllUsersSystem:
                                 //all users in the system will be granted rights in new project
                                 UserService uservice = new UserService();
                                 // Users flagged with IsResetPassword true are excluded; a null
@@ -434,7 +434,7 @@ namespace ObreVia
 
             ContractManager ConMgr = new ContractManager();
 
-            if (linkTypeID == enmLinkType.Children)
+            if (linkTypeID == enmLinkType.ChildItem)
             {
                 // The contract loaded here is the target item, despite the variable name.
                 DralaLix.Contract sourceItem = GetContract(infopipe.User.AccessIdentifier, targetItemID);

@@ -42,31 +42,12 @@ namespace AlveNia
         public int Save(SystemTables.Statuses statuses)
         {
             TopContractsV01Entities context = GetContext();
-            foreach (SystemTables.Status entry in statuses.Entries)
+            foreach (SystemTables.Status entry in statuses.Entries.Where(s => s.Deleted && !s.New))
+                context.StatusesCategoryMaps.RemoveRange(context.StatusesCategoryMaps.Where(map => map.StatusID == entry.ID));
+            return saveEntries(context, statuses.Entries, context.Statuses, context.StatusesLNGs, s => s.StatusesLNGs, (efStatus, e) =>
             {
-                CyleFen.Status efStatus;
-                if (entry.New)
-                {
-                    if (entry.Deleted)
-                        continue;
-                    efStatus = new CyleFen.Status() { DateCreated = DateTime.Now };
-                    context.Statuses.Add(efStatus);
-                }
-                else
-                {
-                    efStatus = context.Statuses.SingleOrDefault(s => s.StatusID == entry.ID);
-                    if (efStatus == null)
-                        throw new ExceptionDataAdminSaveData("No status with ID " + entry.ID);
-                    if (entry.Deleted)
-                    {
-                        efStatus.DeleteLanguageEntries(efStatus, context.StatusesLNGs, efStatus.StatusesLNGs);
-                        context.StatusesCategoryMaps.RemoveRange(efStatus.StatusesCategoryMaps);
-                        context.Statuses.Remove(efStatus);
-                        continue;
-                    }
-                }
-
-                efStatus.InitCommonFields(efStatus, entry, efStatus.StatusesLNGs, OrganizationIdentifier);
+                SystemTables.Status entry = (SystemTables.Status)e;
+                efStatus.DateCreated = efStatus.DateCreated ?? DateTime.Now;
                 efStatus.IsMappedToAll = entry.IsMappedToAll;
                 if (entry.Categories != null)
                 {
@@ -74,8 +55,7 @@ namespace AlveNia
                     foreach (long categoryID in entry.Categories.Where(id => !efStatus.StatusesCategoryMaps.Any(map => map.CategoryID == id)))
                         efStatus.StatusesCategoryMaps.Add(new CyleFen.StatusesCategoryMap() { CategoryID = categoryID, OrganizationIdentifier = OrganizationIdentifier });
                 }
-            }
-            return context.SaveChanges();
+            });
         }
 
         /// <summary>
@@ -86,38 +66,17 @@ namespace AlveNia
         public int Save(SystemTables.ContractTypes contractTypes)
         {
             TopContractsV01Entities context = GetContext();
-            foreach (SystemTables.ContractType entry in contractTypes.Entries)
+            return saveEntries(context, contractTypes.Entries, context.ContractTypes, context.ContractTypesLNGs, t => t.ContractTypesLNGs, (efContractType, e) =>
             {
-                CyleFen.ContractType efContractType;
-                if (entry.New)
-                {
-                    if (entry.Deleted)
-                        continue;
-                    efContractType = new CyleFen.ContractType() { DateCreated = DateTime.Now };
-                    context.ContractTypes.Add(efContractType);
-                }
-                else
-                {
-                    efContractType = context.ContractTypes.SingleOrDefault(ct => ct.ContractTypeID == entry.ID);
-                    if (efContractType == null)
-                        throw new ExceptionDataAdminSaveData("No contract type with ID " + entry.ID);
-                    if (entry.Deleted)
-                    {
-                        efContractType.DeleteLanguageEntries(efContractType, context.ContractTypesLNGs, efContractType.ContractTypesLNGs);
-                        context.ContractTypes.Remove(efContractType);
-                        continue;
-                    }
-                }
-
-                efContractType.InitCommonFields(efContractType, entry, efContractType.ContractTypesLNGs, OrganizationIdentifier);
+                SystemTables.ContractType entry = (SystemTables.ContractType)e;
+                efContractType.DateCreated = efContractType.DateCreated ?? DateTime.Now;
                 efContractType.ParentContractTypeID = entry.ParentContractTypeID;
                 efContractType.SelectorFieldID = entry.SelectorField;
                 efContractType.HasChildOfAllCategory = entry.HasChildOfAllCategory;
                 efContractType.UpdateDate = DateTime.Now;
                 foreach (var property in typeof(SystemTables.ContractType).GetProperties().Where(p => p.Name.StartsWith("IsVisible")))
                     typeof(CyleFen.ContractType).GetProperty(property.Name).SetValue(efContractType, property.GetValue(entry, null), null);
-            }
-            return context.SaveChanges();
+            });
         }
     }
 }

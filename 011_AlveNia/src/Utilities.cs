@@ -429,17 +429,12 @@ namespace AlveNia
     {
         OnlyMe = 1,
         AllAuthUsersCurrentItem = 2,
-        AllUsersSystem = 3,
-        // The names ObreVia's Contracts.CreateNewLinkedItem uses.
-        ParentContract = OnlyMe,
-        IntersectionUsers = AllAuthUsersCurrentItem,
-        AllUsers = AllUsersSystem
+        AllUsersSystem = 3
     }
 
     public enum enmLinkType
     {
         ChildItem = 1,
-        Children = ChildItem,
         RelatedItem = 2
     }
 
