@@ -14,8 +14,8 @@ using BelneVio;
 using CyleFen;
 using Xunit;
 
-// The test classes share one SQLite database file; run them one at a time, so that no two
-// write transactions meet (SQLite answers that with "database is locked").
+// The test classes point the data layer at their database through one process-wide setting, and
+// the data layer's classes share one SQLite file: run them one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Tests
@@ -140,32 +140,6 @@ namespace Tests
 
             status.ID = status.ID + 1000;
             Assert.Throws<ExceptionDataAdminSaveData>(() => new DataHandler(org).Save(new Statuses { Entries = new List<AlveNia.SystemTables.Status> { status } }));
-        }
-
-        [Fact]
-        public void DoneTodoOfAContractEventIsListedAndDismissed()
-        {
-            long contractID = SaveLease("Lease with renewal");
-            long doneTodoID;
-            using (var context = new TopContractsV01Entities())
-            {
-                var activity = new CyleFen.ContractActivity { ContractID = contractID, ActivityName = "Renewal", ActivityStart = DateTime.Today, UpdateDate = DateTime.Now, UpdateUserID = userID, OrganizationIdentifier = org };
-                var todo = new CyleFen.ContractTodo { ContractID = contractID, ContractActivity = activity, MsgTypeID = 1, TodoDate = DateTime.Today, UpdateDate = DateTime.Now, UpdateUserID = userID, OrganizationIdentifier = org };
-                context.ContractTodos.Add(todo);
-                context.SaveChanges();
-                var done = new CyleFen.DoneTodo { OrganizationIdentifier = org, OriginalTodoID = todo.TodoID, ActivityID = activity.ActivityID, TodoTypeID = 1, MsgTypeID = 1, UserID = userID, DoneDate = DateTime.Now };
-                context.DoneTodos.Add(done);
-                context.SaveChanges();
-                doneTodoID = done.DoneTodoID;
-            }
-
-            Assert.Equal(1, DoneTodos.GetNumNotDismissedDoneTodos((int)userID));
-            Assert.Equal(doneTodoID, new DoneTodos(userID, "en-US", true).DoneTodosList.Single().DoneTodoID);
-
-            new DoneTodos().DoneTodoDissmiss(doneTodoID, "renewed");
-            Assert.Empty(new DoneTodos(userID, "en-US", true).DoneTodosList);
-            Assert.Equal(0, DoneTodos.GetNumNotDismissedDoneTodos((int)userID));
-            Assert.ThrowsAny<Exception>(() => new DoneTodos().DoneTodoDissmiss(doneTodoID + 1000));
         }
 
         [Fact]

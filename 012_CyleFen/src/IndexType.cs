@@ -1,7 +1,5 @@
 namespace CyleFen
 {
-    using System;
-
     /// <summary>
     /// Index a field value can be linked to (ContractField.FieldIndexTypeID).
     /// </summary>

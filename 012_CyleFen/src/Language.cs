@@ -1,7 +1,6 @@
 namespace CyleFen
 {
     using System;
-    using System.Collections.Generic;
 
     /// <summary>
     /// A culture the organization works in; the LNG rows and users point at it by CultureId.

@@ -1,6 +1,5 @@
 namespace CyleFen
 {
-    using System;
     using System.Collections.Generic;
 
     /// <summary>

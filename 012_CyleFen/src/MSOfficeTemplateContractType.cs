@@ -1,7 +1,5 @@
 namespace CyleFen
 {
-    using System;
-
     /// <summary>
     /// A contract type that may see a template that is not mapped to all.
     /// </summary>

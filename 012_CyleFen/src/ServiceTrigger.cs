@@ -1,7 +1,5 @@
 namespace CyleFen
 {
-    using System;
-
     /// <summary>
     /// A request to run a job (JobKey) for an organization, written by the web application and
     /// polled by the jobs service.

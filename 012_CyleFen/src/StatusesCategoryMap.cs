@@ -1,7 +1,5 @@
 namespace CyleFen
 {
-    using System;
-
     /// <summary>
     /// A category (contract type, CategoryID) a status that is not mapped to all applies to.
     /// </summary>

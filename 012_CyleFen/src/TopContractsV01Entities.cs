@@ -1,6 +1,5 @@
 namespace CyleFen
 {
-    using System;
     using System.Data.Entity;
     using System.IO;
     using BelneVio;
