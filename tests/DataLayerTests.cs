@@ -143,6 +143,24 @@ namespace Tests
         }
 
         [Fact]
+        public void CatalogIsSavedWithTheFieldsItsRecordsShowInAnItem()
+        {
+            using (var context = new TopContractsV01Entities())
+            {
+                var catalog = new CyleFen.ContractType { OrganizationIdentifier = org, ExternalID = "PREMISES" + org, IsCatalog = true, DateCreated = DateTime.Now };
+                catalog.ContractTypesLNGs.Add(new ContractTypesLNG { CultureId = "en-US", DescShort = "Premises", OrganizationIdentifier = org });
+                context.FieldGroupsContractTypesMAPs.Add(new FieldGroupsContractTypesMAP { ContractType = catalog, FieldGroupID = groupID, OrganizationIdentifier = org });
+                context.SaveChanges();
+            }
+
+            AlveNia.SystemTables.ContractType saved = ContractTypes.GetCatalogByExternalID("PREMISES" + org).Entries.Single();
+            saved.DefaultEntityFields.Add(new AlveNia.ContractTypesFieldsToCreateDefault { ContractTypeID = saved.ID.Value, FieldID = nameFieldID, Editable = true, ColumnNumber = 1, New = true });
+            new DataHandler(org).SaveEntities(new ContractTypes { Entries = new List<AlveNia.SystemTables.ContractType> { saved } });
+
+            Assert.Equal(new[] { nameFieldID }, AlveNia.ContractTypesFieldsToCreateDefault.Get(saved.ID.Value).Select(f => f.FieldID));
+        }
+
+        [Fact]
         public void ItemTypeIsExportedToXmlAndImportedBack()
         {
             using (var context = new TopContractsV01Entities())

@@ -539,7 +539,7 @@ namespace AlveNia
 
         /// <summary>
         /// Saves catalogs (the entities): as contract types flagged IsCatalog, with their selector
-        /// field.
+        /// field and, for stored catalogs, the default fields their records show in an item.
         /// </summary>
         public int SaveEntities(SystemTables.ContractTypes entities)
         {
@@ -549,6 +549,22 @@ namespace AlveNia
             List<long> ids = entities.Entries.Where(e => !e.Deleted && e.ID != null).Select(e => e.ID.Value).ToList();
             foreach (CyleFen.ContractType efCatalog in context.ContractTypes.Where(ct => ct.ContractTypeID > lastID || ids.Contains(ct.ContractTypeID)).ToList())
                 efCatalog.IsCatalog = true;
+            foreach (SystemTables.ContractType entry in entities.Entries.Where(e => !e.Deleted && e.ID != null && e.DefaultEntityFields != null))
+                foreach (ContractTypesFieldsToCreateDefault field in entry.DefaultEntityFields)
+                {
+                    long catalogID = entry.ID.Value;
+                    CyleFen.ContractTypesFieldsToCreateDefault efField = context.ContractTypesFieldsToCreateDefaults.FirstOrDefault(d => d.ContractTypeID == catalogID && d.FieldID == field.FieldID);
+                    if (field.Deleted)
+                    {
+                        if (efField != null)
+                            context.ContractTypesFieldsToCreateDefaults.Remove(efField);
+                        continue;
+                    }
+                    if (efField == null)
+                        context.ContractTypesFieldsToCreateDefaults.Add(efField = new CyleFen.ContractTypesFieldsToCreateDefault() { ContractTypeID = catalogID, FieldID = field.FieldID, OrganizationIdentifier = OrganizationIdentifier, DateCreated = DateTime.Now });
+                    efField.Editable = field.Editable;
+                    efField.ColumnNumber = field.ColumnNumber;
+                }
             context.SaveChanges();
             return count;
         }
