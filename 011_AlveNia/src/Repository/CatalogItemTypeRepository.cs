@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using AlveNia.Models.ItemTypeModels;
-using AlveNia.RepositoryUtility;
 using CyleFen;
 
 namespace AlveNia.Repository
@@ -15,11 +14,7 @@ namespace AlveNia.Repository
         {
             using (TopContractsV01Entities context = new TopContractsV01Entities())
             {
-                return context.ContractTypesLNGs.AsNoTracking()
-                    .Where(x => x.ContractType.IsCatalog == true && x.CultureId.Trim() == CultureRepositoryUtility.CurrentCultureID)
-                    .OrderBy(x => x.ContractType.DisplayOrder)
-                    .Select(x => new { ID = x.ContractTypeID, Name = x.DescShort }).AsEnumerable()
-                    .Select(x => new KeyValuePair<long, string>(x.ID, x.Name)).ToList();
+                return ItemTypeRepository.GetNames(context.ContractTypesLNGs.Where(x => x.ContractType.IsCatalog == true));
             }
         }
 

@@ -17,12 +17,20 @@ namespace AlveNia.Repository
         {
             using (TopContractsV01Entities context = new TopContractsV01Entities())
             {
-                return context.ContractTypesLNGs.AsNoTracking()
-                    .Where(x => (x.ContractType.IsCatalog == null || x.ContractType.IsCatalog == false) && x.CultureId.Trim() == CultureRepositoryUtility.CurrentCultureID)
-                    .OrderBy(x => x.ContractType.DisplayOrder)
-                    .Select(x => new { ID = x.ContractTypeID, Name = x.DescShort }).AsEnumerable()
-                    .Select(x => new KeyValuePair<long, string>(x.ID, x.Name)).ToList();
+                return GetNames(context.ContractTypesLNGs.Where(x => x.ContractType.IsCatalog == null || x.ContractType.IsCatalog == false));
             }
+        }
+
+        /// <summary>
+        /// (ID, name in the current culture) of each type that has one, in display order.
+        /// </summary>
+        internal static List<KeyValuePair<long, string>> GetNames(IQueryable<ContractTypesLNG> query)
+        {
+            return query.AsNoTracking()
+                .Where(x => x.CultureId.Trim() == CultureRepositoryUtility.CurrentCultureID)
+                .OrderBy(x => x.ContractType.DisplayOrder)
+                .Select(x => new { ID = x.ContractTypeID, Name = x.DescShort }).AsEnumerable()
+                .Select(x => new KeyValuePair<long, string>(x.ID, x.Name)).ToList();
         }
 
         public List<ItemTypeViewModel> GetItemTypeAndCategoryModels()
