@@ -395,7 +395,7 @@ namespace DralaLix
             {
                 // Only List-type catalog values are resolved. Convert.ToInt64 throws if FieldValue
                 // is not an integer.
-                if ((CatalogFieldType == FieldTypes.List) &&
+                if ((CatalogFieldType == FieldTypes.EntityLink) &&
                     (!String.IsNullOrEmpty(FieldValue)))
                     return AlveNia.SystemTables.FieldListItem.GetFieldListItemExternalID(Convert.ToInt64(FieldValue));
                 else return string.Empty;
@@ -407,7 +407,7 @@ namespace DralaLix
         {
             get
             {
-                if ((this.CatalogFieldType == FieldTypes.Money) && (this.FieldCurrencyID > 0))
+                if ((this.CatalogFieldType == FieldTypes.Currency) && (this.FieldCurrencyID > 0))
                 {
                     return AlveNia.SystemTables.Currency.GetCurrencyExternalID(this.FieldCurrencyID);
                 }
@@ -434,7 +434,7 @@ namespace DralaLix
                 {
                     // CDATA wrapping is applied only to non-selector Text and EditableList values.
                     // All other values are written raw.
-                    if (this.CatalogFieldType == FieldTypes.Text || this.CatalogFieldType == FieldTypes.EditableList)
+                    if (this.CatalogFieldType == FieldTypes.Text || this.CatalogFieldType == FieldTypes.TextArea)
                     {
                         if (!IsSelectorField)
                             return BelneVio.Utilities.GetCDataText(FieldValue);

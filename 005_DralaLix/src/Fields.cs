@@ -206,7 +206,7 @@ namespace DralaLix
         public static Field prepareNumericFieldForTest(ref int newFieldID, bool Inactive = false, bool Locked = false)
         {
             var record = prepareFieldForTest("Numeric Field", ref newFieldID, Inactive, Locked);
-            record.FieldType = Convert.ToByte(FieldTypes.Number);
+            record.FieldType = Convert.ToByte(FieldTypes.Integer);
 
             return record;
         }
@@ -214,7 +214,7 @@ namespace DralaLix
         public static Field prepareListSingleFieldForTest(ref int newFieldID, FieldListItems fieldListItems, bool Inactive = false, bool Locked = false)
         {
             var record = prepareFieldForTest("List Field", ref newFieldID, Inactive, Locked);
-            record.FieldType = Convert.ToByte(FieldTypes.List);
+            record.FieldType = Convert.ToByte(FieldTypes.EntityLink);
 
             // Each list item is pointed at the newly assigned field ID; the items are changed in
             // place, not copied.
@@ -242,7 +242,7 @@ namespace DralaLix
         public static Field prepareEventFieldForTest(ref int newFieldID, bool Inactive = false, bool Locked = false)
         {
             var record = prepareFieldForTest("Event Field", ref newFieldID, Inactive, Locked);
-            record.FieldType = Convert.ToByte(FieldTypes.EventType);
+            record.FieldType = Convert.ToByte(FieldTypes.EventLink);
 
             return record;
         }
@@ -250,7 +250,7 @@ namespace DralaLix
         public static Field prepareUserFieldForTest(ref int newFieldID, bool Inactive = false, bool Locked = false)
         {
             var record = prepareFieldForTest("User Field", ref newFieldID, Inactive, Locked);
-            record.FieldType = Convert.ToByte(FieldTypes.User);
+            record.FieldType = Convert.ToByte(FieldTypes.UserLink);
 
             return record;
         }
@@ -258,7 +258,7 @@ namespace DralaLix
         public static Field prepareDocumentFieldForTest(ref int newFieldID, bool Inactive = false, bool Locked = false)
         {
             var record = prepareFieldForTest("Document Field", ref newFieldID, Inactive, Locked);
-            record.FieldType = Convert.ToByte(FieldTypes.Document);
+            record.FieldType = Convert.ToByte(FieldTypes.DocumentLink);
 
             return record;
         }
@@ -274,7 +274,7 @@ namespace DralaLix
         public static Field prepareAutonumberFieldForTest(ref int newFieldID, string Prefix, string Suffix, byte PaddingZeroCount, bool Inactive = false, bool Locked = false)
         {
             var record = prepareFieldForTest("Autonumber Field", ref newFieldID, Inactive, Locked);
-            record.FieldType = Convert.ToByte(FieldTypes.AutoNumber);
+            record.FieldType = Convert.ToByte(FieldTypes.Autonumber);
             // Display format has the form prefix + "num=" + padding + "suf=" + suffix, for example
             // "INV" with 4 and "X" gives "INVnum=4suf=X".
             record.DisplayFormat = Prefix + "num=" + PaddingZeroCount + "suf=" + Suffix;
@@ -284,7 +284,7 @@ namespace DralaLix
         public static Field prepareCatalogFieldForTest(ref int newFieldID, long? LinkedEntityID, bool Inactive = false, bool Locked = false)
         {
             var record = prepareFieldForTest("Catalog Field", ref newFieldID, Inactive, Locked);
-            record.FieldType = Convert.ToByte(FieldTypes.Catalog);
+            record.FieldType = Convert.ToByte(FieldTypes.EntityLink);
             record.LinkedEntityID = LinkedEntityID;
             
             return record;

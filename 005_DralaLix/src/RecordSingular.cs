@@ -98,37 +98,37 @@ namespace DralaLix
                     case FieldTypes.Date:
                         _fields.Add(new FieldIDs() { FieldID = cFld.EntryId },  new DateField(cFld));
                         break;
-                    case BelneVio.FieldTypes.Numeric:
+                    case BelneVio.FieldTypes.Integer:
                         _fields.Add(new FieldIDs() { FieldID = cFld.EntryId },  new NumericField(cFld));
                         break;
-                    case BelneVio.FieldTypes.Money:
+                    case BelneVio.FieldTypes.Currency:
                         _fields.Add(new FieldIDs() { FieldID = cFld.EntryId },  new CurrencyField(cFld));
                         break;
-                    case BelneVio.FieldTypes.List:
+                    case BelneVio.FieldTypes.EntityLink:
                         _fields.Add(new FieldIDs() { FieldID = cFld.EntryId }, new ListField(cFld));
                         break;
                     case BelneVio.FieldTypes.Boolean:
                         _fields.Add(new FieldIDs() { FieldID = cFld.EntryId }, new BooleanField(cFld));
                         break;
-                    case BelneVio.FieldTypes.AutoNumber:
+                    case BelneVio.FieldTypes.Autonumber:
                         _fields.Add(new FieldIDs() { FieldID = cFld.EntryId }, new AutonumberField(cFld));
                         break;
-                    case BelneVio.FieldTypes.CalculatedPercentage:
+                    case BelneVio.FieldTypes.CalculatedRealNumber:
                         _fields.Add(new FieldIDs() {FieldID = cFld.EntryId}, new CalculatedRealNumberField(cFld));
                         break;
                     case BelneVio.FieldTypes.CalculatedCurrency:
                         _fields.Add(new FieldIDs() {FieldID = cFld.EntryId}, new CalculatedCurrencyField(cFld));
                         break;
-                    case BelneVio.FieldTypes.Event:
+                    case BelneVio.FieldTypes.EventLink:
                         // Event and document fields get the contract's shared activity and
                         // document lists as well as their own stored value.
                         _fields.Add(new FieldIDs() {FieldID = cFld.EntryId},
                             new EventField(ContractEventsPointer, cFld));
                         break;
-                    case BelneVio.FieldTypes.User:
+                    case BelneVio.FieldTypes.UserLink:
                         _fields.Add(new FieldIDs() {FieldID = cFld.EntryId}, new UserField(cFld));
                         break;
-                    case BelneVio.FieldTypes.Document:
+                    case BelneVio.FieldTypes.DocumentLink:
                         _fields.Add(new FieldIDs() {FieldID = cFld.EntryId},
                             new DocumentField(ContractDocsPointer, cFld));
                         break;
@@ -275,34 +275,34 @@ namespace DralaLix
                     case FieldTypes.Date:
                         rec._fields.Add(new FieldIDs() { FieldID = cFld.EntryId }, new DateField(cFld, true));
                         break;
-                    case BelneVio.FieldTypes.Numeric:
+                    case BelneVio.FieldTypes.Integer:
                         rec._fields.Add(new FieldIDs() { FieldID = cFld.EntryId }, new NumericField(cFld, true));
                         break;
-                    case BelneVio.FieldTypes.Money:
+                    case BelneVio.FieldTypes.Currency:
                         rec._fields.Add(new FieldIDs() { FieldID = cFld.EntryId }, new CurrencyField(cFld, true));
                         break;
-                    case BelneVio.FieldTypes.List:
+                    case BelneVio.FieldTypes.EntityLink:
                         rec._fields.Add(new FieldIDs() { FieldID = cFld.EntryId }, new ListField(cFld, true));
                         break;
                     case BelneVio.FieldTypes.Boolean:
                         rec._fields.Add(new FieldIDs() { FieldID = cFld.EntryId }, new BooleanField(cFld, true));
                         break;
-                    case BelneVio.FieldTypes.AutoNumber:
+                    case BelneVio.FieldTypes.Autonumber:
                         rec._fields.Add(new FieldIDs() { FieldID = cFld.EntryId }, new AutonumberField(cFld, true));
                         break;
-                    case BelneVio.FieldTypes.CalculatedPercentage:
+                    case BelneVio.FieldTypes.CalculatedRealNumber:
                         rec._fields.Add(new FieldIDs() { FieldID = cFld.EntryId }, new CalculatedRealNumberField(cFld, true));
                         break;
                     case BelneVio.FieldTypes.CalculatedCurrency:
                         rec._fields.Add(new FieldIDs() { FieldID = cFld.EntryId }, new CalculatedCurrencyField(cFld, true));
                         break;
-                    case BelneVio.FieldTypes.Event:
+                    case BelneVio.FieldTypes.EventLink:
                         rec._fields.Add(new FieldIDs() { FieldID = cFld.EntryId }, new EventField(ContractEventsPointer, cFld, true));
                         break;
-                    case BelneVio.FieldTypes.User:
+                    case BelneVio.FieldTypes.UserLink:
                         rec._fields.Add(new FieldIDs() { FieldID = cFld.EntryId }, new UserField(cFld, true));
                         break;
-                    case BelneVio.FieldTypes.Document:
+                    case BelneVio.FieldTypes.DocumentLink:
                         rec._fields.Add(new FieldIDs() { FieldID = cFld.EntryId }, new DocumentField(ContractDocsPointer, cFld, true));
                         break;
                     case BelneVio.FieldTypes.CatalogSingleSelect:

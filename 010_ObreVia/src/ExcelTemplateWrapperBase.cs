@@ -223,7 +223,7 @@ namespace ObreVia
             {
                 this.CellDataType = XLDataType.Text;
                 var isOK = false;
-                if (field.FieldType == FieldTypes.ComboBox || field.FieldType == FieldTypes.ComboBoxEditable)
+                if (field.FieldType == FieldTypes.ListSingle)
                 {
                     // Stored value is an option id; the display text is at the same index in
                     // FieldOptionValues, so both lists must stay aligned. An unknown id leaves the
@@ -236,7 +236,7 @@ namespace ObreVia
                     }
                     isOK = true;
                 }
-                if (field.FieldType == FieldTypes.UserRole)
+                if (field.FieldType == FieldTypes.UserLink)
                 {
                     if (field.LinkedUserID > 0)
                         this.ValueText = (field.LinkedUserID > 0 ? container.userFullNames.FirstOrDefault(u => u.Key == field.LinkedUserID).Value : "");
@@ -244,7 +244,7 @@ namespace ObreVia
                     isOK = true;
                 }
 
-                if (field.FieldType == FieldTypes.CheckBox)
+                if (field.FieldType == FieldTypes.Boolean)
                 {
                     // Only "0" and "1" are mapped; any other stored value leaves the cell empty.
                     if (field.FieldValue == "0")
@@ -253,15 +253,15 @@ namespace ObreVia
                         this.ValueText = RscFieldNames.TrueValue;
                     isOK = true;
                 }
-                if (field.FieldType == FieldTypes.CatalogField)
+                if (field.FieldType == FieldTypes.EntityLink)
                 {
-                    if (field.CatalogFieldType == FieldTypes.TextBox || field.CatalogFieldType == FieldTypes.TextBoxMultiline)
+                    if (field.CatalogFieldType == FieldTypes.Text || field.CatalogFieldType == FieldTypes.TextArea)
                     {
                         // For text catalog fields, IsSelectorFieldValue takes precedence over
                         // FieldValue when it is set.
                         this.ValueText = field.IsSelectorFieldValue == null ? field.FieldValue : field.IsSelectorFieldValue; 
                     }
-                    else if (field.CatalogFieldType == FieldTypes.ComboBox || field.CatalogFieldType == FieldTypes.ComboBoxEditable)
+                    else if (field.CatalogFieldType == FieldTypes.ListSingle)
                     {
                         int index = field.CatalogFieldOptionIDs.IndexOf(field.FieldValue ?? "");
                         if (index > -1)
@@ -274,7 +274,7 @@ namespace ObreVia
                 }
 
 
-                if (field.FieldType == FieldTypes.EventList)
+                if (field.FieldType == FieldTypes.EventLink)
                 {
                     if (objContract.ContractActivities != null)
                     {
@@ -288,7 +288,7 @@ namespace ObreVia
                     isOK = true;
                 }
 
-                if (field.FieldType == FieldTypes.DocumentsList)
+                if (field.FieldType == FieldTypes.DocumentLink)
                 {
                     if (field.LinkedDocumentID > 0)
                     {
@@ -306,7 +306,7 @@ namespace ObreVia
                     isOK = true;
                 }
 
-                if (field.FieldType == FieldTypes.Decimal || field.FieldType == FieldTypes.Integer || field.FieldType == FieldTypes.Percent || field.FieldType == FieldTypes.Rate)
+                if (field.FieldType == FieldTypes.Real || field.FieldType == FieldTypes.Integer)
                 {
                     if (!string.IsNullOrWhiteSpace(field.FieldValue) && !string.IsNullOrWhiteSpace(field.FieldValue))
                     {
@@ -322,7 +322,7 @@ namespace ObreVia
                     isOK = true;
                 }
 
-                if (field.FieldType == FieldTypes.Amount || field.FieldType == FieldTypes.ServiceCost)
+                if (field.FieldType == FieldTypes.Currency)
                 {
                     if (!string.IsNullOrWhiteSpace(field.FieldValue) && !string.IsNullOrWhiteSpace(field.FieldValue))
                     {

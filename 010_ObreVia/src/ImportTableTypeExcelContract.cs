@@ -549,11 +549,11 @@ namespace ObreVia
                             var catalogValue = listCatalogValue.First();
                             long valueID = catalogValue.Key;
 
-                            if (catFld.CatalogFieldType == FieldTypes.SingleValueSelectorContracts || catFld.CatalogFieldType == FieldTypes.SingleValueSelectorNonContracts)
+                            if (catFld.CatalogFieldType == FieldTypes.Text)
                             {
                                 catFld.FieldValue = valueID.ToString();
                             }
-                            if (catFld.CatalogFieldType == FieldTypes.StripListFieldContracts || catFld.CatalogFieldType == FieldTypes.StripListFieldNonContracts)
+                            if (catFld.CatalogFieldType == FieldTypes.ListSingle)
                             {
                                 var listFieldValue = listTypeFieldsService.GetFieldValueList(field.Key.CatalogFieldID, fieldValue, true);
                                 if (listFieldValue == null)
@@ -585,11 +585,11 @@ namespace ObreVia
                         CatalogField catFld = field.Value as CatalogField;
                         if (!string.IsNullOrEmpty(fieldValue))
                         {
-                            if (catFld.CatalogFieldType == FieldTypes.SingleValueSelectorContracts || catFld.CatalogFieldType == FieldTypes.SingleValueSelectorNonContracts)
+                            if (catFld.CatalogFieldType == FieldTypes.Text)
                             {
                                 catFld.FieldValue = fieldValue;
                             }
-                            else if (catFld.CatalogFieldType == FieldTypes.StripListFieldContracts || catFld.CatalogFieldType == FieldTypes.StripListFieldNonContracts)
+                            else if (catFld.CatalogFieldType == FieldTypes.ListSingle)
                             {
                                 var listFieldValue = listTypeFieldsService.GetFieldValueList(field.Key.CatalogFieldID, fieldValue, true);
                                 if (listFieldValue == null)

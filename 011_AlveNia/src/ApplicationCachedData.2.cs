@@ -242,7 +242,7 @@ namespace AlveNia
                 // A catalog reference field is not cached itself. It is replaced by the fields of
                 // the linked catalog, and when the catalog map is null or has no entry for the
                 // link, the field adds nothing at all.
-                if (field.FieldType == (byte)BelneVio.FieldTypes.CatalogReference)
+                if (field.FieldType == (byte)BelneVio.FieldTypes.EntityLink)
                 {
                     if (ApplicationCachedData.CatalogFieldToCreateDefault != null)
                     {

@@ -199,7 +199,7 @@ namespace AlveNia
             LinkedUserID = efContractField.LinkedUserID == null ? 0 : efContractField.LinkedUserID.Value;
             LinkedFieldID = efContractField.Field.LinkedFieldID == null ? 0 : efContractField.Field.LinkedFieldID.Value;
             // DisplayFormat is kept only for Datetime fields and is null for all other types.
-            DisplayFormat = efContractField.Field.FieldType == Convert.ToInt32(BelneVio.FieldTypes.Datetime) ? efContractField.Field.DisplayFormat : null;
+            DisplayFormat = efContractField.Field.FieldType == Convert.ToInt32(BelneVio.FieldTypes.Date) ? efContractField.Field.DisplayFormat : null;
             FieldValueNumeric = efContractField.FieldValueNumeric == null ? 0 : Convert.ToInt64(efContractField.FieldValueNumeric);
             CatalogFieldID = efContractField.CatalogFieldID == null ? 0 : Convert.ToInt64(efContractField.CatalogFieldID);
 
@@ -263,17 +263,17 @@ namespace AlveNia
                 FieldTypes _FieldType = FieldType;
                 // A catalog field takes its display handling from the type of the linked catalog
                 // field (Field1).
-                if (FieldType == (FieldTypes)FieldTypes.CatalogField)
+                if (FieldType == (FieldTypes)FieldTypes.EntityLink)
                     _FieldType = (FieldTypes)efContractField.Field1.FieldType;
 
                 switch (_FieldType)
                 {
-                    case FieldTypes.GroupDocument:
+                    case FieldTypes.DocumentLink:
                         if (efContractField.LinkedDocumentID != null)
                             DocumentName = efContractField.ContractDoc.DocName;
                         break;
 
-                    case FieldTypes.Event:
+                    case FieldTypes.EventLink:
                         if (efContractField.LinkedEventID != null)
                             EventDate = efContractField.ContractActivity.ActivityStart;
                         break;
@@ -313,13 +313,13 @@ namespace AlveNia
 
                 Tuple<string, long?> tpleFieldUpdated = null;
 
-                if (FieldType == FieldTypes.GroupCalculated)
+                if (FieldType == FieldTypes.CalculatedRealNumber)
                 {
                     tpleFieldUpdated = calculateFieldValue(efContractField,contextOrConnectionString);
                     FieldValue = tpleFieldUpdated.Item1;
                 }
 
-                if (FieldType == FieldTypes.GroupMoney)
+                if (FieldType == FieldTypes.CalculatedCurrency)
                 {
                     tpleFieldUpdated = calculateFieldValue(efContractField, contextOrConnectionString);
                     FieldValue = tpleFieldUpdated.Item1;
@@ -416,17 +416,17 @@ namespace AlveNia
                 // substitution run only when its own marker ("{{{Field.", "{{Group{Field.",
                 // "{Parent{Group{Field.", "{Children{Group{Field.") appears in the formula.
                 // Reordering the enum changes which tokens are replaced first.
-                if (regionType != FormulaRegion.SameContract || parsedFormula.Contains("{{{Field."))
+                if (regionType != FormulaRegion.MainGroup || parsedFormula.Contains("{{{Field."))
                 {
-                    if (regionType != FormulaRegion.OneLineBelowBranch || parsedFormula.Contains("{{Group{Field."))
+                    if (regionType != FormulaRegion.OtherGroup || parsedFormula.Contains("{{Group{Field."))
                     {
-                        if (regionType != FormulaRegion.BranchToParentContract || parsedFormula.Contains("{Parent{Group{Field."))
+                        if (regionType != FormulaRegion.Parent || parsedFormula.Contains("{Parent{Group{Field."))
                         {
-                            if (regionType != FormulaRegion.SubordinatesContract || parsedFormula.Contains("{Children{Group{Field."))
+                            if (regionType != FormulaRegion.Children || parsedFormula.Contains("{Children{Group{Field."))
                             {
-                                if (regionType == FormulaRegion.SameContract || regionType == FormulaRegion.OneLineBelowBranch)
+                                if (regionType == FormulaRegion.MainGroup || regionType == FormulaRegion.OtherGroup)
                                 {
-                                    if (regionType == FormulaRegion.SameContract)
+                                    if (regionType == FormulaRegion.MainGroup)
                                     {
                                         regionIdentifier = "{{{Field.";
                                         // Same-contract references take only the row with the same
@@ -443,7 +443,7 @@ namespace AlveNia
                                         foundCFlds = efContractField.Contract.ContractFields.Where(cFld => cFld.FieldID == fieldID);
                                     }
                                 }
-                                if (regionType == FormulaRegion.BranchToParentContract)
+                                if (regionType == FormulaRegion.Parent)
                                 {
                                     regionIdentifier = "{Parent{Group{Field.";
                                     // The context is created lazily once and reused by all regions
@@ -456,7 +456,7 @@ namespace AlveNia
                                     // token is replaced by the empty-value seed.
                                     foundCFlds = db.ContractFields.Where(cf => cf.ContractID == efContractField.Contract.ParentContractID && cf.FieldID == fieldID);
                                 }
-                                if (regionType == FormulaRegion.SubordinatesContract)
+                                if (regionType == FormulaRegion.Children)
                                 {
                                     regionIdentifier = "{Children{Group{Field.";
                                     if (db == null)
@@ -521,11 +521,11 @@ namespace AlveNia
                                         // field has an entry in
                                         // ContractTypesFieldsToCreateDefaults. Otherwise
                                         // foundFldValue stays null.
-                                        if (element.FieldType == (int)FieldTypes.CatalogField)
+                                        if (element.FieldType == (int)FieldTypes.EntityLink)
                                         {
                                             if (db.ContractTypesFieldsToCreateDefaults.FirstOrDefault(t => t.FieldID == catalogFieldID) != null)
                                             {
-                                                if (regionType == FormulaRegion.SameContract)
+                                                if (regionType == FormulaRegion.MainGroup)
                                                 {
                                                     // Same-contract catalog values must match this
                                                     // field's group and record. The other regions take
@@ -549,7 +549,7 @@ namespace AlveNia
                                         // all others with "". getCSValue combines each found value
                                         // onto this seed, so a reference with no rows becomes 0 or
                                         // empty.
-                                        if (element.FieldType == (int)FieldTypes.GroupCalculated || element.FieldType == (int)FieldTypes.GroupTime || element.FieldType == (int)FieldTypes.GroupMoney || element.FieldType == (int)FieldTypes.Integer || element.FieldType == (int)FieldTypes.Euro || element.FieldType == (int)FieldTypes.Dollar)
+                                        if (element.FieldType == (int)FieldTypes.CalculatedRealNumber || element.FieldType == (int)FieldTypes.Time || element.FieldType == (int)FieldTypes.CalculatedCurrency || element.FieldType == (int)FieldTypes.Integer || element.FieldType == (int)FieldTypes.Currency)
                                         {
                                             value = "0";
                                         }
@@ -563,19 +563,19 @@ namespace AlveNia
                                             // For catalog fields the type of the linked catalog
                                             // field (Field1) decides how the value is combined,
                                             // not the type of the catalog container field.
-                                            if (fld.Field.FieldType == (int)FieldTypes.CatalogField && fld.CatalogFieldID != null)
+                                            if (fld.Field.FieldType == (int)FieldTypes.EntityLink && fld.CatalogFieldID != null)
                                             {
                                                 value = BelneVio.Utilities.getCSValue(value, fld.FieldValue, (FieldTypes)fld.Field1.FieldType);
                                                 // Only the first Money value found sets the
                                                 // currency. Later Money values with other currencies
                                                 // do not change it.
-                                                if (bugdetCurrencyId == null && fld.Field1.FieldType == (int)FieldTypes.Money)
+                                                if (bugdetCurrencyId == null && fld.Field1.FieldType == (int)FieldTypes.Currency)
                                                     bugdetCurrencyId = fld.FieldCurrencyID;
                                             }
                                             else
                                             {
                                                 value = BelneVio.Utilities.getCSValue(value, fld.FieldValue, (FieldTypes)fld.Field.FieldType);
-                                                if (bugdetCurrencyId == null && fld.Field.FieldType == (int)FieldTypes.Money)
+                                                if (bugdetCurrencyId == null && fld.Field.FieldType == (int)FieldTypes.Currency)
                                                     bugdetCurrencyId = fld.FieldCurrencyID;
                                             }
                                         }
@@ -661,7 +661,7 @@ namespace AlveNia
         /// </summary>
         private void initData(CyleFen.Field efField)
         {
-            if (FieldType == FieldTypes.Lookup || FieldType == FieldTypes.MultipleLookup)
+            if (FieldType == FieldTypes.ListSingle || FieldType == FieldTypes.ListMultiple)
             {
                 FieldOptionIDs = new List<string>();
                 FieldOptionValues = new List<string>();
@@ -925,7 +925,7 @@ namespace AlveNia
                     typeObj = new FieldsWithType();
                     typeObj.FieldID = efContractFld.FieldID;
                     typeObj.FieldType = efContractFld.Field.FieldType;
-                    if (efContractFld.Field.FieldType == (int)FieldTypes.CatalogField)
+                    if (efContractFld.Field.FieldType == (int)FieldTypes.EntityLink)
                     {
                         // For catalog fields the ID and type come from the linked field (Field1).
                         typeObj.CatalogFieldID = efContractFld.Field1.FieldID;

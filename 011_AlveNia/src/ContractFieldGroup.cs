@@ -64,7 +64,7 @@ namespace AlveNia
 
             foreach (var fld in groupFields)
             {
-                if (fld.FieldType == (byte)FieldTypes.List)
+                if (fld.FieldType == (byte)FieldTypes.EntityLink)
                 {
                     // A list field expands into the default fields of its linked contract type.
                     // Each sub-field is matched through CatalogFieldID.
@@ -92,7 +92,7 @@ namespace AlveNia
                             ContractField fldInstance = new ContractField(contractField, null);
 
                             fldInstance.CatalogFieldType = (FieldTypes)contractField.Field1.FieldType;
-                            if (fldInstance.CatalogFieldType == FieldTypes.SingleList || fldInstance.CatalogFieldType == FieldTypes.MultiList)
+                            if (fldInstance.CatalogFieldType == FieldTypes.ListSingle || fldInstance.CatalogFieldType == FieldTypes.ListMultiple)
                             {
                                 //the catalog-options for the list
                                 var additionalListField = new ContractField();
@@ -210,7 +210,7 @@ namespace AlveNia
                 //**********************************************
                 if (List.Any(u => u.FieldID == field.EntryId && u.RecordCounter == field.RecordCounter))
                 {
-                    if (field.FieldType != FieldTypes.List)
+                    if (field.FieldType != FieldTypes.EntityLink)
                     {
                         Logger.WriteGeneralVerbose("ContractFieldsGroup class - updateEntity", "Processing part A, this.SingleRecord= {0} ", SingleRecord);
 
@@ -243,7 +243,7 @@ namespace AlveNia
                                 // not in the Fields table.
                                 byte fldType = Context.Fields.Where(fld => fld.FieldID == field.EntryId).SingleOrDefault().FieldType;
 
-                                if (fldType == (byte)FieldTypes.List)
+                                if (fldType == (byte)FieldTypes.EntityLink)
                                 {
                                     // get the catalog-based re-mapped type of the list
                                     bType = Context.Fields.Where(fld => fld.FieldID == (long)field.CatalogFieldID).SingleOrDefault().FieldType;
@@ -260,7 +260,7 @@ namespace AlveNia
 
                                     DateTime date;
 
-                                    if (fldType == (byte)FieldTypes.List)
+                                    if (fldType == (byte)FieldTypes.EntityLink)
                                     {
                                         // check if it is not a contract type field - if it is, then the label can be arbitrary
                                         if (!Context.ContractTypes.Any(sfld => sfld.SelectorFieldID == (long?)field.CatalogFieldID))
@@ -281,7 +281,7 @@ namespace AlveNia
                                 }
 
                                 //if field is autonumber
-                                if (bType == (byte)FieldTypes.AutoNumber)
+                                if (bType == (byte)FieldTypes.Autonumber)
                                 {
                                     Field fields = Context.Fields.Where(fld => fld.FieldID == field.EntryId).SingleOrDefault();
 
@@ -565,12 +565,12 @@ namespace AlveNia
                         var fldType = Context.Fields.Where(fld => fld.FieldID == field.EntryId).SingleOrDefault().FieldType;
                         // The catalog sub-field lookup throws when it finds nothing. That includes
                         // a list field that has no CatalogFieldID.
-                        iFieldType = (fldType == (byte)FieldTypes.List) ? (Context.Fields.Where(fld => fld.FieldID == field.CatalogFieldID).SingleOrDefault()).FieldType : fldType;
+                        iFieldType = (fldType == (byte)FieldTypes.EntityLink) ? (Context.Fields.Where(fld => fld.FieldID == field.CatalogFieldID).SingleOrDefault()).FieldType : fldType;
 
                         if (iFieldType == (byte)FieldTypes.Date && !string.IsNullOrEmpty(field.FieldValue))
                         {
                             DateTime date;
-                            if (fldType == (byte)FieldTypes.List)
+                            if (fldType == (byte)FieldTypes.EntityLink)
                             {
                                 // check if it is not a contract type field - if it is, then the label can be arbitrary
                                 if (!Context.ContractTypes.Any(sfld => sfld.SelectorFieldID == field.CatalogFieldID))
@@ -586,7 +586,7 @@ namespace AlveNia
                             }
                         }
 
-                        if (iFieldType == (byte)FieldTypes.AutoNumber)
+                        if (iFieldType == (byte)FieldTypes.Autonumber)
                         {
                             Field fields = Context.Fields.Where(fld => fld.FieldID == field.EntryId).SingleOrDefault();
 

@@ -497,7 +497,7 @@ namespace AlveNia
                     // collect all the contract fields having the FieldID and catalogFieldID if they are more than zero to get the values.
                     foreach (var field in contractFieldsEntity)
                     {
-                        if (field.Field.FieldType == (byte)FieldTypes.FormulaField)
+                        if (field.Field.FieldType == (byte)FieldTypes.CalculatedRealNumber)
                         {
                             if (!String.IsNullOrEmpty(field.FieldValue))
                             {
@@ -514,7 +514,7 @@ namespace AlveNia
                             }
                         }
 
-                        else if (field.Field.FieldType == (byte)FieldTypes.ListField)
+                        else if (field.Field.FieldType == (byte)FieldTypes.EntityLink)
                         {
                             if (!String.IsNullOrEmpty(field.FieldValue))
                             {
@@ -616,7 +616,7 @@ namespace AlveNia
             // different conditions are checked for the keywords extracted from properties.
             if (propertyOrFieldFull == Constants.ProperyNames[0])
             {
-                valueOfField = BelneVio.Utilities.getCSValue(valueOfField, ValueForPropertyID, FieldTypes.PlainText);
+                valueOfField = BelneVio.Utilities.getCSValue(valueOfField, ValueForPropertyID, FieldTypes.Text);
                 ValueForScaleElement = ValueForPropertyID;
                 TextForScaleElement = ValueForPropertyID;
                 Logger.WriteGeneralVerbose("DashboardDisplay - ValueForProperties()", "Contract properties value is extracted for {0} and Contract #{1} and Value is {2}", Constants.ProperyNames[0].ToString(), ValueForPropertyID, valueOfField);
@@ -624,7 +624,7 @@ namespace AlveNia
 
             if (propertyOrFieldFull == Constants.ProperyNames[1])
             {
-                valueOfField = BelneVio.Utilities.getCSValue(valueOfField, ValueForPropertyTypeID, FieldTypes.PlainText);
+                valueOfField = BelneVio.Utilities.getCSValue(valueOfField, ValueForPropertyTypeID, FieldTypes.Text);
                 ValueForScaleElement = ValueForPropertyTypeID;
                 TextForScaleElement = ValueForPropertyTypeDesc;
                 Logger.WriteGeneralVerbose("DashboardDisplay - ValueForProperties()", "Contract properties value is extracted for {0} and Contract #{1} and Value is {2}", Constants.ProperyNames[1].ToString(), ValueForPropertyID, valueOfField);
@@ -632,7 +632,7 @@ namespace AlveNia
 
             if (propertyOrFieldFull == Constants.ProperyNames[2])
             {
-                valueOfField = BelneVio.Utilities.getCSValue(valueOfField, ValueForPropertyStatusID, FieldTypes.PlainText);
+                valueOfField = BelneVio.Utilities.getCSValue(valueOfField, ValueForPropertyStatusID, FieldTypes.Text);
                 ValueForScaleElement = ValueForPropertyStatusID;
                 TextForScaleElement = ValueForPropertyStatusDesc;
                 Logger.WriteGeneralVerbose("DashboardDisplay - ValueForProperties()", "Contract properties value is extracted for {0} and Contract #{1} and Value is {2}", Constants.ProperyNames[2].ToString(), ValueForPropertyID, valueOfField);
@@ -640,7 +640,7 @@ namespace AlveNia
 
             if (propertyOrFieldFull == Constants.ProperyNames[3])
             {
-                valueOfField = BelneVio.Utilities.getCSValue(valueOfField, ValueForProperyName, FieldTypes.PlainText);
+                valueOfField = BelneVio.Utilities.getCSValue(valueOfField, ValueForProperyName, FieldTypes.Text);
                 ValueForScaleElement = ValueForProperyName;
                 TextForScaleElement = ValueForProperyName;
                 Logger.WriteGeneralVerbose("DashboardDisplay - ValueForProperties()", "Contract properties value is extracted for {0} and Contract #{1} and Value is {2}", Constants.ProperyNames[3].ToString(), ValueForPropertyID, valueOfField);

@@ -110,9 +110,9 @@ namespace AlveNia
             }
 
             //translate culture texts
-            if (dtos.Any(nl => nl.Records.Any(rc => rc.ContractFieldGroups.Any(gr => gr.ContractFields.Any(fld => fld.FieldType == BelneVio.FieldTypes.CultureText)))))
+            if (dtos.Any(nl => nl.Records.Any(rc => rc.ContractFieldGroups.Any(gr => gr.ContractFields.Any(fld => fld.FieldType == BelneVio.FieldTypes.Text)))))
             {
-                foreach (ContractField row in dtos.SelectMany(nl => nl.Records.SelectMany(rc => rc.ContractFieldGroups.SelectMany(gr => gr.ContractFields.Where(fld => fld.FieldType == BelneVio.FieldTypes.CultureText)))))
+                foreach (ContractField row in dtos.SelectMany(nl => nl.Records.SelectMany(rc => rc.ContractFieldGroups.SelectMany(gr => gr.ContractFields.Where(fld => fld.FieldType == BelneVio.FieldTypes.Text)))))
                 {
                     // Overwrites the stored value in place, so running it a second time on the
                     // same records would pass already translated text back in.
@@ -142,9 +142,9 @@ namespace AlveNia
             }
 
             //translate culture texts
-            if (dtos.Any(nl => nl.Records.Any(rc => rc.ContractFieldGroups.Any(gr => gr.ContractFields.Any(fld => fld.FieldType == BelneVio.FieldTypes.CultureText)))))
+            if (dtos.Any(nl => nl.Records.Any(rc => rc.ContractFieldGroups.Any(gr => gr.ContractFields.Any(fld => fld.FieldType == BelneVio.FieldTypes.Text)))))
             {
-                foreach (ContractField row in dtos.SelectMany(nl => nl.Records.SelectMany(rc => rc.ContractFieldGroups.SelectMany(gr => gr.ContractFields.Where(fld => fld.FieldType == BelneVio.FieldTypes.CultureText)))))
+                foreach (ContractField row in dtos.SelectMany(nl => nl.Records.SelectMany(rc => rc.ContractFieldGroups.SelectMany(gr => gr.ContractFields.Where(fld => fld.FieldType == BelneVio.FieldTypes.Text)))))
                 {
                     // Uses the culture passed in, matching the culture used to fetch the records.
                     row.FieldValue = BelneVio.Utilities.GetCutlureText(row.FieldValue, CultureIdentifier);

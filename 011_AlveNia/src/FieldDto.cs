@@ -167,7 +167,7 @@ namespace AlveNia
                 this.MaximumNumericValue = entry.MaximumNumericValue;
 
                 //customize list of field items
-                if (this.FieldType == (byte)FieldTypes.ListBox && entry.FieldListItems != null)
+                if (this.FieldType == (byte)FieldTypes.ListSingle && entry.FieldListItems != null)
                 {
                     foreach (FieldListItem item in entry.FieldListItems.Entries)
                     {

@@ -132,7 +132,7 @@ namespace AlveNia
                 // carry texts and common flags only.
                 switch (efField.FieldType)
                 {
-                    case (byte)FieldTypes.DropDown:
+                    case (byte)FieldTypes.ListSingle:
                         //FieldListItems
                         fldInfo.FieldListItems = new List<ListItemInfo>();
                         foreach (CyleFen.FieldListItem efFieldLI in efField.FieldListItems)
@@ -156,11 +156,11 @@ namespace AlveNia
 
                         break;
 
-                    case (byte)FieldTypes.SingleString:
+                    case (byte)FieldTypes.Text:
                         fldInfo.DisplayFormat = efField.DisplayFormat == null ? String.Empty : efField.DisplayFormat;
                         break;
 
-                    case (byte)FieldTypes.CatalogSelection:
+                    case (byte)FieldTypes.EntityLink:
                         // The linked catalog is exported by external ID, because its numeric ID
                         // differs on another installation.
                         if (efField.LinkedEntityID != null)
@@ -170,8 +170,8 @@ namespace AlveNia
                         }
                         break;
 
-                    case (byte)FieldTypes.Formula:
-                    case (byte)FieldTypes.SummaryFld:
+                    case (byte)FieldTypes.CalculatedRealNumber:
+                    case (byte)FieldTypes.CalculatedInteger:
                         // Formulas are exported with field IDs already replaced by external IDs.
                         fldInfo.Formula = (String.IsNullOrEmpty(efField.Formula) ? String.Empty : EncodeFormula(efField.Formula));
                         break;
@@ -243,7 +243,7 @@ namespace AlveNia
                             throw new ExceptionDataAdminExportFieldWithoutExtID();
                         }
 
-                        if (fld.FieldType == (byte)FieldTypes.DropDown)
+                        if (fld.FieldType == (byte)FieldTypes.ListSingle)
                         {
                             foreach (CyleFen.FieldListItem efLItem in fld.FieldListItems)
                             {
@@ -257,14 +257,14 @@ namespace AlveNia
 
                         // A catalog-selection field with no linked catalog passes. Only a linked
                         // catalog that has no external ID fails.
-                        if (fld.FieldType == (byte)FieldTypes.CatalogSelection && fld.ContractType != null && String.IsNullOrEmpty(fld.ContractType.ExternalID))
+                        if (fld.FieldType == (byte)FieldTypes.EntityLink && fld.ContractType != null && String.IsNullOrEmpty(fld.ContractType.ExternalID))
                         {
                             isValid = false;
                             throw new ExceptionDataAdminExportMappedCatalogWithoutExtID();
                         }
 
                         // An empty formula needs no check, since it exports as an empty string.
-                        if (fld.FieldType == (byte)FieldTypes.Formula || fld.FieldType == (byte)FieldTypes.SummaryFld)
+                        if (fld.FieldType == (byte)FieldTypes.CalculatedRealNumber || fld.FieldType == (byte)FieldTypes.CalculatedInteger)
                         {
                             if (!String.IsNullOrEmpty(fld.Formula))
                             {
@@ -582,11 +582,11 @@ namespace AlveNia
                 fldDto.FieldType = fld.FieldType;
                 switch (fld.FieldType)
                 {
-                    case (byte)FieldTypes.SingleString:
+                    case (byte)FieldTypes.Text:
                         fldDto.DisplayFormat = fld.DisplayFormat;
                         break;
 
-                    case (byte)FieldTypes.CatalogSelection:
+                    case (byte)FieldTypes.EntityLink:
                         CatalogItemTypeRepository itemTypeRep = new CatalogItemTypeRepository();
                         List<ItemTypeViewModel> cTypes = itemTypeRep.GetCategoryTypeModels();
                         // The linked catalog is resolved by its external ID among catalog types on
@@ -599,15 +599,15 @@ namespace AlveNia
                         }
                         break;
 
-                    case (byte)FieldTypes.Formula:
+                    case (byte)FieldTypes.CalculatedRealNumber:
                         fldDto.Formula = "1";
                         break;
 
-                    case (byte)FieldTypes.SummaryFld:
+                    case (byte)FieldTypes.CalculatedInteger:
                         fldDto.Formula = "1";
                         break;
 
-                    case (byte)FieldTypes.DropDown:
+                    case (byte)FieldTypes.ListSingle:
                         if (fld.FieldListItems != null)
                         {
                             lItemTempId = 0;
@@ -788,7 +788,7 @@ namespace AlveNia
             CyleFen.Field efField;
 
             // Only Formula and SummaryFld fields carry formulas. Other field types are skipped.
-            foreach (FieldInfo fldInfo in fieldGroupXML.FieldGroup.Fields.Where(fld => fld.FieldType == (byte)FieldTypes.Formula || fld.FieldType == (byte)FieldTypes.SummaryFld))
+            foreach (FieldInfo fldInfo in fieldGroupXML.FieldGroup.Fields.Where(fld => fld.FieldType == (byte)FieldTypes.CalculatedRealNumber || fld.FieldType == (byte)FieldTypes.CalculatedInteger))
             {
                 if (!String.IsNullOrEmpty(fldInfo.Formula))
                 {

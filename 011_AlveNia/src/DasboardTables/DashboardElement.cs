@@ -192,7 +192,7 @@ namespace AlveNia.DasboardTables
                     {
                         // Numeric and date-interval fields can be used as plain values; every
                         // other field type counts as Complex.
-                        if (f.FieldType == (short)FieldTypes.DateInterval || f.FieldType == (short)FieldTypes.Number)
+                        if (f.FieldType == (short)FieldTypes.Real || f.FieldType == (short)FieldTypes.Integer)
                         {
                             if (!IsKeyExist(cols, (short)FormulaPriorities.AsValue))
                             {

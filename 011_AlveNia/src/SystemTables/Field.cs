@@ -166,10 +166,10 @@ namespace AlveNia.SystemTables
             this.MaximumNumericValue = efField.MaximumNumericValue;
             this.OrganizationIdentifier = efField.OrganizationIdentifier;
             // Deal With field list items
-            if (efField.FieldListItems.Count > 0 && efField.FieldType == (byte)FieldTypes.List) // obsolete attribute FieldsListType.List (Values = FieldTypes.List)
+            if (efField.FieldListItems.Count > 0 && efField.FieldType == (byte)FieldTypes.EntityLink) // obsolete attribute FieldsListType.List (Values = FieldTypes.List)
                 this.FieldListItems = FieldListItems.Get(this.ID.Value, IncludeInactiveEntries, true, CultureIdentifier, contextOrConnectionString);
             // Deal With Default Fields If Type is Entity It becomes an entity field -- when calling from Eaf to get Entity info 
-            else if (efField.FieldType == (byte)FieldTypes.EntityFields)
+            else if (efField.FieldType == (byte)FieldTypes.EntityLink)
             {
                 if (efField.LinkedEntityID.HasValue)
                 {
@@ -202,7 +202,7 @@ namespace AlveNia.SystemTables
             {
                 Storage.Field field = ent.Fields.First(fld => fld.FieldID == fieldId);
                 // Fields that are not of List type return null.
-                if (field.FieldType != (byte)FieldTypes.List)
+                if (field.FieldType != (byte)FieldTypes.EntityLink)
                     return null;
                 Storage.FieldListItem fli = field.FieldListItems.FirstOrDefault(eff => eff.FieldListItemID == listItemID);
                 // The culture is compared with the trimmed stored CultureId, so cultureID must be
@@ -249,7 +249,7 @@ namespace AlveNia.SystemTables
             Storage.TopContractsV01Entities ent = contextOrConnectionString is Storage.TopContractsV01Entities ? (Storage.TopContractsV01Entities)contextOrConnectionString : new Storage.TopContractsV01Entities(AlveNia.Utilities.getTestEnvName(contextOrConnectionString));
             List<Storage.Field> calculatedFieldsList = new List<Storage.Field>();
             // Get calculated fields list
-            calculatedFieldsList = ent.Fields.Where(fld => (fld.FieldType == (int)FieldTypes.Calculation || fld.FieldType == (int)FieldTypes.CalculationDate) && fld.Formula != null && fld.Formula != "").ToList();
+            calculatedFieldsList = ent.Fields.Where(fld => (fld.FieldType == (int)FieldTypes.CalculatedRealNumber || fld.FieldType == (int)FieldTypes.CalculatedDate) && fld.Formula != null && fld.Formula != "").ToList();
             foreach (KeyValuePair<int, long> kvp in newFieldIDsDictionary)
             {
                 string oldFieldId = kvp.Key.ToString();

@@ -120,7 +120,7 @@ namespace AlveNia.Models.ContractFieldGroupModels
 
                 // An entity field does not appear itself; it is replaced by copies of the catalog
                 // fields cached for its LinkedEntityID. With no cache entry it adds nothing.
-                if (field.FieldType == (long)BelneVio.FieldTypes.Entity)
+                if (field.FieldType == (long)BelneVio.FieldTypes.EntityLink)
                 {
                     Logger.WriteGeneralVerbose(CLASSNAME, "Initializing Entity-Type Fields #{0}", field.FieldID);
 
