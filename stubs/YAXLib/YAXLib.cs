@@ -8,14 +8,12 @@ namespace YAXLib
     public enum YAXCollectionSerializationTypes
     {
         Recursive,
-        RecursiveWithNoContainingElement,
-        Serially
+        RecursiveWithNoContainingElement
     }
 
     public enum YAXNodeTypes
     {
         Attribute,
-        Element,
         Content
     }
 

@@ -11,14 +11,12 @@ namespace BelneVio.Configuration.Sections
         public string Key
         {
             get { return (string)this["key"]; }
-            set { this["key"] = value; }
         }
 
         [ConfigurationProperty("cronExpression", IsRequired = true)]
         public string CronExpression
         {
             get { return (string)this["cronExpression"]; }
-            set { this["cronExpression"] = value; }
         }
     }
 }
