@@ -27,7 +27,7 @@ namespace DaltaLor.ViewModels
         {
             // The format mixes seconds, day, minutes, month and hours; only the encrypted result
             // is stored.
-            string dateTime = DateTime.Now.ToString("yyyyssddmmMMhh");
+            string dateTime = DateTime.Now.ToString("yyyyssddmmMMHH");
             string encryptedDate = Cryptography.Encrypt(dateTime);
             // Both variables are process-wide, so concurrent requests overwrite each other's
             // values.
