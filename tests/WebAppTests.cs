@@ -173,6 +173,9 @@ namespace Tests
             Assert.Equal("DisplayErrorExtended", redirect.RouteValues["action"]);
             Assert.Equal(licenceError.ErrCause, redirect.RouteValues["ErrorCause"]);
             Assert.Equal(licenceError.ErrAdvice, redirect.RouteValues["ErrorAdvice"]);
+            // A page of a module the licence lacks sends its error to the error page.
+            redirect = (RedirectToRouteResult)Request<TodoController>("http://127.0.0.1/Todo/Todo", true).Todo();
+            Assert.Equal(new ExceptionDataContractReadLicenseExpired().ErrCause, redirect.RouteValues["ErrorCause"]);
         }
 
         [Fact]

@@ -74,7 +74,7 @@ namespace DaltaLor.Controllers
             // error page instead.
             if (!pipe.AppLicense.IsVaildModule(CyviTo.Licence.enmLicenceModule.AdvancedSearch))
             {
-                return RedirectToAction("DisplayError", "Error", new { ErorkDTO = new ErrorDTO(new ExceptionDataContractReadLicenseExpired()) });
+                return RedirectToAction("DisplayError", "Error", new ErrorDTO(new ExceptionDataContractReadLicenseExpired()));
             }
 
             CategoryService _categoryService = new CategoryService();

@@ -472,16 +472,10 @@ namespace DaltaLor.Controllers
             {
                 if (ex is ExceptionExtended)
                 {
-                    return RedirectToAction("DisplayError", "Error", new
-                    {
-                        error = new ErrorDTO((ex as ExceptionExtended))
-                    });
+                    return RedirectToAction("DisplayError", "Error", new ErrorDTO((ex as ExceptionExtended)));
                 }
 
-                return RedirectToAction("DisplayError", "Error", new
-                {
-                    error = new ErrorDTO(new ExceptionUnknownContractRead(ex))
-                });
+                return RedirectToAction("DisplayError", "Error", new ErrorDTO(new ExceptionUnknownContractRead(ex)));
             }
         }
 

@@ -26,7 +26,7 @@ namespace DaltaLor.Controllers
             }
             else
             {
-                return RedirectToAction("DisplayError", "Error", new { ErrDashBoardModel = new BelneVio.ErrorDTO(new BelneVio.ExceptionDataContractReadLicenseExpired()) });
+                return RedirectToAction("DisplayError", "Error", new BelneVio.ErrorDTO(new BelneVio.ExceptionDataContractReadLicenseExpired()));
             }
         }
 
