@@ -75,7 +75,7 @@ namespace DaltaLor
                    lastErrorExt = new ExceptionUnknownUnknown(lastError);
                 else {
                     string module = getAppModuleFromUrl(urlString);
-                    if (module == "Unknown")
+                    if (module == "Unknown" || module == "Dashboard")
                         lastErrorExt = new ExceptionUnknownUnknown(lastError);
                     if (module == "Todo")
                         lastErrorExt = new ExceptionUnknownTodos(lastError);
