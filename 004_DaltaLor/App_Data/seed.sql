@@ -1,6 +1,7 @@
 -- The data a first start needs: one organization's settings and its administrator, who signs in
 -- as admin@example.org (the sign-in stand-in's stubs/SignInBackend/users.txt holds the password).
--- No licence key: LicenseKey is the empty GUID, so the application shows its licence message.
+-- No licence key: K1 stays empty (LicenseKey, a required column, is the empty GUID), so the
+-- application shows its licence message.
 -- Tables of 012_CyleFen/Database/schema.sql (AppSettings, Languages, Organizations: the units,
 -- OrganizationLNGs, Users); GUIDs are text (BinaryGUID=False).
 INSERT INTO AppSettings (OrganizationIdentifier, OrganizationName, LicenseKey, DefaultCulture, HasLogo)
