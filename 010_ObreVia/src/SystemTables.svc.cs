@@ -580,7 +580,7 @@ namespace ObreVia
             return result;
         }
 
-        [OperationContract, FaultContract(typeof(Error))]
+        [OperationContract]
         public DralaLix.User ReadUserByAccessIdentifier(String accessIdentifierToSearch, String cultureID)
         {
             DataManager dataManager = new DataManager();
@@ -608,7 +608,7 @@ namespace ObreVia
 
             return result;
 		}
-				[OperationContract, FaultContract(typeof(Error))]
+				[OperationContract]
 				public DralaLix.Users ReadMultipleUserByAccessIdentifier(List<string> UserAccessIdentifiers, String accessIdentifier, String cultureID, bool IncludeInactiveEntries = false)
         {
             DataManager dataManager = new DataManager();
