@@ -156,7 +156,7 @@ namespace DaltaLor.ViewModels
 
             sysTable = sysTablesManager.GetSystemTableAsSysAdmin(SysTables.Fields, InfoPipe);
 
-            // When no Entities table is returned, an empty list is still passed through the
+            // When no field groups table is returned, an empty list is still passed through the
             // category mapping, so FieldGroups is always assigned before the loop below.
             if (sysTable != null)
             {
