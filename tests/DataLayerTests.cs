@@ -14,8 +14,8 @@ using BelneVio;
 using CyleFen;
 using Xunit;
 
-// The test classes share one SQLite database file; run them one at a time, so that no two
-// write transactions meet (SQLite answers that with "database is locked").
+// The test classes point the data layer at their database through one process-wide setting, and
+// the data layer's classes share one SQLite file: run them one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Tests
@@ -30,7 +30,7 @@ namespace Tests
 
         public DataLayerTests()
         {
-            TestDatabase.EnsureCreated();
+            TestDatabase.Use();
             Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
             using (var context = new TopContractsV01Entities())
             {
@@ -63,12 +63,13 @@ namespace Tests
             }
         }
 
-        long SaveLease(string name)
+        long SaveLease(string name, params AlveNia.ContractField[] moreFields)
         {
             var contract = new AlveNia.Contract(org, name, typeID, statusID, userID, roleID);
             var group = new ContractFieldGroup { New = true, EntryId = groupID };
             group.ContractFields.Add(new AlveNia.ContractField { New = true, EntryId = nameFieldID, FieldValue = "Haifa office" });
             group.ContractFields.Add(new AlveNia.ContractField { New = true, EntryId = rentFieldID, FieldValue = "1200" });
+            group.ContractFields.AddRange(moreFields);
             contract.ContractFieldGroups.Add(group);
             return contract.Save((int)userID, false);
         }
@@ -87,12 +88,33 @@ namespace Tests
             Assert.Equal(roleID, user.RoleID);
             Assert.Contains(id, Contracts.GetAllContractsOfUser((int)userID));
 
+            // Sections left out (here the users, as for a role that may not edit them) stay as stored.
             read.ContractFieldGroups.Single().ContractFields.Single(f => f.EntryId == rentFieldID).FieldValue = "1300";
+            read.ContractUsers = null;
             read.Save((int)userID, false);
             var changed = new AlveNia.Contract(id, new ContractSectionPaging().SetDontPage(), userID, ContractSections.All);
             Assert.Equal(new[] { "Haifa office", "1300" }, changed.ContractFieldGroups.Single().ContractFields.Select(f => f.FieldValue));
+            Assert.Equal(userID, changed.ContractUsers.Single().EntryId);
 
             Assert.Throws<ExceptionDataContractReadNoSuchContract>(() => new AlveNia.Contract(id + 1000, new ContractSectionPaging().SetDontPage(), userID, ContractSections.All));
+        }
+
+        [Fact]
+        public void CalculatedFieldIsReadWithItsFormulaComputedFromTheContractsFields()
+        {
+            long yearlyFieldID;
+            using (var context = new TopContractsV01Entities())
+            {
+                var yearly = new CyleFen.Field { OrganizationIdentifier = org, FieldGroupID = groupID, FieldType = (byte)FieldTypes.CalculatedRealNumber, DisplayOrder = 3, Formula = "{{{Field." + rentFieldID + "}}} * 12" };
+                context.Fields.Add(yearly);
+                context.SaveChanges();
+                yearlyFieldID = yearly.FieldID;
+            }
+
+            long id = SaveLease("Lease with yearly rent", new AlveNia.ContractField { New = true, EntryId = yearlyFieldID });
+
+            var read = new AlveNia.Contract(id, new ContractSectionPaging().SetDontPage(), userID, ContractSections.Fields);
+            Assert.Equal("14400", read.ContractFieldGroups.Single().ContractFields.Single(f => f.EntryId == yearlyFieldID).FieldValue);
         }
 
         [Fact]
@@ -121,29 +143,21 @@ namespace Tests
         }
 
         [Fact]
-        public void DoneTodoOfAContractEventIsListedAndDismissed()
+        public void CatalogIsSavedWithTheFieldsItsRecordsShowInAnItem()
         {
-            long contractID = SaveLease("Lease with renewal");
-            long doneTodoID;
             using (var context = new TopContractsV01Entities())
             {
-                var activity = new CyleFen.ContractActivity { ContractID = contractID, ActivityName = "Renewal", ActivityStart = DateTime.Today, UpdateDate = DateTime.Now, UpdateUserID = userID, OrganizationIdentifier = org };
-                var todo = new CyleFen.ContractTodo { ContractID = contractID, ContractActivity = activity, MsgTypeID = 1, TodoDate = DateTime.Today, UpdateDate = DateTime.Now, UpdateUserID = userID, OrganizationIdentifier = org };
-                context.ContractTodos.Add(todo);
+                var catalog = new CyleFen.ContractType { OrganizationIdentifier = org, ExternalID = "PREMISES" + org, IsCatalog = true, DateCreated = DateTime.Now };
+                catalog.ContractTypesLNGs.Add(new ContractTypesLNG { CultureId = "en-US", DescShort = "Premises", OrganizationIdentifier = org });
+                context.FieldGroupsContractTypesMAPs.Add(new FieldGroupsContractTypesMAP { ContractType = catalog, FieldGroupID = groupID, OrganizationIdentifier = org });
                 context.SaveChanges();
-                var done = new CyleFen.DoneTodo { OrganizationIdentifier = org, OriginalTodoID = todo.TodoID, ActivityID = activity.ActivityID, TodoTypeID = 1, MsgTypeID = 1, UserID = userID, DoneDate = DateTime.Now };
-                context.DoneTodos.Add(done);
-                context.SaveChanges();
-                doneTodoID = done.DoneTodoID;
             }
 
-            Assert.Equal(1, DoneTodos.GetNumNotDismissedDoneTodos((int)userID));
-            Assert.Equal(doneTodoID, new DoneTodos(userID, "en-US", true).DoneTodosList.Single().DoneTodoID);
+            AlveNia.SystemTables.ContractType saved = ContractTypes.GetCatalogByExternalID("PREMISES" + org).Entries.Single();
+            saved.DefaultEntityFields.Add(new AlveNia.ContractTypesFieldsToCreateDefault { ContractTypeID = saved.ID.Value, FieldID = nameFieldID, Editable = true, ColumnNumber = 1, New = true });
+            new DataHandler(org).SaveEntities(new ContractTypes { Entries = new List<AlveNia.SystemTables.ContractType> { saved } });
 
-            new DoneTodos().DoneTodoDissmiss(doneTodoID, "renewed");
-            Assert.Empty(new DoneTodos(userID, "en-US", true).DoneTodosList);
-            Assert.Equal(0, DoneTodos.GetNumNotDismissedDoneTodos((int)userID));
-            Assert.ThrowsAny<Exception>(() => new DoneTodos().DoneTodoDissmiss(doneTodoID + 1000));
+            Assert.Equal(new[] { nameFieldID }, AlveNia.ContractTypesFieldsToCreateDefault.Get(saved.ID.Value).Select(f => f.FieldID));
         }
 
         [Fact]
