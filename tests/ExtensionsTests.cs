@@ -93,6 +93,10 @@ namespace Tests
             Assert.Equal("PREMISES" + org, field.ExternalID);
             var berth = (ListField)contract.MultipleRecordGroups[groupID].Records.Single().Value[berthFieldID];
             Assert.Equal(new[] { "North", "NORTH" + org }, new[] { berth.DisplayValue, berth.ListItemExternalID });
+            // The option list as the field group pages, the dashboard and the advanced search read it.
+            Assert.Equal(new long?[] { northID }, AlveNia.SystemTables.Field.GetFieldByID(berthFieldID).FieldListItems.Entries.Select(i => i.ID));
+            Assert.Equal("North", AlveNia.SystemTables.Field.GetValueOfListTypeFieldByID(berthFieldID, northID, "en-US"));
+            Assert.Contains(berthFieldID, new ListTypeFieldService().GetAllListTypeFieldWithCacheKey().Select(k => k.Key));
             var user = contract.ContractUsers.Single();
             Assert.Equal(userID, user.UserId);
             Assert.Equal(roleID, user.RoleID);

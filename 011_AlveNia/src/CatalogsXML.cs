@@ -468,7 +468,7 @@ namespace AlveNia
                                                     DateTime d = new DateTime(Convert.ToInt32(field.FieldValue.Substring(0, 4)), Convert.ToInt32(field.FieldValue.Substring(4, 2)), Convert.ToInt32(field.FieldValue.Substring(6, 2)));
                                                     RecordField.FieldValue = d.ToString("d", System.Globalization.CultureInfo.CreateSpecificCulture(CultureIdentifier));
                                                 }
-                                                else if (field.FieldType == (byte)FieldTypes.EntityLink)
+                                                else if (field.FieldType == (byte)FieldTypes.ListSingle)
                                                 {
                                                     // The list value is matched by option text, and the
                                                     // option ID at the same index replaces it. If no
@@ -492,7 +492,7 @@ namespace AlveNia
 
                                                 }
                                                 else
-                                                    if (field.FieldType != (byte)FieldTypes.EntityLink ||
+                                                    if (field.FieldType != (byte)FieldTypes.ListSingle ||
                                                         field.FieldType != (byte)FieldTypes.Date ||
                                                         field.FieldType != (byte)FieldTypes.Currency)
                                                         RecordField.FieldValue = field.FieldValue.Replace("<![CDATA[", string.Empty).

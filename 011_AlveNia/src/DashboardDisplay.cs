@@ -514,7 +514,7 @@ namespace AlveNia
                             }
                         }
 
-                        else if (field.Field.FieldType == (byte)FieldTypes.EntityLink)
+                        else if (field.Field.FieldType == (byte)FieldTypes.ListSingle)
                         {
                             if (!String.IsNullOrEmpty(field.FieldValue))
                             {

@@ -40,7 +40,7 @@ namespace AlveNia.Repository
             {
                 // Returns only the IDs of fields whose stored type byte equals the List enum
                 // value.
-                return dbContext.Fields.Where(x => x.FieldType == (byte)FieldTypes.EntityLink).Select(x=>x.FieldID).ToList();
+                return dbContext.Fields.Where(x => x.FieldType == (byte)FieldTypes.ListSingle).Select(x=>x.FieldID).ToList();
             }    
         }
     }

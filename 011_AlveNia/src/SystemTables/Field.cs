@@ -166,7 +166,7 @@ namespace AlveNia.SystemTables
             this.MaximumNumericValue = efField.MaximumNumericValue;
             this.OrganizationIdentifier = efField.OrganizationIdentifier;
             // Deal With field list items
-            if (efField.FieldListItems.Count > 0 && efField.FieldType == (byte)FieldTypes.EntityLink) // obsolete attribute FieldsListType.List (Values = FieldTypes.List)
+            if (efField.FieldListItems.Count > 0 && efField.FieldType == (byte)FieldTypes.ListSingle) // obsolete attribute FieldsListType.List (Values = FieldTypes.List)
                 this.FieldListItems = FieldListItems.Get(this.ID.Value, IncludeInactiveEntries, true, CultureIdentifier, contextOrConnectionString);
             // Deal With Default Fields If Type is Entity It becomes an entity field -- when calling from Eaf to get Entity info 
             else if (efField.FieldType == (byte)FieldTypes.EntityLink)
@@ -202,7 +202,7 @@ namespace AlveNia.SystemTables
             {
                 Storage.Field field = ent.Fields.First(fld => fld.FieldID == fieldId);
                 // Fields that are not of List type return null.
-                if (field.FieldType != (byte)FieldTypes.EntityLink)
+                if (field.FieldType != (byte)FieldTypes.ListSingle)
                     return null;
                 Storage.FieldListItem fli = field.FieldListItems.FirstOrDefault(eff => eff.FieldListItemID == listItemID);
                 // The culture is compared with the trimmed stored CultureId, so cultureID must be
