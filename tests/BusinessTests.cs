@@ -21,7 +21,8 @@ namespace Tests
     {
         readonly Guid org = Guid.NewGuid();
         readonly string access;
-        readonly long userID, roleID, limitedRoleID, categoryID, typeID, statusID, groupID, fieldID;
+        readonly long userID, roleID, typeID, statusID;
+        readonly TestOrganization organization;
 
         /// <summary>
         /// The layer reads the business tests' own database (set as the tests set it for the
@@ -32,40 +33,8 @@ namespace Tests
             TestDatabase.Use("TopContractsV01EntitiesTestBE", "TopContractsBusiness.db");
             Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
             access = "ann" + org;
-            using (var context = new TopContractsV01Entities())
-            {
-                if (!context.Languages.Any(l => l.CultureId == "en-US"))
-                    context.Languages.Add(new CyleFen.Language { CultureId = "en-US", OrganizationIdentifier = org, Locked = true, LanguageName = "English", LocationName = "US", LanguageNameAtLanguage = "English", LocationNameAtLanguage = "US" });
-                context.AppSettings.Add(new AppSetting { OrganizationIdentifier = org, OrganizationName = "Org", LicenseKey = Guid.NewGuid(), DefaultCulture = "en-US" });
-                var role = new CyleFen.Role { OrganizationIdentifier = org, EditFields = false, ViewProperties = true, EditProperties = true, ViewActivities = true, EditActivities = true, AddActivities = true, ViewTodos = true, EditTodos = true, AddTodos = true, DeleteTodos = true, ViewAuth = true, EditAuth = true, ViewDocs = true };
-                var limited = new CyleFen.Role { OrganizationIdentifier = org, EditFields = true, ViewProperties = false, EditProperties = false };
-                var user = new CyleFen.User { OrganizationIdentifier = org, AccessIdentifier = access, FirstName = "Ann", LastName = "Lee", UICutlture = "en-US", Unrestricted = true, AddContracts = true, DeleteContracts = true, SysAdmin = true, Role = role };
-                var category = new CyleFen.ContractType { OrganizationIdentifier = org, ExternalID = "CAT" + org, DateCreated = DateTime.Now };
-                var type = new CyleFen.ContractType { OrganizationIdentifier = org, ExternalID = "LEASE" + org, DateCreated = DateTime.Now };
-                var status = new CyleFen.Status { OrganizationIdentifier = org, IsMappedToAll = true };
-                var group = new CyleFen.FieldGroup { OrganizationIdentifier = org, RolesVisibility = 1, ContractTypeVisibility = 1 };
-                var field = new CyleFen.Field { OrganizationIdentifier = org, FieldGroup = group, FieldType = (byte)FieldTypes.Text, DisplayOrder = 1 };
-                role.RolesLNGs.Add(new RolesLNG { CultureId = "en-US", DescShort = "Owner", OrganizationIdentifier = org });
-                limited.RolesLNGs.Add(new RolesLNG { CultureId = "en-US", DescShort = "Reader", OrganizationIdentifier = org });
-                category.ContractTypesLNGs.Add(new ContractTypesLNG { CultureId = "en-US", DescShort = "Leases", NameInPlural = "Leases", OrganizationIdentifier = org });
-                type.ContractTypesLNGs.Add(new ContractTypesLNG { CultureId = "en-US", DescShort = "Lease", NameInPlural = "Leases", OrganizationIdentifier = org });
-                status.StatusesLNGs.Add(new StatusesLNG { CultureId = "en-US", DescShort = "Open", OrganizationIdentifier = org });
-                group.FieldGroupsLNGs.Add(new FieldGroupsLNG { CultureId = "en-US", DescShort = "Terms", OrganizationIdentifier = org });
-                field.FieldsLNGs.Add(new FieldsLNG { CultureId = "en-US", DescShort = "Premises", OrganizationIdentifier = org });
-                context.ContractTypes.Add(category);
-                context.SaveChanges();
-                type.ParentContractTypeID = category.ContractTypeID;
-                context.Roles.Add(limited);
-                context.Users.Add(user);
-                context.ContractTypes.Add(type);
-                context.Statuses.Add(status);
-                context.Fields.Add(field);
-                context.SaveChanges();
-                userID = user.UserID; roleID = role.RoleID; limitedRoleID = limited.RoleID; categoryID = category.ContractTypeID;
-                typeID = type.ContractTypeID; statusID = status.StatusID; groupID = group.FieldGroupID; fieldID = field.FieldID;
-                user.DefaultRoleID = roleID;
-                context.SaveChanges();
-            }
+            organization = new TestOrganization(org, access, "Ann");
+            userID = organization.UserID; roleID = organization.RoleID; typeID = organization.TypeID; statusID = organization.StatusID;
             ApplicationCachedData.reInitCacheData();
             TestRequest.SetValidLicence(org);
         }
@@ -99,7 +68,7 @@ namespace Tests
         public void ContractIsSavedAndReadBack()
         {
             InfoPipe infoPipe = TestRequest.SignIn(access);
-            long id = SaveLease(infoPipe, "Lease Haifa", "Haifa office");
+            long id = organization.SaveLease(infoPipe, "Lease Haifa", "Haifa office");
 
             AlveNia.Contract read = ContractManager.GetContract(id, infoPipe, new ContractSectionPaging().SetDontPage(), out var role, out var permissions);
             Assert.Equal("Lease Haifa", read.Properties.Name);
@@ -107,22 +76,12 @@ namespace Tests
             Assert.Equal(roleID, role.ID);
         }
 
-        long SaveLease(InfoPipe infoPipe, string name, string premises)
-        {
-            long id = ContractManager.CreateContract(infoPipe, name, typeID, statusID);
-            AlveNia.Contract contract = ContractManager.GetContract(id, infoPipe, new ContractSectionPaging().SetDontPage(), out var role, out var permissions);
-            var group = new ContractFieldGroup { New = true, EntryId = groupID };
-            group.ContractFields.Add(new AlveNia.ContractField { New = true, EntryId = fieldID, FieldValue = premises });
-            contract.ContractFieldGroups.Add(group);
-            return ContractManager.SaveContract(contract, infoPipe);
-        }
-
         [Fact]
         public void ContractIsFoundByAFieldValue()
         {
             InfoPipe infoPipe = TestRequest.SignIn(access);
             string premises = "Dock " + org;
-            long id = SaveLease(infoPipe, "Lease Ashdod", premises);
+            long id = organization.SaveLease(infoPipe, "Lease Ashdod", premises);
 
             var found = new ContractFinder().RunSimpleSearch(infoPipe, false, premises, 0, 0, 10).Key;
             Assert.Equal(new[] { id }, found.Select(m => m.ID));
@@ -132,7 +91,7 @@ namespace Tests
         public void ContractIsCopiedWithItsFieldsAndItsEventsMovedByTheInterval()
         {
             InfoPipe infoPipe = TestRequest.SignIn(access);
-            long id = SaveLease(infoPipe, "Lease Nazareth", "Old town");
+            long id = organization.SaveLease(infoPipe, "Lease Nazareth", "Old town");
             using (var context = new TopContractsV01Entities())
             {
                 context.ContractActivities.Add(new CyleFen.ContractActivity { ContractID = id, ActivityName = "Renewal", ActivityStart = new DateTime(2030, 1, 31), UpdateDate = DateTime.Now, UpdateUserID = userID, OrganizationIdentifier = org });
@@ -149,10 +108,10 @@ namespace Tests
         public void ContractRulesRefuseAReaderNotListedAndASaveWithNoOwner()
         {
             InfoPipe infoPipe = TestRequest.SignIn(access);
-            long id = SaveLease(infoPipe, "Lease Eilat", "Pier");
+            long id = organization.SaveLease(infoPipe, "Lease Eilat", "Pier");
             using (var context = new TopContractsV01Entities())
             {
-                context.Users.Add(new CyleFen.User { OrganizationIdentifier = org, AccessIdentifier = "bob" + org, FirstName = "Bob", LastName = "Roe", UICutlture = "en-US", DefaultRoleID = limitedRoleID });
+                context.Users.Add(new CyleFen.User { OrganizationIdentifier = org, AccessIdentifier = "bob" + org, FirstName = "Bob", LastName = "Roe", UICutlture = "en-US", Role = new CyleFen.Role { OrganizationIdentifier = org, EditFields = true, ViewProperties = false, EditProperties = false } });
                 context.SaveChanges();
             }
             InfoPipe other = TestRequest.SignIn("bob" + org);
@@ -179,7 +138,7 @@ namespace Tests
         public void AlertIsListedDismissedAndRecreated()
         {
             InfoPipe infoPipe = TestRequest.SignIn(access);
-            long contractID = SaveLease(infoPipe, "Lease Tiberias", "Shore");
+            long contractID = organization.SaveLease(infoPipe, "Lease Tiberias", "Shore");
             long doneTodoID;
             using (var context = new TopContractsV01Entities())
             {

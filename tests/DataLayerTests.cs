@@ -32,34 +32,19 @@ namespace Tests
         {
             TestDatabase.Use();
             Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+            var organization = new TestOrganization(org, "ann" + org, "Ann");
+            roleID = organization.RoleID; userID = organization.UserID; typeID = organization.TypeID; statusID = organization.StatusID;
+            groupID = organization.GroupID; nameFieldID = organization.FieldID;
             using (var context = new TopContractsV01Entities())
             {
-                foreach (var culture in new[] { "en-US", "he-IL" }.Where(c => !context.Languages.Any(l => l.CultureId == c)))
-                    context.Languages.Add(new CyleFen.Language { CultureId = culture, OrganizationIdentifier = org, Locked = culture == "en-US", LanguageName = culture, LocationName = culture, LanguageNameAtLanguage = culture, LocationNameAtLanguage = culture });
-                context.AppSettings.Add(new AppSetting { OrganizationIdentifier = org, OrganizationName = "Org", LicenseKey = Guid.NewGuid(), DefaultCulture = "en-US" });
-                var role = new CyleFen.Role { OrganizationIdentifier = org };
-                var user = new CyleFen.User { OrganizationIdentifier = org, AccessIdentifier = "ann" + org, FirstName = "Ann", LastName = "Lee", UICutlture = "en-US", Unrestricted = true };
-                var type = new CyleFen.ContractType { OrganizationIdentifier = org, ExternalID = "LEASE" + org, DateCreated = DateTime.Now };
-                var status = new CyleFen.Status { OrganizationIdentifier = org, IsMappedToAll = true };
-                var group = new CyleFen.FieldGroup { OrganizationIdentifier = org, RolesVisibility = 1, ContractTypeVisibility = 1 };
-                var name = new CyleFen.Field { OrganizationIdentifier = org, FieldGroup = group, FieldType = (byte)FieldTypes.Text, DisplayOrder = 1 };
-                var rent = new CyleFen.Field { OrganizationIdentifier = org, FieldGroup = group, FieldType = (byte)FieldTypes.Integer, DisplayOrder = 2 };
-                foreach (var culture in new[] { "en-US", "he-IL" })
-                {
-                    group.FieldGroupsLNGs.Add(new FieldGroupsLNG { CultureId = culture, DescShort = "Terms", OrganizationIdentifier = org });
-                    name.FieldsLNGs.Add(new FieldsLNG { CultureId = culture, DescShort = "Premises", OrganizationIdentifier = org });
-                    rent.FieldsLNGs.Add(new FieldsLNG { CultureId = culture, DescShort = "Rent", OrganizationIdentifier = org });
-                }
-                context.Roles.Add(role);
-                context.Users.Add(user);
-                context.ContractTypes.Add(type);
-                context.Statuses.Add(status);
-                context.FieldGroups.Add(group);
-                context.Fields.Add(name);
+                if (!context.Languages.Any(l => l.CultureId == "he-IL"))
+                    context.Languages.Add(new CyleFen.Language { CultureId = "he-IL", OrganizationIdentifier = org, LanguageName = "he-IL", LocationName = "he-IL", LanguageNameAtLanguage = "he-IL", LocationNameAtLanguage = "he-IL" });
+                var rent = new CyleFen.Field { OrganizationIdentifier = org, FieldGroupID = groupID, FieldType = (byte)FieldTypes.Integer, DisplayOrder = 2 };
+                rent.FieldsLNGs.Add(new FieldsLNG { CultureId = "en-US", DescShort = "Rent", OrganizationIdentifier = org });
                 context.Fields.Add(rent);
+                context.FieldGroupsLNGs.Add(new FieldGroupsLNG { FieldGroupID = groupID, CultureId = "he-IL", DescShort = "Terms", OrganizationIdentifier = org });
                 context.SaveChanges();
-                roleID = role.RoleID; userID = user.UserID; typeID = type.ContractTypeID; statusID = status.StatusID;
-                groupID = group.FieldGroupID; nameFieldID = name.FieldID; rentFieldID = rent.FieldID;
+                rentFieldID = rent.FieldID;
             }
         }
 
@@ -167,7 +152,7 @@ namespace Tests
             {
                 var type = context.ContractTypes.Find(typeID);
                 type.IsVisibleViewEvent = 1;
-                type.ContractTypesLNGs.Add(new ContractTypesLNG { CultureId = "en-US", DescShort = "Lease", DescLong = "Lease of premises", OrganizationIdentifier = org });
+                type.ContractTypesLNGs.Single().DescLong = "Lease of premises";
                 type.ContractTypesLNGs.Add(new ContractTypesLNG { CultureId = "he-IL", DescShort = "שכירות", OrganizationIdentifier = org });
                 context.SaveChanges();
             }
@@ -184,7 +169,7 @@ namespace Tests
                 var copy = context.ContractTypes.Single(ct => ct.ExternalID == "LEASE2" + org);
                 Assert.NotEqual(typeID, copy.ContractTypeID);
                 Assert.Equal(1, copy.IsVisibleViewEvent);
-                Assert.Equal(new[] { "Lease", "שכירות" }, copy.ContractTypesLNGs.OrderBy(l => l.CultureId).Select(l => l.DescShort));
+                Assert.Equal(new[] { "Lease " + org, "שכירות" }, copy.ContractTypesLNGs.OrderBy(l => l.CultureId).Select(l => l.DescShort));
             }
         }
     }

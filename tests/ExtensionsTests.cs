@@ -32,33 +32,16 @@ namespace Tests
         {
             TestDatabase.Use("TopContractsV01EntitiesTestME", "TopContractsExtensions.db");
             Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
-            long typeID, statusID;
+            var organization = new TestOrganization(org, "eve" + org, "Eve");
+            userID = organization.UserID; roleID = organization.RoleID; groupID = organization.GroupID; fieldID = organization.FieldID;
             using (var context = new TopContractsV01Entities())
             {
-                if (!context.Languages.Any(l => l.CultureId == "en-US"))
-                    context.Languages.Add(new CyleFen.Language { CultureId = "en-US", OrganizationIdentifier = org, Locked = true, LanguageName = "English", LocationName = "US", LanguageNameAtLanguage = "English", LocationNameAtLanguage = "US" });
-                context.AppSettings.Add(new AppSetting { OrganizationIdentifier = org, OrganizationName = "Org", LicenseKey = Guid.NewGuid(), DefaultCulture = "en-US" });
-                var role = new CyleFen.Role { OrganizationIdentifier = org, EditFields = false, ViewProperties = true, EditProperties = true, ViewActivities = true, ViewTodos = true, ViewAuth = true, EditAuth = true, ViewDocs = true };
-                var user = new CyleFen.User { OrganizationIdentifier = org, AccessIdentifier = "eve" + org, FirstName = "Eve", LastName = "Stone", UICutlture = "en-US", Unrestricted = true, AddContracts = true, Role = role };
-                var type = new CyleFen.ContractType { OrganizationIdentifier = org, ExternalID = "LEASE" + org, DateCreated = DateTime.Now };
-                var status = new CyleFen.Status { OrganizationIdentifier = org, IsMappedToAll = true };
-                var group = new CyleFen.FieldGroup { OrganizationIdentifier = org, RolesVisibility = 1, ContractTypeVisibility = 1 };
-                var field = new CyleFen.Field { OrganizationIdentifier = org, FieldGroup = group, FieldType = (byte)FieldTypes.Text, DisplayOrder = 1, ExternalID = "PREMISES" + org };
-                group.FieldGroupsLNGs.Add(new FieldGroupsLNG { CultureId = "en-US", DescShort = "Terms", OrganizationIdentifier = org });
-                field.FieldsLNGs.Add(new FieldsLNG { CultureId = "en-US", DescShort = "Premises", OrganizationIdentifier = org });
-                var berth = new CyleFen.Field { OrganizationIdentifier = org, FieldGroup = group, FieldType = (byte)FieldTypes.ListSingle, DisplayOrder = 2 };
+                var berth = new CyleFen.Field { OrganizationIdentifier = org, FieldGroupID = groupID, FieldType = (byte)FieldTypes.ListSingle, DisplayOrder = 2 };
                 var north = new CyleFen.FieldListItem { OrganizationIdentifier = org, Field = berth, ExternalID = "NORTH" + org };
                 north.FieldListItemsLNGs.Add(new FieldListItemsLNG { CultureId = "en-US", DescShort = "North", OrganizationIdentifier = org });
                 context.FieldListItems.Add(north);
-                context.Users.Add(user);
-                context.ContractTypes.Add(type);
-                context.Statuses.Add(status);
-                context.Fields.Add(field);
                 context.SaveChanges();
-                userID = user.UserID; roleID = role.RoleID; typeID = type.ContractTypeID; statusID = status.StatusID;
-                groupID = group.FieldGroupID; fieldID = field.FieldID; berthFieldID = berth.FieldID; northID = north.FieldListItemID;
-                user.DefaultRoleID = roleID;
-                context.SaveChanges();
+                berthFieldID = berth.FieldID; northID = north.FieldListItemID;
             }
             // As the administration pages do after a field group is saved.
             new FieldGroupsOfItemsService().RefreshCache("en-US");
@@ -67,7 +50,7 @@ namespace Tests
             TestRequest.SetValidLicence(org);
             infoPipe = TestRequest.SignIn("eve" + org);
 
-            long id = ContractManager.CreateContract(infoPipe, "Lease Acre", typeID, statusID);
+            long id = ContractManager.CreateContract(infoPipe, "Lease Acre", organization.TypeID, organization.StatusID);
             stored = ContractManager.GetContract(id, infoPipe, new ContractSectionPaging().SetDontPage(), out var r, out var p);
             var fields = new ContractFieldGroup { New = true, EntryId = groupID };
             fields.ContractFields.Add(new AlveNia.ContractField { New = true, EntryId = fieldID, FieldValue = "Old port" });

@@ -4,17 +4,12 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Security.Principal;
 using System.ServiceModel;
 using System.Threading;
-using System.Web;
-using System.Web.SessionState;
 using AlbeRio;
 using BelneVio;
 using ClosedXML.Excel;
 using CyleFen;
-using CyviTo.Licence;
 using Microsoft.CSharp;
 using ObreVia;
 using TopContractsBLBase;
@@ -43,7 +38,8 @@ namespace Tests
     {
         readonly Guid org = Guid.NewGuid();
         readonly string access;
-        readonly long userID, typeID, statusID, groupID, fieldID, msgTypeID;
+        readonly long typeID, statusID, groupID, fieldID;
+        readonly TestOrganization organization;
 
         public ServicesTests()
         {
@@ -56,42 +52,9 @@ namespace Tests
             Environment.SetEnvironmentVariable("98F4B44F-1365-4B56-9B03-DFC0616FF429", null);
             Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
             access = "dan" + org;
-            using (var context = new TopContractsV01Entities())
-            {
-                if (!context.Languages.Any(l => l.CultureId == "en-US"))
-                    context.Languages.Add(new CyleFen.Language { CultureId = "en-US", OrganizationIdentifier = org, Locked = true, LanguageName = "English", LocationName = "US", LanguageNameAtLanguage = "English", LocationNameAtLanguage = "US" });
-                context.AppSettings.Add(new AppSetting { OrganizationIdentifier = org, OrganizationName = "Org", LicenseKey = Guid.NewGuid(), DefaultCulture = "en-US" });
-                var role = new CyleFen.Role { OrganizationIdentifier = org, EditFields = false, ViewProperties = true, EditProperties = true, ViewActivities = true, EditActivities = true, AddActivities = true, ViewTodos = true, EditTodos = true, AddTodos = true, DeleteTodos = true, ViewAuth = true, EditAuth = true, ViewDocs = true };
-                var user = new CyleFen.User { OrganizationIdentifier = org, AccessIdentifier = access, FirstName = "Dan", LastName = "Oz", eMail1 = "dan@example.test", UICutlture = "en-US", Unrestricted = true, AddContracts = true, DeleteContracts = true, SysAdmin = true, Role = role };
-                var category = new CyleFen.ContractType { OrganizationIdentifier = org, ExternalID = "CAT" + org, DateCreated = DateTime.Now };
-                var type = new CyleFen.ContractType { OrganizationIdentifier = org, ExternalID = "LEASE" + org, DateCreated = DateTime.Now, IsVisibleViewProperty = 1 };
-                var status = new CyleFen.Status { OrganizationIdentifier = org, IsMappedToAll = true };
-                var group = new CyleFen.FieldGroup { OrganizationIdentifier = org, RolesVisibility = 1, ContractTypeVisibility = 1 };
-                var field = new CyleFen.Field { OrganizationIdentifier = org, FieldGroup = group, FieldType = (byte)FieldTypes.Text, DisplayOrder = 1 };
-                var msgType = new CyleFen.MsgType { OrganizationIdentifier = org, IncludeNameSubject = true };
-                role.RolesLNGs.Add(new RolesLNG { CultureId = "en-US", DescShort = "Owner", OrganizationIdentifier = org });
-                category.ContractTypesLNGs.Add(new ContractTypesLNG { CultureId = "en-US", DescShort = "Leases " + org, NameInPlural = "Leases", OrganizationIdentifier = org });
-                type.ContractTypesLNGs.Add(new ContractTypesLNG { CultureId = "en-US", DescShort = "Lease " + org, NameInPlural = "Leases", OrganizationIdentifier = org });
-                status.StatusesLNGs.Add(new StatusesLNG { CultureId = "en-US", DescShort = "Open " + org, OrganizationIdentifier = org });
-                group.FieldGroupsLNGs.Add(new FieldGroupsLNG { CultureId = "en-US", DescShort = "Terms", OrganizationIdentifier = org });
-                field.FieldsLNGs.Add(new FieldsLNG { CultureId = "en-US", DescShort = "Premises", OrganizationIdentifier = org });
-                context.ContractTypes.Add(category);
-                context.SaveChanges();
-                type.ParentContractTypeID = category.ContractTypeID;
-                context.Users.Add(user);
-                context.ContractTypes.Add(type);
-                context.Statuses.Add(status);
-                context.Fields.Add(field);
-                context.MsgTypes.Add(msgType);
-                context.SaveChanges();
-                user.DefaultRoleID = role.RoleID;
-                context.SaveChanges();
-                userID = user.UserID; typeID = type.ContractTypeID; statusID = status.StatusID; groupID = group.FieldGroupID; fieldID = field.FieldID; msgTypeID = msgType.MsgTypeID;
-            }
-            var licence = new AppLicence { OrganizationID = org.ToString(), OrganizationName = "Org", ExpiryDate = DateTime.Now.AddYears(1), MaxContracts = 100000, MaxEditingUsers = 100, MaxViewingUsers = 100 };
-            foreach (enmLicenceModule module in Enum.GetValues(typeof(enmLicenceModule)))
-                licence.Modules.Add(new LicenceModule { ModuleType = module });
-            typeof(License).GetProperty("_AppLicense", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, licence);
+            organization = new TestOrganization(org, access, "Dan");
+            typeID = organization.TypeID; statusID = organization.StatusID; groupID = organization.GroupID; fieldID = organization.FieldID;
+            TestRequest.SetValidLicence(org);
             // The tables the reports read are cached across organizations: start from the database.
             new CacheService().LastAppRestarted = org.ToString();
         }
@@ -100,29 +63,6 @@ namespace Tests
         {
             Environment.SetEnvironmentVariable("98F4B44F-1365-4B56-9B03-DFC0616FF429", null);
             BelneVio.Tests.SetConnectionString("name=TopContractsV01Entities");
-        }
-
-        /// <summary>
-        /// The signed-in user's context, as the web application's module builds it.
-        /// </summary>
-        InfoPipe SignIn()
-        {
-            var httpContext = new HttpContext(new HttpRequest("", "http://127.0.0.1/Dashboard", ""), new HttpResponse(TextWriter.Null));
-            httpContext.User = new GenericPrincipal(new GenericIdentity(access), new string[0]);
-            SessionStateUtility.AddHttpSessionStateToContext(httpContext, new HttpSessionStateContainer("s", new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
-            var infoPipe = new InfoPipe(httpContext, false);
-            httpContext.Session["InfoPipe"] = infoPipe;
-            return infoPipe;
-        }
-
-        long SaveLease(InfoPipe infoPipe, string name, string premises)
-        {
-            long id = ContractManager.CreateContract(infoPipe, name, typeID, statusID);
-            AlveNia.Contract contract = ContractManager.GetContract(id, infoPipe, new ContractSectionPaging().SetDontPage(), out var role, out var permissions);
-            var group = new AlveNia.ContractFieldGroup { New = true, EntryId = groupID };
-            group.ContractFields.Add(new AlveNia.ContractField { New = true, EntryId = fieldID, FieldValue = premises });
-            contract.ContractFieldGroups.Add(group);
-            return ContractManager.SaveContract(contract, infoPipe);
         }
 
         [Fact]
@@ -158,7 +98,7 @@ namespace Tests
         [Fact]
         public void ContractSaveRejectedByAnExtensionGivesItsMessageBack()
         {
-            long id = SaveLease(SignIn(), "Closed lease Dor", "Beach");
+            long id = organization.SaveLease(TestRequest.SignIn(access), "Closed lease Dor", "Beach");
             string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ActionExtensions");
             Directory.CreateDirectory(folder);
             try
@@ -189,8 +129,8 @@ namespace Tests
         [Fact]
         public void ExcelReportIsFilledFromATableTemplate()
         {
-            InfoPipe infoPipe = SignIn();
-            long id = SaveLease(infoPipe, "Lease Acre", "Old port");
+            InfoPipe infoPipe = TestRequest.SignIn(access);
+            long id = organization.SaveLease(infoPipe, "Lease Acre", "Old port");
             var template = new XLWorkbook();
             IXLWorksheet sheet = template.AddWorksheet("Template");
             // Section keys on row 2 (properties -100, then the field group), field keys on row 3,
@@ -220,7 +160,7 @@ namespace Tests
         [Fact]
         public void ItemsAreImportedFromAnExcelTable()
         {
-            InfoPipe infoPipe = SignIn();
+            InfoPipe infoPipe = TestRequest.SignIn(access);
             var book = new XLWorkbook();
             IXLWorksheet sheet = book.AddWorksheet("Items");
             sheet.Cell(2, 2).Value = -100;
@@ -254,17 +194,19 @@ namespace Tests
         [Fact]
         public void AlertIsComposedInTheRecipientsCultureAndMailed()
         {
-            InfoPipe infoPipe = SignIn();
-            long contractID = SaveLease(infoPipe, "Lease Jaffa", "Clock tower");
-            long recipientID;
+            InfoPipe infoPipe = TestRequest.SignIn(access);
+            long contractID = organization.SaveLease(infoPipe, "Lease Jaffa", "Clock tower");
+            long recipientID, msgTypeID;
             using (var context = new TopContractsV01Entities())
             {
                 if (!context.Languages.Any(l => l.CultureId == "en-GB"))
                     context.Languages.Add(new CyleFen.Language { CultureId = "en-GB", OrganizationIdentifier = org, Locked = true, LanguageName = "English", LocationName = "UK", LanguageNameAtLanguage = "English", LocationNameAtLanguage = "UK" });
                 var recipient = new CyleFen.User { OrganizationIdentifier = org, AccessIdentifier = "eve" + org, FirstName = "Eve", LastName = "Gold", eMail1 = "eve@example.test", UICutlture = "en-GB" };
+                var msgType = new CyleFen.MsgType { OrganizationIdentifier = org, IncludeNameSubject = true };
                 context.Users.Add(recipient);
+                context.MsgTypes.Add(msgType);
                 context.SaveChanges();
-                recipientID = recipient.UserID;
+                recipientID = recipient.UserID; msgTypeID = msgType.MsgTypeID;
             }
             var alerter = new Alerter();
             var message = alerter.CreateMessage(org, recipientID, msgTypeID, "Renewal", "Sign again", new DateTime(2027, 3, 21), contractID);

@@ -16,8 +16,6 @@ using System.Web.Security;
 using System.Web.SessionState;
 using AlbeRio;
 using BelneVio;
-using CyleFen;
-using CyviTo.Licence;
 using DaltaLor.Controllers;
 using JalbeLioBackend.Utility.Models;
 using TopContractsBLBase;
@@ -66,31 +64,8 @@ namespace Tests
             Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
             email = "eve" + org.ToString("N") + "@example.test";
             File.AppendAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "signin-users.txt"), email + "\tsecret1\t" + org + "\tOrg\tEve\t\n");
-            using (var context = new TopContractsV01Entities())
-            {
-                if (!context.Languages.Any(l => l.CultureId == "en-US"))
-                    context.Languages.Add(new CyleFen.Language { CultureId = "en-US", OrganizationIdentifier = org, Locked = true, LanguageName = "English", LocationName = "US", LanguageNameAtLanguage = "English", LocationNameAtLanguage = "US" });
-                context.AppSettings.Add(new AppSetting { OrganizationIdentifier = org, OrganizationName = "Org", LicenseKey = Guid.Empty, DefaultCulture = "en-US" });
-                var role = new CyleFen.Role { OrganizationIdentifier = org, EditFields = false, ViewProperties = true, EditProperties = true, ViewAuth = true, EditAuth = true };
-                var user = new CyleFen.User { OrganizationIdentifier = org, AccessIdentifier = email, FirstName = "Eve", LastName = "Ray", UICutlture = "en-US", Unrestricted = true, AddContracts = true, DeleteContracts = true, SysAdmin = true, Role = role };
-                var category = new CyleFen.ContractType { OrganizationIdentifier = org, ExternalID = "CAT" + org, DateCreated = DateTime.Now };
-                var type = new CyleFen.ContractType { OrganizationIdentifier = org, ExternalID = "LEASE" + org, DateCreated = DateTime.Now };
-                var status = new CyleFen.Status { OrganizationIdentifier = org, IsMappedToAll = true };
-                role.RolesLNGs.Add(new RolesLNG { CultureId = "en-US", DescShort = "Owner", OrganizationIdentifier = org });
-                category.ContractTypesLNGs.Add(new ContractTypesLNG { CultureId = "en-US", DescShort = "Leases", NameInPlural = "Leases", OrganizationIdentifier = org });
-                type.ContractTypesLNGs.Add(new ContractTypesLNG { CultureId = "en-US", DescShort = "Lease", NameInPlural = "Leases", OrganizationIdentifier = org });
-                status.StatusesLNGs.Add(new StatusesLNG { CultureId = "en-US", DescShort = "Open " + org, OrganizationIdentifier = org });
-                context.ContractTypes.Add(category);
-                context.SaveChanges();
-                type.ParentContractTypeID = category.ContractTypeID;
-                context.Users.Add(user);
-                context.ContractTypes.Add(type);
-                context.Statuses.Add(status);
-                context.SaveChanges();
-                user.DefaultRoleID = role.RoleID;
-                context.SaveChanges();
-                typeID = type.ContractTypeID; statusID = status.StatusID;
-            }
+            var organization = new TestOrganization(org, email, "Eve");
+            typeID = organization.TypeID; statusID = organization.StatusID;
             new CacheService().LastAppRestarted = org.ToString();
             this.backendUrl = backendUrl;
         }
@@ -100,14 +75,9 @@ namespace Tests
         public void Dispose()
         {
             ConfigurationManager.AppSettings.Remove("CloudAppBackEndServiceBaseUrl");
-            SetLicence(null);
+            TestRequest.SetLicence(null);
             HttpContext.Current = null;
             BelneVio.Tests.SetConnectionString("name=TopContractsV01Entities");
-        }
-
-        static void SetLicence(AppLicence licence)
-        {
-            typeof(License).GetProperty("_AppLicense", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, licence);
         }
 
         /// <summary>
@@ -159,7 +129,7 @@ namespace Tests
         [Fact]
         public void SignInSetsTheFormsCookieAndWithNoLicenceKeyTheDashboardGivesTheLicenceMessage()
         {
-            SetLicence(null);
+            TestRequest.SetLicence(null);
             Assert.False(SignIn<AuthUserModel>(c => c.Authenticate(email, "wrong1", false)).IsSuccess);
             Assert.DoesNotContain(Cookies(request.Response), c => c.Name == FormsAuthentication.FormsCookieName);
 
@@ -190,10 +160,7 @@ namespace Tests
         [Fact]
         public void BehindTheLicenceAContractIsCreatedSavedReadBackAndFound()
         {
-            var licence = new AppLicence { OrganizationID = org.ToString(), OrganizationName = "Org", ExpiryDate = DateTime.Now.AddYears(1), MaxContracts = 1000, MaxEditingUsers = 10, MaxViewingUsers = 10 };
-            foreach (enmLicenceModule module in Enum.GetValues(typeof(enmLicenceModule)))
-                licence.Modules.Add(new LicenceModule { ModuleType = module });
-            SetLicence(licence);
+            TestRequest.SetValidLicence(org);
 
             var created = (string[])((JsonResult)Request<DashboardController>("http://127.0.0.1/Dashboard/CreateContract", true).CreateContract("Lease Jaffa", (int)typeID, (int)statusID, null)).Data;
             long id = long.Parse(created[0].Split('=').Last());
