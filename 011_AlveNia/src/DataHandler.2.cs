@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
+using System.Linq.Expressions;
 using BelneVio;
 using CyleFen;
 
@@ -47,6 +48,22 @@ namespace AlveNia
                 copy(efEntry, entry);
             }
             return context.SaveChanges();
+        }
+
+        /// <summary>
+        /// The row an entry of a table without texts is written to: a new row for a new entry, else
+        /// the stored one, removed when the entry is deleted. Null when nothing is left to write.
+        /// </summary>
+        private static TEf rowToSave<TEf>(DbSet<TEf> set, SysTableEntryBaseOfBase entry, Func<TEf> create, Expression<Func<TEf, bool>> stored)
+            where TEf : class
+        {
+            if (entry.New)
+                return entry.Deleted ? null : set.Add(create());
+            TEf efEntry = set.Single(stored);
+            if (!entry.Deleted)
+                return efEntry;
+            set.Remove(efEntry);
+            return null;
         }
 
         public int Save(SystemTables.Currencies currencies)
@@ -143,23 +160,10 @@ namespace AlveNia
             TopContractsV01Entities context = GetContext();
             foreach (Application entry in applications.Entries)
             {
-                CyleFen.Application efApplication;
-                if (entry.New)
-                {
-                    if (entry.Deleted)
-                        continue;
-                    efApplication = new CyleFen.Application() { OrganizationIdentifier = OrganizationIdentifier };
-                    context.Applications.Add(efApplication);
-                }
-                else
-                {
-                    efApplication = context.Applications.Single(a => a.ApplicationID == entry.ApplicationID);
-                    if (entry.Deleted)
-                    {
-                        context.Applications.Remove(efApplication);
-                        continue;
-                    }
-                }
+                CyleFen.Application efApplication = rowToSave(context.Applications, entry, () => new CyleFen.Application() { OrganizationIdentifier = OrganizationIdentifier },
+                                                              a => a.ApplicationID == entry.ApplicationID);
+                if (efApplication == null)
+                    continue;
                 efApplication.ApplicationName = entry.ApplicationName;
                 efApplication.URLContract = entry.URLContract;
                 efApplication.URLContractActivity = entry.URLContractActivity;
@@ -176,23 +180,10 @@ namespace AlveNia
             TopContractsV01Entities context = GetContext();
             foreach (SystemTables.CurrencyRate entry in currencyRates.Entries)
             {
-                CyleFen.CurrencyConversionRate efRate;
-                if (entry.New)
-                {
-                    if (entry.Deleted)
-                        continue;
-                    efRate = new CyleFen.CurrencyConversionRate() { OrganizationIdentifier = OrganizationIdentifier, DateCreated = DateTime.Now };
-                    context.CurrencyConversionRates.Add(efRate);
-                }
-                else
-                {
-                    efRate = context.CurrencyConversionRates.Single(r => r.CurrencyConversionRatesID == entry.ID);
-                    if (entry.Deleted)
-                    {
-                        context.CurrencyConversionRates.Remove(efRate);
-                        continue;
-                    }
-                }
+                CyleFen.CurrencyConversionRate efRate = rowToSave(context.CurrencyConversionRates, entry, () => new CyleFen.CurrencyConversionRate() { OrganizationIdentifier = OrganizationIdentifier, DateCreated = DateTime.Now },
+                                                                  r => r.CurrencyConversionRatesID == entry.ID);
+                if (efRate == null)
+                    continue;
                 efRate.CurrencyID = entry.CurrencyID;
                 efRate.Rate = entry.Rate;
                 efRate.RateDate = entry.RateDate ?? DateTime.Now;
@@ -210,25 +201,12 @@ namespace AlveNia
             TopContractsV01Entities context = GetContext();
             foreach (SystemTables.User entry in users.Entries)
             {
-                CyleFen.User efUser;
-                if (entry.New)
-                {
-                    if (entry.Deleted)
-                        continue;
-                    efUser = new CyleFen.User() { OrganizationIdentifier = OrganizationIdentifier, DateCreated = DateTime.Now };
-                    context.Users.Add(efUser);
-                }
-                else
-                {
-                    efUser = context.Users.Single(u => u.UserID == entry.ID);
-                    if (entry.Deleted)
-                    {
-                        context.Users.Remove(efUser);
-                        continue;
-                    }
-                    if (efUser.AccessIdentifier != entry.AccessIdentifier)
-                        updatedUsernames.Add(new Tuple<string, string, string>(efUser.AccessIdentifier, entry.AccessIdentifier, entry.FullName));
-                }
+                CyleFen.User efUser = rowToSave(context.Users, entry, () => new CyleFen.User() { OrganizationIdentifier = OrganizationIdentifier, DateCreated = DateTime.Now },
+                                                u => u.UserID == entry.ID);
+                if (efUser == null)
+                    continue;
+                if (!entry.New && efUser.AccessIdentifier != entry.AccessIdentifier)
+                    updatedUsernames.Add(new Tuple<string, string, string>(efUser.AccessIdentifier, entry.AccessIdentifier, entry.FullName));
                 efUser.AccessIdentifier = entry.AccessIdentifier;
                 efUser.eMail1 = entry.eMail1;
                 efUser.eMail2 = entry.eMail2;
