@@ -19,6 +19,15 @@ namespace Tests
     {
         static readonly HashSet<string> created = new HashSet<string>();
 
+        static TestDatabase()
+        {
+            // The extension the tests compile, left behind by a run stopped midway, would run on
+            // every later save.
+            string extensions = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ActionExtensions");
+            if (Directory.Exists(extensions))
+                Directory.Delete(extensions, true);
+        }
+
         public static void Use(string name = "TopContractsV01Entities", string file = "TopContracts.db")
         {
             lock (created)
