@@ -112,6 +112,12 @@ public class ClosedLeaseGuard : ContractExtensionBase
         SetCompletionMessage(""נבדק עבור "" + exInfo.User.FirstName, ""he-IL"");
         return true;
     }
+
+    public override void AfterCreateContract(Guid processID, Guid? ParentProcessID, ExecutionInfo exInfo, string ContractName, long ContractTypeID, long ContractStatusID, long ContractIDCreated)
+    {
+        base.AfterCreateContract(processID, ParentProcessID, exInfo, ContractName, ContractTypeID, ContractStatusID, ContractIDCreated);
+        SetCompletionMessage(""Created #"" + ContractIDCreated, ""en-US"");
+    }
 }";
 
         [Fact]

@@ -30,6 +30,20 @@ namespace Tests
     }
 
     /// <summary>
+    /// The client side of ObreVia's Contracts service.
+    /// </summary>
+    [ServiceContract(Name = "Contracts")]
+    [XmlSerializerFormat(SupportFaults = true)]
+    public interface IContractsClient
+    {
+        [OperationContract, FaultContract(typeof(Error))]
+        DralaLix.Contract GetContract(string accessIdentifier, long ContractID);
+
+        [OperationContract, FaultContract(typeof(Error))]
+        ActionResultsWithID SaveContract(string accessIdentifier, DralaLix.Contract ContractToSave, Guid? ParentProcessID);
+    }
+
+    /// <summary>
     /// ObreVia's jobs (services, Excel report and import, alerter) on a fresh organization of the
     /// services tests' own SQLite database (set as the tests set it for the process). The licence
     /// is set by the test itself: no key is made.
@@ -96,9 +110,8 @@ namespace Tests
         }
 
         [Fact]
-        public void ContractSaveRejectedByAnExtensionGivesItsMessageBack()
+        public void ExtensionsRunOnTheContractsServiceAndEachReplyCarriesItsOwnMessages()
         {
-            long id = organization.SaveLease(TestRequest.SignIn(access), "Closed lease Dor", "Beach");
             string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ActionExtensions");
             Directory.CreateDirectory(folder);
             try
@@ -109,15 +122,43 @@ namespace Tests
                 // The service's manager reads the extensions folder when it is made.
                 Contracts.ActExtManager = new ZalraNor.ActionExtensionsManager();
 
-                var service = new Contracts();
-                DralaLix.Contract contract = service.GetContract(access, id);
-                contract.ContractProperties.Description = "Moved";
-                ActionResultsWithID result = service.SaveContract(access, contract);
+                ActionResultsWithID created = new Contracts().CreateContract(TestRequest.SignIn(access), "Closed lease Dor", typeID, statusID, null);
+                long id = created.ResultID;
+                Assert.Contains("Created #" + id, created.CompletionMessagesText());
 
-                Assert.Equal(-1, result.ResultID);
-                Assert.Contains("Closed leases stay as they are", result.ErrorMessagesText());
+                ActionResultsWithID rejected = null, saved = null;
+                // Host and client on a thread of their own, as for the system tables. The contract
+                // holds no field values (their types are known to no service contract).
+                var thread = new Thread(() =>
+                {
+                    var address = new Uri("http://127.0.0.1:47181/Contracts.svc");
+                    using (var host = new ServiceHost(typeof(Contracts), address))
+                    {
+                        host.AddServiceEndpoint(typeof(Contracts), new BasicHttpBinding(), "");
+                        host.Open();
+                        var factory = new ChannelFactory<IContractsClient>(new BasicHttpBinding(), new EndpointAddress(address));
+                        IContractsClient client = factory.CreateChannel();
+                        DralaLix.Contract contract = client.GetContract(access, id);
+                        contract.ContractProperties.Description = "Moved";
+                        rejected = client.SaveContract(access, contract, null);
+                        contract = client.GetContract(access, id);
+                        contract.ContractProperties.Name = "Lease Dor";
+                        saved = client.SaveContract(access, contract, null);
+                        factory.Close();
+                    }
+                });
+                thread.Start();
+                thread.Join();
+
+                Assert.Equal(-1, rejected.ResultID);
+                Assert.Contains("Closed leases stay as they are", rejected.ErrorMessagesText());
+                Assert.Equal(id, saved.ResultID);
+                Assert.Equal("Checked for Dan", saved.CompletionMessages.Single().Value.ActionExtensionMessageParts.Single().Message);
                 using (var context = new TopContractsV01Entities())
-                    Assert.Null(context.Contracts.Single(c => c.ContractID == id).Description);
+                {
+                    CyleFen.Contract stored = context.Contracts.Single(c => c.ContractID == id);
+                    Assert.Equal(new[] { "Lease Dor", null }, new[] { stored.Name, stored.Description });
+                }
             }
             finally
             {

@@ -18,6 +18,7 @@ namespace ZalraNor
         public List<ActionExtensionMessagePart> ActionExtensionMessageParts { get; set; }
     }
 
+    [Serializable]
     public class ActionExtensionMessagePart
     {
         public ActionExtensionMessagePart(ActionParts ActionPart, string Message)
@@ -373,9 +374,8 @@ namespace ZalraNor
         }
 
         /// <summary>
-        /// A record is added on every hook call and the list is never cleared, but FirstOrDefault
-        /// always picks the earliest record for this extension and part. Repeated calls therefore
-        /// overwrite that first record, and later ones stay null.
+        /// A record is added for each extension a hook runs, and each hook starts a new list, so
+        /// the messages read are those of the current call.
         /// </summary>
         private void takeMessages(ContractExtensionBase extension, ActionParts actionPart)
         {
@@ -399,8 +399,7 @@ namespace ZalraNor
         /// </summary>
         public bool BeforeCreateContract(Guid ProcessID, Guid? ParentProcessID, ref ExecutionInfo exInfo, ref string ContractName, ref long ContractTypeID, ref long ContractStatusID)
         {
-            if (actionExtensionsMessages == null)
-                actionExtensionsMessages = new List<ActionMultiCultureMessages>();
+            actionExtensionsMessages = new List<ActionMultiCultureMessages>();
 
             foreach (var extensionType in this.contractExtensions)
             {
@@ -427,8 +426,7 @@ namespace ZalraNor
         /// </summary>
         public void AfterCreateContract(Guid processID, Guid? ParentProcessID, ExecutionInfo exInfo, string ContractName, long ContractTypeID, long ContractStatusID, long ContractIDCreated)
         {
-            if (actionExtensionsMessages == null)
-                actionExtensionsMessages = new List<ActionMultiCultureMessages>();
+            actionExtensionsMessages = new List<ActionMultiCultureMessages>();
 
             foreach (var contractExtension in this.contractExtensions)
             {
@@ -444,8 +442,7 @@ namespace ZalraNor
 
         public void AfterCreateContractWithContract(Guid processID, InfoPipe InfoPipe, Contract ContractCreated)
         {
-            if (actionExtensionsMessages == null)
-                actionExtensionsMessages = new List<ActionMultiCultureMessages>();
+            actionExtensionsMessages = new List<ActionMultiCultureMessages>();
 
             foreach (var contractExtension in this.contractExtensions)
             {
@@ -464,8 +461,7 @@ namespace ZalraNor
         /// </summary>
         public bool BeforeDeleteContract(Guid processID, Guid? ParentProcessID, ExecutionInfo exInfo, Contract ContractToDelete)
         {
-            if (actionExtensionsMessages == null)
-                actionExtensionsMessages = new List<ActionMultiCultureMessages>();
+            actionExtensionsMessages = new List<ActionMultiCultureMessages>();
 
             foreach (var extensionType in this.contractExtensions)
             {
@@ -486,8 +482,7 @@ namespace ZalraNor
         /// </summary>
         public bool BeforeModifyContract(Guid processID, Guid? ParentProcessID, ExecutionInfo exInfo, ref Contract ContractToModify)
         {
-            if (actionExtensionsMessages == null)
-                actionExtensionsMessages = new List<ActionMultiCultureMessages>();
+            actionExtensionsMessages = new List<ActionMultiCultureMessages>();
 
             foreach (var extensionType in this.contractExtensions)
             {
@@ -508,8 +503,7 @@ namespace ZalraNor
 
         public void AfterDeleteContract(Guid processID, Guid? ParentProcessID, ExecutionInfo exInfo, Contract ContractToDelete)
         {
-            if (actionExtensionsMessages == null)
-                actionExtensionsMessages = new List<ActionMultiCultureMessages>();
+            actionExtensionsMessages = new List<ActionMultiCultureMessages>();
 
             foreach (var contractExtension in this.contractExtensions)
             {
@@ -526,8 +520,7 @@ namespace ZalraNor
 
         public void AfterModifyContract(Guid processID, Guid? ParentProcessID, ExecutionInfo exInfo, Contract ContractToModify)
         {
-            if (actionExtensionsMessages == null)
-                actionExtensionsMessages = new List<ActionMultiCultureMessages>();
+            actionExtensionsMessages = new List<ActionMultiCultureMessages>();
 
             foreach (var contractExtension in this.contractExtensions)
             {

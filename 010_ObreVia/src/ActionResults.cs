@@ -8,6 +8,7 @@ using BelneVio;
 
 namespace ObreVia
 {
+    [Serializable]
     public class ActionResults
     {
         public Dictionary<string, ActionExtensionMessage> ErrorMessages { get; private set; }
@@ -247,6 +248,7 @@ namespace ObreVia
         }
     }
 
+    [Serializable]
     public class ActionResultsWithID : ActionResults
     {
         public long ResultID;

@@ -69,9 +69,9 @@ namespace ObreVia
             // The after hooks run only when creation yielded a positive ID.
             if (rslts.ResultID > 0)
             {
-                // The interim hook receives the values as plain arguments; it does not re-read the
+                // AfterCreateContract receives the values as plain arguments; it does not re-read the
                 // stored contract.
-                if (ActExtManager.ImplementedActionParts.Contains(ZalraNor.ActionParts.AfterCreateContractInterim))
+                if (ActExtManager.ImplementedActionParts.Contains(ZalraNor.ActionParts.AfterCreateContract))
                 {
                     ActionExtensionSupplied = true;
                     ActExtManager.AfterCreateContract(
@@ -84,9 +84,9 @@ namespace ObreVia
                         rslts.ResultID
                         );
                     rslts.takeMessagesFromManager(true, ActExtManager, InfoPipe.User.DefaultCultureIdentifier);
-                    Logger.WriteGeneralInformation("ObreVia Contracts - CreateContract", "Action Extension Manager contacted for AfterCreateContractInterim with Contract #{0}; Name={1}; ContractTypeID={2}; ContractStatusID=#{3} and User #{4}.", rslts.ResultID, ContractName, ContractTypeID, ContractStatusID, InfoPipe.User.ID);
+                    Logger.WriteGeneralInformation("ObreVia Contracts - CreateContract", "Action Extension Manager contacted for AfterCreateContract with Contract #{0}; Name={1}; ContractTypeID={2}; ContractStatusID=#{3} and User #{4}.", rslts.ResultID, ContractName, ContractTypeID, ContractStatusID, InfoPipe.User.ID);
                 }
-                if (ActExtManager.ImplementedActionParts.Contains(ZalraNor.ActionParts.AfterCreateContract))
+                if (ActExtManager.ImplementedActionParts.Contains(ZalraNor.ActionParts.AfterCreateContractInterim))
                 {
                     ActionExtensionSupplied = true;
                     // Reads the new contract back as the calling user, so this hook sees it as
@@ -99,7 +99,7 @@ namespace ObreVia
                         newContract
                         );
                     rslts.takeMessagesFromManager(true, ActExtManager, InfoPipe.User.DefaultCultureIdentifier);
-                    Logger.WriteGeneralInformation("ObreVia Contracts - CreateContract", "Action Extension Manager contacted for AfterCreateContract with Contract #{0};", con.ID);
+                    Logger.WriteGeneralInformation("ObreVia Contracts - CreateContract", "Action Extension Manager contacted for AfterCreateContractInterim with Contract #{0};", con.ID);
                 }
             }
 
