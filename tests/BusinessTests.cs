@@ -209,6 +209,7 @@ namespace Tests
             Assert.Equal(new[] { catalogID }, catalogs.Select(c => c.ContractTypeID));
             using (var context = new TopContractsV01Entities())
                 Assert.Equal(new[] { "Acme", "Globex" }, context.ContractFields.Where(f => f.Contract.ContractTypeID == catalogID).OrderBy(f => f.ContractID).Select(f => f.FieldValue));
+            Assert.Equal(new[] { "Acme", "Globex" }, new CatalogService().GetSelectorFieldList(catalogID).Select(c => c.Value.Value));
         }
 
         [Fact]

@@ -172,6 +172,8 @@ namespace Tests
             Assert.Equal("Lease Jaffa port " + org, contract.Properties.Name);
             var found = Member(((JsonResult)Request<SearchController>("http://127.0.0.1/Search/GetSearchResults", true).GetSearchResults("Jaffa port " + org, false, 0, 0, 10)).Data, "rows");
             Assert.Equal(new[] { id }, ((System.Collections.Generic.List<AlveNia.SearchItemMatch>)found).Select(m => m.ID));
+            found = Member(((JsonResult)Request<SearchController>("http://127.0.0.1/Search/GetSearchResults", true).GetSearchResults("", false, 0, 0, 10)).Data, "rows");
+            Assert.Contains(id, ((System.Collections.Generic.List<AlveNia.SearchItemMatch>)found).Select(m => m.ID));
             string statuses = ((ContentResult)Request<ContractController>("http://127.0.0.1/Contract/SysTableGet", true).SysTableGet("Statuses")).Content;
             Assert.Contains("Open " + org, statuses);
         }

@@ -1,6 +1,6 @@
 // Stand-in for SQL Server, which can't be had here: the Entity Framework 6 configuration that runs
 // the application's context on SQLite (System.Data.SQLite 2.0.4 with System.Data.SQLite.EF6
-// 1.0.115.5 over Debian's libsqlite3), with the three pieces the two packages don't agree on.
+// 1.0.115.5 over Debian's libsqlite3), with the pieces the two packages don't agree on.
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -63,6 +63,19 @@ namespace SqliteEf6Compat
         }
     }
 
+    // DbFunctions.DiffMinutes(a, b) stays DiffMinutes(a, b) in SQL: the minute boundaries crossed from a
+    // to b, as SQL Server's DATEDIFF(minute, a, b) counts them (NULL with either date NULL).
+    [SQLiteFunction(Name = "DiffMinutes", Arguments = 2, FuncType = FunctionType.Scalar)]
+    public sealed class DiffMinutesFunction : SQLiteFunction
+    {
+        public override object Invoke(object[] args)
+        {
+            if (args[0] == null || args[1] == null || args[0] is DBNull || args[1] is DBNull) return null;
+            DateTime a = SQLiteConvert.ToDateTime(Convert.ToString(args[0])), b = SQLiteConvert.ToDateTime(Convert.ToString(args[1]));
+            return b.Ticks / TimeSpan.TicksPerMinute - a.Ticks / TimeSpan.TicksPerMinute;
+        }
+    }
+
     // A context given a plain connection string (not "name=...") opens it with SQLite.
     sealed class SqliteConnectionFactory : IDbConnectionFactory
     {
@@ -86,6 +99,7 @@ namespace SqliteEf6Compat
             SetDefaultConnectionFactory(new SqliteConnectionFactory());
             AddInterceptor(new LastRowsAffectedInterceptor());
             SQLiteFunction.RegisterFunction(typeof(CharIndexFunction));
+            SQLiteFunction.RegisterFunction(typeof(DiffMinutesFunction));
         }
     }
 }

@@ -19,15 +19,16 @@ namespace AlveNia.Repository
                     .FirstOrDefault();
 
                 // Grouping by contract keeps one row per contract, so a contract with several
-                // values for the selector field still yields a single entry.
+                // values for the selector field still yields a single entry. The rows are grouped
+                // once read: the SQLite provider cannot translate the grouped FirstOrDefault.
                 var _tmp = ctx.ContractFields
                     .OrderBy(y => y.ContractID)
                     .Where(x => x.FieldID == selectorFieldID)
                     .AsNoTracking()
+                    .ToList()
                     .GroupBy(x => x.ContractID)
                     .Select(x => x.FirstOrDefault(y => y.FieldID == selectorFieldID));
 
-                // Projecting to an anonymous type first lets the query run in the database;
                 // CatalogValueForCache is built only after ToList.
                 var _dt = _tmp.Select(r => new { ContractID = r.ContractID, FieldValue = r.FieldValue, FieldCurrencyID = r.FieldCurrencyID, FieldID = r.FieldID, FieldGroupID = r.FieldGroupID })
                     .ToList();
