@@ -196,13 +196,15 @@ namespace Tests
         {
             InfoPipe infoPipe = TestRequest.SignIn(access);
             long contractID = organization.SaveLease(infoPipe, "Lease Jaffa", "Clock tower");
+            long otherID = organization.SaveLease(infoPipe, "Lease Acre", "Old port");
             long recipientID, msgTypeID;
             using (var context = new TopContractsV01Entities())
             {
                 if (!context.Languages.Any(l => l.CultureId == "en-GB"))
                     context.Languages.Add(new CyleFen.Language { CultureId = "en-GB", OrganizationIdentifier = org, Locked = true, LanguageName = "English", LocationName = "UK", LanguageNameAtLanguage = "English", LocationNameAtLanguage = "UK" });
                 var recipient = new CyleFen.User { OrganizationIdentifier = org, AccessIdentifier = "eve" + org, FirstName = "Eve", LastName = "Gold", eMail1 = "eve@example.test", UICutlture = "en-GB" };
-                var msgType = new CyleFen.MsgType { OrganizationIdentifier = org, IncludeNameSubject = true };
+                var msgType = new CyleFen.MsgType { OrganizationIdentifier = org, IncludeNameSubject = true, IncludeNameBody = true, IncludeSysCodeBody = true, LinkInBody = true };
+                context.ContractTypesLNGs.Add(new ContractTypesLNG { CultureId = "en-GB", ContractTypeID = typeID, DescShort = "Lease", OrganizationIdentifier = org });
                 context.Users.Add(recipient);
                 context.MsgTypes.Add(msgType);
                 context.SaveChanges();
@@ -218,7 +220,17 @@ namespace Tests
             {
                 alerter.SendEmailToUser(org, recipientID, message.Subject, message.Body);
                 Assert.Contains("eve@example.test", sink.Recipients);
-                Assert.Contains("21/03/2027", sink.Data);
+                foreach (string text in new[] { "Renewal", "Sign again", "21/03/2027", "Lease Jaffa", "Contract ID", "/Contract/ViewMode?contractID=" + contractID })
+                    Assert.Contains(text, sink.Text);
+            }
+
+            var alerts = new[] { contractID, otherID }.Select(id => new DigestAlert { AlertTitle = "Renewal of " + id, ContractID = id.ToString(), ShowContractURL = "http://127.0.0.1/Contract/ViewMode?contractID=" + id, DismissAlertURL = "http://127.0.0.1/DismissAlert/Dismiss?todoID=" + id }).ToList();
+            var element = new DigestDashboardElement { ElementTitle = "Leases due", ElementCounter = 2, ContractsListForURL = contractID + "," + otherID };
+            using (var sink = new SmtpSink(42525))
+            {
+                Assert.True(alerter.SendDigestMessage(false, org, recipientID, alerts, new List<DigestDashboardElement> { element }));
+                foreach (string text in alerts.SelectMany(a => new[] { a.AlertTitle, a.ShowContractURL, a.DismissAlertURL }).Concat(new[] { "/Search/SearchSimple?contractIds=" + element.ContractsListForURL }))
+                    Assert.Contains(text, sink.Text);
             }
         }
     }

@@ -19,6 +19,8 @@ namespace Tests
         public SmtpSink(int port)
         {
             listener = new TcpListener(IPAddress.Loopback, port);
+            // The port stays in TIME_WAIT after a message: a next sink on it may bind again.
+            listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             listener.Start();
             System.Threading.Tasks.Task.Run(() => receive());
         }
@@ -53,6 +55,18 @@ namespace Tests
                     writer.WriteLine("250 queued");
                     return;
                 }
+            }
+        }
+
+        /// <summary>
+        /// The message's body, decoded where it came base64-encoded.
+        /// </summary>
+        public string Text
+        {
+            get
+            {
+                string[] parts = Data.Split(new[] { Environment.NewLine + Environment.NewLine }, 2, StringSplitOptions.None);
+                return parts[0].Contains("Content-Transfer-Encoding: base64") ? Encoding.UTF8.GetString(Convert.FromBase64String(parts[1])) : parts[1];
             }
         }
 
