@@ -201,14 +201,14 @@ namespace Tests
             var workbook = new ClosedXML.Excel.XLWorkbook(file);
             Assert.Equal("Acme", workbook.Worksheet("Export Data").Cell(2, 2).GetString());
 
-            // A row whose record the catalogue doesn't hold comes in as a new record of it.
-            workbook.Worksheet("Export Data").Cell(2, 1).Value = recordID + 1000;
-            workbook.Worksheet("Export Data").Cell(2, 2).Value = "Globex";
+            // A row whose record the catalogue doesn't hold comes in as a new record of it; the rows of its records add none.
+            workbook.Worksheet("Export Data").Cell(3, 1).Value = recordID + 1000;
+            workbook.Worksheet("Export Data").Cell(3, 2).Value = "Globex";
             new DataImportManager().ImportCatalogFromExcel(infoPipe, workbook, true);
             var catalogs = new CatalogItemTypeService().GetCategoryTypeModels().Where(c => c.ExternalID == "SUPPLIERS" + org);
             Assert.Equal(new[] { catalogID }, catalogs.Select(c => c.ContractTypeID));
             using (var context = new TopContractsV01Entities())
-                Assert.Equal(new[] { "Acme", "Globex" }, context.ContractFields.Where(f => f.Contract.ContractTypeID == catalogID).OrderBy(f => f.ContractID).Select(f => f.FieldValue));
+                Assert.Equal(new[] { "Acme", "Globex" }, context.Contracts.Where(c => c.ContractTypeID == catalogID).OrderBy(c => c.ContractID).Select(c => c.ContractFields.Select(f => f.FieldValue).FirstOrDefault()));
         }
 
         [Fact]

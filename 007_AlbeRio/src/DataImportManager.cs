@@ -1257,7 +1257,10 @@ namespace AlbeRio
                             i++;
                         }
 
-                        objCatalog.CatalogRecords.Add(recInfo);
+                        if (recInfo.CatalogRecordFields.Count > 0)
+                        {
+                            objCatalog.CatalogRecords.Add(recInfo);
+                        }
                         rw++;
                     }
                 }
