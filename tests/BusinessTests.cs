@@ -209,6 +209,22 @@ namespace Tests
             Assert.Equal(new[] { catalogID }, catalogs.Select(c => c.ContractTypeID));
             using (var context = new TopContractsV01Entities())
                 Assert.Equal(new[] { "Acme", "Globex" }, context.Contracts.Where(c => c.ContractTypeID == catalogID).OrderBy(c => c.ContractID).Select(c => c.ContractFields.Select(f => f.FieldValue).FirstOrDefault()));
+
+            // Under a new external ID, from Excel and from JSON, the file makes a new catalogue with its fields and records.
+            string json = Newtonsoft.Json.JsonConvert.SerializeObject(new DataExportManager().GetCatalogXMLData(catalogID, true, "en-US")).Replace(org.ToString(), "JSON" + org);
+            workbook.Worksheet(1).Cell(8, 2).Value = "";
+            new DataImportManager().ImportCatalogFromExcel(infoPipe, workbook, true);
+            new DataImportManager().ImportCatalogJson(infoPipe, Newtonsoft.Json.JsonConvert.DeserializeObject<CatalogsXML>(json), true);
+            using (var context = new TopContractsV01Entities())
+            {
+                var copies = context.ContractTypes.Where(c => c.OrganizationIdentifier == org && c.IsCatalog == true && c.ContractTypeID != catalogID).ToList();
+                Assert.Equal(2, copies.Count);
+                foreach (var copy in copies)
+                {
+                    Assert.Equal("Name", copy.FieldGroupsContractTypesMAPs.Single().FieldGroup.Fields.Single().FieldsLNGs.Single().DescShort);
+                    Assert.Equal(new[] { "Acme", "Globex" }, copy.Contracts.OrderBy(c => c.ContractID).Select(c => c.ContractFields.Single().FieldValue));
+                }
+            }
         }
 
         [Fact]

@@ -439,6 +439,7 @@ namespace AlbeRio
                 FieldGroupsOfCatalogsService fieldGroupService = new FieldGroupsOfCatalogsService();
                 CultureService cultureService = new CultureService();
                 fieldGroupService.RefreshCache(cultureService.CurrentCultureID);
+                new CatalogItemTypeService().RefreshCache(cultureService.CurrentCultureID);
             }
 
             return recordsAffected;

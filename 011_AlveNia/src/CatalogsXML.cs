@@ -397,7 +397,10 @@ namespace AlveNia
                 if (catalogList != null)
                 {
                     EntitiesDto entityDto = catalogList.First();
-                    entityDto.SelectorField = Constants.CatalogsConstants.EmptyXrefFieldID;
+                    // A selector among the fields to add is named by the temporary ID that
+                    // FieldGroupsXML.AddFieldsInGroup gives it (-1 for the first field).
+                    int selectorIndex = transformedXMLData.CatalogFieldGroup.Fields.FindIndex(fld => fld.ID == transformedXMLData.Catalog.SelectorFieldID);
+                    entityDto.SelectorField = selectorIndex >= 0 ? -1 - selectorIndex : Constants.CatalogsConstants.EmptyXrefFieldID;
                 }
             }
 

@@ -517,7 +517,8 @@ namespace AlveNia
 
         /// <summary>
         /// Saves catalogs (the entities): as contract types flagged IsCatalog, with their selector
-        /// field and, for stored catalogs, the default fields their records show in an item.
+        /// field and, for stored catalogs, the default fields their records show in an item. A new
+        /// catalog gets the field group that holds its fields, named as the catalog.
         /// </summary>
         public int SaveEntities(SystemTables.ContractTypes entities)
         {
@@ -526,7 +527,15 @@ namespace AlveNia
             int count = Save(entities);
             List<long> ids = entities.Entries.Where(e => !e.Deleted && e.ID != null).Select(e => e.ID.Value).ToList();
             foreach (CyleFen.ContractType efCatalog in context.ContractTypes.Where(ct => ct.ContractTypeID > lastID || ids.Contains(ct.ContractTypeID)).ToList())
+            {
                 efCatalog.IsCatalog = true;
+                if (efCatalog.ContractTypeID <= lastID)
+                    continue;
+                CyleFen.FieldGroup efGroup = new CyleFen.FieldGroup() { OrganizationIdentifier = OrganizationIdentifier, ContractTypeVisibility = 2, RolesVisibility = 1, DateCreated = DateTime.Now };
+                foreach (ContractTypesLNG efText in efCatalog.ContractTypesLNGs)
+                    efGroup.FieldGroupsLNGs.Add(new FieldGroupsLNG() { CultureId = efText.CultureId, DescShort = efText.DescShort, OrganizationIdentifier = OrganizationIdentifier });
+                efCatalog.FieldGroupsContractTypesMAPs.Add(new FieldGroupsContractTypesMAP() { FieldGroup = efGroup, OrganizationIdentifier = OrganizationIdentifier, DateCreated = DateTime.Now });
+            }
             foreach (SystemTables.ContractType entry in entities.Entries.Where(e => !e.Deleted && e.ID != null && e.DefaultEntityFields != null))
                 foreach (ContractTypesFieldsToCreateDefault field in entry.DefaultEntityFields)
                 {
