@@ -185,12 +185,19 @@ namespace Tests
                 group.FieldGroupsLNGs.Add(new FieldGroupsLNG { CultureId = "en-US", DescShort = "Supplier", OrganizationIdentifier = org });
                 var name = new CyleFen.Field { OrganizationIdentifier = org, FieldGroup = group, FieldType = (byte)FieldTypes.Text, DisplayOrder = 1, ExternalID = "SUPPLIERNAME" + org };
                 name.FieldsLNGs.Add(new FieldsLNG { CultureId = "en-US", DescShort = "Name", OrganizationIdentifier = org });
+                var kind = new CyleFen.Field { OrganizationIdentifier = org, FieldGroup = group, FieldType = (byte)FieldTypes.ListSingle, DisplayOrder = 2, ExternalID = "SUPPLIERKIND" + org };
+                kind.FieldsLNGs.Add(new FieldsLNG { CultureId = "en-US", DescShort = "Kind", OrganizationIdentifier = org });
+                var local = new CyleFen.FieldListItem { OrganizationIdentifier = org, ExternalID = "LOCAL" + org };
+                local.FieldListItemsLNGs.Add(new FieldListItemsLNG { CultureId = "en-US", DescShort = "Local", OrganizationIdentifier = org });
+                kind.FieldListItems.Add(local);
                 group.FieldGroupsContractTypesMAPs.Add(new FieldGroupsContractTypesMAP { ContractType = catalog, OrganizationIdentifier = org });
                 context.Fields.Add(name);
+                context.Fields.Add(kind);
                 context.SaveChanges();
                 catalog.SelectorFieldID = name.FieldID;
                 var record = new CyleFen.Contract { OrganizationIdentifier = org, Name = "", ContractTypeID = catalog.ContractTypeID, DateCreated = DateTime.Now, ContractUpdateDetail = new ContractUpdateDetail { UpdateDate = DateTime.Now, UpdateUserID = userID } };
                 record.ContractFields.Add(new CyleFen.ContractField { OrganizationIdentifier = org, FieldGroupID = group.FieldGroupID, FieldID = name.FieldID, RecordCounter = 1, FieldValue = "Acme" });
+                record.ContractFields.Add(new CyleFen.ContractField { OrganizationIdentifier = org, FieldGroupID = group.FieldGroupID, FieldID = kind.FieldID, RecordCounter = 1, FieldValue = local.FieldListItemID.ToString() });
                 context.Contracts.Add(record);
                 context.SaveChanges();
                 catalogID = catalog.ContractTypeID; recordID = record.ContractID;
@@ -210,7 +217,7 @@ namespace Tests
             using (var context = new TopContractsV01Entities())
                 Assert.Equal(new[] { "Acme", "Globex" }, context.Contracts.Where(c => c.ContractTypeID == catalogID).OrderBy(c => c.ContractID).Select(c => c.ContractFields.Select(f => f.FieldValue).FirstOrDefault()));
 
-            // Under a new external ID, from Excel and from JSON, the file makes a new catalogue with its fields and records.
+            // Under a new external ID, from Excel and from JSON, the file makes a new catalogue with its fields, list items and records.
             string json = Newtonsoft.Json.JsonConvert.SerializeObject(new DataExportManager().GetCatalogXMLData(catalogID, true, "en-US")).Replace(org.ToString(), "JSON" + org);
             workbook.Worksheet(1).Cell(8, 2).Value = "";
             new DataImportManager().ImportCatalogFromExcel(infoPipe, workbook, true);
@@ -221,8 +228,10 @@ namespace Tests
                 Assert.Equal(2, copies.Count);
                 foreach (var copy in copies)
                 {
-                    Assert.Equal("Name", copy.FieldGroupsContractTypesMAPs.Single().FieldGroup.Fields.Single().FieldsLNGs.Single().DescShort);
-                    Assert.Equal(new[] { "Acme", "Globex" }, copy.Contracts.OrderBy(c => c.ContractID).Select(c => c.ContractFields.Single().FieldValue));
+                    var fields = copy.FieldGroupsContractTypesMAPs.Single().FieldGroup.Fields.OrderBy(f => f.FieldType).ToList();
+                    Assert.Equal("Local", fields[1].FieldListItems.Single().FieldListItemsLNGs.Single().DescShort);
+                    Assert.Equal(new[] { "Acme", fields[1].FieldListItems.Single().FieldListItemID.ToString(), "Globex", "" }, copy.Contracts.OrderBy(c => c.ContractID).ToList()
+                        .SelectMany(c => fields.Select(f => c.ContractFields.Single(v => v.FieldID == f.FieldID).FieldValue ?? "")));
                 }
             }
         }

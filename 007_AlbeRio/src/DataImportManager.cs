@@ -1013,9 +1013,9 @@ namespace AlbeRio
                 FieldInfo plist = field;
 
 
-                // A list field's block is found by its field ID written in column 2. If no cell
-                // matches, that field gets no list items.
-                var fieldCell = ws.Column(2).Cells().FirstOrDefault(x => x.GetString() == "" + field.ID);
+                // A list field's block is found by its field ID written in column 2 below the
+                // field rows. If no cell matches, that field gets no list items.
+                var fieldCell = ws.Column(2).Cells().FirstOrDefault(x => x.Address.RowNumber > rw && x.GetString() == "" + field.ID);
                 if (fieldCell != null)
                 {
                     var listItemId = 0L;

@@ -476,7 +476,7 @@ namespace AlveNia
                                                     // The list value is matched by option text, and the
                                                     // option ID at the same index replaces it. If no
                                                     // option matches, the value stays as constructed.
-                                                    int indexOfOption = RecordField.FieldOptionValues.IndexOf(field.FieldValue ?? "");
+                                                    int indexOfOption = RecordField.FieldOptionValues.IndexOf(field.ListItemName ?? "");
                                                     if (indexOfOption > -1)
                                                     {
                                                         string newFieldLovid = RecordField.FieldOptionIDs[indexOfOption];
