@@ -19,6 +19,7 @@ namespace Tests
             var storage = new StorageManager();
             storage.SaveFile(storage.TempFilePath, "upload.txt", Encoding.UTF8.GetBytes("Rent of the blue warehouse"));
             string folder = storage.BuildRootPath(41);
+            Assert.Equal(Path.Combine(root, "41"), folder);
             storage.CopyFile(storage.TempFilePath, "upload.txt", folder, "5.txt");
 
             Assert.Equal(new[] { "5.txt" }, Directory.GetFiles(folder).Select(Path.GetFileName));

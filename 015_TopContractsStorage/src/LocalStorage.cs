@@ -124,14 +124,14 @@ namespace TopContractsStorage
         /// <returns>Path to contract's base-storage-directory (i.e. r:\Storage\1234567\)</returns>
         public string BuildRootPath(long contractId)
         {
-            // Drops one trailing backslash, so "r:\Storage" and "r:\Storage\" both give
+            // Drops one trailing separator, so "r:\Storage" and "r:\Storage\" both give
             // "r:\Storage\1234567". An empty RootFolder makes Last() throw.
             string rootDir = Config.RootFolder;
-            if (rootDir.Last() == '\\')
+            if (rootDir.Last() == Path.DirectorySeparatorChar)
             {
                 rootDir = rootDir.Remove(rootDir.Length - 1, 1);
             }
-            return $@"{rootDir}\{contractId}";
+            return Path.Combine(rootDir, contractId.ToString());
         }
 
 
@@ -162,11 +162,11 @@ namespace TopContractsStorage
         public string BuildGalleryRootPath(long contractId, long galleryId)
         {
             string rootDir = Config.RootFolder;
-            if (rootDir.Last() == '\\')
+            if (rootDir.Last() == Path.DirectorySeparatorChar)
             {
                 rootDir = rootDir.Remove(rootDir.Length - 1, 1);
             }
-            return $@"{rootDir}\{contractId}\Galleries\{galleryId}";
+            return Path.Combine(rootDir, contractId.ToString(), "Galleries", galleryId.ToString());
 
         }
 
@@ -284,12 +284,12 @@ namespace TopContractsStorage
 
 
         /// <summary>
-        /// Adds a backslash only when basePath lacks one: "a" and "f" give "a\f", and "a\" and "f"
+        /// Adds a separator only when basePath lacks one: "a" and "f" give "a\f", and "a\" and "f"
         /// also give "a\f".
         /// </summary>
         private string BuildFilePath(string basePath, string fileName)
         {
-            return string.Format("{0}{1}{2}", basePath, (basePath.EndsWith(@"\") ? string.Empty : @"\"), fileName);
+            return string.Format("{0}{1}{2}", basePath, (basePath.EndsWith(Path.DirectorySeparatorChar.ToString()) ? string.Empty : Path.DirectorySeparatorChar.ToString()), fileName);
         }
 
         #endregion Tools
