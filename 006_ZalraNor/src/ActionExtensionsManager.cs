@@ -223,7 +223,7 @@ namespace ZalraNor
             }
             else
             {
-                actionExtensionPath = AppDomain.CurrentDomain.RelativeSearchPath + @"\ActionExtensions";
+                actionExtensionPath = Path.Combine(AppDomain.CurrentDomain.RelativeSearchPath, "ActionExtensions");
             }
 
             Logger.WriteGeneralVerbose("ActionExtensionsManager - CTOR", "Looking for files to load by AE-Manager in path {0}", new object[] { actionExtensionPath });
@@ -250,7 +250,7 @@ namespace ZalraNor
                     // The ordinal full-path sort fixes the assembly load order and therefore the
                     // cross-assembly execution order, for example "A\x.dll" before "B\a.dll".
                     dllFilesPath.Sort();
-                    Logger.WriteGeneralVerbose("ActionExtensionsManager - CTOR", "Loaded the following files: {0}", new object[] { String.Join(",", dllFilesPath.Select<string, string>(pth => pth.Split('\\').Last())) });
+                    Logger.WriteGeneralVerbose("ActionExtensionsManager - CTOR", "Loaded the following files: {0}", new object[] { String.Join(",", dllFilesPath.Select<string, string>(pth => pth.Split(Path.DirectorySeparatorChar).Last())) });
                 }
                 else
                 {

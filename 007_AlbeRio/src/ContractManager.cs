@@ -1260,7 +1260,7 @@ namespace AlbeRio
         {
             TopContractsStorage.StorageManager storageManager = new TopContractsStorage.StorageManager();
 
-            string fileName = String.Format(@"{0}\{1}.docx", storageManager.DocTemplatesPath, Guid.NewGuid());
+            string fileName = Path.Combine(storageManager.DocTemplatesPath, Guid.NewGuid() + ".docx");
             string cultureID = infoPipe.User.DefaultCultureIdentifier;
             if (contract != null && !String.IsNullOrEmpty(DocTemplate))
             {
@@ -1891,13 +1891,13 @@ namespace AlbeRio
 
                 foundContractDocument = AlveNia.Contract.GetContractDocByDocumentID(docID);
 
-                localFullPath = string.Format(@"{0}\{1}", storageManager.BuildRootPath(contractID), foundContractDocument.FileName);
+                localFullPath = Path.Combine(storageManager.BuildRootPath(contractID), foundContractDocument.FileName);
 
                 return foundContractDocument;
             }
 
             foundContractDocument = AlveNia.Contract.GetContractDocByDocumentID(docID);
-            localFullPath = string.Format(@"{0}\{1}", storageManager.BuildRootPath(contractID), foundContractDocument.FileName);
+            localFullPath = Path.Combine(storageManager.BuildRootPath(contractID), foundContractDocument.FileName);
 
             return foundContractDocument;
         }

@@ -600,7 +600,7 @@ namespace AlbeRio
             }
 
             //delete the file if it already exists
-            string strFilePath = string.Format("{0}\\{1}.{2}", strDirectory, FileName, "xml");
+            string strFilePath = string.Format("{0}{1}{2}.{3}", strDirectory, Path.DirectorySeparatorChar, FileName, "xml");
             // Must run before File.Delete so a file name that escapes the temp folder cannot
             // remove a file elsewhere.
             EnsureFileInDirectory(strDirectory, strFilePath);
@@ -632,7 +632,7 @@ namespace AlbeRio
             }
 
             //delete the file if it already exists
-            string strFilePath = string.Format("{0}\\{1}.{2}", strDirectory, fileName, extension);
+            string strFilePath = string.Format("{0}{1}{2}.{3}", strDirectory, Path.DirectorySeparatorChar, fileName, extension);
             // Must run before File.Delete so a file name or extension that escapes the temp folder
             // cannot remove a file elsewhere.
             EnsureFileInDirectory(strDirectory, strFilePath);
@@ -658,7 +658,7 @@ namespace AlbeRio
             // Appending a separator and then trimming both separator kinds gives one form of the
             // folder with no trailing slash, so "C:\Temp" and "C:\Temp\" compare equal to the
             // parent of the file.
-            string baseDir = Path.GetFullPath(strDirectory + "\\").TrimEnd(separators);
+            string baseDir = Path.GetFullPath(strDirectory + Path.DirectorySeparatorChar).TrimEnd(separators);
             string fullPath = Path.GetFullPath(strFilePath);
             string fileDir = (Path.GetDirectoryName(fullPath) ?? string.Empty).TrimEnd(separators);
 

@@ -95,7 +95,7 @@ namespace AlbeRio
             //Read XML
             StorageManager sManager = new StorageManager();
             XmlSerializer ser = new XmlSerializer(typeof(ContractTypesXML));
-            TextReader textReader = new StreamReader(string.Format("{0}\\{1}", sManager.TempGalleryFilePath, FileName));
+            TextReader textReader = new StreamReader(Path.Combine(sManager.TempGalleryFilePath, FileName));
             object obj = ser.Deserialize(textReader);
             ContractTypesXML returnValue = (ContractTypesXML)obj;
             textReader.Close();
@@ -112,12 +112,12 @@ namespace AlbeRio
             // XmlSerializer. The file is deleted afterwards, but only if deserialization did not
             // throw.
             string tempFileName = "Temp" + System.Guid.NewGuid();
-            File.Create(string.Format("{0}\\{1}", sManager.TempGalleryFilePath, tempFileName)).Dispose();
-            xDoc.Save(string.Format("{0}\\{1}", sManager.TempGalleryFilePath, tempFileName));
+            File.Create(Path.Combine(sManager.TempGalleryFilePath, tempFileName)).Dispose();
+            xDoc.Save(Path.Combine(sManager.TempGalleryFilePath, tempFileName));
 
             ContractTypesXML returnValue = TransformContractTypeXML(tempFileName);
 
-            File.Delete(string.Format("{0}\\{1}", sManager.TempGalleryFilePath, tempFileName));
+            File.Delete(Path.Combine(sManager.TempGalleryFilePath, tempFileName));
             return returnValue;
         }
 
@@ -497,7 +497,7 @@ namespace AlbeRio
             //Read XML
             StorageManager sManager = new StorageManager();
             XmlSerializer ser = new XmlSerializer(typeof(FieldGroupsXML));
-            TextReader textReader = new StreamReader(string.Format("{0}\\{1}", sManager.TempGalleryFilePath, FileName));
+            TextReader textReader = new StreamReader(Path.Combine(sManager.TempGalleryFilePath, FileName));
             object obj = ser.Deserialize(textReader);
             FieldGroupsXML returnValue = (FieldGroupsXML)obj;
             textReader.Close();
@@ -511,12 +511,12 @@ namespace AlbeRio
             StorageManager sManager = new StorageManager();
 
             string tempFileName = "Temp" + System.Guid.NewGuid();
-            File.Create(string.Format("{0}\\{1}", sManager.TempGalleryFilePath, tempFileName)).Dispose();
-            xDoc.Save(string.Format("{0}\\{1}", sManager.TempGalleryFilePath, tempFileName));
+            File.Create(Path.Combine(sManager.TempGalleryFilePath, tempFileName)).Dispose();
+            xDoc.Save(Path.Combine(sManager.TempGalleryFilePath, tempFileName));
 
             FieldGroupsXML returnValue = TranformFieldGroupsXML(tempFileName);
 
-            File.Delete(string.Format("{0}\\{1}", sManager.TempGalleryFilePath, tempFileName));
+            File.Delete(Path.Combine(sManager.TempGalleryFilePath, tempFileName));
             return returnValue;
         }
 
@@ -1366,7 +1366,7 @@ namespace AlbeRio
             //Read XML
             StorageManager sManager = new StorageManager();
             XmlSerializer ser = new XmlSerializer(typeof(CatalogsXML));
-            TextReader textReader = new StreamReader(string.Format("{0}\\{1}", sManager.TempGalleryFilePath, FileName));
+            TextReader textReader = new StreamReader(Path.Combine(sManager.TempGalleryFilePath, FileName));
             object obj = ser.Deserialize(textReader);
             CatalogsXML returnValue = (CatalogsXML)obj;
             textReader.Close();
@@ -1380,12 +1380,12 @@ namespace AlbeRio
             StorageManager sManager = new StorageManager();
 
             string tempFileName = "Temp" + System.Guid.NewGuid();
-            File.Create(string.Format("{0}\\{1}", sManager.TempGalleryFilePath, tempFileName)).Dispose();
-            xDoc.Save(string.Format("{0}\\{1}", sManager.TempGalleryFilePath, tempFileName));
+            File.Create(Path.Combine(sManager.TempGalleryFilePath, tempFileName)).Dispose();
+            xDoc.Save(Path.Combine(sManager.TempGalleryFilePath, tempFileName));
 
             CatalogsXML returnValue = TranformCatalogsXML(tempFileName);
 
-            File.Delete(string.Format("{0}\\{1}", sManager.TempGalleryFilePath, tempFileName));
+            File.Delete(Path.Combine(sManager.TempGalleryFilePath, tempFileName));
             return returnValue;
         }
 
@@ -1405,14 +1405,14 @@ namespace AlbeRio
         public string GetStringFromImportedXML(string XmlFileName)
         {
             StorageManager sManager = new StorageManager();
-            System.Xml.Linq.XDocument xDoc = System.Xml.Linq.XDocument.Load(string.Format("{0}\\{1}", sManager.TempGalleryFilePath, XmlFileName));
+            System.Xml.Linq.XDocument xDoc = System.Xml.Linq.XDocument.Load(Path.Combine(sManager.TempGalleryFilePath, XmlFileName));
             return xDoc.ToString();
         }
 
         public string GetStringFromImportedJSON(string jsonFileName)
         {
             StorageManager sManager = new StorageManager();
-            var fileUrl = string.Format("{0}\\{1}", sManager.TempGalleryFilePath, jsonFileName);
+            var fileUrl = Path.Combine(sManager.TempGalleryFilePath, jsonFileName);
             var jsonFromTextFile = File.ReadAllText(fileUrl, Encoding.UTF8);
             return jsonFromTextFile;
         }
@@ -1421,7 +1421,7 @@ namespace AlbeRio
         {
             List<string> returnValue = new List<string>();
             StorageManager sManager = new StorageManager();
-            System.Xml.Linq.XDocument xDoc = System.Xml.Linq.XDocument.Load(string.Format("{0}\\{1}", sManager.TempGalleryFilePath, XmlFileName));
+            System.Xml.Linq.XDocument xDoc = System.Xml.Linq.XDocument.Load(Path.Combine(sManager.TempGalleryFilePath, XmlFileName));
             // Each Contract element anywhere in the file becomes a separate XML string.
             foreach (System.Xml.Linq.XElement rec in xDoc.Descendants("Contract"))
             {

@@ -879,7 +879,7 @@ namespace ObreVia
 
             StorageManager storageMgr = new StorageManager();
 
-            excelFileName = string.Format("{0}\\{1}", storageMgr.TempFilePath, excelFileName);
+            excelFileName = System.IO.Path.Combine(storageMgr.TempFilePath, excelFileName);
 
             XLWorkbook wbImportDoc = new XLWorkbook(excelFileName);
 

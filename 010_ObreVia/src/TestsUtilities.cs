@@ -76,20 +76,20 @@ namespace ObreVia
         public static string UploadDocument(string sourceFilePath)
         {
             StorageManager storageManager = new StorageManager();
-            string fileName = sourceFilePath.Substring(sourceFilePath.LastIndexOf('\\') + 1);
+            string fileName = sourceFilePath.Substring(sourceFilePath.LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1);
             string newFileName = System.Guid.NewGuid().ToString() + System.IO.Path.GetExtension(fileName);
             string tempDirectoryPath = storageManager.TempFilePath;
             bool exists = System.IO.Directory.Exists(tempDirectoryPath);
             if (!exists)
                 System.IO.Directory.CreateDirectory(tempDirectoryPath);
-            string path = String.Format("{0}{1}", storageManager.TempFilePath + "\\", newFileName);
+            string path = String.Format("{0}{1}", storageManager.TempFilePath + System.IO.Path.DirectorySeparatorChar, newFileName);
             System.IO.File.Copy(sourceFilePath, path);
             return newFileName;
         }
         public static bool IsFileExistAtStorageLocation(long contractID, string fileName)
         {
             StorageManager storageManager = new StorageManager();
-            string pathToCheck = String.Format("{0}{1}", storageManager.BuildRootPath(contractID) + "\\", fileName);
+            string pathToCheck = String.Format("{0}{1}", storageManager.BuildRootPath(contractID) + System.IO.Path.DirectorySeparatorChar, fileName);
             if (System.IO.File.Exists(pathToCheck))
                 return true;
             else return false;

@@ -91,10 +91,10 @@ namespace AlveNia
             this.ExternalID = efContractGalleryImage.ExternalID;
             this.AddedOn = efContractGalleryImage.AddedOn;
             // The URL and the disk path are built from the same contract and gallery IDs, joined
-            // to the file name with "/" and "\\" respectively.
+            // to the file name with "/" and the system's path separator respectively.
             this.ImageUrl = string.Format("{0}/{1}", new StorageManager().BuildGalleryRootUrl(efContractGalleryImage.ContractGallery.ContractID, efContractGalleryImage.GalleryID), efContractGalleryImage.FileName);
 
-            var path = string.Format("{0}\\{1}", new StorageManager().BuildGalleryRootPath(efContractGalleryImage.ContractGallery.ContractID, efContractGalleryImage.GalleryID), efContractGalleryImage.FileName);
+            var path = Path.Combine(new StorageManager().BuildGalleryRootPath(efContractGalleryImage.ContractGallery.ContractID, efContractGalleryImage.GalleryID), efContractGalleryImage.FileName);
             // Creating FileInfo does not touch the disk; reading Length throws if the file is
             // missing, which the try below handles.
             FileInfo fileInfo = new FileInfo(path);

@@ -197,8 +197,8 @@ namespace AlveNia
             CyleFen.MSOfficeTemplate template = context.MSOfficeTemplates.Where(x => x.ID == id).FirstOrDefault();
 
             var templateLocalPath = new StorageManager().DocTemplatesPath;
-            // For example, a stored path "x\\a.docx" with folder "D:\\T" gives "D:\\T\\a.docx".
-            localFullPath = string.Format("{0}\\{1}", templateLocalPath, Path.GetFileName(template.FilePath));
+            // For example, a stored path "x/a.docx" with folder "/T" gives "/T/a.docx".
+            localFullPath = Path.Combine(templateLocalPath, Path.GetFileName(template.FilePath));
 
             return template.FilePath;
         }

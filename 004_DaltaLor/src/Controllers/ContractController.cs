@@ -497,7 +497,7 @@ namespace DaltaLor.Controllers
 
             if (fileInfo.Exists)
             {
-                long directoryName = long.Parse(System.IO.Path.GetDirectoryName(fileInfo.FullName).Split('\\').Last());
+                long directoryName = long.Parse(System.IO.Path.GetDirectoryName(fileInfo.FullName).Split(System.IO.Path.DirectorySeparatorChar).Last());
                 long fileName = long.Parse(fileInfo.Name.Split('.').First());
 
                 InfoPipe infopipe = (InfoPipe)(HttpContext.Session["InfoPipe"]);
@@ -1128,11 +1128,11 @@ namespace DaltaLor.Controllers
         [HttpGet]
         public ActionResult DownloadContractWordDoc(string file)
         {
-            string fileName = string.Format("{0}\\{1}", new StorageManager().DocTemplatesPath, file);
+            string fileName = System.IO.Path.Combine(new StorageManager().DocTemplatesPath, file);
             var storageManager = new StorageManager();
             byte[] bytes;
 
-            if (!IsPathInsideFolder(string.Format("{0}\\", storageManager.DocTemplatesPath), fileName))
+            if (!IsPathInsideFolder(string.Format("{0}{1}", storageManager.DocTemplatesPath, System.IO.Path.DirectorySeparatorChar), fileName))
             {
                 return HttpNotFound();
             }
@@ -1186,28 +1186,29 @@ namespace DaltaLor.Controllers
                 ContractManager objcontractManager = new ContractManager();
                 GetDocDetail = objcontractManager.GetContractDocByDocID(contractID, docID, infopipe, out filePath);
                 string serverName = System.Environment.MachineName.ToString();
+                char separator = System.IO.Path.DirectorySeparatorChar;
                 string sharedPath =
-                    "\\\\" + serverName + "\\DigitallySign\\";
-                if (!Directory.Exists(sharedPath + "Signing\\"))
+                    new string(separator, 2) + serverName + separator + "DigitallySign" + separator;
+                if (!Directory.Exists(sharedPath + "Signing" + separator))
                 {
                     Directory.CreateDirectory(sharedPath + "Signing");
                 }
-                if (!(Directory.Exists(sharedPath + "Signing\\" + infopipe.User.ID + "\\")))
+                if (!(Directory.Exists(sharedPath + "Signing" + separator + infopipe.User.ID + separator)))
                 {
-                    Directory.CreateDirectory(sharedPath + "Signing\\" + infopipe.User.ID + "\\");
+                    Directory.CreateDirectory(sharedPath + "Signing" + separator + infopipe.User.ID + separator);
                 }
-                if (!Directory.Exists(sharedPath + "Signed\\"))
+                if (!Directory.Exists(sharedPath + "Signed" + separator))
                 {
-                    Directory.CreateDirectory(sharedPath + "Signed\\");
+                    Directory.CreateDirectory(sharedPath + "Signed" + separator);
                 }
 
-                if (!(Directory.Exists(sharedPath + "Signed\\" + infopipe.User.ID + "\\")))
+                if (!(Directory.Exists(sharedPath + "Signed" + separator + infopipe.User.ID + separator)))
                 {
-                    Directory.CreateDirectory(sharedPath + "Signed\\" + infopipe.User.ID + "\\");
-                } System.IO.File.Copy(filePath, (sharedPath + "Signing\\" + infopipe.User.ID + "\\" + (GetDocDetail.FileName)));
-                string executableFilePath = infopipe.VendorURI + ": /inp \"" + sharedPath + "Signing\\" + infopipe.User.ID + "\\" + GetDocDetail.FileName + "\" /out \""
-                + sharedPath + "Signed\\" + infopipe.User.ID + "\\" + GetDocDetail.FileName + " \" /profile Default";
-                objSignFilePath.Add(sharedPath + "Signing\\" + infopipe.User.ID + "\\" + GetDocDetail.FileName);
+                    Directory.CreateDirectory(sharedPath + "Signed" + separator + infopipe.User.ID + separator);
+                } System.IO.File.Copy(filePath, (sharedPath + "Signing" + separator + infopipe.User.ID + separator + (GetDocDetail.FileName)));
+                string executableFilePath = infopipe.VendorURI + ": /inp \"" + sharedPath + "Signing" + separator + infopipe.User.ID + separator + GetDocDetail.FileName + "\" /out \""
+                + sharedPath + "Signed" + separator + infopipe.User.ID + separator + GetDocDetail.FileName + " \" /profile Default";
+                objSignFilePath.Add(sharedPath + "Signing" + separator + infopipe.User.ID + separator + GetDocDetail.FileName);
                 objSignFilePath.Add(executableFilePath);
                 return Json(objSignFilePath, JsonRequestBehavior.AllowGet);
             }
@@ -1238,12 +1239,13 @@ namespace DaltaLor.Controllers
                 AlveNia.ContractDoc GetDocDetail = null;
                 GetDocDetail = objcontractManager.GetContractDocByDocID(contractID, docID, infopipe, out filePath);
                 string serverName = System.Environment.MachineName.ToString();
+                char separator = System.IO.Path.DirectorySeparatorChar;
                 string sharedPath =
-                    "\\\\" + serverName + "\\DigitallySign\\";
-                if (System.IO.File.Exists(sharedPath + "Signed\\" + infopipe.User.ID + "\\" + (GetDocDetail.FileName)))
+                    new string(separator, 2) + serverName + separator + "DigitallySign" + separator;
+                if (System.IO.File.Exists(sharedPath + "Signed" + separator + infopipe.User.ID + separator + (GetDocDetail.FileName)))
                 {
-                    System.IO.File.Copy((sharedPath + "Signed\\" + infopipe.User.ID + "\\" + (GetDocDetail.FileName)), filePath, true);
-                    System.IO.File.Delete(sharedPath + "Signed\\" + infopipe.User.ID + "\\" + (GetDocDetail.FileName));
+                    System.IO.File.Copy((sharedPath + "Signed" + separator + infopipe.User.ID + separator + (GetDocDetail.FileName)), filePath, true);
+                    System.IO.File.Delete(sharedPath + "Signed" + separator + infopipe.User.ID + separator + (GetDocDetail.FileName));
                     return Json(true, JsonRequestBehavior.AllowGet);
                 }
                 return Json(false, JsonRequestBehavior.AllowGet);
@@ -1267,7 +1269,8 @@ namespace DaltaLor.Controllers
             {
                 if (System.IO.File.Exists(pathOfSigningFile))
                 {
-                    string signingFolder = "\\\\" + System.Environment.MachineName.ToString() + "\\DigitallySign\\Signing\\";
+                    char separator = System.IO.Path.DirectorySeparatorChar;
+                    string signingFolder = new string(separator, 2) + System.Environment.MachineName.ToString() + separator + "DigitallySign" + separator + "Signing" + separator;
                     if (!IsPathInsideFolder(signingFolder, pathOfSigningFile))
                     {
                         return Json(false, JsonRequestBehavior.AllowGet);

@@ -547,7 +547,7 @@ namespace DaltaLor.Controllers
             InfoPipe infoPipe = (InfoPipe)HttpContext.Session["InfoPipe"];
             DataExportManager _dataExportManager = new DataExportManager();
             StorageManager storageManager = new StorageManager();
-            FileName = string.Format("{0}\\{1}", storageManager.TempGalleryFilePath, FileName);
+            FileName = Path.Combine(storageManager.TempGalleryFilePath, FileName);
             if (!IsDirectlyInFolder(storageManager.TempGalleryFilePath, FileName))
                 return HttpNotFound();
             var workBook = new XLWorkbook(FileName);
@@ -652,7 +652,7 @@ namespace DaltaLor.Controllers
         public ActionResult DownloadExcelFile(string fileName)
         {
             StorageManager storageManager = new StorageManager();
-            string filePath = string.Format("{0}\\{1}.{2}", storageManager.TempGalleryFilePath, fileName, "xlsx");
+            string filePath = string.Format("{0}{1}{2}.{3}", storageManager.TempGalleryFilePath, Path.DirectorySeparatorChar, fileName, "xlsx");
             if (!IsDirectlyInFolder(storageManager.TempGalleryFilePath, filePath))
                 return HttpNotFound();
             byte[] fileBytes;
@@ -728,7 +728,7 @@ namespace DaltaLor.Controllers
         private static bool IsDirectlyInFolder(string folder, string filePath)
         {
             char[] separators = { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar };
-            string folderFull = Path.GetFullPath(string.Format("{0}\\", folder)).TrimEnd(separators);
+            string folderFull = Path.GetFullPath(string.Format("{0}{1}", folder, Path.DirectorySeparatorChar)).TrimEnd(separators);
             string fileDir = Path.GetDirectoryName(Path.GetFullPath(filePath));
             return fileDir != null && string.Equals(fileDir.TrimEnd(separators), folderFull, StringComparison.OrdinalIgnoreCase);
         }

@@ -142,9 +142,9 @@ namespace DaltaLor.Controllers
         public ActionResult DownloadExportedJSON(string file)
         {
             StorageManager storageManager = new StorageManager();
-            string TempGalleryFilePath = string.Format("{0}\\{1}.{2}", storageManager.TempGalleryFilePath, file, "json");
+            string TempGalleryFilePath = string.Format("{0}{1}{2}.{3}", storageManager.TempGalleryFilePath, Path.DirectorySeparatorChar, file, "json");
 
-            string galleryFolder = Path.GetFullPath(string.Format("{0}\\", storageManager.TempGalleryFilePath));
+            string galleryFolder = Path.GetFullPath(string.Format("{0}{1}", storageManager.TempGalleryFilePath, Path.DirectorySeparatorChar));
             if (!Path.GetFullPath(TempGalleryFilePath).StartsWith(galleryFolder, StringComparison.OrdinalIgnoreCase))
             {
                 return HttpNotFound();
