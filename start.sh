@@ -50,7 +50,7 @@ trap 'exit 130' INT TERM
 mono stubs/SignInBackend/bin/Debug/net48/SignInBackend.exe "$DATA/signin-users.txt" 5080 en-US "http://127.0.0.1" &
 pids+=($!)
 cd "$APP"
-export MONO_IOMAP=all MONO_GAC_PREFIX=$DATA/xsp4
+export MONO_GAC_PREFIX=$DATA/xsp4
 mono "$XSP" --address 127.0.0.1 --port "$HTTP_PORT" --nonstop &
 pids+=($!)
 mono "$XSP" --address 127.0.0.1 --port "$HTTPS_PORT" --https --p12file "$DATA/https.p12" --pkpwd xsp4 --nonstop &
