@@ -185,12 +185,19 @@ namespace Tests
                 group.FieldGroupsLNGs.Add(new FieldGroupsLNG { CultureId = "en-US", DescShort = "Supplier", OrganizationIdentifier = org });
                 var name = new CyleFen.Field { OrganizationIdentifier = org, FieldGroup = group, FieldType = (byte)FieldTypes.Text, DisplayOrder = 1, ExternalID = "SUPPLIERNAME" + org };
                 name.FieldsLNGs.Add(new FieldsLNG { CultureId = "en-US", DescShort = "Name", OrganizationIdentifier = org });
+                var kind = new CyleFen.Field { OrganizationIdentifier = org, FieldGroup = group, FieldType = (byte)FieldTypes.ListSingle, DisplayOrder = 2, ExternalID = "SUPPLIERKIND" + org };
+                kind.FieldsLNGs.Add(new FieldsLNG { CultureId = "en-US", DescShort = "Kind", OrganizationIdentifier = org });
+                var local = new CyleFen.FieldListItem { OrganizationIdentifier = org, ExternalID = "LOCAL" + org };
+                local.FieldListItemsLNGs.Add(new FieldListItemsLNG { CultureId = "en-US", DescShort = "Local", OrganizationIdentifier = org });
+                kind.FieldListItems.Add(local);
                 group.FieldGroupsContractTypesMAPs.Add(new FieldGroupsContractTypesMAP { ContractType = catalog, OrganizationIdentifier = org });
                 context.Fields.Add(name);
+                context.Fields.Add(kind);
                 context.SaveChanges();
                 catalog.SelectorFieldID = name.FieldID;
                 var record = new CyleFen.Contract { OrganizationIdentifier = org, Name = "", ContractTypeID = catalog.ContractTypeID, DateCreated = DateTime.Now, ContractUpdateDetail = new ContractUpdateDetail { UpdateDate = DateTime.Now, UpdateUserID = userID } };
                 record.ContractFields.Add(new CyleFen.ContractField { OrganizationIdentifier = org, FieldGroupID = group.FieldGroupID, FieldID = name.FieldID, RecordCounter = 1, FieldValue = "Acme" });
+                record.ContractFields.Add(new CyleFen.ContractField { OrganizationIdentifier = org, FieldGroupID = group.FieldGroupID, FieldID = kind.FieldID, RecordCounter = 1, FieldValue = local.FieldListItemID.ToString() });
                 context.Contracts.Add(record);
                 context.SaveChanges();
                 catalogID = catalog.ContractTypeID; recordID = record.ContractID;
@@ -201,15 +208,33 @@ namespace Tests
             var workbook = new ClosedXML.Excel.XLWorkbook(file);
             Assert.Equal("Acme", workbook.Worksheet("Export Data").Cell(2, 2).GetString());
 
-            // A row whose record the catalogue doesn't hold comes in as a new record of it.
-            workbook.Worksheet("Export Data").Cell(2, 1).Value = recordID + 1000;
-            workbook.Worksheet("Export Data").Cell(2, 2).Value = "Globex";
+            // A row whose record the catalogue doesn't hold comes in as a new record of it; the rows of its records add none.
+            workbook.Worksheet("Export Data").Cell(3, 1).Value = recordID + 1000;
+            workbook.Worksheet("Export Data").Cell(3, 2).Value = "Globex";
             new DataImportManager().ImportCatalogFromExcel(infoPipe, workbook, true);
             var catalogs = new CatalogItemTypeService().GetCategoryTypeModels().Where(c => c.ExternalID == "SUPPLIERS" + org);
             Assert.Equal(new[] { catalogID }, catalogs.Select(c => c.ContractTypeID));
             using (var context = new TopContractsV01Entities())
-                Assert.Equal(new[] { "Acme", "Globex" }, context.ContractFields.Where(f => f.Contract.ContractTypeID == catalogID).OrderBy(f => f.ContractID).Select(f => f.FieldValue));
+                Assert.Equal(new[] { "Acme", "Globex" }, context.Contracts.Where(c => c.ContractTypeID == catalogID).OrderBy(c => c.ContractID).Select(c => c.ContractFields.Select(f => f.FieldValue).FirstOrDefault()));
             Assert.Equal(new[] { "Acme", "Globex" }, new CatalogService().GetSelectorFieldList(catalogID).Select(c => c.Value.Value));
+
+            // Under a new external ID, from Excel and from JSON, the file makes a new catalogue with its fields, list items and records.
+            string json = Newtonsoft.Json.JsonConvert.SerializeObject(new DataExportManager().GetCatalogXMLData(catalogID, true, "en-US")).Replace(org.ToString(), "JSON" + org);
+            workbook.Worksheet(1).Cell(8, 2).Value = "";
+            new DataImportManager().ImportCatalogFromExcel(infoPipe, workbook, true);
+            new DataImportManager().ImportCatalogJson(infoPipe, Newtonsoft.Json.JsonConvert.DeserializeObject<CatalogsXML>(json), true);
+            using (var context = new TopContractsV01Entities())
+            {
+                var copies = context.ContractTypes.Where(c => c.OrganizationIdentifier == org && c.IsCatalog == true && c.ContractTypeID != catalogID).ToList();
+                Assert.Equal(2, copies.Count);
+                foreach (var copy in copies)
+                {
+                    var fields = copy.FieldGroupsContractTypesMAPs.Single().FieldGroup.Fields.OrderBy(f => f.FieldType).ToList();
+                    Assert.Equal("Local", fields[1].FieldListItems.Single().FieldListItemsLNGs.Single().DescShort);
+                    Assert.Equal(new[] { "Acme", fields[1].FieldListItems.Single().FieldListItemID.ToString(), "Globex", "" }, copy.Contracts.OrderBy(c => c.ContractID).ToList()
+                        .SelectMany(c => fields.Select(f => c.ContractFields.Single(v => v.FieldID == f.FieldID).FieldValue ?? "")));
+                }
+            }
         }
 
         [Fact]
