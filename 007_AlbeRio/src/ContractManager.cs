@@ -1287,7 +1287,7 @@ namespace AlbeRio
                 wordTransformation.ReplaceHyperLinks(OpenXMLManager.TagType.ContractTitle, contract.Properties.Name);
                 wordTransformation.ReplaceHyperLinks(OpenXMLManager.TagType.ContractDescription, contract.Properties.Description);
 
-                foreach (OpenXMLManager.Tag tagField in wordTransformation.Tags.Where(t => t.Type == OpenXMLManager.TagType.Field))
+                foreach (OpenXMLManager.Tag tagField in wordTransformation.Tags.Where(t => t.Type == OpenXMLManager.TagType.ContractField))
                 {
                     var group = contract.ContractFieldGroups.FirstOrDefault(cfg => cfg.EntryId == Convert.ToInt32(tagField.Attributes.First(tg => tg.Key == "GroupID").Value));
                     if (group != null)
