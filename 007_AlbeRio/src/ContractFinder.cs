@@ -501,7 +501,8 @@ namespace AlbeRio
             Contracts cl = new Contracts();                     
 
             KeyValuePair<List<long>, int> ids = cl.AdvancedFindContractsAnd(AdvancedSearchPhrase, SearchInsideFiles, model, cultureOfUser, UserID);
-            List<long> FinalList = ids.Key;
+            // With only file text the field search gave every item: the file hits make up the result then.
+            List<long> FinalList = SearchInsideFiles && cl.SearchParamsCount == 0 ? new List<long>() : ids.Key;
             if (!string.IsNullOrEmpty(model.SearchInsideFilesText))
             {
                 findContractsForSearchInsideFiles(model.SearchInsideFilesText, SearchType.Advanced,cl.SearchParamsCount,ref FinalList);
