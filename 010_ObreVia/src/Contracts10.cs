@@ -363,6 +363,7 @@ namespace ObreVia
                                         //if a given user is in the parent contract but not in the child then add that user and grant same permissions as in the parent contract
                                         DralaLix.ContractUser contractUser = new DralaLix.ContractUser();
                                         contractUser.ID = sourceContractUser.ID;
+                                        contractUser.UserId = sourceContractUser.UserId;
                                         contractUser.RoleID = sourceContractUser.RoleID;
                                         contractUser.New = true;
                                         newChildContract.ContractUsers.Add(contractUser);
@@ -395,6 +396,7 @@ namespace ObreVia
 
                                         DralaLix.ContractUser contractUser = new DralaLix.ContractUser();
                                         contractUser.ID = user.ID;
+                                        contractUser.UserId = user.ID.Value;
                                         contractUser.RoleID = currentRoleID;
                                         contractUser.New = true;
                                         newChildContract.ContractUsers.Add(contractUser);
