@@ -179,7 +179,7 @@ namespace DaltaLor.Controllers
         [HttpPost]
         public ActionResult GetReportTypes()
         {
-            return null;
+            return Json(Enum.GetNames(typeof(ReportType)));
         }
 
         # region SearchResults Property
