@@ -98,14 +98,14 @@ namespace AlveNia
             }
             else
             {
-                // Skip before Take gives a page of at most ten ids; a skip past the total yields
+                // Skip before Take gives a page of at most pageSize ids; a skip past the total yields
                 // an empty list while the count still holds the full total.
                 var sortedList = entities.Contracts
                 .Where(c => c.ContractUsers.Any(cu => cu.UserID == UserID)
                     && c.ContractType.ParentContractTypeID == ContractTypeContractsID)
                     .OrderByDescending(c => c.ContractUpdateDetail.UpdateDate)
                     .Skip(model.skip)
-                    .Take(10);
+                    .Take(model.pageSize);
                 list.AddRange(sortedList.Select(entry => entry.ContractID).ToList());
             }
             // The key holds this page's ids and the value the count of all matches.

@@ -346,14 +346,13 @@ namespace AlveNia
                         // actions taken or dismissal reason. The total is counted before paging,
                         // so it reflects every match and not just one page.
                         totalRecords = dtds.Where(x => x.ContractTodo.AlertTitle.ToLower().Contains(model.SearchText.ToLower()) || x.ContractTodo.AlertDescription.ToLower().Contains(model.SearchText.ToLower()) || x.ActionsTakenDescription.ToLower().Contains(model.SearchText.ToLower()) || x.DismissDescription.ToLower().Contains(model.SearchText.ToLower())).Count();
-                        // Rows are ordered before Skip so that pages are stable. Pages here always
-                        // hold 10 rows, whereas the sorted path uses model.pageSize.
-                        dtds = dtds.Where(x => x.ContractTodo.AlertTitle.ToLower().Contains(model.SearchText.ToLower()) || x.ContractTodo.AlertDescription.ToLower().Contains(model.SearchText.ToLower()) || x.ActionsTakenDescription.ToLower().Contains(model.SearchText.ToLower()) || x.DismissDescription.ToLower().Contains(model.SearchText.ToLower())).OrderByDescending(c => c.DoneDate).Skip(model.skip).Take(10);
+                        // Rows are ordered before Skip so that pages are stable.
+                        dtds = dtds.Where(x => x.ContractTodo.AlertTitle.ToLower().Contains(model.SearchText.ToLower()) || x.ContractTodo.AlertDescription.ToLower().Contains(model.SearchText.ToLower()) || x.ActionsTakenDescription.ToLower().Contains(model.SearchText.ToLower()) || x.DismissDescription.ToLower().Contains(model.SearchText.ToLower())).OrderByDescending(c => c.DoneDate).Skip(model.skip).Take(model.pageSize);
                     }
                     else
                     {
                         totalRecords = dtds.Count();
-                        dtds = dtds.OrderByDescending(c => c.DoneDate).Skip(model.skip).Take(10);
+                        dtds = dtds.OrderByDescending(c => c.DoneDate).Skip(model.skip).Take(model.pageSize);
                     }
                 }
                 else
@@ -364,12 +363,12 @@ namespace AlveNia
                     if (!String.IsNullOrWhiteSpace(model.SearchText))
                     {
                         totalRecords = dtds.Where(x => x.ContractTodo.AlertTitle.ToLower().Contains(model.SearchText.ToLower()) || x.ContractTodo.AlertDescription.ToLower().Contains(model.SearchText.ToLower()) || x.ActionsTakenDescription.ToLower().Contains(model.SearchText.ToLower()) || x.DismissDescription.ToLower().Contains(model.SearchText.ToLower())).Count();
-                        dtds = dtds.Where(x => x.ContractTodo.AlertTitle.ToLower().Contains(model.SearchText.ToLower()) || x.ContractTodo.AlertDescription.ToLower().Contains(model.SearchText.ToLower()) || x.ActionsTakenDescription.ToLower().Contains(model.SearchText.ToLower()) || x.DismissDescription.ToLower().Contains(model.SearchText.ToLower())).OrderByDescending(c => c.DoneDate).Skip(model.skip).Take(10);
+                        dtds = dtds.Where(x => x.ContractTodo.AlertTitle.ToLower().Contains(model.SearchText.ToLower()) || x.ContractTodo.AlertDescription.ToLower().Contains(model.SearchText.ToLower()) || x.ActionsTakenDescription.ToLower().Contains(model.SearchText.ToLower()) || x.DismissDescription.ToLower().Contains(model.SearchText.ToLower())).OrderByDescending(c => c.DoneDate).Skip(model.skip).Take(model.pageSize);
                     }
                     else
                     {
                         totalRecords = dtds.Count();
-                        dtds = dtds.OrderByDescending(c => c.DoneDate).Skip(model.skip).Take(10);
+                        dtds = dtds.OrderByDescending(c => c.DoneDate).Skip(model.skip).Take(model.pageSize);
                     }
                 }
                 // Only the rows of the current page are loaded and turned into DoneTodo objects.
@@ -387,6 +386,8 @@ namespace AlveNia
                         DoneTodoID = doneTodo.DoneTodoID,
                         AlertCreatedOn = doneTodo.AlertCreatedOn,
                         AlertTitle = doneTodo.AlertTitle,
+                        EventName = doneTodo.EventName,
+                        EventDate = doneTodo.EventDate,
                         AlertDescription = doneTodo.AlertDescription,
                         ActionsTakenDescription = doneTodo.ActionsTakenDescription,
                         DismissDescription = doneTodo.DismissDescription,
@@ -656,6 +657,8 @@ namespace AlveNia
                         DoneTodoID = doneTodo.DoneTodoID,
                         AlertCreatedOn = doneTodo.AlertCreatedOn,
                         AlertTitle = doneTodo.AlertTitle,
+                        EventName = doneTodo.EventName,
+                        EventDate = doneTodo.EventDate,
                         AlertDescription = doneTodo.AlertDescription,
                         ActionsTakenDescription = doneTodo.ActionsTakenDescription,
                         DismissDescription = doneTodo.DismissDescription,
