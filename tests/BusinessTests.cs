@@ -148,11 +148,16 @@ namespace Tests
                 context.SaveChanges();
                 var done = new CyleFen.DoneTodo { OrganizationIdentifier = org, OriginalTodoID = todo.TodoID, ActivityID = activity.ActivityID, TodoTypeID = 1, MsgTypeID = 1, UserID = userID, DoneDate = DateTime.Now };
                 context.DoneTodos.Add(done);
+                context.DoneTodos.Add(new CyleFen.DoneTodo { OrganizationIdentifier = org, OriginalTodoID = todo.TodoID, ActivityID = activity.ActivityID, TodoTypeID = 1, MsgTypeID = 1, UserID = userID, DoneDate = DateTime.Now.AddDays(-1), Dismissed = true });
                 context.SaveChanges();
                 doneTodoID = done.DoneTodoID;
             }
             var todos = new TodosManager();
             Assert.Equal(new[] { doneTodoID }, todos.GetDoneTodos(infoPipe, true).Select(t => t.DoneTodoID));
+            // The alerts page: a page of the size asked, newest first, each alert with its event.
+            var page = todos.GetTodos(infoPipe, new AlertPagingModel { pageSize = 1 });
+            var row = Assert.Single(page.Key);
+            Assert.Equal(new object[] { 2, doneTodoID, "Renewal", DateTime.Today }, new object[] { page.Value, row.DoneTodoID, row.EventName, row.EventDate });
 
             todos.DoneTodoDissmiss(doneTodoID);
             Assert.Empty(todos.GetDoneTodos(infoPipe, true));
