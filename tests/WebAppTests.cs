@@ -52,7 +52,7 @@ namespace Tests
 
         readonly Guid org = Guid.NewGuid();
         readonly string email;
-        readonly long typeID, statusID;
+        readonly long typeID, statusID, categoryID;
         HttpContext request;
 
         public WebAppTests()
@@ -65,7 +65,7 @@ namespace Tests
             email = "eve" + org.ToString("N") + "@example.test";
             File.AppendAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "signin-users.txt"), email + "\tsecret1\t" + org + "\tOrg\tEve\t\n");
             var organization = new TestOrganization(org, email, "Eve");
-            typeID = organization.TypeID; statusID = organization.StatusID;
+            typeID = organization.TypeID; statusID = organization.StatusID; categoryID = organization.CategoryID;
             new CacheService().LastAppRestarted = org.ToString();
             this.backendUrl = backendUrl;
         }
@@ -100,6 +100,8 @@ namespace Tests
             NameValueCollection settings = ConfigurationManager.AppSettings;
             typeof(NameObjectCollectionBase).GetProperty("IsReadOnly", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(settings, false);
             settings["CloudAppBackEndServiceBaseUrl"] = backendUrl;
+            // The folder the Windows Search stand-in reads: the storage root, as in its Web.config.
+            settings["SystemIndexFolder"] = BelneVio.Configuration.ConfigurationProvider.Default.Storage.RootFolder;
             if (signedIn && request.Session["InfoPipe"] == null)
                 DaltaLor.ViewModels.Login.InitInfoPipe();
             var controller = new T();
@@ -172,6 +174,12 @@ namespace Tests
             Assert.Equal("Lease Jaffa port " + org, contract.Properties.Name);
             var found = Member(((JsonResult)Request<SearchController>("http://127.0.0.1/Search/GetSearchResults", true).GetSearchResults("Jaffa port " + org, false, 0, 0, 10)).Data, "rows");
             Assert.Equal(new[] { id }, ((System.Collections.Generic.List<AlveNia.SearchItemMatch>)found).Select(m => m.ID));
+            // With a word inside files alone, the advanced search finds only the items whose files hold it.
+            Request<DashboardController>("http://127.0.0.1/Dashboard/CreateContract", true).CreateContract("Lease Lod", (int)typeID, (int)statusID, null);
+            var storage = new TopContractsStorage.StorageManager();
+            storage.SaveFile(storage.BuildRootPath(id), "1.txt", System.Text.Encoding.UTF8.GetBytes("Berth" + org.ToString("N")));
+            found = Member(((JsonResult)Request<SearchController>("http://127.0.0.1/Search/GetAdvancedSearchResults", true).GetAdvancedSearchResults(new AlveNia.AdvancedSearchPagingModel { AdvancedSearchPhrase = "{}", rootEntityTypeID = categoryID, SearchInsideFilesText = "Berth" + org.ToString("N") })).Data, "rows");
+            Assert.Equal(new[] { id }, ((System.Collections.Generic.List<ContractSearchResult>)found).Select(r => r.ContractID));
             string statuses = ((ContentResult)Request<ContractController>("http://127.0.0.1/Contract/SysTableGet", true).SysTableGet("Statuses")).Content;
             Assert.Contains("Open " + org, statuses);
         }
