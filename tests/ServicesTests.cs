@@ -142,11 +142,17 @@ namespace Tests
             sheet.Cell(3, 4).Value = -106;
             sheet.Cell(3, 5).Value = fieldID;
             sheet.Cell(6, 2).Value = "ID";
+            // A stored template is read from the templates folder; the report goes to the export folder.
+            Directory.CreateDirectory(new StorageManager().DocTemplatesPath);
+            template.SaveAs(Path.Combine(new StorageManager().DocTemplatesPath, org + ".xlsx"));
+            var stored = new CyleFen.MSOfficeTemplate { OrganizationIdentifier = org, Name = "Leases", FilePath = org + ".xlsx", MSOfficeTemplateType = 2, MSOfficeFileType = 1 };
+            using (var context = new TopContractsV01Entities()) { context.MSOfficeTemplates.Add(stored); context.SaveChanges(); }
+            AlveNia.MSOfficeTemplate.GetMSOfficeTemplateFilePathByID(stored.ID, out string templatePath);
 
-            XLWorkbook report = new ExcelTemplatedReporter().ReportFromTableTemplate(template, new List<long> { id }, infoPipe, "http://127.0.0.1/");
-            var stream = new MemoryStream();
-            report.SaveAs(stream);
-            IXLWorksheet read = new XLWorkbook(stream).Worksheet(1);
+            XLWorkbook report = new ExcelTemplatedReporter().ReportFromTableTemplate(new XLWorkbook(templatePath), new List<long> { id }, infoPipe, "http://127.0.0.1/");
+            string reportPath = new DataExportManager().GetFilePath("Report-" + org, "xlsx");
+            report.SaveAs(reportPath);
+            IXLWorksheet read = new XLWorkbook(reportPath).Worksheet(1);
 
             // The four key rows are gone: names on row 2, the contract on row 3.
             Assert.Equal("ID", read.Cell(2, 2).GetString());
