@@ -88,20 +88,26 @@ namespace Tests
         }
 
         [Fact]
-        public void ContractIsCopiedWithItsFieldsAndItsEventsMovedByTheInterval()
+        public void ContractIsCopiedWithItsFieldsItsDocumentAndItsEventsMovedByTheInterval()
         {
             InfoPipe infoPipe = TestRequest.SignIn(access);
             long id = organization.SaveLease(infoPipe, "Lease Nazareth", "Old town");
             using (var context = new TopContractsV01Entities())
             {
                 context.ContractActivities.Add(new CyleFen.ContractActivity { ContractID = id, ActivityName = "Renewal", ActivityStart = new DateTime(2030, 1, 31), UpdateDate = DateTime.Now, UpdateUserID = userID, OrganizationIdentifier = org });
+                context.ContractDocs.Add(new CyleFen.ContractDoc { ContractID = id, DocName = "Plan", FileName = "plan.txt", UpdateDate = DateTime.Now, UpdateUserID = userID, OrganizationIdentifier = org });
                 context.SaveChanges();
             }
+            Directory.CreateDirectory(new TopContractsStorage.StorageManager().BuildRootPath(id));
+            File.WriteAllText(Path.Combine(new TopContractsStorage.StorageManager().BuildRootPath(id), "plan.txt"), "Ground floor");
 
-            long copyID = ContractManager.CloneContract(id, infoPipe, "Lease Nazareth 2", (int)typeID, (int)statusID, false, false, true, false, true, null, null, null, null, 1, (int)IntervalTypes.Months);
+            long copyID = ContractManager.CloneContract(id, infoPipe, "Lease Nazareth 2", (int)typeID, (int)statusID, false, false, true, true, true, null, null, null, null, 1, (int)IntervalTypes.Months);
             AlveNia.Contract copy = ContractManager.GetContract(copyID, infoPipe, new ContractSectionPaging().SetDontPage(), out var role, out var permissions);
             Assert.Equal("Old town", copy.ContractFieldGroups.Single().ContractFields.Single().FieldValue);
             Assert.Equal(new DateTime(2030, 2, 28), copy.ContractActivities.Single().ActivityStart);
+            // The copy's document is read from the copy's own folder.
+            new ContractManager().GetContractDocByDocID(copyID, copy.ContractDocs.Single().EntryId, infoPipe, out string copiedFile);
+            Assert.Equal("Ground floor", File.ReadAllText(copiedFile));
         }
 
         [Fact]
