@@ -96,6 +96,37 @@ namespace Tests
         }
 
         [Fact]
+        public void SystemTablesAreWrittenAndImportedThroughTheServiceAsTheCaller()
+        {
+            using (var context = new TopContractsV01Entities())
+            {
+                var unit = new CyleFen.Organization { OrganizationIdentifier = org, DisplayOrder = 1 };
+                unit.OrganizationLNGs.Add(new OrganizationLNG { CultureId = "en-US", DescShort = "Head office " + org, OrganizationIdentifier = org });
+                context.Organizations.Add(unit);
+                context.FieldGroups.Single(g => g.FieldGroupID == groupID).ExternalID = "GROUP" + org;
+                context.SaveChanges();
+            }
+            DralaLix.Organization units = new SystemTables().ReadOrganization(access);
+            DralaLix.Unit office = units.Records.Single(u => u.ShortDescription == "Head office " + org);
+            office.ShortDescription = "Harbour office " + org;
+            units.Records = new List<DralaLix.Unit> { office };
+            Assert.Equal(1, new SystemTables().WriteOrganization(units, access));
+            Assert.Contains(new SystemTables().ReadOrganization(access).Records, u => u.ShortDescription == "Harbour office " + org);
+
+            // The field group exported to XML comes back under new external IDs.
+            new SystemTables().ExportFieldGroup(groupID, "terms " + org);
+            AlveNia.FieldGroupsXML terms = new SystemTables().GetFieldGroupFromXML("terms " + org);
+            terms.FieldGroup.ExternalID = "TERMS" + org;
+            terms.FieldGroup.Fields.ForEach(f => f.ExternalID += "COPY");
+            new SystemTables().SaveFieldGroupBackToXML(terms, "terms copy " + org);
+            new SystemTables().ImportFieldGroup("terms copy " + org, access);
+
+            long copyID = new SystemTables().GetLastFieldGroupCreated();
+            using (var context = new TopContractsV01Entities())
+                Assert.Equal("PREMISES" + org + "COPY", context.Fields.Single(f => f.FieldGroupID == copyID && f.FieldGroup.ExternalID == "TERMS" + org).ExternalID);
+        }
+
+        [Fact]
         public void ContractSaveRejectedByAnExtensionGivesItsMessageBack()
         {
             long id = organization.SaveLease(TestRequest.SignIn(access), "Closed lease Dor", "Beach");
@@ -219,6 +250,14 @@ namespace Tests
                 alerter.SendEmailToUser(org, recipientID, message.Subject, message.Body);
                 Assert.Contains("eve@example.test", sink.Recipients);
                 Assert.Contains("21/03/2027", sink.Data);
+            }
+            // A save caches the system tables again in every language: the organizations' texts
+            // are English only.
+            using (var context = new TopContractsV01Entities())
+            {
+                context.Users.Remove(context.Users.Single(u => u.UserID == recipientID));
+                context.Languages.RemoveRange(context.Languages.Where(l => l.CultureId == "en-GB"));
+                context.SaveChanges();
             }
         }
     }

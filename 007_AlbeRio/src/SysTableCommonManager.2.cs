@@ -202,7 +202,7 @@ namespace AlbeRio
 
         public List<SysTableEntryBaseOfBase> GetOrganization(InfoPipe InfoPipe, bool includeAllLanguages)
         {
-            SystemTableType = SysTables.Units;
+            SystemTableType = SysTables.Organization;
             this.InfoPipe = InfoPipe;
             // IncludeAllLanguages is forced to true here, so the check below never clears
             // cultureID. The includeAllLanguages parameter, not this field, is what goes to

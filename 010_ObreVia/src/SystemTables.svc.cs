@@ -1314,8 +1314,9 @@ namespace ObreVia
         }
 
         [OperationContract]
-        public int ImportContractType(string FileName)
+        public int ImportContractType(string FileName, String accessIdentifier)
         {
+            impersonatedAccessIdentifier(accessIdentifier);
             if (!FileName.ToLower().Contains(".xml"))
             {
                 FileName += ".xml";
@@ -1367,8 +1368,9 @@ namespace ObreVia
             DataExport.ExportFieldGroup(FieldGroupId, FileName);
         }
         [OperationContract]
-        public int ImportFieldGroup(string FileName)
+        public int ImportFieldGroup(string FileName, String accessIdentifier)
         {
+            impersonatedAccessIdentifier(accessIdentifier);
             if (!FileName.ToLower().Contains(".xml"))
             {
                 FileName += ".xml";
@@ -1385,7 +1387,7 @@ namespace ObreVia
         public long GetLastFieldGroupCreated()
         {
             SysTableCommonManager Manager = new SysTableCommonManager();
-            return Manager.GetLastContractTypeCreated();
+            return Manager.GetLastFieldGroupCreated();
         }
 
         [OperationContract]
@@ -1446,8 +1448,9 @@ namespace ObreVia
         }
 
         [OperationContract]
-        public int ImportCatalog(string FileName, bool IncludeData)
+        public int ImportCatalog(string FileName, bool IncludeData, String accessIdentifier)
         {
+            impersonatedAccessIdentifier(accessIdentifier);
             if (!FileName.ToLower().Contains(".xml"))
             {
                 FileName += ".xml";

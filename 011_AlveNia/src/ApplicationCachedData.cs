@@ -250,19 +250,18 @@ namespace AlveNia
         }
 
         /// <summary>
-        /// Only reads the backing fields, not the lazy properties. If the Temp caches are null, the
-        /// exception is swallowed and false is returned. Item groups are searched before catalog
-        /// groups.
+        /// Reads the Temp caches through their properties, which reload them after a clear. Item
+        /// groups are searched before catalog groups.
         /// </summary>
         public static bool CheckFieldGroupExistance(string ExternalId)
         {
             bool result = false;
             try
             {
-                result = (from fgs in _itemsFieldGroupsCache.SelectMany(x => x.Value) where fgs.ExternalID == ExternalId select fgs).Any();
+                result = (from fgs in FieldGroupsOfItemsTemp.SelectMany(x => x.Value) where fgs.ExternalID == ExternalId select fgs).Any();
                 if (!result)
                 {
-                    result = (from fgs in _catalogsFieldGroupsCache.SelectMany(x => x.Value) where fgs.ExternalID == ExternalId select fgs).Any();
+                    result = (from fgs in FieldGroupsOfCatalogsTemp.SelectMany(x => x.Value) where fgs.ExternalID == ExternalId select fgs).Any();
                 }
             }
             catch (Exception cheExc) { }
