@@ -127,6 +127,36 @@ namespace Tests
         }
 
         [Fact]
+        public void CataloguesWrittenThroughTheServiceAreReadExportedAndSynchronised()
+        {
+            var catalogs = new DralaLix.Catalogs("en-US");
+            foreach (string name in new[] { "Suppliers", "Carriers" })
+                catalogs.Records.Add(new DralaLix.Catalog { New = true, ExternalID = name + org, ShortDescription = name + " " + org, DisplayOrder = 1 });
+            new SystemTables().WriteCatalogs(catalogs, access);
+            DralaLix.Catalog suppliers = new SystemTables().ReadCatalogs(access).Records.Single(c => c.ExternalID == "Suppliers" + org);
+            Assert.Single(new SystemTables().ReadCatalogsByExtID("Carriers" + org, access).Records);
+
+            // A catalogue's fields go into the field group it was made with.
+            DralaLix.FieldGroups groups = new SystemTables().ReadCatalogFieldGroupsByCatalogID((int)suppliers.ID, access);
+            groups.Records.Single().FieldsContainer.Records.Add(new DralaLix.Field { New = true, ID = -1, ExternalID = "NAME" + org, ShortDescription = "Name", FieldType = (byte)FieldTypes.Text, DisplayOrder = 1 });
+            suppliers.New = false;
+            suppliers.SelectorField = -1;
+            var written = new DralaLix.Catalogs("en-US");
+            written.Records.Add(suppliers);
+            new SystemTables().WriteCatalogFieldGroups(groups, written, access);
+            long nameID = new SystemTables().ReadCatalogFieldGroupsByCatalogID((int)suppliers.ID, access).Records.Single().FieldsContainer.Records.Single().ID.Value;
+
+            string definition = "<CatalogueDefinition><Catalog id=\"" + suppliers.ID + "\" name=\"Suppliers\"/><RecordKeyType>FieldSystemID</RecordKeyType><RecordCompareType>FieldSystemID</RecordCompareType></CatalogueDefinition>";
+            string records = "<CatalogueSyncData><Records><Record><ExternalID>1</ExternalID><Fields><FieldItem id=\"" + nameID + "\">Acme</FieldItem></Fields></Record></Records></CatalogueSyncData>";
+            Assert.Equal("", new SystemTables().SyncCataloguesRecords(definition, records, access, "en-US"));
+            new SystemTables().ExportCatalog(suppliers.ID.Value, "suppliers " + org, true, "en-US");
+
+            AlveNia.CatalogsXML exported = new SystemTables().GetCatalogFromXML("suppliers " + org + ".xml");
+            Assert.Equal("NAME" + org, exported.Catalog.SelectorFieldExternalID);
+            Assert.Equal("Acme", exported.CatalogRecords.Single().CatalogRecordFields.Single().FieldValue);
+        }
+
+        [Fact]
         public void ContractSaveRejectedByAnExtensionGivesItsMessageBack()
         {
             long id = organization.SaveLease(TestRequest.SignIn(access), "Closed lease Dor", "Beach");

@@ -516,8 +516,9 @@ namespace AlveNia
         }
 
         /// <summary>
-        /// Saves catalogs (the entities): as contract types flagged IsCatalog, with their selector
-        /// field and, for stored catalogs, the default fields their records show in an item.
+        /// Saves catalogs (the entities): as contract types flagged IsCatalog (a new one with its
+        /// field group), with their selector field and, for stored catalogs, the default fields
+        /// their records show in an item.
         /// </summary>
         public int SaveEntities(SystemTables.ContractTypes entities)
         {
@@ -526,7 +527,17 @@ namespace AlveNia
             int count = Save(entities);
             List<long> ids = entities.Entries.Where(e => !e.Deleted && e.ID != null).Select(e => e.ID.Value).ToList();
             foreach (CyleFen.ContractType efCatalog in context.ContractTypes.Where(ct => ct.ContractTypeID > lastID || ids.Contains(ct.ContractTypeID)).ToList())
+            {
                 efCatalog.IsCatalog = true;
+                if (efCatalog.ContractTypeID <= lastID)
+                    continue;
+                // A new catalog gets the field group that holds its fields, named as the catalog.
+                CyleFen.FieldGroup efGroup = new CyleFen.FieldGroup() { OrganizationIdentifier = OrganizationIdentifier, ContractTypeVisibility = 2, RolesVisibility = 1, DisplayOrder = 1, SingleRecord = true, DateCreated = DateTime.Now };
+                foreach (CyleFen.ContractTypesLNG efText in efCatalog.ContractTypesLNGs)
+                    efGroup.FieldGroupsLNGs.Add(new FieldGroupsLNG() { CultureId = efText.CultureId, DescShort = efText.DescShort, DescLong = efText.DescLong, OrganizationIdentifier = OrganizationIdentifier });
+                efGroup.FieldGroupsContractTypesMAPs.Add(new FieldGroupsContractTypesMAP() { ContractType = efCatalog, OrganizationIdentifier = OrganizationIdentifier, DateCreated = DateTime.Now });
+                context.FieldGroups.Add(efGroup);
+            }
             foreach (SystemTables.ContractType entry in entities.Entries.Where(e => !e.Deleted && e.ID != null && e.DefaultEntityFields != null))
                 foreach (ContractTypesFieldsToCreateDefault field in entry.DefaultEntityFields)
                 {

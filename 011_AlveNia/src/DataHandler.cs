@@ -71,7 +71,7 @@ namespace AlveNia
                 SystemTables.ContractType entry = (SystemTables.ContractType)e;
                 efContractType.DateCreated = efContractType.DateCreated ?? DateTime.Now;
                 efContractType.ParentContractTypeID = entry.ParentContractTypeID;
-                efContractType.SelectorFieldID = entry.SelectorField;
+                efContractType.SelectorFieldID = entry.SelectorField > 0 ? entry.SelectorField : null;
                 efContractType.HasChildOfAllCategory = entry.HasChildOfAllCategory;
                 efContractType.UpdateDate = DateTime.Now;
                 foreach (var property in typeof(SystemTables.ContractType).GetProperties().Where(p => p.Name.StartsWith("IsVisible")))
