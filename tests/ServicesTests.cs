@@ -124,6 +124,7 @@ namespace Tests
             long copyID = new SystemTables().GetLastFieldGroupCreated();
             using (var context = new TopContractsV01Entities())
                 Assert.Equal("PREMISES" + org + "COPY", context.Fields.Single(f => f.FieldGroupID == copyID && f.FieldGroup.ExternalID == "TERMS" + org).ExternalID);
+            Assert.True(new SystemTables().CheckFieldGroupExistance("TERMS" + org));
         }
 
         [Fact]

@@ -995,10 +995,11 @@ namespace AlbeRio
                     // correct entityFieldsDividor
                     AlveNia.SystemTables.Field.RemoveEntityFieldsDividerIfAny();
 
-                    // Search, category, item-type and field-group caches depend on fields, so all
-                    // four are refreshed after any saved change.
+                    // The application cache, and the search, category, item-type and field-group
+                    // caches depend on fields, so all are refreshed after any saved change.
                     if (count > 0)
                     {
+                        ApplicationCachedData.reInitCacheData();
                         AlbeRio.AdvancedSearchService advanceSearchservice = new AlbeRio.AdvancedSearchService();
                         advanceSearchservice.RefreshCache();
                         AlbeRio.Service.CategoryService categoryService = new AlbeRio.Service.CategoryService();
