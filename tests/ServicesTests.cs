@@ -110,6 +110,68 @@ namespace Tests
         }
 
         [Fact]
+        public void SystemTablesAreWrittenAndImportedThroughTheServiceAsTheCaller()
+        {
+            using (var context = new TopContractsV01Entities())
+            {
+                var unit = new CyleFen.Organization { OrganizationIdentifier = org, DisplayOrder = 1 };
+                unit.OrganizationLNGs.Add(new OrganizationLNG { CultureId = "en-US", DescShort = "Head office " + org, OrganizationIdentifier = org });
+                context.Organizations.Add(unit);
+                context.FieldGroups.Single(g => g.FieldGroupID == groupID).ExternalID = "GROUP" + org;
+                context.SaveChanges();
+            }
+            DralaLix.Organization units = new SystemTables().ReadOrganization(access);
+            DralaLix.Unit office = units.Records.Single(u => u.ShortDescription == "Head office " + org);
+            office.ShortDescription = "Harbour office " + org;
+            units.Records = new List<DralaLix.Unit> { office };
+            Assert.Equal(1, new SystemTables().WriteOrganization(units, access));
+            Assert.Contains(new SystemTables().ReadOrganization(access).Records, u => u.ShortDescription == "Harbour office " + org);
+
+            // The field group exported to XML comes back under new external IDs.
+            new SystemTables().ExportFieldGroup(groupID, "terms " + org);
+            AlveNia.FieldGroupsXML terms = new SystemTables().GetFieldGroupFromXML("terms " + org);
+            terms.FieldGroup.ExternalID = "TERMS" + org;
+            terms.FieldGroup.Fields.ForEach(f => f.ExternalID += "COPY");
+            new SystemTables().SaveFieldGroupBackToXML(terms, "terms copy " + org);
+            new SystemTables().ImportFieldGroup("terms copy " + org, access);
+
+            long copyID = new SystemTables().GetLastFieldGroupCreated();
+            using (var context = new TopContractsV01Entities())
+                Assert.Equal("PREMISES" + org + "COPY", context.Fields.Single(f => f.FieldGroupID == copyID && f.FieldGroup.ExternalID == "TERMS" + org).ExternalID);
+            Assert.True(new SystemTables().CheckFieldGroupExistance("TERMS" + org));
+        }
+
+        [Fact]
+        public void CataloguesWrittenThroughTheServiceAreReadExportedAndSynchronised()
+        {
+            var catalogs = new DralaLix.Catalogs("en-US");
+            foreach (string name in new[] { "Suppliers", "Carriers" })
+                catalogs.Records.Add(new DralaLix.Catalog { New = true, ExternalID = name + org, ShortDescription = name + " " + org, DisplayOrder = 1 });
+            new SystemTables().WriteCatalogs(catalogs, access);
+            DralaLix.Catalog suppliers = new SystemTables().ReadCatalogs(access).Records.Single(c => c.ExternalID == "Suppliers" + org);
+            Assert.Single(new SystemTables().ReadCatalogsByExtID("Carriers" + org, access).Records);
+
+            // A catalogue's fields go into the field group it was made with.
+            DralaLix.FieldGroups groups = new SystemTables().ReadCatalogFieldGroupsByCatalogID((int)suppliers.ID, access);
+            groups.Records.Single().FieldsContainer.Records.Add(new DralaLix.Field { New = true, ID = -1, ExternalID = "NAME" + org, ShortDescription = "Name", FieldType = (byte)FieldTypes.Text, DisplayOrder = 1 });
+            suppliers.New = false;
+            suppliers.SelectorField = -1;
+            var written = new DralaLix.Catalogs("en-US");
+            written.Records.Add(suppliers);
+            new SystemTables().WriteCatalogFieldGroups(groups, written, access);
+            long nameID = new SystemTables().ReadCatalogFieldGroupsByCatalogID((int)suppliers.ID, access).Records.Single().FieldsContainer.Records.Single().ID.Value;
+
+            string definition = "<CatalogueDefinition><Catalog id=\"" + suppliers.ID + "\" name=\"Suppliers\"/><RecordKeyType>FieldSystemID</RecordKeyType><RecordCompareType>FieldSystemID</RecordCompareType></CatalogueDefinition>";
+            string records = "<CatalogueSyncData><Records><Record><ExternalID>1</ExternalID><Fields><FieldItem id=\"" + nameID + "\">Acme</FieldItem></Fields></Record></Records></CatalogueSyncData>";
+            Assert.Equal("", new SystemTables().SyncCataloguesRecords(definition, records, access, "en-US"));
+            new SystemTables().ExportCatalog(suppliers.ID.Value, "suppliers " + org, true, "en-US");
+
+            AlveNia.CatalogsXML exported = new SystemTables().GetCatalogFromXML("suppliers " + org + ".xml");
+            Assert.Equal("NAME" + org, exported.Catalog.SelectorFieldExternalID);
+            Assert.Equal("Acme", exported.CatalogRecords.Single().CatalogRecordFields.Single().FieldValue);
+        }
+
+        [Fact]
         public void ExtensionsRunOnTheContractsServiceAndEachReplyCarriesItsOwnMessages()
         {
             string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ActionExtensions");
@@ -278,6 +340,14 @@ namespace Tests
                 Assert.True(alerter.SendDigestMessage(false, org, recipientID, alerts, new List<DigestDashboardElement> { element }));
                 foreach (string text in alerts.SelectMany(a => new[] { a.AlertTitle, a.ShowContractURL, a.DismissAlertURL }).Concat(new[] { "/Search/SearchSimple?contractIds=" + element.ContractsListForURL }))
                     Assert.Contains(text, sink.Text);
+            }
+            // A save caches the system tables again in every language: the organizations' texts
+            // are English only.
+            using (var context = new TopContractsV01Entities())
+            {
+                context.Users.Remove(context.Users.Single(u => u.UserID == recipientID));
+                context.Languages.RemoveRange(context.Languages.Where(l => l.CultureId == "en-GB"));
+                context.SaveChanges();
             }
         }
     }
