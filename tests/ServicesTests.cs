@@ -169,6 +169,13 @@ namespace Tests
             AlveNia.CatalogsXML exported = new SystemTables().GetCatalogFromXML("suppliers " + org + ".xml");
             Assert.Equal("NAME" + org, exported.Catalog.SelectorFieldExternalID);
             Assert.Equal("Acme", exported.CatalogRecords.Single().CatalogRecordFields.Single().FieldValue);
+
+            // Under new external IDs the exported file makes a new catalogue with its field and record.
+            string file = Path.Combine(new StorageManager().TempGalleryFilePath, "suppliers copy " + org + ".xml");
+            File.WriteAllText(file, new SystemTables().GetStringFromImportedXML("suppliers " + org).Replace(org.ToString(), "COPY" + org));
+            new SystemTables().ImportCatalog("suppliers copy " + org, true, access);
+            using (var context = new TopContractsV01Entities())
+                Assert.Equal("Acme", context.ContractFields.Single(f => f.Field.ExternalID == "NAMECOPY" + org).FieldValue);
         }
 
         [Fact]
