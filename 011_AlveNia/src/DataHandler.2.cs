@@ -327,7 +327,7 @@ namespace AlveNia
         }
 
         /// <summary>
-        /// Adds a dashboard of the user and returns its ID.
+        /// Adds a dashboard of the user for the category and returns its ID.
         /// </summary>
         public long Save(DasboardTables.DashboardC dashboard, long rootEntityTypeID)
         {
@@ -340,7 +340,8 @@ namespace AlveNia
                 Description = dashboard.Description,
                 UpdateDate = DateTime.Now,
                 UpdateUserID = dashboard.UserId,
-                DateCreated = DateTime.Now
+                DateCreated = DateTime.Now,
+                ContractTypeID = rootEntityTypeID
             };
             context.Dashboards.Add(efDashboard);
             context.SaveChanges();
@@ -348,7 +349,8 @@ namespace AlveNia
         }
 
         /// <summary>
-        /// Saves the name, description and deletion of dashboards and their elements.
+        /// Saves the name, description and deletion of dashboards, and adds, changes and removes
+        /// their elements with their display values.
         /// </summary>
         public int Save(DasboardTables.DashboardCs dashboards, int UserID)
         {
@@ -367,9 +369,40 @@ namespace AlveNia
                 efDashboard.Inactive = entry.Inactive;
                 efDashboard.UpdateDate = DateTime.Now;
                 efDashboard.UpdateUserID = UserID;
-                if (entry.DashboardElement != null)
-                    foreach (DasboardTables.DashboardElement element in entry.DashboardElement.Entries.Where(el => el.Deleted && !el.New))
-                        context.DashboardElements.Remove(context.DashboardElements.Single(el => el.DashboardElementId == element.ID));
+                if (entry.DashboardElement == null)
+                    continue;
+                foreach (DasboardTables.DashboardElement element in entry.DashboardElement.Entries)
+                {
+                    CyleFen.DashboardElement efElement = rowToSave(context.DashboardElements, element, () => new CyleFen.DashboardElement() { Dashboard = efDashboard, OrganizationIdentifier = OrganizationIdentifier, DateCreated = DateTime.Now },
+                                                                   el => el.DashboardElementId == element.ID);
+                    if (efElement == null)
+                        continue;
+                    efElement.SearchId = element.SearchId;
+                    efElement.DisplaySeriesType = element.DisplaySeriesType;
+                    efElement.ElementType = element.ElementType;
+                    efElement.DisplaySizeHeight = element.DisplaySizeHeight;
+                    efElement.DisplaySizeWidth = element.DisplaySizeWidth;
+                    efElement.XAxis = element.XAxis;
+                    efElement.YAxis = element.YAxis;
+                    efElement.ScaleFormula = element.ScaleFormula;
+                    efElement.ScaleName = element.ScaleName;
+                    efElement.ChartTitle = element.ChartTitle;
+                    efElement.UpdateDate = DateTime.Now;
+                    efElement.UpdateUserID = UserID;
+                    foreach (DasboardTables.DashboardElementDisplayValue value in element.DashboardElementDisplayValues.Entries)
+                    {
+                        CyleFen.DashboardElementDisplayValue efValue = rowToSave(context.DashboardElementDisplayValues, value, () => new CyleFen.DashboardElementDisplayValue() { DashboardElement = efElement, OrganizationIdentifier = OrganizationIdentifier, DateCreated = DateTime.Now },
+                                                                                 v => v.DashboardElementDisplayId == value.ID);
+                        if (efValue == null)
+                            continue;
+                        efValue.Name = value.Name;
+                        efValue.Description = value.Description;
+                        efValue.Formula = value.Formula;
+                        efValue.DisplayOrder = value.DisplayOrder;
+                        efValue.UpdateDate = DateTime.Now;
+                        efValue.UpdateUserID = UserID;
+                    }
+                }
             }
             return context.SaveChanges();
         }
@@ -663,7 +696,7 @@ namespace AlveNia
             TopContractsV01Entities context = newContext();
             long? catalogID = context.Fields.Where(f => f.FieldID == FieldID).Select(f => f.LinkedEntityID).FirstOrDefault();
             long groupID = context.FieldGroupsContractTypesMAPs.Where(m => m.ContractTypeID == catalogID).Select(m => m.FieldGroupID).FirstOrDefault();
-            return SystemTables.FieldGroups.Get(true, true, false, CultureIdentifier, context).Entries.FirstOrDefault(g => g.ID == groupID);
+            return SystemTables.FieldGroups.GetFieldGroupsOfCatalogs(true, true, false, CultureIdentifier, context).Entries.FirstOrDefault(g => g.ID == groupID);
         }
 
         /// <summary>
