@@ -52,10 +52,9 @@ namespace Tests
 
             long id = ContractManager.CreateContract(infoPipe, "Lease Acre", organization.TypeID, organization.StatusID);
             stored = ContractManager.GetContract(id, infoPipe, new ContractSectionPaging().SetDontPage(), out var r, out var p);
-            var fields = new ContractFieldGroup { New = true, EntryId = groupID };
-            fields.ContractFields.Add(new AlveNia.ContractField { New = true, EntryId = fieldID, FieldValue = "Old port" });
-            fields.ContractFields.Add(new AlveNia.ContractField { New = true, EntryId = berthFieldID, FieldValue = northID.ToString() });
-            stored.ContractFieldGroups.Add(fields);
+            var fields = stored.ContractFieldGroups.Single(g => g.EntryId == groupID).ContractFields;
+            fields.Single(f => f.EntryId == fieldID).FieldValue = "Old port";
+            fields.Single(f => f.EntryId == berthFieldID).FieldValue = northID.ToString();
             ContractManager.SaveContract(stored, infoPipe);
             stored = ContractManager.GetContract(id, infoPipe, new ContractSectionPaging().SetDontPage(), out r, out p);
         }

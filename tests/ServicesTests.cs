@@ -160,20 +160,35 @@ namespace Tests
         [Fact]
         public void ItemsAreImportedFromAnExcelTable()
         {
+            using (var context = new TopContractsV01Entities())
+            {
+                // The group's record kind and the organization's default currency, as the
+                // administration pages store them: the imported fields take them.
+                context.FieldGroups.Find(groupID).SingleRecord = false;
+                var currency = new CyleFen.Currency { OrganizationIdentifier = org, ExternalID = "USD" + org };
+                currency.CurrenciesLNGs.Add(new CurrenciesLNG { CultureId = "en-US", DescShort = "USD", OrganizationIdentifier = org });
+                context.Currencies.Add(currency);
+                context.SaveChanges();
+                context.AppSettings.Single(a => a.OrganizationIdentifier == org).DefaultCurrencyId = currency.CurrencyID;
+                context.SaveChanges();
+            }
             InfoPipe infoPipe = TestRequest.SignIn(access);
             var book = new XLWorkbook();
             IXLWorksheet sheet = book.AddWorksheet("Items");
             sheet.Cell(2, 2).Value = -100;
             sheet.Cell(2, 5).Value = -600;
+            sheet.Cell(2, 6).Value = groupID;
             sheet.Cell(3, 2).Value = -103;
             sheet.Cell(3, 3).Value = -105;
             sheet.Cell(3, 4).Value = -106;
             sheet.Cell(3, 5).Value = -603;
+            sheet.Cell(3, 6).Value = fieldID;
             foreach (int row in new[] { 7, 8 })
             {
                 sheet.Cell(row, 2).Value = "Imported " + row + " " + org;
                 sheet.Cell(row, 3).Value = "Lease " + org;
                 sheet.Cell(row, 4).Value = "Open " + org;
+                sheet.Cell(row, 6).Value = "Dock " + row;
             }
             string fileName = org + ".xlsx";
             Directory.CreateDirectory(new StorageManager().TempFilePath);
@@ -188,6 +203,7 @@ namespace Tests
                 Assert.Equal(new[] { "Imported 7 " + org, "Imported 8 " + org }, imported.Select(c => c.Name));
                 Assert.All(imported, c => Assert.Equal(typeID, c.ContractTypeID));
                 Assert.All(imported, c => Assert.Equal(statusID, c.StatusID));
+                Assert.Equal(new[] { "Dock 7", "Dock 8" }, imported.Select(c => c.ContractFields.Single(f => f.FieldValue != null).FieldValue));
             }
         }
 

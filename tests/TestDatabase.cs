@@ -84,15 +84,14 @@ namespace Tests
         }
 
         /// <summary>
-        /// A lease the user creates and saves with its premises, as the contract pages do.
+        /// A lease the user creates and saves with its premises, as the contract pages do: the new
+        /// item offers its type's field group, empty, to fill.
         /// </summary>
         public long SaveLease(InfoPipe infoPipe, string name, string premises)
         {
             long id = ContractManager.CreateContract(infoPipe, name, TypeID, StatusID);
             AlveNia.Contract contract = ContractManager.GetContract(id, infoPipe, new ContractSectionPaging().SetDontPage(), out var role, out var permissions);
-            var group = new AlveNia.ContractFieldGroup { New = true, EntryId = GroupID };
-            group.ContractFields.Add(new AlveNia.ContractField { New = true, EntryId = FieldID, FieldValue = premises });
-            contract.ContractFieldGroups.Add(group);
+            contract.ContractFieldGroups.Single(g => g.EntryId == GroupID).ContractFields.Single(f => f.EntryId == FieldID).FieldValue = premises;
             return ContractManager.SaveContract(contract, infoPipe);
         }
     }

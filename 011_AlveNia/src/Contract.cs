@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Data.Entity;
+using System.Data.Entity.Infrastructure;
 using System.Linq;
 using BelneVio;
 using BelneVio.Diagnostics;
@@ -89,8 +91,18 @@ namespace AlveNia
 
             if ((Sections & ContractSections.Fields) != 0)
             {
-                foreach (CyleFen.FieldGroup efGroup in efContract.ContractFields.Select(f => f.FieldGroup).Distinct().ToList())
+                List<CyleFen.FieldGroup> storedGroups = efContract.ContractFields.Select(f => f.FieldGroup).Distinct().ToList();
+                foreach (CyleFen.FieldGroup efGroup in storedGroups)
                     ContractFieldGroups.Add(new ContractFieldGroup(context, efGroup, ContractID));
+                // The groups of the item's type that hold no value yet come with an empty field each
+                // (the organization's groups open to all types count for items, not for catalogue records).
+                long contractTypeID = efContract.ContractTypeID;
+                Guid organization = efContract.OrganizationIdentifier;
+                bool allTypesGroups = efContract.ContractType.IsCatalog != true;
+                foreach (CyleFen.FieldGroup efGroup in context.FieldGroups.Where(g => (allTypesGroups && g.ContractTypeVisibility == 1 && g.OrganizationIdentifier == organization)
+                                                                                    || g.FieldGroupsContractTypesMAPs.Any(m => m.ContractTypeID == contractTypeID))
+                                                                          .ToList().Except(storedGroups))
+                    ContractFieldGroups.Add(new ContractFieldGroup(new SystemTables.FieldGroup(efGroup, context), context));
             }
             if ((Sections & ContractSections.AuthorizedEntities) != 0)
                 ContractUsers.AddRange(efContract.ContractUsers.ToList().Select(u => new ContractUser(u, context)));
@@ -107,8 +119,13 @@ namespace AlveNia
             if ((Sections & ContractSections.ChildContract) != 0)
                 ChildContracts = context.Contracts.Where(c => c.ParentContractID == ContractID).ToList()
                                                   .Select(c => new ChildContract(ref context, c, new List<long>() { ContractID })).ToList();
-            if ((Sections & ContractSections.ParantContract) != 0 && efContract.ParentContractID != null)
-                ContractRelations = new List<ContractRelation>() { new ContractRelation(ref context, efContract.Contract1) };
+            if ((Sections & ContractSections.ParantContract) != 0)
+            {
+                // The parent first, then the items linked to this one in either direction.
+                ContractRelations = new ContractRelation(ref context, efContract).ContractRelations ?? new List<ContractRelation>();
+                if (efContract.ParentContractID != null)
+                    ContractRelations.Insert(0, new ContractRelation(ref context, efContract.Contract1));
+            }
         }
 
         /// <summary>
@@ -170,10 +187,15 @@ namespace AlveNia
                 foreach (ContractActivity activity in ContractActivities)
                     if ((e = activity.UpdateEntity(ref context, efContract.ContractActivities, context.ContractActivities, ID, organization)) != null)
                         throw e;
+            List<Tuple<ContractDoc, CyleFen.ContractDoc>> newDocs = new List<Tuple<ContractDoc, CyleFen.ContractDoc>>();
             if (ContractDocs != null)
                 foreach (ContractDoc doc in ContractDocs)
+                {
+                    List<CyleFen.ContractDoc> storedDocs = efContract.ContractDocs.ToList();
                     if ((e = doc.UpdateEntity(ref context, efContract.ContractDocs, context.ContractDocs, ID, organization)) != null)
                         throw e;
+                    newDocs.AddRange(efContract.ContractDocs.Except(storedDocs).Select(efDoc => new Tuple<ContractDoc, CyleFen.ContractDoc>(doc, efDoc)));
+                }
             if (ContractTodos != null)
                 foreach (ContractTodo todo in ContractTodos)
                     if ((e = todo.UpdateEntity(ref context, efContract.ContractTodos, context.ContractTodos, ID, organization)) != null)
@@ -187,7 +209,17 @@ namespace AlveNia
                     if ((e = application.UpdateEntity(ref context, efContract.ContractApplications, context.ContractApplications, ID, organization)) != null)
                         throw e;
 
+            // Every row added or changed carries the saving user and time.
+            foreach (DbEntityEntry<CyleFen.EFContractRelatedEntryWithUpdate> entry in context.ChangeTracker.Entries<CyleFen.EFContractRelatedEntryWithUpdate>()
+                                                                                     .Where(en => en.State == EntityState.Added || en.State == EntityState.Modified).ToList())
+            {
+                entry.Entity.UpdatingUserID = UserID;
+                entry.Entity.UpdatingDate = DateTime.Now;
+            }
             context.SaveChanges();
+            // A new document takes the ID its row was stored under.
+            foreach (Tuple<ContractDoc, CyleFen.ContractDoc> newDoc in newDocs)
+                newDoc.Item1.EntryId = newDoc.Item2.DocumentID;
             New = false;
             Logger.WriteGeneralVerbose("Contract class - Save", "Contract #{0} saved by user {1}", ID, UserID);
             return ID;
