@@ -123,6 +123,38 @@ namespace Tests
         }
 
         [Fact]
+        public void LinkShowsOnBothItemsAndGoesWithADeletedItem()
+        {
+            InfoPipe infoPipe = TestRequest.SignIn(access);
+            long first = organization.SaveLease(infoPipe, "Lease Akko", "Wall");
+            long second = organization.SaveLease(infoPipe, "Lease Akko 2", "Gate");
+            ContractManager.CreateLinkBetweenItems(infoPipe, first, second);
+            Func<long, IEnumerable<long>> links = id => ContractManager.GetContract(id, infoPipe, new ContractSectionPaging().SetDontPage(), out var r, out var p).ContractRelations.Select(l => l.ContractID);
+            Assert.Equal(new[] { second }, links(first));
+            Assert.Equal(new[] { first }, links(second));
+
+            ContractManager.DeleteContract(first, infoPipe);
+            Assert.Empty(links(second));
+        }
+
+        [Fact]
+        public void DashboardOfACategoryGetsAnElementWithItsDisplayValue()
+        {
+            InfoPipe infoPipe = TestRequest.SignIn(access);
+            DashboardResults.SaveDashboard(infoPipe, "Rents", "", organization.CategoryID);
+            var manager = new SysTableCommonManager();
+            var dashboard = (AlveNia.DasboardTables.DashboardC)manager.GetDashboard(userID, organization.CategoryID, "en-US", false, false).Single();
+            var element = new AlveNia.DasboardTables.DashboardElement { New = true, ChartTitle = "Rent", DisplaySeriesType = 4 };
+            element.DashboardElementDisplayValues.Entries = new List<AlveNia.DasboardTables.DashboardElementDisplayValue> { new AlveNia.DasboardTables.DashboardElementDisplayValue { New = true, Name = "Total", Formula = "1" } };
+            dashboard.DashboardElement.Entries.Add(element);
+            manager.SaveDashboard(infoPipe, new List<SysTableEntryBaseOfBase> { dashboard });
+
+            var saved = AlveNia.DasboardTables.DashboardCs.Get(userID, organization.CategoryID, false).Entries.Single().DashboardElement.Entries.Single();
+            Assert.Equal("Rent", saved.ChartTitle);
+            Assert.Equal("Total", saved.DashboardElementDisplayValues.Entries.Single().Name);
+        }
+
+        [Fact]
         public void StatusIsAddedAndListed()
         {
             InfoPipe infoPipe = TestRequest.SignIn(access);

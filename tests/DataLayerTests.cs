@@ -71,15 +71,20 @@ namespace Tests
             var user = read.ContractUsers.Single();
             Assert.Equal(userID, user.EntryId);
             Assert.Equal(roleID, user.RoleID);
+            Assert.Equal(userID, user.UpdateUserID);
             Assert.Contains(id, Contracts.GetAllContractsOfUser((int)userID));
 
             // Sections left out (here the users, as for a role that may not edit them) stay as stored.
             read.ContractFieldGroups.Single().ContractFields.Single(f => f.EntryId == rentFieldID).FieldValue = "1300";
             read.ContractUsers = null;
+            // A new document takes the ID of its row (the business layer names its file by it).
+            var doc = new AlveNia.ContractDoc { New = true, DocName = "Plan" };
+            read.ContractDocs.Add(doc);
             read.Save((int)userID, false);
             var changed = new AlveNia.Contract(id, new ContractSectionPaging().SetDontPage(), userID, ContractSections.All);
             Assert.Equal(new[] { "Haifa office", "1300" }, changed.ContractFieldGroups.Single().ContractFields.Select(f => f.FieldValue));
             Assert.Equal(userID, changed.ContractUsers.Single().EntryId);
+            Assert.Equal(doc.EntryId, changed.ContractDocs.Single().EntryId);
 
             Assert.Throws<ExceptionDataContractReadNoSuchContract>(() => new AlveNia.Contract(id + 1000, new ContractSectionPaging().SetDontPage(), userID, ContractSections.All));
         }
@@ -130,13 +135,21 @@ namespace Tests
         [Fact]
         public void CatalogIsSavedWithTheFieldsItsRecordsShowInAnItem()
         {
+            CyleFen.Field site;
             using (var context = new TopContractsV01Entities())
             {
                 var catalog = new CyleFen.ContractType { OrganizationIdentifier = org, ExternalID = "PREMISES" + org, IsCatalog = true, DateCreated = DateTime.Now };
                 catalog.ContractTypesLNGs.Add(new ContractTypesLNG { CultureId = "en-US", DescShort = "Premises", OrganizationIdentifier = org });
+                context.FieldGroups.Find(groupID).ContractTypeVisibility = 2;
                 context.FieldGroupsContractTypesMAPs.Add(new FieldGroupsContractTypesMAP { ContractType = catalog, FieldGroupID = groupID, OrganizationIdentifier = org });
                 context.SaveChanges();
+                site = new CyleFen.Field { OrganizationIdentifier = org, FieldGroupID = groupID, FieldType = (byte)FieldTypes.EntityLink, LinkedEntityID = catalog.ContractTypeID, DisplayOrder = 3 };
+                site.FieldsLNGs.Add(new FieldsLNG { CultureId = "en-US", DescShort = "Site", OrganizationIdentifier = org });
+                context.Fields.Add(site);
+                context.SaveChanges();
             }
+            // A reference field to the catalogue gives the catalogue's group with its fields.
+            Assert.Contains(nameFieldID, DataHandler.GetCatalogWithFields(site.FieldID, "en-US").GroupFields.Entries.Select(f => f.ID));
 
             AlveNia.SystemTables.ContractType saved = ContractTypes.GetCatalogByExternalID("PREMISES" + org).Entries.Single();
             saved.DefaultEntityFields.Add(new AlveNia.ContractTypesFieldsToCreateDefault { ContractTypeID = saved.ID.Value, FieldID = nameFieldID, Editable = true, ColumnNumber = 1, New = true });
