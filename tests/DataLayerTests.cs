@@ -143,8 +143,10 @@ namespace Tests
                 context.FieldGroups.Find(groupID).ContractTypeVisibility = 2;
                 context.FieldGroupsContractTypesMAPs.Add(new FieldGroupsContractTypesMAP { ContractType = catalog, FieldGroupID = groupID, OrganizationIdentifier = org });
                 context.SaveChanges();
-                site = new CyleFen.Field { OrganizationIdentifier = org, FieldGroupID = groupID, FieldType = (byte)FieldTypes.EntityLink, LinkedEntityID = catalog.ContractTypeID, DisplayOrder = 3 };
-                site.FieldsLNGs.Add(new FieldsLNG { CultureId = "en-US", DescShort = "Site", OrganizationIdentifier = org });
+                // The lease type shows a group with a reference field to the catalogue.
+                var location = new CyleFen.FieldGroup { OrganizationIdentifier = org, RolesVisibility = 1, ContractTypeVisibility = 2 };
+                location.FieldGroupsContractTypesMAPs.Add(new FieldGroupsContractTypesMAP { ContractTypeID = typeID, OrganizationIdentifier = org });
+                site = new CyleFen.Field { OrganizationIdentifier = org, FieldGroup = location, FieldType = (byte)FieldTypes.EntityLink, LinkedEntityID = catalog.ContractTypeID, DisplayOrder = 1 };
                 context.Fields.Add(site);
                 context.SaveChanges();
             }
@@ -156,6 +158,14 @@ namespace Tests
             new DataHandler(org).SaveEntities(new ContractTypes { Entries = new List<AlveNia.SystemTables.ContractType> { saved } });
 
             Assert.Equal(new[] { nameFieldID }, AlveNia.ContractTypesFieldsToCreateDefault.Get(saved.ID.Value).Select(f => f.FieldID));
+
+            // A new item offers the reference field as an empty field for each of those, to fill.
+            long id = new AlveNia.Contract(org, "Lease Acre", typeID, statusID, userID, roleID).Save((int)userID, false);
+            var read = new AlveNia.Contract(id, new ContractSectionPaging().SetDontPage(), userID, ContractSections.Fields);
+            read.ContractFieldGroups.Single(g => g.EntryId == site.FieldGroupID).ContractFields.Single(f => f.CatalogFieldID == nameFieldID).FieldValue = "Old port";
+            read.Save((int)userID, false);
+            read = new AlveNia.Contract(id, new ContractSectionPaging().SetDontPage(), userID, ContractSections.Fields);
+            Assert.Equal("Old port", read.ContractFieldGroups.Single(g => g.EntryId == site.FieldGroupID).ContractFields.Single().FieldValue);
         }
 
         [Fact]

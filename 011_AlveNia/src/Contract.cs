@@ -102,7 +102,7 @@ namespace AlveNia
                 foreach (CyleFen.FieldGroup efGroup in context.FieldGroups.Where(g => (allTypesGroups && g.ContractTypeVisibility == 1 && g.OrganizationIdentifier == organization)
                                                                                     || g.FieldGroupsContractTypesMAPs.Any(m => m.ContractTypeID == contractTypeID))
                                                                           .ToList().Except(storedGroups))
-                    ContractFieldGroups.Add(new ContractFieldGroup(new SystemTables.FieldGroup(efGroup, context), context));
+                    ContractFieldGroups.Add(emptyGroup(efGroup, context));
             }
             if ((Sections & ContractSections.AuthorizedEntities) != 0)
                 ContractUsers.AddRange(efContract.ContractUsers.ToList().Select(u => new ContractUser(u, context)));
@@ -126,6 +126,29 @@ namespace AlveNia
                 if (efContract.ParentContractID != null)
                     ContractRelations.Insert(0, new ContractRelation(ref context, efContract.Contract1));
             }
+        }
+
+        /// <summary>
+        /// A group holding no value: an empty field for each of its fields, and for a reference
+        /// field one for each default field of its catalogue (as a stored reference field is read).
+        /// </summary>
+        private static ContractFieldGroup emptyGroup(CyleFen.FieldGroup efGroup, CyleFen.TopContractsV01Entities context)
+        {
+            ContractFieldGroup group = new ContractFieldGroup(new SystemTables.FieldGroup(efGroup, context), context);
+            foreach (ContractField link in group.ContractFields.Where(f => f.FieldType == FieldTypes.EntityLink).ToList())
+            {
+                long? catalogID = efGroup.Fields.Single(f => f.FieldID == link.EntryId).LinkedEntityID;
+                foreach (CyleFen.Field catalogField in context.ContractTypesFieldsToCreateDefaults.Where(d => d.ContractTypeID == catalogID).Select(d => d.Field).OrderBy(f => f.DisplayOrder).ToList())
+                {
+                    ContractField field = new ContractField() { EntryId = link.EntryId, FieldGroupID = link.FieldGroupID, FieldType = link.FieldType, RecordCounter = link.RecordCounter,
+                                                                CatalogFieldID = catalogField.FieldID, CatalogFieldType = (FieldTypes)catalogField.FieldType };
+                    if (field.CatalogFieldType == FieldTypes.ListSingle || field.CatalogFieldType == FieldTypes.ListMultiple)
+                        field.InitListOptions(catalogField, ref field);
+                    group.ContractFields.Insert(group.ContractFields.IndexOf(link), field);
+                }
+                group.ContractFields.Remove(link);
+            }
+            return group;
         }
 
         /// <summary>
