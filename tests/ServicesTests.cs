@@ -194,10 +194,16 @@ namespace Tests
                 ActionResultsWithID created = new Contracts().CreateContract(TestRequest.SignIn(access), "Closed lease Dor", typeID, statusID, null);
                 long id = created.ResultID;
                 Assert.Contains("Created #" + id, created.CompletionMessagesText());
+                InfoPipe infoPipe = TestRequest.SignIn(access);
+                AlveNia.Contract lease = ContractManager.GetContract(id, infoPipe, new ContractSectionPaging().SetDontPage(), out var role, out var permissions);
+                lease.ContractFieldGroups.Single(g => g.EntryId == groupID).ContractFields.Single(f => f.EntryId == fieldID).FieldValue = "Beach";
+                ContractManager.SaveContract(lease, infoPipe);
+                // The field groups are cached for the process: those of this test's database.
+                AlveNia.ApplicationCachedData.reInitCacheData();
 
                 ActionResultsWithID rejected = null, saved = null;
-                // Host and client on a thread of their own, as for the system tables. The contract
-                // holds no field values (their types are known to no service contract).
+                string premises = null;
+                // Host and client on a thread of their own, as for the system tables.
                 var thread = new Thread(() =>
                 {
                     var address = new Uri("http://127.0.0.1:47181/Contracts.svc");
@@ -208,6 +214,7 @@ namespace Tests
                         var factory = new ChannelFactory<IContractsClient>(new BasicHttpBinding(), new EndpointAddress(address));
                         IContractsClient client = factory.CreateChannel();
                         DralaLix.Contract contract = client.GetContract(access, id);
+                        premises = ((DralaLix.TextField)contract.MultipleRecordGroups[groupID].Records.Values.Single().Fields.Values.Single(f => f.FieldID == fieldID)).FieldValue;
                         contract.ContractProperties.Description = "Moved";
                         rejected = client.SaveContract(access, contract, null);
                         contract = client.GetContract(access, id);
@@ -219,6 +226,7 @@ namespace Tests
                 thread.Start();
                 thread.Join();
 
+                Assert.Equal("Beach", premises);
                 Assert.Equal(-1, rejected.ResultID);
                 Assert.Contains("Closed leases stay as they are", rejected.ErrorMessagesText());
                 Assert.Equal(id, saved.ResultID);

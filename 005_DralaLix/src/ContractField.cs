@@ -7,6 +7,7 @@ using AlbeRio;
 using YAXLib;
 using System.Xml.Serialization;
 using System.Globalization;
+using System.Runtime.Serialization;
 using BelneVio;
 using AlveNia.Models.ContractFieldGroupModels;
 
@@ -14,9 +15,12 @@ namespace DralaLix
 {
     /// <summary>
     /// Non-generic base, so fields of different value types can be handled through one reference
-    /// type.
+    /// type. The field types are named for the services, whose messages carry fields of each.
     /// </summary>
     [System.Serializable]
+    [KnownType(typeof(TextField)), KnownType(typeof(NumericField)), KnownType(typeof(DateField)), KnownType(typeof(ListField)), KnownType(typeof(CatalogField))]
+    [KnownType(typeof(AutonumberField)), KnownType(typeof(BooleanField)), KnownType(typeof(CalculatedCurrencyField)), KnownType(typeof(CalculatedRealNumberField))]
+    [KnownType(typeof(CurrencyField)), KnownType(typeof(DocumentField)), KnownType(typeof(EventField)), KnownType(typeof(UserField))]
     public abstract class ContractField
     {
         /// <summary>
