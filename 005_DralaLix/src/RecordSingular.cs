@@ -98,6 +98,7 @@ namespace DralaLix
                     case FieldTypes.Date:
                         _fields.Add(new FieldIDs() { FieldID = cFld.EntryId },  new DateField(cFld));
                         break;
+                    case BelneVio.FieldTypes.Real:
                     case BelneVio.FieldTypes.Integer:
                         _fields.Add(new FieldIDs() { FieldID = cFld.EntryId },  new NumericField(cFld));
                         break;
@@ -275,6 +276,7 @@ namespace DralaLix
                     case FieldTypes.Date:
                         rec._fields.Add(new FieldIDs() { FieldID = cFld.EntryId }, new DateField(cFld, true));
                         break;
+                    case BelneVio.FieldTypes.Real:
                     case BelneVio.FieldTypes.Integer:
                         rec._fields.Add(new FieldIDs() { FieldID = cFld.EntryId }, new NumericField(cFld, true));
                         break;
