@@ -77,14 +77,17 @@ namespace Tests
             // Sections left out (here the users, as for a role that may not edit them) stay as stored.
             read.ContractFieldGroups.Single().ContractFields.Single(f => f.EntryId == rentFieldID).FieldValue = "1300";
             read.ContractUsers = null;
-            // A new document takes the ID of its row (the business layer names its file by it).
+            // A new document or gallery takes the ID of its row (the business layer names its file or folder by it).
             var doc = new AlveNia.ContractDoc { New = true, DocName = "Plan" };
             read.ContractDocs.Add(doc);
+            var gallery = new AlveNia.ContractGallery { New = true, GalleryName = "Site", CreatedOn = DateTime.Now };
+            read.ContractGalleries.Add(gallery);
             read.Save((int)userID, false);
             var changed = new AlveNia.Contract(id, new ContractSectionPaging().SetDontPage(), userID, ContractSections.All);
             Assert.Equal(new[] { "Haifa office", "1300" }, changed.ContractFieldGroups.Single().ContractFields.Select(f => f.FieldValue));
             Assert.Equal(userID, changed.ContractUsers.Single().EntryId);
             Assert.Equal(doc.EntryId, changed.ContractDocs.Single().EntryId);
+            Assert.Equal(gallery.EntryId, changed.ContractGalleries.Single().EntryId);
 
             Assert.Throws<ExceptionDataContractReadNoSuchContract>(() => new AlveNia.Contract(id + 1000, new ContractSectionPaging().SetDontPage(), userID, ContractSections.All));
         }

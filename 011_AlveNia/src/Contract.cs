@@ -223,10 +223,15 @@ namespace AlveNia
                 foreach (ContractTodo todo in ContractTodos)
                     if ((e = todo.UpdateEntity(ref context, efContract.ContractTodos, context.ContractTodos, ID, organization)) != null)
                         throw e;
+            List<Tuple<ContractGallery, CyleFen.ContractGallery>> newGalleries = new List<Tuple<ContractGallery, CyleFen.ContractGallery>>();
             if (ContractGalleries != null)
                 foreach (ContractGallery gallery in ContractGalleries)
+                {
+                    List<CyleFen.ContractGallery> storedGalleries = efContract.ContractGalleries.ToList();
                     if ((e = gallery.UpdateEntity(ref context, efContract.ContractGalleries, context.ContractGalleries, ID, organization)) != null)
                         throw e;
+                    newGalleries.AddRange(efContract.ContractGalleries.Except(storedGalleries).Select(efGallery => new Tuple<ContractGallery, CyleFen.ContractGallery>(gallery, efGallery)));
+                }
             if (ContractApplications != null)
                 foreach (ContractApplication application in ContractApplications)
                     if ((e = application.UpdateEntity(ref context, efContract.ContractApplications, context.ContractApplications, ID, organization)) != null)
@@ -240,9 +245,11 @@ namespace AlveNia
                 entry.Entity.UpdatingDate = DateTime.Now;
             }
             context.SaveChanges();
-            // A new document takes the ID its row was stored under.
+            // A new document or gallery takes the ID its row was stored under.
             foreach (Tuple<ContractDoc, CyleFen.ContractDoc> newDoc in newDocs)
                 newDoc.Item1.EntryId = newDoc.Item2.DocumentID;
+            foreach (Tuple<ContractGallery, CyleFen.ContractGallery> newGallery in newGalleries)
+                newGallery.Item1.EntryId = newGallery.Item2.GalleryID;
             New = false;
             Logger.WriteGeneralVerbose("Contract class - Save", "Contract #{0} saved by user {1}", ID, UserID);
             return ID;
