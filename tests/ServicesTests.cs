@@ -198,6 +198,8 @@ namespace Tests
                 AlveNia.Contract lease = ContractManager.GetContract(id, infoPipe, new ContractSectionPaging().SetDontPage(), out var role, out var permissions);
                 lease.ContractFieldGroups.Single(g => g.EntryId == groupID).ContractFields.Single(f => f.EntryId == fieldID).FieldValue = "Beach";
                 ContractManager.SaveContract(lease, infoPipe);
+                // A single-record group, as the administration pages store it.
+                using (var context = new TopContractsV01Entities()) { context.FieldGroups.Find(groupID).SingleRecord = true; context.SaveChanges(); }
                 // The field groups are cached for the process: those of this test's database.
                 AlveNia.ApplicationCachedData.reInitCacheData();
 
@@ -214,7 +216,7 @@ namespace Tests
                         var factory = new ChannelFactory<IContractsClient>(new BasicHttpBinding(), new EndpointAddress(address));
                         IContractsClient client = factory.CreateChannel();
                         DralaLix.Contract contract = client.GetContract(access, id);
-                        premises = ((DralaLix.TextField)contract.MultipleRecordGroups[groupID].Records.Values.Single().Fields.Values.Single(f => f.FieldID == fieldID)).FieldValue;
+                        premises = ((DralaLix.TextField)contract.SingleRecordGroups[groupID][fieldID]).FieldValue;
                         contract.ContractProperties.Description = "Moved";
                         rejected = client.SaveContract(access, contract, null);
                         contract = client.GetContract(access, id);
@@ -235,6 +237,8 @@ namespace Tests
                 {
                     CyleFen.Contract stored = context.Contracts.Single(c => c.ContractID == id);
                     Assert.Equal(new[] { "Lease Dor", null }, new[] { stored.Name, stored.Description });
+                    // The service's save updates the group's one stored record.
+                    Assert.Equal(new long?[] { 1 }, stored.ContractFields.Select(f => f.RecordCounter));
                 }
             }
             finally

@@ -367,8 +367,8 @@ namespace DralaLix
                 {
                     contractField.Deleted = false;
                     contractField.New = false;
-                    // Fixed RecordCounter written for every field of a single record.
-                    contractField.RecordCounter = -999999;
+                    // A single record is the group's record 1, as the data layer stores it.
+                    contractField.RecordCounter = 1;
                 }
 
                 // Dispatch is by exact runtime type name, so a subclass of a listed field type
