@@ -210,28 +210,21 @@ namespace AlveNia
                 foreach (ContractActivity activity in ContractActivities)
                     if ((e = activity.UpdateEntity(ref context, efContract.ContractActivities, context.ContractActivities, ID, organization)) != null)
                         throw e;
-            List<Tuple<ContractDoc, CyleFen.ContractDoc>> newDocs = new List<Tuple<ContractDoc, CyleFen.ContractDoc>>();
+            // A new document or gallery takes the ID its row is stored under (the business layer
+            // names its file or folder by it).
+            List<Action> takeNewIDs = new List<Action>();
             if (ContractDocs != null)
                 foreach (ContractDoc doc in ContractDocs)
-                {
-                    List<CyleFen.ContractDoc> storedDocs = efContract.ContractDocs.ToList();
-                    if ((e = doc.UpdateEntity(ref context, efContract.ContractDocs, context.ContractDocs, ID, organization)) != null)
+                    if ((e = saveNewWithID(doc, ref context, efContract.ContractDocs, context.ContractDocs, ID, organization, takeNewIDs)) != null)
                         throw e;
-                    newDocs.AddRange(efContract.ContractDocs.Except(storedDocs).Select(efDoc => new Tuple<ContractDoc, CyleFen.ContractDoc>(doc, efDoc)));
-                }
             if (ContractTodos != null)
                 foreach (ContractTodo todo in ContractTodos)
                     if ((e = todo.UpdateEntity(ref context, efContract.ContractTodos, context.ContractTodos, ID, organization)) != null)
                         throw e;
-            List<Tuple<ContractGallery, CyleFen.ContractGallery>> newGalleries = new List<Tuple<ContractGallery, CyleFen.ContractGallery>>();
             if (ContractGalleries != null)
                 foreach (ContractGallery gallery in ContractGalleries)
-                {
-                    List<CyleFen.ContractGallery> storedGalleries = efContract.ContractGalleries.ToList();
-                    if ((e = gallery.UpdateEntity(ref context, efContract.ContractGalleries, context.ContractGalleries, ID, organization)) != null)
+                    if ((e = saveNewWithID(gallery, ref context, efContract.ContractGalleries, context.ContractGalleries, ID, organization, takeNewIDs)) != null)
                         throw e;
-                    newGalleries.AddRange(efContract.ContractGalleries.Except(storedGalleries).Select(efGallery => new Tuple<ContractGallery, CyleFen.ContractGallery>(gallery, efGallery)));
-                }
             if (ContractApplications != null)
                 foreach (ContractApplication application in ContractApplications)
                     if ((e = application.UpdateEntity(ref context, efContract.ContractApplications, context.ContractApplications, ID, organization)) != null)
@@ -245,14 +238,24 @@ namespace AlveNia
                 entry.Entity.UpdatingDate = DateTime.Now;
             }
             context.SaveChanges();
-            // A new document or gallery takes the ID its row was stored under.
-            foreach (Tuple<ContractDoc, CyleFen.ContractDoc> newDoc in newDocs)
-                newDoc.Item1.EntryId = newDoc.Item2.DocumentID;
-            foreach (Tuple<ContractGallery, CyleFen.ContractGallery> newGallery in newGalleries)
-                newGallery.Item1.EntryId = newGallery.Item2.GalleryID;
+            takeNewIDs.ForEach(takeNewID => takeNewID());
             New = false;
             Logger.WriteGeneralVerbose("Contract class - Save", "Contract #{0} saved by user {1}", ID, UserID);
             return ID;
+        }
+
+        /// <summary>
+        /// Saves an entry into the contract's rows; a row it adds gets, once stored, its ID passed
+        /// back to the entry by the action added to takeNewIDs.
+        /// </summary>
+        private static Exception saveNewWithID<T>(ContractRelatedEntryOneToMany<T> entry, ref CyleFen.TopContractsV01Entities context, ICollection<T> rows, DbSet<T> contextRows,
+                                                  long ID, Guid organization, List<Action> takeNewIDs) where T : CyleFen.EFContractRelatedEntry
+        {
+            List<T> stored = rows.ToList();
+            Exception e = entry.UpdateEntity(ref context, rows, contextRows, ID, organization);
+            foreach (T row in rows.Except(stored).ToList())
+                takeNewIDs.Add(() => entry.EntryId = row.EntryIdentifier.Value);
+            return e;
         }
 
         /// <summary>
