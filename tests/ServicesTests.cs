@@ -79,31 +79,40 @@ namespace Tests
             BelneVio.Tests.SetConnectionString("name=TopContractsV01Entities");
         }
 
-        [Fact]
-        public void SystemTableIsReadThroughTheServiceWithTheCallersAccessIdentifier()
+        /// <summary>
+        /// Hosts the service at 127.0.0.1 on the port and makes the calls through a client of it.
+        /// Mono's WCF leaves an ambient transaction on the thread that opens a service host, which
+        /// breaks the database work done there later: host and client get a thread of their own.
+        /// </summary>
+        static void CallHosted<TService, TClient>(int port, Action<TClient> calls)
         {
-            DralaLix.SystemTable statuses = null;
-            FaultException<Error> fault = null;
-            // Mono's WCF leaves an ambient transaction on the thread that opens a service host,
-            // which breaks the database work done there later: host and client get a thread of
-            // their own.
             var thread = new Thread(() =>
             {
-                var address = new Uri("http://127.0.0.1:47180/SystemTables.svc");
-                using (var host = new ServiceHost(typeof(SystemTables), address))
+                var address = new Uri("http://127.0.0.1:" + port + "/" + typeof(TService).Name + ".svc");
+                using (var host = new ServiceHost(typeof(TService), address))
                 {
-                    host.AddServiceEndpoint(typeof(SystemTables), new BasicHttpBinding(), "");
+                    host.AddServiceEndpoint(typeof(TService), new BasicHttpBinding(), "");
                     host.Open();
-                    var factory = new ChannelFactory<ISystemTablesClient>(new BasicHttpBinding(), new EndpointAddress(address));
-                    ISystemTablesClient client = factory.CreateChannel();
-                    statuses = client.ReadSysTable(CommonTables.Statuses, access, false);
-                    try { client.ReadSysTable(CommonTables.Statuses, "nobody" + org, false); }
-                    catch (FaultException<Error> e) { fault = e; }
+                    var factory = new ChannelFactory<TClient>(new BasicHttpBinding(), new EndpointAddress(address));
+                    calls(factory.CreateChannel());
                     factory.Close();
                 }
             });
             thread.Start();
             thread.Join();
+        }
+
+        [Fact]
+        public void SystemTableIsReadThroughTheServiceWithTheCallersAccessIdentifier()
+        {
+            DralaLix.SystemTable statuses = null;
+            FaultException<Error> fault = null;
+            CallHosted<SystemTables, ISystemTablesClient>(47180, client =>
+            {
+                statuses = client.ReadSysTable(CommonTables.Statuses, access, false);
+                try { client.ReadSysTable(CommonTables.Statuses, "nobody" + org, false); }
+                catch (FaultException<Error> e) { fault = e; }
+            });
 
             Assert.Contains(statuses.Records, r => r.ShortDescription == "Open " + org);
             Assert.Equal((int)ErrorCodes.AuthenticationFailed, fault.Detail.Code);
@@ -205,28 +214,16 @@ namespace Tests
 
                 ActionResultsWithID rejected = null, saved = null;
                 string premises = null;
-                // Host and client on a thread of their own, as for the system tables.
-                var thread = new Thread(() =>
+                CallHosted<Contracts, IContractsClient>(47181, client =>
                 {
-                    var address = new Uri("http://127.0.0.1:47181/Contracts.svc");
-                    using (var host = new ServiceHost(typeof(Contracts), address))
-                    {
-                        host.AddServiceEndpoint(typeof(Contracts), new BasicHttpBinding(), "");
-                        host.Open();
-                        var factory = new ChannelFactory<IContractsClient>(new BasicHttpBinding(), new EndpointAddress(address));
-                        IContractsClient client = factory.CreateChannel();
-                        DralaLix.Contract contract = client.GetContract(access, id);
-                        premises = ((DralaLix.TextField)contract.SingleRecordGroups[groupID][fieldID]).FieldValue;
-                        contract.ContractProperties.Description = "Moved";
-                        rejected = client.SaveContract(access, contract, null);
-                        contract = client.GetContract(access, id);
-                        contract.ContractProperties.Name = "Lease Dor";
-                        saved = client.SaveContract(access, contract, null);
-                        factory.Close();
-                    }
+                    DralaLix.Contract contract = client.GetContract(access, id);
+                    premises = ((DralaLix.TextField)contract.SingleRecordGroups[groupID][fieldID]).FieldValue;
+                    contract.ContractProperties.Description = "Moved";
+                    rejected = client.SaveContract(access, contract, null);
+                    contract = client.GetContract(access, id);
+                    contract.ContractProperties.Name = "Lease Dor";
+                    saved = client.SaveContract(access, contract, null);
                 });
-                thread.Start();
-                thread.Join();
 
                 Assert.Equal("Beach", premises);
                 Assert.Equal(-1, rejected.ResultID);
