@@ -180,8 +180,14 @@ namespace Tests
             Request<DashboardController>("http://127.0.0.1/Dashboard/CreateContract", true).CreateContract("Lease Lod", (int)typeID, (int)statusID, null);
             var storage = new TopContractsStorage.StorageManager();
             storage.SaveFile(storage.BuildRootPath(id), "1.txt", System.Text.Encoding.UTF8.GetBytes("Berth" + org.ToString("N")));
-            found = Member(((JsonResult)Request<SearchController>("http://127.0.0.1/Search/GetAdvancedSearchResults", true).GetAdvancedSearchResults(new AlveNia.AdvancedSearchPagingModel { AdvancedSearchPhrase = "{}", rootEntityTypeID = categoryID, SearchInsideFilesText = "Berth" + org.ToString("N") })).Data, "rows");
-            Assert.Equal(new[] { id }, ((System.Collections.Generic.List<ContractSearchResult>)found).Select(r => r.ContractID));
+            // With a name as well, they are narrowed by it (letter case aside); records counts the items listed.
+            foreach (var phrase in new[] { "{}", "{\"Name\":\"jaffa\"}", "{\"Name\":\"Lod\"}" })
+            {
+                object reply = ((JsonResult)Request<SearchController>("http://127.0.0.1/Search/GetAdvancedSearchResults", true).GetAdvancedSearchResults(new AlveNia.AdvancedSearchPagingModel { AdvancedSearchPhrase = phrase, rootEntityTypeID = categoryID, SearchInsideFilesText = "Berth" + org.ToString("N") })).Data;
+                var ids = ((System.Collections.Generic.List<ContractSearchResult>)Member(reply, "rows")).Select(r => r.ContractID).ToArray();
+                Assert.Equal(phrase.Contains("Lod") ? new long[0] : new[] { id }, ids);
+                Assert.Equal(ids.Length, Member(reply, "records"));
+            }
             string statuses = ((ContentResult)Request<ContractController>("http://127.0.0.1/Contract/SysTableGet", true).SysTableGet("Statuses")).Content;
             Assert.Contains("Open " + org, statuses);
         }

@@ -507,7 +507,7 @@ namespace AlbeRio
             {
                 findContractsForSearchInsideFiles(model.SearchInsideFilesText, SearchType.Advanced,cl.SearchParamsCount,ref FinalList);
             }
-            return new KeyValuePair<List<long>, int>(FinalList, ids.Value);
+            return new KeyValuePair<List<long>, int>(FinalList, SearchInsideFiles ? FinalList.Count : ids.Value);
         }
 
 

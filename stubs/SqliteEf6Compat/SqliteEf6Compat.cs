@@ -49,7 +49,7 @@ namespace SqliteEf6Compat
     }
 
     // String.Contains/StartsWith/IndexOf become CHARINDEX(needle, haystack[, start]) (1-based, 0 = none),
-    // another SQLite.Interop-only function.
+    // another SQLite.Interop-only function. It ignores letter case, as SQL Server's default collation does.
     [SQLiteFunction(Name = "CHARINDEX", Arguments = -1, FuncType = FunctionType.Scalar)]
     public sealed class CharIndexFunction : SQLiteFunction
     {
@@ -59,7 +59,7 @@ namespace SqliteEf6Compat
             string needle = Convert.ToString(args[0]), hay = Convert.ToString(args[1]);
             int start = args.Length > 2 && !(args[2] is DBNull) ? Math.Max(1, Convert.ToInt32(args[2])) : 1;
             if (start > hay.Length + 1) return 0L;
-            return (long)(hay.IndexOf(needle, start - 1, StringComparison.Ordinal) + 1);
+            return (long)(hay.IndexOf(needle, start - 1, StringComparison.OrdinalIgnoreCase) + 1);
         }
     }
 
