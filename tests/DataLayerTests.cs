@@ -169,6 +169,15 @@ namespace Tests
             read.Save((int)userID, false);
             read = new AlveNia.Contract(id, new ContractSectionPaging().SetDontPage(), userID, ContractSections.Fields);
             Assert.Equal("Old port", read.ContractFieldGroups.Single(g => g.EntryId == site.FieldGroupID).ContractFields.Single().FieldValue);
+
+            // A new record, stored first with its owner (as the record dialog's save does), then saved with its owner again, keeps one.
+            var record = new AlveNia.Contract(org, "", saved.ID.Value, null, userID, 0, null);
+            record.ID = new AlveNia.Contract(org, "", saved.ID.Value, null, userID, roleID).SaveEntityRecord((int)userID, false);
+            record.New = false;
+            record.ContractFieldGroups.Single().ContractFields.Single(f => f.EntryId == nameFieldID).FieldValue = "New port";
+            record.Save((int)userID, false);
+            read = new AlveNia.Contract(record.ID, new ContractSectionPaging().SetDontPage(), userID, ContractSections.Fields | ContractSections.AuthorizedEntities);
+            Assert.Equal(new object[] { "New port", userID, roleID }, new object[] { read.ContractFieldGroups.Single().ContractFields.Single(f => f.EntryId == nameFieldID).FieldValue, read.ContractUsers.Single().EntryId, read.ContractUsers.Single().RoleID });
         }
 
         [Fact]

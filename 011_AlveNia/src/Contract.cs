@@ -202,8 +202,10 @@ namespace AlveNia
                 foreach (ContractFieldGroup group in ContractFieldGroups)
                     if ((e = group.UpdateEntity(ref context, efContract.ContractFields, context.ContractFields, ID, organization)) != null)
                         throw e;
+            // A new entry of a user the item already lists (a new catalogue record's owner, stored
+            // when the record was created) adds no second row.
             if (ContractUsers != null)
-                foreach (ContractUser user in ContractUsers)
+                foreach (ContractUser user in ContractUsers.Where(u => !(u.New && efContract.ContractUsers.Any(s => s.UserID == u.EntryId))))
                     if ((e = user.UpdateEntity(ref context, efContract.ContractUsers, context.ContractUsers, ID, organization)) != null)
                         throw e;
             if (ContractActivities != null)
