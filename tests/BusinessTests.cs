@@ -135,12 +135,22 @@ namespace Tests
             long first = organization.SaveLease(infoPipe, "Lease Akko", "Wall");
             long second = organization.SaveLease(infoPipe, "Lease Akko 2", "Gate");
             ContractManager.CreateLinkBetweenItems(infoPipe, first, second);
+            using (var context = new TopContractsV01Entities())
+            {
+                var search = new CyleFen.SaveSearch { OrganizationIdentifier = org, Name = "Akko", UserId = userID };
+                search.SearchResultsContracts.Add(new CyleFen.SearchResultsContract { ContractId = first, OrganizationIdentifier = org });
+                context.SaveSearches.Add(search);
+                context.SaveChanges();
+            }
             Func<long, IEnumerable<long>> links = id => ContractManager.GetContract(id, infoPipe, new ContractSectionPaging().SetDontPage(), out var r, out var p).ContractRelations.Select(l => l.ContractID);
             Assert.Equal(new[] { second }, links(first));
             Assert.Equal(new[] { first }, links(second));
 
             ContractManager.DeleteContract(first, infoPipe);
             Assert.Empty(links(second));
+            // A saved search that held it no longer lists it.
+            using (var context = new TopContractsV01Entities())
+                Assert.False(context.SearchResultsContracts.Any(r => r.ContractId == first) || context.ContractUpdateDetails.Any(d => d.ContractID == first));
         }
 
         [Fact]

@@ -180,6 +180,8 @@ namespace AlveNia
                 context.ContractTodos.RemoveRange(efContract.ContractTodos);
                 context.ContractActivities.RemoveRange(efContract.ContractActivities);
                 context.ContractDocs.RemoveRange(efContract.ContractDocs);
+                context.SearchResultsContracts.RemoveRange(context.SearchResultsContracts.Where(r => r.ContractId == ID));
+                context.ContractUpdateDetails.RemoveRange(context.ContractUpdateDetails.Where(d => d.ContractID == ID));
                 context.Contracts.Remove(efContract);
                 context.SaveChanges();
                 return ID;
