@@ -108,6 +108,9 @@ namespace Tests
             // The copy's document is read from the copy's own folder.
             new ContractManager().GetContractDocByDocID(copyID, copy.ContractDocs.Single().EntryId, infoPipe, out string copiedFile);
             Assert.Equal("Ground floor", File.ReadAllText(copiedFile));
+            // With no interval and no fixed date (the copy dialog's default), the events keep their dates.
+            copyID = ContractManager.CloneContract(id, infoPipe, "Lease Nazareth 3", (int)typeID, (int)statusID, false, false, true, false, false, null, null, null, false, null, null);
+            Assert.Equal(new DateTime(2030, 1, 31), ContractManager.GetContract(copyID, infoPipe, new ContractSectionPaging().SetDontPage(), out role, out permissions).ContractActivities.Single().ActivityStart);
         }
 
         [Fact]
