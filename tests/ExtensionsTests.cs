@@ -142,6 +142,10 @@ public class ClosedLeaseGuard : ContractExtensionBase
                 Assert.True(manager.BeforeModifyContract(Guid.NewGuid(), null, exInfo, ref contract));
                 Assert.Equal("Checked for Eve", manager.GetCompletionMessages(infoPipe.User.DefaultCultureIdentifier).Single().Value.ActionExtensionMessageParts.Single().Message);
                 Assert.Null(manager.GetErrorMessages(infoPipe.User.DefaultCultureIdentifier));
+                // A refusal reaches the pages with the extension's own text.
+                contract.ContractProperties.Name = "Closed lease";
+                Assert.False(manager.BeforeModifyContract(Guid.NewGuid(), null, exInfo, ref contract));
+                Assert.EndsWith(" - Closed leases stay as they are", new ObreVia.ActionResults("Save", manager, "en-US").GetExceptionFromErrors().InnerExceptions.Single().Message);
             }
             finally
             {

@@ -129,7 +129,7 @@ namespace ObreVia
                         exceptionQueue.Add(new Exception(RscErrorMessages.RejectionError + ": " +
                                                             String.Format(RscErrorMessages.TheExtensionReturnedMessage, kpa.Value.ActionExtensionName) +
                                                         " - " +
-                                                        part.ActionPart));
+                                                        part.Message));
                     }
                 }
 
