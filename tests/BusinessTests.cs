@@ -108,6 +108,9 @@ namespace Tests
             // The copy's document is read from the copy's own folder.
             new ContractManager().GetContractDocByDocID(copyID, copy.ContractDocs.Single().EntryId, infoPipe, out string copiedFile);
             Assert.Equal("Ground floor", File.ReadAllText(copiedFile));
+            // With no interval and no fixed date (the copy dialog's default), the events keep their dates.
+            copyID = ContractManager.CloneContract(id, infoPipe, "Lease Nazareth 3", (int)typeID, (int)statusID, false, false, true, false, false, null, null, null, false, null, null);
+            Assert.Equal(new DateTime(2030, 1, 31), ContractManager.GetContract(copyID, infoPipe, new ContractSectionPaging().SetDontPage(), out role, out permissions).ContractActivities.Single().ActivityStart);
         }
 
         [Fact]
@@ -135,12 +138,22 @@ namespace Tests
             long first = organization.SaveLease(infoPipe, "Lease Akko", "Wall");
             long second = organization.SaveLease(infoPipe, "Lease Akko 2", "Gate");
             ContractManager.CreateLinkBetweenItems(infoPipe, first, second);
+            using (var context = new TopContractsV01Entities())
+            {
+                var search = new CyleFen.SaveSearch { OrganizationIdentifier = org, Name = "Akko", UserId = userID };
+                search.SearchResultsContracts.Add(new CyleFen.SearchResultsContract { ContractId = first, OrganizationIdentifier = org });
+                context.SaveSearches.Add(search);
+                context.SaveChanges();
+            }
             Func<long, IEnumerable<long>> links = id => ContractManager.GetContract(id, infoPipe, new ContractSectionPaging().SetDontPage(), out var r, out var p).ContractRelations.Select(l => l.ContractID);
             Assert.Equal(new[] { second }, links(first));
             Assert.Equal(new[] { first }, links(second));
 
             ContractManager.DeleteContract(first, infoPipe);
             Assert.Empty(links(second));
+            // A saved search that held it no longer lists it.
+            using (var context = new TopContractsV01Entities())
+                Assert.False(context.SearchResultsContracts.Any(r => r.ContractId == first) || context.ContractUpdateDetails.Any(d => d.ContractID == first));
         }
 
         [Fact]

@@ -180,6 +180,8 @@ namespace AlveNia
                 context.ContractTodos.RemoveRange(efContract.ContractTodos);
                 context.ContractActivities.RemoveRange(efContract.ContractActivities);
                 context.ContractDocs.RemoveRange(efContract.ContractDocs);
+                context.SearchResultsContracts.RemoveRange(context.SearchResultsContracts.Where(r => r.ContractId == ID));
+                context.ContractUpdateDetails.RemoveRange(context.ContractUpdateDetails.Where(d => d.ContractID == ID));
                 context.Contracts.Remove(efContract);
                 context.SaveChanges();
                 return ID;
@@ -202,8 +204,10 @@ namespace AlveNia
                 foreach (ContractFieldGroup group in ContractFieldGroups)
                     if ((e = group.UpdateEntity(ref context, efContract.ContractFields, context.ContractFields, ID, organization)) != null)
                         throw e;
+            // A new entry of a user the item already lists (a new catalogue record's owner, stored
+            // when the record was created) adds no second row.
             if (ContractUsers != null)
-                foreach (ContractUser user in ContractUsers)
+                foreach (ContractUser user in ContractUsers.Where(u => !(u.New && efContract.ContractUsers.Any(s => s.UserID == u.EntryId))))
                     if ((e = user.UpdateEntity(ref context, efContract.ContractUsers, context.ContractUsers, ID, organization)) != null)
                         throw e;
             if (ContractActivities != null)
