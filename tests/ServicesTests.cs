@@ -148,6 +148,11 @@ namespace Tests
             using (var context = new TopContractsV01Entities())
                 Assert.Equal("PREMISES" + org + "COPY", context.Fields.Single(f => f.FieldGroupID == copyID && f.FieldGroup.ExternalID == "TERMS" + org).ExternalID);
             Assert.True(new SystemTables().CheckFieldGroupExistance("TERMS" + org));
+
+            // An unknown caller gets the fault every other operation gives.
+            foreach (Action import in new Action[] { () => new SystemTables().ImportContractType("terms copy " + org, "nobody" + org),
+                () => new SystemTables().ImportFieldGroup("terms copy " + org, "nobody" + org), () => new SystemTables().ImportCatalog("terms copy " + org, false, "nobody" + org) })
+                Assert.Equal((int)ErrorCodes.AuthenticationFailed, Assert.Throws<FaultException<Error>>(import).Detail.Code);
         }
 
         [Fact]

@@ -1313,10 +1313,14 @@ namespace ObreVia
             return DataImport.GetContractTypeFromXML(StrContract);
         }
 
-        [OperationContract]
+        [OperationContract, FaultContract(typeof(Error))]
         public int ImportContractType(string FileName, String accessIdentifier)
         {
             impersonatedAccessIdentifier(accessIdentifier);
+            if (infoPipe.User == null)
+            {
+                throw new FaultException<Error>(new Error(ErrorCodes.AuthenticationFailed), "Authentication failed", new FaultCode(ErrorCodes.AuthenticationFailed.ToString()));
+            }
             if (!FileName.ToLower().Contains(".xml"))
             {
                 FileName += ".xml";
@@ -1367,10 +1371,14 @@ namespace ObreVia
 
             DataExport.ExportFieldGroup(FieldGroupId, FileName);
         }
-        [OperationContract]
+        [OperationContract, FaultContract(typeof(Error))]
         public int ImportFieldGroup(string FileName, String accessIdentifier)
         {
             impersonatedAccessIdentifier(accessIdentifier);
+            if (infoPipe.User == null)
+            {
+                throw new FaultException<Error>(new Error(ErrorCodes.AuthenticationFailed), "Authentication failed", new FaultCode(ErrorCodes.AuthenticationFailed.ToString()));
+            }
             if (!FileName.ToLower().Contains(".xml"))
             {
                 FileName += ".xml";
@@ -1447,10 +1455,14 @@ namespace ObreVia
             return Manager.GetLastCatalogCreated();
         }
 
-        [OperationContract]
+        [OperationContract, FaultContract(typeof(Error))]
         public int ImportCatalog(string FileName, bool IncludeData, String accessIdentifier)
         {
             impersonatedAccessIdentifier(accessIdentifier);
+            if (infoPipe.User == null)
+            {
+                throw new FaultException<Error>(new Error(ErrorCodes.AuthenticationFailed), "Authentication failed", new FaultCode(ErrorCodes.AuthenticationFailed.ToString()));
+            }
             if (!FileName.ToLower().Contains(".xml"))
             {
                 FileName += ".xml";
