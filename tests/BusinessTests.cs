@@ -270,9 +270,12 @@ namespace Tests
             {
                 var copies = context.ContractTypes.Where(c => c.OrganizationIdentifier == org && c.IsCatalog == true && c.ContractTypeID != catalogID).ToList();
                 Assert.Equal(2, copies.Count);
+                // Each copy's group carries the file's group name and external ID.
+                Assert.Equal(new[] { "SUPPLIER" + org, "SUPPLIERJSON" + org }.OrderBy(x => x), copies.Select(c => c.FieldGroupsContractTypesMAPs.Single().FieldGroup.ExternalID).OrderBy(x => x));
                 foreach (var copy in copies)
                 {
                     var fields = copy.FieldGroupsContractTypesMAPs.Single().FieldGroup.Fields.OrderBy(f => f.FieldType).ToList();
+                    Assert.Equal("Supplier", fields[0].FieldGroup.FieldGroupsLNGs.Single().DescShort);
                     Assert.Equal("Local", fields[1].FieldListItems.Single().FieldListItemsLNGs.Single().DescShort);
                     Assert.Equal(new[] { "Acme", fields[1].FieldListItems.Single().FieldListItemID.ToString(), "Globex", "" }, copy.Contracts.OrderBy(c => c.ContractID).ToList()
                         .SelectMany(c => fields.Select(f => c.ContractFields.Single(v => v.FieldID == f.FieldID).FieldValue ?? "")));

@@ -760,6 +760,15 @@ namespace AlbeRio
                 }
 
                 objCatalog.Catalog.EntryTexts = entryTexts;
+
+                // The file names its field group by ID (B4): the new catalogue's group takes that
+                // group's texts and external ID.
+                if (ws.Cell(4, 2).TryGetValue<long>(out var fieldGroupID) && AlveNia.SystemTables.FieldGroup.CheckFieldGroupExistance(fieldGroupID))
+                {
+                    FieldGroupInfo fileGroup = FieldGroupsXML.GetFieldGroupInfo(AlveNia.SystemTables.FieldGroup.GetEfFieldGroupByID(fieldGroupID));
+                    objCatalog.CatalogFieldGroup.ExternalID = fileGroup.ExternalID;
+                    objCatalog.CatalogFieldGroup.FieldGroupTexts = fileGroup.FieldGroupTexts;
+                }
             }
             else
             {

@@ -301,6 +301,14 @@ namespace AlveNia
 
                 AlveNia.SystemTables.FieldGroup efDBFieldGroup = new AlveNia.SystemTables.FieldGroup(efCatalog.FieldGroupsContractTypesMAPs.First().FieldGroup);
                 FieldGroupDto efFieldGroup = new FieldGroupDto(efDBFieldGroup);
+                // The group the data layer made with a new catalogue (named as the catalogue) takes
+                // the texts and external ID of the file's group, where the file gives them.
+                if (transformedXMLData.CatalogFieldGroup.FieldGroupTexts?.Count > 0)
+                {
+                    efFieldGroup.ExternalID = transformedXMLData.CatalogFieldGroup.ExternalID;
+                    efFieldGroup.Languages = transformedXMLData.CatalogFieldGroup.FieldGroupTexts.Select(t => t.CultureID).ToList();
+                    efFieldGroup.EntryTexts = transformedXMLData.CatalogFieldGroup.FieldGroupTexts.Select(t => new SysTableEntryText() { DescShort = t.DescShort, DescLong = t.DescLong }).ToList();
+                }
                 FieldGroupsXML.AddFieldsInGroup(transformedXMLData.CatalogFieldGroup.Fields, ref efFieldGroup);
                 fieldGroupDTOList = AlveNia.SystemTables.FieldGroup.GetListFromDto(new List<FieldGroupDto> { efFieldGroup });
             }
