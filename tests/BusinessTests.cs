@@ -252,6 +252,9 @@ namespace Tests
             Assert.Equal("Acme", workbook.Worksheet("Export Data").Cell(2, 2).GetString());
 
             // A row whose record the catalogue doesn't hold comes in as a new record of it; the rows of its records add none.
+            // The selector list and the catalogue groups' models, read (and cached) before the imports, show what they save.
+            Assert.Equal(new[] { "Acme" }, new CatalogService().GetSelectorFieldList(catalogID).Select(c => c.Value.Value));
+            new FieldGroupsOfCatalogsService().GetCatalogFieldGroupModels();
             workbook.Worksheet("Export Data").Cell(3, 1).Value = recordID + 1000;
             workbook.Worksheet("Export Data").Cell(3, 2).Value = "Globex";
             new DataImportManager().ImportCatalogFromExcel(infoPipe, workbook, true);
@@ -270,12 +273,14 @@ namespace Tests
             {
                 var copies = context.ContractTypes.Where(c => c.OrganizationIdentifier == org && c.IsCatalog == true && c.ContractTypeID != catalogID).ToList();
                 Assert.Equal(2, copies.Count);
-                // Each copy's group carries the file's group name and external ID.
+                // Each copy's group carries the file's group name and external ID, and its fields are listed with their names.
                 Assert.Equal(new[] { "SUPPLIER" + org, "SUPPLIERJSON" + org }.OrderBy(x => x), copies.Select(c => c.FieldGroupsContractTypesMAPs.Single().FieldGroup.ExternalID).OrderBy(x => x));
+                var models = new FieldGroupsOfCatalogsService().GetCatalogFieldGroupModels();
                 foreach (var copy in copies)
                 {
                     var fields = copy.FieldGroupsContractTypesMAPs.Single().FieldGroup.Fields.OrderBy(f => f.FieldType).ToList();
                     Assert.Equal("Supplier", fields[0].FieldGroup.FieldGroupsLNGs.Single().DescShort);
+                    Assert.Equal(new[] { "Name", "Kind" }, models.Single(m => m.EntryId == fields[0].FieldGroupID).Fields.OrderBy(f => f.FieldType).Select(f => f.FieldName));
                     Assert.Equal("Local", fields[1].FieldListItems.Single().FieldListItemsLNGs.Single().DescShort);
                     Assert.Equal(new[] { "Acme", fields[1].FieldListItems.Single().FieldListItemID.ToString(), "Globex", "" }, copy.Contracts.OrderBy(c => c.ContractID).ToList()
                         .SelectMany(c => fields.Select(f => c.ContractFields.Single(v => v.FieldID == f.FieldID).FieldValue ?? "")));

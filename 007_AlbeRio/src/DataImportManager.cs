@@ -709,6 +709,7 @@ namespace AlbeRio
                             }
 
                             ContractManager.SaveCatalogRecord(contract, InfoPipe);
+                            new CatalogService().RefreshCache(contract.Properties.ContractTypeID);
                         }   
                     }
                 }
@@ -1321,6 +1322,7 @@ namespace AlbeRio
                                 }
 
                                 ContractManager.SaveCatalogRecord(contract, InfoPipe);
+                                new CatalogService().RefreshCache(contract.Properties.ContractTypeID);
                             }
                         }
                     }
@@ -1366,6 +1368,7 @@ namespace AlbeRio
                             }
 
                             ContractManager.SaveCatalogRecord(contract, InfoPipe);
+                            new CatalogService().RefreshCache(contract.Properties.ContractTypeID);
                         }
                     }
                 }

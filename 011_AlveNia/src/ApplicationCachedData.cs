@@ -882,6 +882,8 @@ namespace AlveNia
             _catalogsFieldGroupsCache = null;
             _savedSearchesCache = null;
             _wordDocTemplatesName = null;
+            // The field names the group models read, kept apart (nothing else reloads them).
+            CachedData.ClearCachedData();
         }
 
         /// <summary>
