@@ -709,6 +709,7 @@ namespace AlbeRio
                             }
 
                             ContractManager.SaveCatalogRecord(contract, InfoPipe);
+                            new CatalogService().RefreshCache(contract.Properties.ContractTypeID);
                         }   
                     }
                 }
@@ -760,6 +761,15 @@ namespace AlbeRio
                 }
 
                 objCatalog.Catalog.EntryTexts = entryTexts;
+
+                // The file names its field group by ID (B4): the new catalogue's group takes that
+                // group's texts and external ID.
+                if (ws.Cell(4, 2).TryGetValue<long>(out var fieldGroupID) && AlveNia.SystemTables.FieldGroup.CheckFieldGroupExistance(fieldGroupID))
+                {
+                    FieldGroupInfo fileGroup = FieldGroupsXML.GetFieldGroupInfo(AlveNia.SystemTables.FieldGroup.GetEfFieldGroupByID(fieldGroupID));
+                    objCatalog.CatalogFieldGroup.ExternalID = fileGroup.ExternalID;
+                    objCatalog.CatalogFieldGroup.FieldGroupTexts = fileGroup.FieldGroupTexts;
+                }
             }
             else
             {
@@ -1312,6 +1322,7 @@ namespace AlbeRio
                                 }
 
                                 ContractManager.SaveCatalogRecord(contract, InfoPipe);
+                                new CatalogService().RefreshCache(contract.Properties.ContractTypeID);
                             }
                         }
                     }
@@ -1357,6 +1368,7 @@ namespace AlbeRio
                             }
 
                             ContractManager.SaveCatalogRecord(contract, InfoPipe);
+                            new CatalogService().RefreshCache(contract.Properties.ContractTypeID);
                         }
                     }
                 }
