@@ -168,6 +168,15 @@ namespace Tests
             long id = long.Parse(created[0].Split('=').Last());
             var contract = (AlveNia.Contract)Member(((JsonResult)Request<ContractController>("http://127.0.0.1/Contract/GetData", true).GetData(id)).Data, "Contract");
             contract.Properties.Name = "Lease Jaffa port " + org;
+            contract.ContractFieldGroups.Single().ContractFields.Single().FieldValue = "1200";
+            using (var context = new CyleFen.TopContractsV01Entities())
+            {
+                var eventType = new CyleFen.EventType { OrganizationIdentifier = org };
+                eventType.EventTypesLNGs.Add(new CyleFen.EventTypesLNG { CultureId = "en-US", DescShort = "Notice", OrganizationIdentifier = org });
+                context.EventTypes.Add(eventType);
+                context.SaveChanges();
+                contract.ContractActivities.Add(new AlveNia.ContractActivity { New = true, ActivityName = "Renewal Haifa" + org.ToString("N"), EventTypeID = (int)eventType.EventTypeID, ActivityStart = new DateTime(2030, 1, 31) });
+            }
             Assert.Equal(true, ((JsonResult)Request<ContractController>("http://127.0.0.1/Contract/SaveContract", true).SaveContract(contract)).Data);
 
             contract = (AlveNia.Contract)Member(((JsonResult)Request<ContractController>("http://127.0.0.1/Contract/GetData", true).GetData(id)).Data, "Contract");
@@ -176,16 +185,20 @@ namespace Tests
             Assert.Equal(new[] { id }, ((System.Collections.Generic.List<AlveNia.SearchItemMatch>)found).Select(m => m.ID));
             found = Member(((JsonResult)Request<SearchController>("http://127.0.0.1/Search/GetSearchResults", true).GetSearchResults("", false, 0, 0, 10)).Data, "rows");
             Assert.Contains(id, ((System.Collections.Generic.List<AlveNia.SearchItemMatch>)found).Select(m => m.ID));
+            // An event's name is found in another letter case, its match listed with its type.
+            found = Member(((JsonResult)Request<SearchController>("http://127.0.0.1/Search/GetSearchResults", true).GetSearchResults("HAIFA" + org.ToString("N").ToUpper(), false, 0, 0, 10)).Data, "rows");
+            Assert.Contains("Renewal Haifa" + org.ToString("N") + " (Notice, ", ((System.Collections.Generic.List<AlveNia.SearchItemMatch>)found).Single(m => m.ID == id).PropertyMatches.Single().PropertyValue);
             // With a word inside files alone, the advanced search finds only the items whose files hold it.
             Request<DashboardController>("http://127.0.0.1/Dashboard/CreateContract", true).CreateContract("Lease Lod", (int)typeID, (int)statusID, null);
             var storage = new TopContractsStorage.StorageManager();
             storage.SaveFile(storage.BuildRootPath(id), "1.txt", System.Text.Encoding.UTF8.GetBytes("Berth" + org.ToString("N")));
             // With a name as well, they are narrowed by it (letter case aside); records counts the items listed.
-            foreach (var phrase in new[] { "{}", "{\"Name\":\"jaffa\"}", "{\"Name\":\"Lod\"}" })
+            // A number condition (premises above 1000, below 1000) narrows them as well.
+            foreach (var phrase in new[] { "{}", "{\"Name\":\"jaffa\"}", "{\"Name\":\"Lod\"}", "{\"Fields\":[{\"FieldID\":" + contract.ContractFieldGroups.Single().ContractFields.Single().EntryId + ",\"OperatorValue\":3,\"FieldValue2\":\"1000\"}]}", "{\"Fields\":[{\"FieldID\":" + contract.ContractFieldGroups.Single().ContractFields.Single().EntryId + ",\"OperatorValue\":1,\"FieldValue\":\"1000\"}]}" })
             {
                 object reply = ((JsonResult)Request<SearchController>("http://127.0.0.1/Search/GetAdvancedSearchResults", true).GetAdvancedSearchResults(new AlveNia.AdvancedSearchPagingModel { AdvancedSearchPhrase = phrase, rootEntityTypeID = categoryID, SearchInsideFilesText = "Berth" + org.ToString("N") })).Data;
                 var ids = ((System.Collections.Generic.List<ContractSearchResult>)Member(reply, "rows")).Select(r => r.ContractID).ToArray();
-                Assert.Equal(phrase.Contains("Lod") ? new long[0] : new[] { id }, ids);
+                Assert.Equal(phrase.Contains("Lod") || phrase.Contains("\"OperatorValue\":1") ? new long[0] : new[] { id }, ids);
                 Assert.Equal(ids.Length, Member(reply, "records"));
             }
             string statuses = ((ContentResult)Request<ContractController>("http://127.0.0.1/Contract/SysTableGet", true).SysTableGet("Statuses")).Content;

@@ -17,6 +17,7 @@ namespace AlveNia
         {
             TopContractsV01Entities context = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
 
+            groupsMultipleRecords = new Dictionary<long, int>();
             IQueryable<CyleFen.Contract> query = context.Contracts.Where(c => c.ContractUsers.Any(cu => cu.UserID == UserID));
             if (model != null && model.rootEntityTypeID > 0)
                 query = query.Where(c => c.ContractType.ParentContractTypeID == model.rootEntityTypeID);

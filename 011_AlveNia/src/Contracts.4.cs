@@ -486,14 +486,14 @@ namespace AlveNia
                 // midnight of that day match.
                 if (searchPhraseIsDate)
                 {
-                    newFilteredContractsSteps9 = newFilteredContractsSteps9.Where(ct => eventTypeIDs.Contains((long)ct.ActivityTypeID)
+                    newFilteredContractsSteps9 = newFilteredContractsSteps9.Where(ct => eventTypeIDs.Contains((long)ct.EventTypeID)
                         || ct.ActivityName.Contains(SearchPhrase)
                         || ct.ActivityDescription.Contains(SearchPhrase)
                         || ct.ActivityStart == dateSearchPhrase);
                 }
                 else
                 {
-                    newFilteredContractsSteps9 = newFilteredContractsSteps9.Where(ct => eventTypeIDs.Contains((long)ct.ActivityTypeID)
+                    newFilteredContractsSteps9 = newFilteredContractsSteps9.Where(ct => eventTypeIDs.Contains((long)ct.EventTypeID)
                         || ct.ActivityName.Contains(SearchPhrase)
                         || ct.ActivityDescription.Contains(SearchPhrase));
                 }
@@ -520,7 +520,7 @@ namespace AlveNia
                     // First throws if the activity's type is missing from the event type names.
                     // The compound name adds the type only when it differs from the activity name,
                     // for example "Renewal (Notice, 03/15/2024)".
-                    string eventTypeName = eventTypeNames.First(s => s.Key == contractActivity.ActivityTypeID).Value;
+                    string eventTypeName = eventTypeNames.First(s => s.Key == contractActivity.EventTypeID).Value;
                     string compoundActivityName = contractActivity.ActivityName + " (" + (eventTypeName != contractActivity.ActivityName ? eventTypeName + ", " : "") + contractActivity.ActivityStart.ToString(pattern) + ")";
                     if (contractActivity.ActivityName != null && contractActivity.ActivityName.ToLower().Contains(SearchPhrase.ToLower()))
                     {
@@ -538,7 +538,7 @@ namespace AlveNia
                         itemMatch.MatchScore += noteStartsWithCheck;
                     }
 
-                    if (eventTypeIDs.Contains((long)contractActivity.ActivityTypeID))
+                    if (eventTypeIDs.Contains((long)contractActivity.EventTypeID))
                     {
                         itemMatch.PropertyMatches.Add(new SearchPropertyMatch { GroupName = RscFieldNames.Contract_tab_Events, PropertyName = RscFieldNames.EventTypeName, PropertyValue = compoundActivityName, MatchScore = 90 });
                         itemMatch.MatchScore += 90;
