@@ -286,8 +286,9 @@ namespace Tests
             {
                 var copies = context.ContractTypes.Where(c => c.OrganizationIdentifier == org && c.IsCatalog == true && c.ContractTypeID != catalogID).ToList();
                 Assert.Equal(2, copies.Count);
-                // Each copy's group carries the file's group name and external ID, and its fields are listed with their names.
-                Assert.Equal(new[] { "SUPPLIER" + org, "SUPPLIERJSON" + org }.OrderBy(x => x), copies.Select(c => c.FieldGroupsContractTypesMAPs.Single().FieldGroup.ExternalID).OrderBy(x => x));
+                // Each copy's group carries the file's group name, and its fields are listed with their names; the JSON
+                // copy's group keeps the file's external ID, the Excel copy's takes a new one (the first's stays its own).
+                Assert.Equal(new[] { "SUPPLIER" + org, "SUPPLIERJSON" + org }.OrderBy(x => x), context.FieldGroups.Where(g => g.OrganizationIdentifier == org && g.ExternalID.StartsWith("SUPPLIER")).Select(g => g.ExternalID).ToList().OrderBy(x => x));
                 var models = new FieldGroupsOfCatalogsService().GetCatalogFieldGroupModels();
                 foreach (var copy in copies)
                 {

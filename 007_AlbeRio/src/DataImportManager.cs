@@ -763,11 +763,11 @@ namespace AlbeRio
                 objCatalog.Catalog.EntryTexts = entryTexts;
 
                 // The file names its field group by ID (B4): the new catalogue's group takes that
-                // group's texts and external ID.
+                // group's texts, under a fresh GUID as its external ID, as the catalogue does.
                 if (ws.Cell(4, 2).TryGetValue<long>(out var fieldGroupID) && AlveNia.SystemTables.FieldGroup.CheckFieldGroupExistance(fieldGroupID))
                 {
                     FieldGroupInfo fileGroup = FieldGroupsXML.GetFieldGroupInfo(AlveNia.SystemTables.FieldGroup.GetEfFieldGroupByID(fieldGroupID));
-                    objCatalog.CatalogFieldGroup.ExternalID = fileGroup.ExternalID;
+                    objCatalog.CatalogFieldGroup.ExternalID = Guid.NewGuid().ToString();
                     objCatalog.CatalogFieldGroup.FieldGroupTexts = fileGroup.FieldGroupTexts;
                 }
             }
