@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.ServiceModel;
+using System.Text.RegularExpressions;
 using System.Threading;
 using AlbeRio;
 using BelneVio;
@@ -368,6 +369,8 @@ namespace Tests
                 Assert.Contains("eve@example.test", sink.Recipients);
                 foreach (string text in new[] { "Renewal", "Sign again", "21/03/2027", "Lease Jaffa", "Contract ID", "/Contract/ViewMode?contractID=" + contractID })
                     Assert.Contains(text, sink.Text);
+                // Every placeholder is filled; only the markers in HTML comments stay.
+                Assert.DoesNotMatch(@"\{\w[^}]*\}", Regex.Replace(sink.Text, "<!--.*?-->", "", RegexOptions.Singleline));
             }
 
             var alerts = new[] { contractID, otherID }.Select(id => new DigestAlert { AlertTitle = "Renewal of " + id, ContractID = id.ToString(), ShowContractURL = "http://127.0.0.1/Contract/ViewMode?contractID=" + id, DismissAlertURL = "http://127.0.0.1/DismissAlert/Dismiss?todoID=" + id }).ToList();
@@ -377,6 +380,7 @@ namespace Tests
                 Assert.True(alerter.SendDigestMessage(false, org, recipientID, alerts, new List<DigestDashboardElement> { element }));
                 foreach (string text in alerts.SelectMany(a => new[] { a.AlertTitle, a.ShowContractURL, a.DismissAlertURL }).Concat(new[] { "/Search/SearchSimple?contractIds=" + element.ContractsListForURL }))
                     Assert.Contains(text, sink.Text);
+                Assert.DoesNotMatch(@"\{\w[^}]*\}", Regex.Replace(sink.Text, "<!--.*?-->", "", RegexOptions.Singleline));
             }
             // A save caches the system tables again in every language: the organizations' texts
             // are English only.

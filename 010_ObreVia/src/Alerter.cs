@@ -436,7 +436,7 @@ namespace ObreVia
             string aDate = "";
             // The "{0}" in openLinkTemplate survives the Replace into the body. It is filled later
             // with string.Format only where a contract link is actually inserted.
-            string body = RscServiceMain.ResourceManager.GetString("Template001", culture)
+            string body = RscServiceMain.ResourceManager.GetString("EmailTemplate001", culture)
                     .Replace("{open_topcontracts_link}", openLinkTemplate);
             Logger.WriteGeneralInformation("Alerter - CreateMessage", "Language-based Open Contract Link title: {0}", RscServiceMain.ResourceManager.GetString("OpenContractLink", culture));
 
