@@ -228,6 +228,7 @@ namespace Tests
                     rejected = client.SaveContract(access, contract, null);
                     contract = client.GetContract(access, id);
                     contract.ContractProperties.Name = "Lease Dor";
+                    contract.ContractActivities.Add(new DralaLix.ContractActivity { New = true, ActivityName = "Survey Dor", ActivityStart = new DateTime(2030, 5, 1) });
                     saved = client.SaveContract(access, contract, null);
                 });
 
@@ -240,6 +241,7 @@ namespace Tests
                 {
                     CyleFen.Contract stored = context.Contracts.Single(c => c.ContractID == id);
                     Assert.Equal(new[] { "Lease Dor", null }, new[] { stored.Name, stored.Description });
+                    Assert.Equal(new[] { "Survey Dor  2030-05-01" }, stored.ContractActivities.Select(a => a.ActivityName + " " + a.EventTypeID + " " + a.ActivityStart.ToString("yyyy-MM-dd")));
                     // The service's save updates the group's one stored record.
                     Assert.Equal(new long?[] { 1 }, stored.ContractFields.Select(f => f.RecordCounter));
                 }

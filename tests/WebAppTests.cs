@@ -176,6 +176,7 @@ namespace Tests
                 context.EventTypes.Add(eventType);
                 context.SaveChanges();
                 contract.ContractActivities.Add(new AlveNia.ContractActivity { New = true, ActivityName = "Renewal Haifa" + org.ToString("N"), EventTypeID = (int)eventType.EventTypeID, ActivityStart = new DateTime(2030, 1, 31) });
+                contract.ContractActivities.Add(new AlveNia.ContractActivity { New = true, ActivityName = "Visit Haifa" + org.ToString("N"), ActivityStart = new DateTime(2030, 1, 31) });
             }
             Assert.Equal(true, ((JsonResult)Request<ContractController>("http://127.0.0.1/Contract/SaveContract", true).SaveContract(contract)).Data);
 
@@ -185,9 +186,9 @@ namespace Tests
             Assert.Equal(new[] { id }, ((System.Collections.Generic.List<AlveNia.SearchItemMatch>)found).Select(m => m.ID));
             found = Member(((JsonResult)Request<SearchController>("http://127.0.0.1/Search/GetSearchResults", true).GetSearchResults("", false, 0, 0, 10)).Data, "rows");
             Assert.Contains(id, ((System.Collections.Generic.List<AlveNia.SearchItemMatch>)found).Select(m => m.ID));
-            // An event's name is found in another letter case, its match listed with its type.
+            // An event's name is found in another letter case, its match listed with its type; an event with no type, with its date alone.
             found = Member(((JsonResult)Request<SearchController>("http://127.0.0.1/Search/GetSearchResults", true).GetSearchResults("HAIFA" + org.ToString("N").ToUpper(), false, 0, 0, 10)).Data, "rows");
-            Assert.Contains("Renewal Haifa" + org.ToString("N") + " (Notice, ", ((System.Collections.Generic.List<AlveNia.SearchItemMatch>)found).Single(m => m.ID == id).PropertyMatches.Single().PropertyValue);
+            Assert.Equal(new[] { "Renewal Haifa" + org.ToString("N") + " (Notice, 1/31/2030)", "Visit Haifa" + org.ToString("N") + " (1/31/2030)" }, ((System.Collections.Generic.List<AlveNia.SearchItemMatch>)found).Single(m => m.ID == id).PropertyMatches.Select(m => m.PropertyValue).OrderBy(v => v));
             // With a word inside files alone, the advanced search finds only the items whose files hold it.
             Request<DashboardController>("http://127.0.0.1/Dashboard/CreateContract", true).CreateContract("Lease Lod", (int)typeID, (int)statusID, null);
             var storage = new TopContractsStorage.StorageManager();

@@ -146,7 +146,7 @@ namespace DralaLix
 
 
         /// <summary>
-        /// Null input gives an empty list. An activity whose ID is null throws on the cast to long.
+        /// Null input gives an empty list. A missing ID becomes EntryId 0.
         /// </summary>
         public static List<AlveNia.ContractActivity> GetDtoList(List<ContractActivity> records)
         {
@@ -169,7 +169,7 @@ namespace DralaLix
                     n.ActivityEnd = act.ActivityEnd;
                     n.Outbound = act.Outbound;
                     n.ExternalID = act.ExternalID;
-                    n.EntryId = (long)act.ID;
+                    n.EntryId = act.ID != null ? act.ID.Value : 0;
 
                     activities.Add(n);
                 }

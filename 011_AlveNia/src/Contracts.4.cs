@@ -517,11 +517,10 @@ namespace AlveNia
                         itemsMatch.Add(itemMatch);
                     }
 
-                    // First throws if the activity's type is missing from the event type names.
-                    // The compound name adds the type only when it differs from the activity name,
-                    // for example "Renewal (Notice, 03/15/2024)".
-                    string eventTypeName = eventTypeNames.First(s => s.Key == contractActivity.EventTypeID).Value;
-                    string compoundActivityName = contractActivity.ActivityName + " (" + (eventTypeName != contractActivity.ActivityName ? eventTypeName + ", " : "") + contractActivity.ActivityStart.ToString(pattern) + ")";
+                    // The compound name adds the type, when the activity has one named in the user's language,
+                    // only when it differs from the activity name, for example "Renewal (Notice, 03/15/2024)".
+                    string eventTypeName = eventTypeNames.FirstOrDefault(s => s.Key == contractActivity.EventTypeID).Value;
+                    string compoundActivityName = contractActivity.ActivityName + " (" + (eventTypeName != null && eventTypeName != contractActivity.ActivityName ? eventTypeName + ", " : "") + contractActivity.ActivityStart.ToString(pattern) + ")";
                     if (contractActivity.ActivityName != null && contractActivity.ActivityName.ToLower().Contains(SearchPhrase.ToLower()))
                     {
                         int itemMatchIsHere_XX_01 = Regex.Matches(contractActivity.ActivityName.ToLower(), Regex.Escape(SearchPhrase.ToLower())).Count;
@@ -538,7 +537,7 @@ namespace AlveNia
                         itemMatch.MatchScore += noteStartsWithCheck;
                     }
 
-                    if (eventTypeIDs.Contains((long)contractActivity.EventTypeID))
+                    if (contractActivity.EventTypeID.HasValue && eventTypeIDs.Contains((long)contractActivity.EventTypeID))
                     {
                         itemMatch.PropertyMatches.Add(new SearchPropertyMatch { GroupName = RscFieldNames.Contract_tab_Events, PropertyName = RscFieldNames.EventTypeName, PropertyValue = compoundActivityName, MatchScore = 90 });
                         itemMatch.MatchScore += 90;
