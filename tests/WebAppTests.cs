@@ -193,12 +193,12 @@ namespace Tests
             var storage = new TopContractsStorage.StorageManager();
             storage.SaveFile(storage.BuildRootPath(id), "1.txt", System.Text.Encoding.UTF8.GetBytes("Berth" + org.ToString("N")));
             // With a name as well, they are narrowed by it (letter case aside); records counts the items listed.
-            // A number condition (premises above 1000, below 1000) narrows them as well.
-            foreach (var phrase in new[] { "{}", "{\"Name\":\"jaffa\"}", "{\"Name\":\"Lod\"}", "{\"Fields\":[{\"FieldID\":" + contract.ContractFieldGroups.Single().ContractFields.Single().EntryId + ",\"OperatorValue\":3,\"FieldValue2\":\"1000\"}]}", "{\"Fields\":[{\"FieldID\":" + contract.ContractFieldGroups.Single().ContractFields.Single().EntryId + ",\"OperatorValue\":1,\"FieldValue\":\"1000\"}]}" })
+            // A number condition (premises above 1000, below 1000), an event's name (letter case aside) and a status name narrow them as well.
+            foreach (var phrase in new[] { "{}", "{\"Name\":\"jaffa\"}", "{\"Name\":\"Lod\"}", "{\"EventName\":\"HAIFA" + org.ToString("N").ToUpper() + "\"}", "{\"EventName\":\"Zanzibar\"}", "{\"StatusName\":\"Zanzibar\"}", "{\"Fields\":[{\"FieldID\":" + contract.ContractFieldGroups.Single().ContractFields.Single().EntryId + ",\"OperatorValue\":3,\"FieldValue2\":\"1000\"}]}", "{\"Fields\":[{\"FieldID\":" + contract.ContractFieldGroups.Single().ContractFields.Single().EntryId + ",\"OperatorValue\":1,\"FieldValue\":\"1000\"}]}" })
             {
                 object reply = ((JsonResult)Request<SearchController>("http://127.0.0.1/Search/GetAdvancedSearchResults", true).GetAdvancedSearchResults(new AlveNia.AdvancedSearchPagingModel { AdvancedSearchPhrase = phrase, rootEntityTypeID = categoryID, SearchInsideFilesText = "Berth" + org.ToString("N") })).Data;
                 var ids = ((System.Collections.Generic.List<ContractSearchResult>)Member(reply, "rows")).Select(r => r.ContractID).ToArray();
-                Assert.Equal(phrase.Contains("Lod") || phrase.Contains("\"OperatorValue\":1") ? new long[0] : new[] { id }, ids);
+                Assert.Equal(phrase.Contains("Lod") || phrase.Contains("Zanzibar") || phrase.Contains("\"OperatorValue\":1") ? new long[0] : new[] { id }, ids);
                 Assert.Equal(ids.Length, Member(reply, "records"));
             }
             string statuses = ((ContentResult)Request<ContractController>("http://127.0.0.1/Contract/SysTableGet", true).SysTableGet("Statuses")).Content;
