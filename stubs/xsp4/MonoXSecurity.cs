@@ -50,11 +50,13 @@ namespace Mono.Security.Protocol.Tls
                 if (ssl == null)
                 {
                     // Mono's X509Certificate2 takes no PrivateKey: certificate and key go in together
-                    // through an in-memory PKCS#12 (its password only guards that copy).
+                    // through an in-memory PKCS#12 (its password only guards that copy). The key goes in
+                    // with its parts at their minimal lengths: the key pads them to full lengths, which
+                    // the PKCS#12 keeps as leading zero bytes, and the certificate then drops such a key.
                     var pfx = new Mono.Security.X509.PKCS12();
                     pfx.Password = "xsp4";
                     pfx.AddCertificate(new Mono.Security.X509.X509Certificate(certificate.GetRawCertData()));
-                    pfx.AddPkcs8ShroudedKeyBag(PrivateKeyCertSelectionDelegate(certificate, null));
+                    pfx.AddPkcs8ShroudedKeyBag(new MinimalRsa((RSA)PrivateKeyCertSelectionDelegate(certificate, null)));
                     var withKey = new X509Certificate2(pfx.GetBytes(), "xsp4");
                     ssl = new SslStream(inner, false);
                     ssl.AuthenticateAsServer(withKey, false, SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Tls, false);
@@ -72,6 +74,20 @@ namespace Mono.Security.Protocol.Tls
         public override long Seek(long o, SeekOrigin s) => throw new NotSupportedException();
         public override void SetLength(long v) => throw new NotSupportedException();
         public override void Write(byte[] b, int o, int c) => Ssl.Write(b, o, c);
+        // The key as it gives its parameters, with each part's leading zero bytes left out.
+        class MinimalRsa : RSA
+        {
+            readonly RSA key;
+            public MinimalRsa(RSA key) { this.key = key; KeySizeValue = key.KeySize; }
+            static byte[] Trim(byte[] b) { int i = 0; while (i < b.Length - 1 && b[i] == 0) i++; return i == 0 ? b : new ArraySegment<byte>(b, i, b.Length - i).ToArray(); }
+            public override RSAParameters ExportParameters(bool includePrivateParameters)
+            {
+                var p = key.ExportParameters(includePrivateParameters);
+                p.D = Trim(p.D); p.P = Trim(p.P); p.Q = Trim(p.Q); p.DP = Trim(p.DP); p.DQ = Trim(p.DQ); p.InverseQ = Trim(p.InverseQ);
+                return p;
+            }
+            public override void ImportParameters(RSAParameters parameters) => throw new NotSupportedException();
+        }
         protected override void Dispose(bool disposing)
         {
             if (disposing)
