@@ -35,9 +35,9 @@ fi
 
 # The sign-in stand-in, with its own copy of the users file (password changes are written to it).
 [ -f "$DATA/signin-users.txt" ] || cp stubs/SignInBackend/users.txt "$DATA/signin-users.txt"
-# The fixed xsp4, and a self-signed certificate for its HTTPS.
+# The fixed xsp4 (made again when its stand-in is newer), and a self-signed certificate for its HTTPS.
 XSP=$DATA/xsp4/lib/mono/gac/xsp4/4.2.0.0__0738eb9f132ed756/xsp4.exe
-[ -f "$XSP" ] || sh stubs/xsp4/fix-xsp4.sh "$DATA/xsp4"
+[ "$XSP" -nt stubs/xsp4/MonoXSecurity.cs ] || sh stubs/xsp4/fix-xsp4.sh "$DATA/xsp4"
 if [ ! -f "$DATA/https.p12" ]; then
   openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=127.0.0.1" -keyout "$DATA/https.key" -out "$DATA/https.crt" 2>/dev/null
   openssl pkcs12 -export -in "$DATA/https.crt" -inkey "$DATA/https.key" -out "$DATA/https.p12" -passout pass:xsp4 \
