@@ -52,7 +52,7 @@ namespace Tests
 
         readonly Guid org = Guid.NewGuid();
         readonly string email;
-        readonly long typeID, statusID, categoryID;
+        readonly long typeID, statusID, categoryID, userID;
         HttpContext request;
 
         public WebAppTests()
@@ -65,7 +65,7 @@ namespace Tests
             email = "eve" + org.ToString("N") + "@example.test";
             File.AppendAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "signin-users.txt"), email + "\tsecret1\t" + org + "\tOrg\tEve\t\n");
             var organization = new TestOrganization(org, email, "Eve");
-            typeID = organization.TypeID; statusID = organization.StatusID; categoryID = organization.CategoryID;
+            typeID = organization.TypeID; statusID = organization.StatusID; categoryID = organization.CategoryID; userID = organization.UserID;
             new CacheService().LastAppRestarted = org.ToString();
             this.backendUrl = backendUrl;
         }
@@ -194,16 +194,22 @@ namespace Tests
             var storage = new TopContractsStorage.StorageManager();
             storage.SaveFile(storage.BuildRootPath(id), "1.txt", System.Text.Encoding.UTF8.GetBytes("Berth" + org.ToString("N")));
             // With a name as well, they are narrowed by it (letter case aside); records counts the items listed.
-            // A number condition (premises above 1000, below 1000), an event's name (letter case aside) and a status name narrow them as well.
-            foreach (var phrase in new[] { "{}", "{\"Name\":\"jaffa\"}", "{\"Name\":\"Lod\"}", "{\"EventName\":\"HAIFA" + org.ToString("N").ToUpper() + "\"}", "{\"EventName\":\"Zanzibar\"}", "{\"StatusName\":\"Zanzibar\"}", "{\"Fields\":[{\"FieldID\":" + contract.ContractFieldGroups.Single().ContractFields.Single().EntryId + ",\"OperatorValue\":3,\"FieldValue2\":\"1000\"}]}", "{\"Fields\":[{\"FieldID\":" + contract.ContractFieldGroups.Single().ContractFields.Single().EntryId + ",\"OperatorValue\":1,\"FieldValue\":\"1000\"}]}" })
+            // A number condition (premises above 1000, below 1000), an event's name (letter case aside), a status name, a user given as a number
+            // and having events (a sliding bound HasValue 2, HasNoValue 1) narrow them as well.
+            foreach (var phrase in new[] { "{}", "{\"UserID\":" + userID + "}", "{\"EventToSlidingDate\":2}", "{\"EventFromSlidingDate\":1}", "{\"Name\":\"jaffa\"}", "{\"Name\":\"Lod\"}", "{\"EventName\":\"HAIFA" + org.ToString("N").ToUpper() + "\"}", "{\"EventName\":\"Zanzibar\"}", "{\"StatusName\":\"Zanzibar\"}", "{\"Fields\":[{\"FieldID\":" + contract.ContractFieldGroups.Single().ContractFields.Single().EntryId + ",\"OperatorValue\":3,\"FieldValue2\":\"1000\"}]}", "{\"Fields\":[{\"FieldID\":" + contract.ContractFieldGroups.Single().ContractFields.Single().EntryId + ",\"OperatorValue\":1,\"FieldValue\":\"1000\"}]}" })
             {
                 object reply = ((JsonResult)Request<SearchController>("http://127.0.0.1/Search/GetAdvancedSearchResults", true).GetAdvancedSearchResults(new AlveNia.AdvancedSearchPagingModel { AdvancedSearchPhrase = phrase, rootEntityTypeID = categoryID, SearchInsideFilesText = "Berth" + org.ToString("N") })).Data;
                 var ids = ((System.Collections.Generic.List<ContractSearchResult>)Member(reply, "rows")).Select(r => r.ContractID).ToArray();
-                Assert.Equal(phrase.Contains("Lod") || phrase.Contains("Zanzibar") || phrase.Contains("\"OperatorValue\":1") ? new long[0] : new[] { id }, ids);
+                Assert.Equal(phrase.Contains("Lod") || phrase.Contains("Zanzibar") || phrase.Contains("SlidingDate\":1") || phrase.Contains("\"OperatorValue\":1") ? new long[0] : new[] { id }, ids);
                 Assert.Equal(ids.Length, Member(reply, "records"));
             }
             string statuses = ((ContentResult)Request<ContractController>("http://127.0.0.1/Contract/SysTableGet", true).SysTableGet("Statuses")).Content;
             Assert.Contains("Open " + org, statuses);
+            // Copied with the box unchecked, its events go to the date given, whatever interval type the list shows.
+            var copied = (DaltaLor.ViewModels.BatchOperationResultModel)((JsonResult)Request<ContractController>("http://127.0.0.1/Contract/BatchOperationCopyContract", true).BatchOperationCopyContract(id, "copy", 1, -1, -1, false, false, true, false, false, false, 1, 2, new DateTime(2035, 5, 5), null, null)).Data;
+            Assert.True(copied.IsSuccess, copied.Message);
+            using (var context = new CyleFen.TopContractsV01Entities())
+                Assert.Equal(new[] { new DateTime(2035, 5, 5), new DateTime(2035, 5, 5) }, context.ContractActivities.Where(a => a.Contract.Name == "Lease Jaffa port " + org + " copy").Select(a => a.ActivityStart).ToArray());
         }
     }
 }

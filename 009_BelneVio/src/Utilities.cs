@@ -833,6 +833,11 @@ namespace BelneVio
                                 switch (prop.Value.Type)
                                 {
                                     case JTokenType.Integer:
+                                        // The long IDs and the alert's sliding dates are read as their text is.
+                                        if (objPropertyName == "ContractID" || objPropertyName == "UserID" || objPropertyName == "RecipientID" || objPropertyName == "AlertDateToSliding" || objPropertyName == "AlertDateFromSliding")
+                                        {
+                                            goto case JTokenType.String;
+                                        }
                                         // Sliding-date properties are stored as numbers and go
                                         // through the explicit mapping, not a direct enum cast.
                                         int objPropertyIntVal = (int)prop.Value;

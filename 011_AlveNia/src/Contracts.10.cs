@@ -135,10 +135,22 @@ namespace AlveNia
                 query = query.Where(c => c.ContractActivities.Any(a => (eventFrom == null || a.ActivityStart >= eventFrom) && (eventTo == null || a.ActivityStart < eventTo)));
                 SearchParamsCount += 1;
             }
+            bool? hasEvents = HasValueCondition(SearchPhrase.EventFromSlidingDate, SearchPhrase.EventToSlidingDate);
+            if (hasEvents != null)
+            {
+                query = hasEvents.Value ? query.Where(c => c.ContractActivities.Any()) : query.Where(c => !c.ContractActivities.Any());
+                SearchParamsCount += 1;
+            }
             DateTime? alertFrom = SearchBound(SearchPhrase.AlertDate?.StartDate, SearchPhrase.AlertDateFromSliding, cultureOfUser, 0), alertTo = SearchBound(SearchPhrase.AlertDate?.EndDate, SearchPhrase.AlertDateToSliding, cultureOfUser, 1);
             if (alertFrom != null || alertTo != null)
             {
                 query = query.Where(c => c.ContractTodos.Any(t => (alertFrom == null || t.TodoDate >= alertFrom) && (alertTo == null || t.TodoDate < alertTo)));
+                SearchParamsCount += 1;
+            }
+            bool? hasAlerts = HasValueCondition(SearchPhrase.AlertDateFromSliding, SearchPhrase.AlertDateToSliding);
+            if (hasAlerts != null)
+            {
+                query = hasAlerts.Value ? query.Where(c => c.ContractTodos.Any()) : query.Where(c => !c.ContractTodos.Any());
                 SearchParamsCount += 1;
             }
             if (SearchPhrase.RecipientID != null)
@@ -194,13 +206,22 @@ namespace AlveNia
         }
 
         /// <summary>
-        /// A date bound of the phrase: the sliding value's date where one other than SpecificDate
-        /// is given, else the date given; an end bound (days 1) takes in its whole day.
+        /// A date bound of the phrase: the sliding value's date where one that names a date is given
+        /// (HasValue and HasNoValue give none), else the date given; an end bound (days 1) takes in its whole day.
         /// </summary>
         private static DateTime? SearchBound(DateTime? date, DateSlidingValues? sliding, string cultureOfUser, int days)
         {
-            DateTime? bound = sliding > DateSlidingValues.SpecificDate ? BelneVio.Utilities.GetSlidingDate(sliding.Value, new System.Globalization.CultureInfo(cultureOfUser)) : date;
+            DateTime? bound = sliding > DateSlidingValues.SpecificDate ? (sliding > DateSlidingValues.HasValue ? BelneVio.Utilities.GetSlidingDate(sliding.Value, new System.Globalization.CultureInfo(cultureOfUser)) : (DateTime?)null) : date;
             return bound == null ? bound : bound.Value.Date.AddDays(days);
+        }
+
+        /// <summary>
+        /// True where either sliding bound is HasValue (the item must have such rows), false where
+        /// either is HasNoValue (it must have none), else null.
+        /// </summary>
+        private static bool? HasValueCondition(DateSlidingValues? from, DateSlidingValues? to)
+        {
+            return from == DateSlidingValues.HasValue || to == DateSlidingValues.HasValue ? true : from == DateSlidingValues.HasNoValue || to == DateSlidingValues.HasNoValue ? false : (bool?)null;
         }
     }
 }

@@ -1075,7 +1075,7 @@ namespace DaltaLor.Controllers
                             EventTypeIDs,
                             !IsJumpOrginal,
                             Interval,
-                            IntervalType
+                            IsJumpOrginal ? IntervalType : null
                             );
 
                 result.IsSuccess = true;
