@@ -32,6 +32,8 @@ namespace OpenXMLManager
                     var hRel = hyLinks.ElementAt(i);
                     Hyperlink hl = doc.MainDocumentPart.RootElement.Descendants<Hyperlink>()
                                                     .SingleOrDefault(h => h.Id == hRel.Id);//Hyperlink
+                    if (hl == null)
+                        continue;
                     // The hyperlink's parent, not the hyperlink, is stored because the hyperlink
                     // is removed below and the parent receives the replacement text.
                     OpenXmlElement parent = hl.Parent;
