@@ -572,8 +572,8 @@ namespace DaltaLor.Controllers
         public ActionResult HandleClientSideError(string errorCode, string errorThrown, string errorMsg, string fileName, string functionName)
         {
             Exception ex = new Exception(errorMsg);
-            string user_message = string.Format(errorMsg + ". Error Code = {0} File Name = {1} and Method Name = {2}", errorCode, fileName, functionName);
-            Logger.WriteExceptionError("DashboardController - HandleClientSideError", ex, user_message);
+            string user_message = errorMsg + string.Format(". Error Code = {0} File Name = {1} and Method Name = {2}", errorCode, fileName, functionName);
+            Logger.WriteExceptionError("DashboardController - HandleClientSideError", ex, "{0}", user_message);
             ExceptionExtended ex1 = new ExceptionUnknownUnknownClientSide(user_message, ex);
             if (fileName.ToLower() == "prefsviewmodel")
             {
