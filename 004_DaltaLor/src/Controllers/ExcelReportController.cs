@@ -72,10 +72,11 @@ namespace DaltaLor.Controllers
                 TaskService _taskService = new TaskService();
                 TaskModel task = _taskService.Get(taskID);
                 CultureRepository cultureDao = new CultureRepository();
-                System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.CreateSpecificCulture(cultureDao.CurrentCultureID);
-                System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = System.Globalization.CultureInfo.DefaultThreadCurrentCulture;
+                System.Globalization.CultureInfo reportCulture = System.Globalization.CultureInfo.CreateSpecificCulture(cultureDao.CurrentCultureID);
 
                 _taskService.StartThread(taskID, new Thread(delegate () {
+                    Thread.CurrentThread.CurrentCulture = reportCulture;
+                    Thread.CurrentThread.CurrentUICulture = reportCulture;
 
                     #region Task configuration
 
@@ -95,6 +96,8 @@ namespace DaltaLor.Controllers
                         task.AddError(ex.Message);
                     }
 
+                    try
+                    {
                     if (task.IsSentMail)
                     {
                         //physical file
@@ -132,6 +135,12 @@ namespace DaltaLor.Controllers
                     else
                     {
                         task.FileName = fileName;
+                    }
+                    }
+                    catch (Exception mailEx)
+                    {
+                        Logger.WriteExceptionCritical("ExcelReportController-QuickPagedAllAvailableData", mailEx, "Thread failed delivering the Excel report - terminating");
+                        task.AddError(mailEx.Message);
                     }
                 }));
 
@@ -217,11 +226,12 @@ namespace DaltaLor.Controllers
                 TaskService _taskService = new TaskService();
                 TaskModel task = _taskService.Get(taskID);
                 CultureRepository cultureDao = new CultureRepository();
-                System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.CreateSpecificCulture(cultureDao.CurrentCultureID);
-                System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = System.Globalization.CultureInfo.DefaultThreadCurrentCulture;
+                System.Globalization.CultureInfo reportCulture = System.Globalization.CultureInfo.CreateSpecificCulture(cultureDao.CurrentCultureID);
 
 
                 _taskService.StartThread(taskID, new Thread(delegate () {
+                    Thread.CurrentThread.CurrentCulture = reportCulture;
+                    Thread.CurrentThread.CurrentUICulture = reportCulture;
 
                     #region Task configuration
 
@@ -241,6 +251,8 @@ namespace DaltaLor.Controllers
                         Logger.WriteExceptionCritical("ExcelReportController-QuickTableAllAvailableData", ex, "Thread failed processing the quick-report - terminating");
                     }
 
+                    try
+                    {
                     if (task.IsSentMail)
                     {
                         //physical file
@@ -277,6 +289,12 @@ namespace DaltaLor.Controllers
                     else
                     {
                         task.FileName = fileName;
+                    }
+                    }
+                    catch (Exception mailEx)
+                    {
+                        Logger.WriteExceptionCritical("ExcelReportController-QuickTableAllAvailableData", mailEx, "Thread failed delivering the Excel report - terminating");
+                        task.AddError(mailEx.Message);
                     }
                 }));
 
@@ -370,13 +388,14 @@ namespace DaltaLor.Controllers
                 var _ignoredUrl = Url.Action("DownloadExcelFile", "ExcelReport", new { fileName = fileName }, Request.Url.Scheme);
 
                 CultureRepository cultureDao = new CultureRepository();
-                System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.CreateSpecificCulture(cultureDao.CurrentCultureID);
-                System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = System.Globalization.CultureInfo.DefaultThreadCurrentCulture;
+                System.Globalization.CultureInfo reportCulture = System.Globalization.CultureInfo.CreateSpecificCulture(cultureDao.CurrentCultureID);
 
                 #endregion
 
                 _taskService.StartThread(taskID, new Thread(delegate()
                 {
+                    Thread.CurrentThread.CurrentCulture = reportCulture;
+                    Thread.CurrentThread.CurrentUICulture = reportCulture;
                     Logger.WriteGeneralVerbose("ExcelReportController-ReportFromTemplate", 
                         "Starting thread of report from template named [{0}] with path [{1}] in target path [{2}] by user [{3}]; CurrentCulture set to {4} on this thread.",
                         template.Name, template.FilePath, fullFilePath, infoPipe.User.FullName, Thread.CurrentThread.CurrentCulture.Name
@@ -389,6 +408,8 @@ namespace DaltaLor.Controllers
 
 
 
+                    try
+                    {
                     try
                     {
                         //doing report based on template type
@@ -489,6 +510,12 @@ namespace DaltaLor.Controllers
                     else
                     {
                         task.FileName = fileName;
+                    }
+                    }
+                    catch (Exception mailEx)
+                    {
+                        Logger.WriteExceptionCritical("ExcelReportController-ReportFromTemplate", mailEx, "Thread failed delivering the Excel report - terminating");
+                        task.AddError(mailEx.Message);
                     }
 
 
