@@ -122,11 +122,11 @@ namespace DaltaLor.Controllers
 
                 if (ex is ExceptionExtended)
                 {
-                    return Json(new ErrorDTO(ex as ExceptionExtended));
+                    return Json(new ErrorDTO(ex as ExceptionExtended), JsonRequestBehavior.AllowGet);
                 }
                 else
                 {
-                    return Json(new ErrorDTO(new ExceptionUnknownAdminSave(ex)));
+                    return Json(new ErrorDTO(new ExceptionUnknownAdminSave(ex)), JsonRequestBehavior.AllowGet);
                 }
             }
         }
