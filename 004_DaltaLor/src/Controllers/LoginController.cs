@@ -86,6 +86,7 @@ namespace DaltaLor.Controllers
                 else
                 {
                     result.Message = RscErrorMessages.UserNotRegisteredCloudApp;
+                    result.IsSuccess = false;
                 }
             }
             else
