@@ -44,8 +44,7 @@ namespace AlbeRio
 
             List<SearchResultsContract> sercontstobesaved = new List<SearchResultsContract>();
 
-            // A null contractIds passes this check and makes Split throw a NullReferenceException.
-            if (contractIds != string.Empty)
+            if (!string.IsNullOrEmpty(contractIds))
             {
                 string[] conts = contractIds.Split(',');
                 foreach (string con in conts)

@@ -282,7 +282,7 @@ namespace DaltaLor.Controllers
                 fullName = infoPipe.User.FullName;
                 Logger.WriteGeneralInformation("SearchController - SaveSearch()", "User '{0}' is requesting to save search", fullName);
                 string temStr = String.Empty;
-                if (ContractIds != String.Empty)
+                if (!String.IsNullOrEmpty(ContractIds))
                 {
                     temStr = String.Empty;
                 }
