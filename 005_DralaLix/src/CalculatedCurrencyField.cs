@@ -37,7 +37,7 @@ namespace DralaLix
 				// uppercase letters is only matched if it appears in lowercase.
 				FieldValue = (((!String.IsNullOrEmpty(cFld.FieldValue)) && 
 					(!(cFld.FieldValue.ToLower().Contains(RscMain.ErrorCalculatingFieldValue)))) ? 
-					Convert.ToInt64(cFld.FieldValue) : 0);
+					Convert.ToSingle(cFld.FieldValue, System.Globalization.CultureInfo.InvariantCulture) : 0);
 			}
 			this.FieldType = cFld.FieldType;
 			this.ExternalID = AlveNia.SystemTables.Field.GetFieldExternalID(cFld.EntryId);
