@@ -25,7 +25,7 @@ namespace DralaLix
 			//Собственно само значение этого поля
 			 if (!ignoreValue){
 				// The "error" check is case-insensitive because the text is lowered first.
-				FieldValue = (((!String.IsNullOrEmpty(cFld.FieldValue)) && (!(cFld.FieldValue.ToLower().Contains("error")))) ? Convert.ToInt64(cFld.FieldValue) : 0);
+				FieldValue = (((!String.IsNullOrEmpty(cFld.FieldValue)) && (!(cFld.FieldValue.ToLower().Contains("error")))) ? Convert.ToSingle(cFld.FieldValue, System.Globalization.CultureInfo.InvariantCulture) : 0);
 			}
 			this.FieldType = cFld.FieldType;
 			this.ExternalID = AlveNia.SystemTables.Field.GetFieldExternalID(cFld.EntryId);
