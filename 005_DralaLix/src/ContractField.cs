@@ -496,9 +496,8 @@ namespace DralaLix
         {
             get
             {
-                // Non-numeric values give null. A selector field that cannot be found makes
-                // selectableField null, and reading LinkedEntityID then throws
-                // NullReferenceException.
+                // Non-numeric values give null. A selector field that cannot be found also
+                // gives null.
                 if (this.FieldValue == null) return null;
                 else
                 {
@@ -509,6 +508,8 @@ namespace DralaLix
                     var fgService = new AlbeRio.FieldGroupsOfItemsService();
                     ContractFieldViewModel selectableField = fgService.GetFieldGroupModels().SelectMany(x => x.Fields)
                         .FirstOrDefault(fld => fld.EntryId == CatalogFieldID && fld.AssociatedToFieldID == FieldID);
+                    if (selectableField == null)
+                        return null;
 
                     var catalogService = new AlbeRio.CatalogService();
 
