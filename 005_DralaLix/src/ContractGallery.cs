@@ -51,6 +51,7 @@ namespace DralaLix
             // method CreateContractGalleryImageList.
             ContractGalleryImages = new ContractGalleryImage().CreateContractGalleryImageList(contractGallery.Images);
             Deleted = contractGallery.Deleted;
+            ExternalID = contractGallery.ExternalID;
             New = contractGallery.New;
         }
 
