@@ -106,7 +106,7 @@ namespace DralaLix
                     else
                     {
                         CatalogItemTypeService _CatalogItemTypeService = new CatalogItemTypeService();
-                        return _CatalogItemTypeService.GetCategoryTypeModels().FirstOrDefault(x => x.ContractTypeID == ContractTypeID).ExternalID;
+                        return _CatalogItemTypeService.GetCategoryTypeModels().FirstOrDefault(x => x.ContractTypeID == ContractTypeID)?.ExternalID;
                     }
 
                 }
