@@ -81,7 +81,7 @@ namespace DralaLix
                     var _eventTypeService = new AlbeRio.EventTypeService();
                     var _eventType = _eventTypeService.GetEventTypesModels()
                         .FirstOrDefault(x => x.ID == EventTypeID);
-                    return _eventType.ExternalID;
+                    return _eventType?.ExternalID;
                 }
                 else
                     return string.Empty;

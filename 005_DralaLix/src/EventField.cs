@@ -43,7 +43,7 @@ namespace DralaLix
 				// Null and 0 both mean no linked event.
 				if (id == null) { return null; }else if ((long)id == 0) { return null;}
 
-				return new EventTypeService().GetEventTypesModels().FirstOrDefault(x => x.ID == this.FieldValue).ExternalID;				
+				return new EventTypeService().GetEventTypesModels().FirstOrDefault(x => x.ID == this.FieldValue)?.ExternalID;				
 			}
 			set
 			{
