@@ -334,9 +334,9 @@ namespace AlbeRio
             insideFilesContractList = new List<TopContractsStorage.FileSearchResult>();
             // File search runs only for a non-empty phrase, because the storage search is
             // term-driven.
-            if (IsSearchInsideFiles && !string.IsNullOrEmpty(SearchPhrase))
+            if (IsSearchInsideFiles && !string.IsNullOrWhiteSpace(SearchPhrase))
             {
-                findContractsForSearchInsideFilesSimpleSearch(SearchPhrase, SearchType.Simple, cl.SearchParamsCount, ref insideFilesContractList);
+                insideFilesContractList = findContractsWithTextInFiles(SearchPhrase);
                 Logger.WriteGeneralVerbose("ContractFinder - findContracts()", "Search continued with files. Contracts found at this stage=[{0}]", string.Join(",", insideFilesContractList.Select(n => n.ContractID.ToString()).ToArray()));
 
                 foreach (TopContractsStorage.FileSearchResult insideFilesContract in insideFilesContractList)
