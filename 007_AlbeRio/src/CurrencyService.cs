@@ -57,11 +57,12 @@ namespace AlbeRio
         }
 
         /// <summary>
-        /// Clears only the names key for this culture; the "Model" entry stays cached.
+        /// Clears the names key and the "Model" entry for this culture.
         /// </summary>
         public void RefreshCache(string culture)
         {
             _cacheService.Remove(_currencyCacheKey + culture.Trim());
+            _cacheService.Remove(_currencyCacheKey + culture.Trim() + "Model");
             _cacheService.Set(_currencyCacheKey + culture.Trim() + "Time", DateTime.Now.Ticks.ToString(), int.MaxValue);
         }
 
