@@ -92,10 +92,9 @@ namespace AlbeRio
                 ws.Cell(fieldNumber, ++fieldColumn).Value = txt?.DescShort;
                 ws.Cell(fieldNumber, fieldColumn).Style = boldStyle;
             }
-            // Overwrites the he-IL short description written by the loop above with the first
-            // text's short description plus the suffix "he-IL". FirstOrDefault throws a
-            // NullReferenceException here when the catalog has no texts.
-            ws.Cell(fieldNumber, 3).Value = XMLData.Catalog.EntryTexts.FirstOrDefault().DescShort + "he-IL";
+            // Writes the he-IL short description into column 3, the same value the loop above
+            // wrote; the cell stays empty when the catalog has no he-IL text.
+            ws.Cell(fieldNumber, 3).Value = XMLData.Catalog.EntryTexts.FirstOrDefault(x => x.CultureID == "he-IL")?.DescShort;
 
 
             // Catalog descriptions long
