@@ -32,15 +32,20 @@ namespace AlbeRio
         /// <returns>返回 List&lt;KeyValuePair&gt; </returns>
         public List<KeyValuePair<long, string>> GetFieldValueList(long FieldID, string searchText = null, bool exactMatch = false)
         {
-            List<KeyValuePair<long, string>> listTypeValues = _cacheService.Get<List<KeyValuePair<long, string>>>(_listTypeFieldCacheKey + FieldID);
+            var cultureID = new CultureService().CurrentCultureID;
+            string cultureKey = cultureID.ToString();
+            Dictionary<string, List<KeyValuePair<long, string>>> cultureValues = _cacheService.Get<Dictionary<string, List<KeyValuePair<long, string>>>>(_listTypeFieldCacheKey + FieldID);
+            List<KeyValuePair<long, string>> listTypeValues = null;
             // An empty cached list is treated as a miss, so fields without values hit the
             // repository each call.
-            if (listTypeValues == null || listTypeValues.Count == 0)
+            if (cultureValues == null || !cultureValues.TryGetValue(cultureKey, out listTypeValues) || listTypeValues == null || listTypeValues.Count == 0)
             {
-                // The cache key holds only the field ID, so values loaded in one culture are
-                // served to all cultures until refreshed.
-                listTypeValues = _listTypeFieldRepository.GetFieldValueList(FieldID, new CultureService().CurrentCultureID);
-                _cacheService.Set(_listTypeFieldCacheKey + FieldID, listTypeValues, int.MaxValue);
+                // The field's cache entry holds one list per culture, so all cultures are
+                // cleared together when the field is refreshed.
+                listTypeValues = _listTypeFieldRepository.GetFieldValueList(FieldID, cultureID);
+                cultureValues = cultureValues == null ? new Dictionary<string, List<KeyValuePair<long, string>>>() : new Dictionary<string, List<KeyValuePair<long, string>>>(cultureValues);
+                cultureValues[cultureKey] = listTypeValues;
+                _cacheService.Set(_listTypeFieldCacheKey + FieldID, cultureValues, int.MaxValue);
             }
             //搜索
             if (!string.IsNullOrWhiteSpace(searchText))
