@@ -6,14 +6,16 @@ using System.Threading;
 namespace AlbeRio.Service
 {
     /// <summary>
-    /// Tracks background threads in one static list shared by all instances; the list is not
-    /// locked.
+    /// Tracks background threads in one static list shared by all instances; the list is
+    /// locked within this class.
     /// </summary>
     public class TaskService
     {
         static TaskService()
         {
         }
+        
+        private static readonly object _Lock = new object();
         
         private static List<TaskModel> _List;
         public static List<TaskModel> List
@@ -29,12 +31,12 @@ namespace AlbeRio.Service
         public Guid StartNew()
         {
             Guid id = Guid.NewGuid();
-            List.Add(new TaskModel(id));
+            lock (_Lock) { List.Add(new TaskModel(id)); }
             return id;
         }
         public TaskModel Get(Guid ID)
         {
-            return List.FirstOrDefault(x => x.ID == ID);
+            lock (_Lock) { return List.FirstOrDefault(x => x.ID == ID); }
         }
         public void StartThread(Guid ID, Thread task)
         {
@@ -45,16 +47,19 @@ namespace AlbeRio.Service
 
         public void FinishTask(Guid ID)
         {
-            List.Remove(Get(ID));
+            lock (_Lock) { List.Remove(Get(ID)); }
         }
         public void CancelClearAll()
         {
+            lock (_Lock)
+            {
             foreach (var item in List)
             {
                 // Throws if any task has no thread assigned yet.
                 item.Task.Abort();
             }
             List.Clear();
+            }
         }
         public void CancelRemove(Guid ID)
         {
