@@ -53,8 +53,11 @@ namespace AlbeRio.Service
                 ms.Position = 0;
                 using (GZipStream zip = new GZipStream(ms, CompressionMode.Decompress))
                 {
-                    // A single Read is used to fill the whole buffer.
-                    zip.Read(buffer, 0, buffer.Length);
+                    // Reads repeat until the whole buffer is filled or the stream ends.
+                    int offset = 0;
+                    int read;
+                    while (offset < buffer.Length && (read = zip.Read(buffer, offset, buffer.Length - offset)) > 0)
+                        offset += read;
                 }
 
                 return Encoding.UTF8.GetString(buffer);
