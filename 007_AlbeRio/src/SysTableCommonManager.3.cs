@@ -514,9 +514,9 @@ namespace AlbeRio
                     if (((AlveNia.SystemTables.Users)systemTableData).Entries.Count(ent => ent.Deleted) == ((AlveNia.SystemTables.Users)systemTableData).Entries.Count())
                         throw new ExceptionDataAdminSaveNoUsersRemaining();
 
-                    // This is checked on the whole merged list, deleted entries included, as the
-                    // predicate shows.
-                    if (!((AlveNia.SystemTables.Users)systemTableData).Entries.Any(ent => ent.SysAdmin))
+                    // This is checked on the whole merged list, counting only entries that are
+                    // not deleted, as the predicate shows.
+                    if (!((AlveNia.SystemTables.Users)systemTableData).Entries.Any(ent => ent.SysAdmin && !ent.Deleted))
                         throw new ExceptionDataAdminSaveNoSysAdminRemaining();
 
                     // The total of non-deleted users may not exceed viewing plus editing seats.
