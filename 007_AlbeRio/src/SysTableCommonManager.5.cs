@@ -72,7 +72,7 @@ namespace AlbeRio
                 if (field != null){
                     // The name is the short description in the session culture; SingleOrDefault
                     // throws if the field has more than one text for that culture.
-                    entityTypeField.FieldName = field.EntryTexts.SingleOrDefault(e => e.Key == infoPipe.CultureIdentifier).Value.DescShort.ToString();
+                    entityTypeField.FieldName = field.EntryTexts.SingleOrDefault(e => e.Key == infoPipe.CultureIdentifier).Value?.DescShort.ToString() ?? "";
                     }
                 else{
                     // An unknown field ID still gives an entry, with an empty name, so callers can
@@ -518,7 +518,7 @@ namespace AlbeRio
                         String[] formulaNumericArray = numericStringcurrentFormulaField.Split('.');
                          var filterFormulaNumericArray = formulaNumericArray.Where(x => !string.IsNullOrEmpty(x)).ToArray();
                         long fieldid = 0;
-                        if (currentFormulaField.Contains('F'))
+                        if (currentFormulaField.Contains('F') && !currentFormulaField.Contains("{~{FieldValue."))
                         {
                             // TryParse leaves the ID at 0 when the text does not parse, and the
                             // name lookup then runs with 0.
@@ -549,8 +549,8 @@ namespace AlbeRio
                             long.TryParse(filterFormulaNumericArray[0], out contractid);
                             CyleFen.FieldGroup fg= new ContractField().GetFieldGroupById(contractid);
                             // The group name is looked up by its culture ID after trimming; a
-                            // group with no text for this culture throws here.
-                            contractname = fg.FieldGroupsLNGs.FirstOrDefault(t => t.CultureId.Trim()== CultureIdentifier).DescShort;
+                            // group with no text for this culture gives no name.
+                            contractname = fg.FieldGroupsLNGs.FirstOrDefault(t => t.CultureId.Trim()== CultureIdentifier)?.DescShort;
                             long.TryParse(filterFormulaNumericArray[1], out contractfieldid);
                             long.TryParse(filterFormulaNumericArray[2], out fieldid);
                             contractfieldname = new ContractField().getNameOfEntityFieldRecord(fieldid, contractfieldid);
