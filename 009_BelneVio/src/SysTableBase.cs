@@ -137,7 +137,7 @@ namespace BelneVio {
 				return;
 			}
 			if (this.CultureIdentifier != null)
-				this.Entries = this.Entries.OrderBy(e => e.EntryTexts.SingleOrDefault(o => o.Key == this.CultureIdentifier).Value.DescShort).ToList();
+				this.Entries = this.Entries.OrderBy(e => e.EntryTexts.SingleOrDefault(o => o.Key == this.CultureIdentifier).Value?.DescShort).ToList();
 		}
 	}
 
@@ -176,7 +176,7 @@ namespace BelneVio {
 				this.Entries = this.Entries.OrderBy(e => e.DisplayOrder).ToList();
 			} else
             if (this.CultureIdentifier != null)
-				this.Entries = this.Entries.OrderBy(e => e.EntryTexts.First().Value.DescShort).ToList();
+				this.Entries = this.Entries.OrderBy(e => e.EntryTexts.FirstOrDefault().Value?.DescShort).ToList();
 			else
 				this.Entries = this.Entries.OrderBy(e => e.ID).ToList();
 		}

@@ -139,8 +139,8 @@ namespace AlveNia
 
             if (fieldGroup.GroupFields.Entries.Any(x => x.DisplayOrder == null))
             {
-                // A field with no text entry for the current culture throws while sorting.
-                groupFields = fieldGroup.GroupFields.Entries.OrderBy(e => e.EntryTexts.SingleOrDefault(o => o.Key == CultureRepositoryUtility.CurrentCultureID).Value.DescShort).ToList();
+                // A field with no text entry for the current culture sorts with a null key.
+                groupFields = fieldGroup.GroupFields.Entries.OrderBy(e => e.EntryTexts.SingleOrDefault(o => o.Key == CultureRepositoryUtility.CurrentCultureID).Value?.DescShort).ToList();
             }
             else
             {
