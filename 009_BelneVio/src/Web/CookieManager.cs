@@ -29,7 +29,8 @@ namespace BelneVio.Web
             // Reuses a cookie already added to this response when it has a non-empty value and an
             // explicit expiry, so a second call in the same request updates that cookie rather
             // than starting over.
-            if (context.Response.Cookies[name].Value != string.Empty &&
+            if (Array.IndexOf(context.Response.Cookies.AllKeys, name) >= 0 &&
+                 context.Response.Cookies[name].Value != string.Empty &&
                  context.Response.Cookies[name].Expires != DateTime.MinValue)
             {
                 cookie = context.Response.Cookies[name];
