@@ -199,9 +199,14 @@ namespace ObreVia
             }
 
             TopContractsV01Entities context = Utils.GetEntitiesContext(this.connectionString);
-            // The user lookup is scoped to the current organization. A null result is not checked,
-            // so the UICutlture read below throws NullReferenceException for an unknown user.
+            // The user lookup is scoped to the current organization. An unknown user is logged
+            // and no digest is sent.
             User user = context.Users.SingleOrDefault(us => us.UserID == UserID && us.OrganizationIdentifier == organizationIdentifier);
+            if (user == null)
+            {
+                Logger.WriteGeneralWarning("Alerter - SendDigestMessage", "Digest not sent because user {0} was not found", UserID);
+                return false;
+            }
      
             string cutltureIdentifier = user.UICutlture.Trim();
             CultureInfo culture = new CultureInfo(cutltureIdentifier);
@@ -313,7 +318,13 @@ namespace ObreVia
 
             TopContractsV01Entities context = Utils.GetEntitiesContext(this.connectionString);
 
-            Int64 doneID = context.DoneTodos.FirstOrDefault(dn => dn.OriginalTodoID == TodoID).DoneTodoID;
+            var doneTodo = context.DoneTodos.FirstOrDefault(dn => dn.OriginalTodoID == TodoID);
+            if (doneTodo == null)
+            {
+                Logger.WriteGeneralWarning("Alerter - PrepareMessageForDigest", "No done todo record found for todo {0}", TodoID);
+                return null;
+            }
+            Int64 doneID = doneTodo.DoneTodoID;
             // The id is encrypted and then URL-encoded, because the ciphertext can contain
             // characters such as '+', '/' or '=' that would break the query string.
             string dismissTodo = HttpUtility.UrlEncode(Cryptography.Encrypt(doneID.ToString()));
