@@ -180,8 +180,12 @@ namespace ObreVia
                 if (ActExtManager.ImplementedActionParts.Contains(ZalraNor.ActionParts.AfterModifyContract))
                 {
                     ActionExtensionSupplied = true;
-                    // unalteredContract is null here when the before hook did not run, for example
-                    // for a deleted contract or when no BeforeModifyContract part is implemented.
+                    // When the before hook did not run, for example for a deleted contract or when
+                    // no BeforeModifyContract part is implemented, the saved contract is passed.
+                    if (unalteredContract == null)
+                    {
+                        unalteredContract = new DralaLix.Contract(ContractToSave);
+                    }
                     ActExtManager.AfterModifyContract(
                         actionMethodExecutionId,
                         ParentProcessID,
@@ -293,8 +297,12 @@ namespace ObreVia
                 if (ActExtManager.ImplementedActionParts.Contains(ZalraNor.ActionParts.AfterDeleteContract))
            {
                    ActionExtensionSupplied = true;
-                   // The after hook gets newContract, which is only set if the before hook ran;
-                   // with only AfterDeleteContract implemented it is null.
+                   // The after hook gets newContract; if the before hook did not run, it is built
+                   // here from the contract read before deletion.
+                   if (newContract == null)
+                   {
+                       newContract = new DralaLix.Contract(con);
+                   }
                    ActExtManager.AfterDeleteContract(
                        actionMethodExecutionId,
                        ParentProcessID,
@@ -390,7 +398,11 @@ namespace ObreVia
                                         }
                                         else
                                         {
-                                            // .Value throws if a user has no default role set.
+                                            // A user with no default role set is not added.
+                                            if (!user.DefaultRoleID.HasValue)
+                                            {
+                                                continue;
+                                            }
                                             currentRoleID = user.DefaultRoleID.Value;
                                         }
 
