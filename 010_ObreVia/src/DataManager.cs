@@ -979,7 +979,7 @@ namespace ObreVia
         /// <summary>
         /// Returns null when no contract matches, and the caller then treats the record as new.
         /// FieldsContainer first needs every key field value to appear on some stored contract. It
-        /// then returns every contract holding any of those values in any field. The record must
+        /// then returns every contract holding all of those values in their own key fields. The record must
         /// carry every key field, or the .Value lookup throws.
         /// </summary>
         private List<Contract> GetContractsUsingRecordKeyTypes(CatalogueDefinition catalogueDefinition, List<EntityRecordDtos> entrList, Record rec)
@@ -1006,7 +1006,7 @@ namespace ObreVia
                 // counts as new.
                 if (countOfChkFieldIds == catalogueDefinition.RecordKeyFieldIDs.Count)
                 {
-                    ContractForUpdationList = entrList[0].Records.Where(a => a.ContractFieldGroups.Any(cf => (cf.ContractFields.Any(x => fldlistvalues.Contains(x.FieldValue))))).ToList();
+                    ContractForUpdationList = entrList[0].Records.Where(a => catalogueDefinition.RecordKeyFieldIDs.All(ids => a.ContractFieldGroups.Any(cf => cf.ContractFields.Any(x => x.EntryId == ids && x.FieldValue == rec.Fields.FirstOrDefault(fid => Convert.ToInt64(fid.id) == ids).Value)))).ToList();
                     Logger.WriteGeneralVerbose("Catalog Records - GetContractsUsingRecordKeyTypes", "Getting contract from Key Type FieldsContainer");
                 }
 
