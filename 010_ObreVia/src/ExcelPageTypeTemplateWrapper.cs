@@ -242,6 +242,8 @@ namespace ObreVia
             int propertiesEndRow = 1;
             if (itemTypes.Any(itm => itm.IsVisibleViewProperty == 1 || itm.IsVisibleSummaryProperty == 1 || itm.IsVisibleEditProperty == 1))
                 propertiesEndRow = InitPageTypeTemplatePropertiesSection().LastCell().Address.RowNumber;
+            else
+                TemplateWorksheet.Cell(1, 2).Value = -100;
 
             if (itemTypes.Any(itm => itm.IsVisibleViewEvent == 1 || itm.IsVisibleSummaryEvent == 1 || itm.IsVisibleEditEvent == 1))
                 SetEventsSectionOfPageTypeTemplate();
@@ -825,7 +827,8 @@ namespace ObreVia
                                 TemplateWorksheet.Cell(curRow, (int)AlertRecipientsColumn).Value = userFullNames.FirstOrDefault(u => u.Key == user.EntryId).Value;
                                 curRow++;
                             }
-                            continue;
+                            if (alert.ContractTodoRecipients.Any())
+                                continue;
                         }
                         curRow++;
                     }

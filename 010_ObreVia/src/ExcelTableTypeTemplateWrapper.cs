@@ -204,6 +204,8 @@ namespace ObreVia
 				IXLRange propertiesSectionRange = SetPropertiesSectionOfTableTypeTemplate(rowIndex, colIndex);
 				colIndex = ((int)propertiesSectionRange.LastColumn().ColumnNumber()) + 1;
 			}
+			else
+				TemplateWorksheet.Cell(rowIndex + 1, colIndex++).Value = -100;
 			// End Properties Section
 
 			// Start Events Section
