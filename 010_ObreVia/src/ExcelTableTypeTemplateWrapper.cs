@@ -769,7 +769,7 @@ namespace ObreVia
 					if (AlertRecipientsColumn != null)
 					{
 						// Each recipient gets its own row, so an alert with N recipients takes N
-						// rows, and one with no recipients takes none.
+						// rows, and one with no recipients takes one.
 						foreach (ContractTodoRecipient user in alert.ContractTodoRecipients)
 						{
 							TemplateWorksheet.Cell(tmpStartRow, (int)AlertRecipientsColumn).Value = userFullNames.FirstOrDefault(u => u.Key == user.EntryId).Value;
@@ -778,7 +778,8 @@ namespace ObreVia
 						// continue skips the increment below, because the recipient loop has
 						// already moved the row; without it a blank row would appear after each
 						// alert.
-						continue;
+						if (alert.ContractTodoRecipients.Count() > 0)
+							continue;
 					}
 					tmpStartRow++;
 				}
