@@ -269,7 +269,7 @@ namespace ObreVia
 
                         contractTodo.TodoDate = alertDateTime;
 
-                        ContractActivity activity = hasActivities ? objContract.ContractActivities.Where(x => x.ActivityName.ToLower().Trim() == alertEventNameCellValue.ToLower().Trim()).FirstOrDefault() : null;
+                        ContractActivity activity = hasActivities ? objContract.ContractActivities.Where(x => x.ActivityName != null && x.ActivityName.ToLower().Trim() == alertEventNameCellValue.ToLower().Trim()).FirstOrDefault() : null;
 
                         if (activity == null)
                         {
