@@ -586,7 +586,7 @@ namespace AlveNia
                 {
                     // Sorts by the short name for cultureID. Fields without that translation get a
                     // null key and come first.
-                    group.Fields = group.Fields.OrderBy(fg => fg.FieldsLNGs.FirstOrDefault(cul => cul.CultureId.Trim() == cultureID.Trim()).DescShort).ToList();
+                    group.Fields = group.Fields.OrderBy(fg => fg.FieldsLNGs.FirstOrDefault(cul => cul.CultureId.Trim() == cultureID.Trim())?.DescShort).ToList();
                 }
             }
         }
@@ -692,7 +692,7 @@ namespace AlveNia
                         {
                             // Same ordering rule as the source caches, so map entries match the
                             // cached order.
-                            fieldGroups = fieldGroups.OrderBy(fg => fg.FieldGroupsLNGs.FirstOrDefault(cul => cul.CultureId.Trim() == lang.Trim()).DescShort).ToList();
+                            fieldGroups = fieldGroups.OrderBy(fg => fg.FieldGroupsLNGs.FirstOrDefault(cul => cul.CultureId.Trim() == lang.Trim())?.DescShort).ToList();
                         }
                         // Assumes FieldGroupsByLang starts empty. A duplicate trimmed culture id
                         // makes Add throw.
@@ -748,7 +748,7 @@ namespace AlveNia
                         }
                         else
                         {
-                            fieldGroups = fieldGroups.OrderBy(fg => fg.FieldGroupsLNGs.FirstOrDefault(cul => cul.CultureId.Trim() == lang.Trim()).DescShort).ToList();
+                            fieldGroups = fieldGroups.OrderBy(fg => fg.FieldGroupsLNGs.FirstOrDefault(cul => cul.CultureId.Trim() == lang.Trim())?.DescShort).ToList();
                         }
                         ctfgMap.FieldGroupsByLang.Add(lang.Trim(), fieldGroups);
                     }

@@ -52,10 +52,10 @@ namespace AlveNia
 
             // If any field in the group has no DisplayOrder, the whole group is sorted by the
             // short description in the current culture. This avoids mixing the two orders. A field
-            // with no text in that culture throws while sorting.
+            // with no text in that culture sorts with a null key.
             if (efContractField.ContractFields.Any(fd => fd.Field.DisplayOrder == null))
             {
-                groupFields = efContractField.Fields.OrderBy(fdl => fdl.FieldsLNGs.FirstOrDefault(cul => cul.CultureId.Trim() == CultureRepositoryUtility.CurrentCultureID).DescShort).ToList();
+                groupFields = efContractField.Fields.OrderBy(fdl => fdl.FieldsLNGs.FirstOrDefault(cul => cul.CultureId.Trim() == CultureRepositoryUtility.CurrentCultureID)?.DescShort).ToList();
             }
             else
             {
@@ -73,7 +73,7 @@ namespace AlveNia
                     {
                         if (listFields.Any(fd => fd.DisplayOrder == null))
                         {
-                            listFields = listFields.OrderBy(fd => fd.FieldsLNGs.FirstOrDefault(cul => cul.CultureId.Trim() == CultureRepositoryUtility.CurrentCultureID).DescShort).ToList();
+                            listFields = listFields.OrderBy(fd => fd.FieldsLNGs.FirstOrDefault(cul => cul.CultureId.Trim() == CultureRepositoryUtility.CurrentCultureID)?.DescShort).ToList();
                         }
                         else
                         {

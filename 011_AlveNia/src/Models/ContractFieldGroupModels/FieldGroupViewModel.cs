@@ -86,11 +86,11 @@ namespace AlveNia.Models.ContractFieldGroupModels
 
             //localization dependant info
             CyleFen.FieldGroupsLNG fieldGroupLang = fieldGroup.FieldGroupsLNGs.Where(lng => lng.CultureId.Trim() == cultureID).SingleOrDefault();
-            // SingleOrDefault returns null when the group has no text for this culture, and this
-            // line then throws; it also throws if more than one row matches. Culture ids are
-            // trimmed before comparing, so padded values still match.
-            FieldGroupName = fieldGroupLang.DescShort;
-            FieldGroupDescription = fieldGroupLang.DescLong;
+            // SingleOrDefault returns null when the group has no text for this culture, which
+            // leaves the name and description null; it throws if more than one row matches.
+            // Culture ids are trimmed before comparing, so padded values still match.
+            FieldGroupName = fieldGroupLang?.DescShort;
+            FieldGroupDescription = fieldGroupLang?.DescLong;
 
             Logger.WriteGeneralVerbose(CLASSNAME, "Checking roles...");
 
@@ -140,7 +140,7 @@ namespace AlveNia.Models.ContractFieldGroupModels
                             if (catalogFields.Any(fd => fd.DisplayOrder == null))
                             {
                                 catalogFields = catalogFields.OrderBy(fd =>
-                                    fd.FieldsLNGs.FirstOrDefault(cul => cul.CultureId.Trim() == cultureID).DescShort).ToList();
+                                    fd.FieldsLNGs.FirstOrDefault(cul => cul.CultureId.Trim() == cultureID)?.DescShort).ToList();
                             }
                             else
                             {
@@ -162,9 +162,9 @@ namespace AlveNia.Models.ContractFieldGroupModels
                             contractFields.DisplayOrder = field.DisplayOrder;
                             // A null LinkedEntityID is stored as 0.
                             contractFields.LinkedEntityID = (field.LinkedEntityID == null ? 0 : (long)field.LinkedEntityID);
-                            // Throws if the catalog group or field has no text for this culture.
-                            contractFields.CatalogFieldGroupName = fieldGroupLangCatalog.DescShort;
-                            contractFields.CatalogFieldName = catalogFieldLangs.DescShort;
+                            // A missing text for this culture leaves the name null.
+                            contractFields.CatalogFieldGroupName = fieldGroupLangCatalog?.DescShort;
+                            contractFields.CatalogFieldName = catalogFieldLangs?.DescShort;
                             contractFields.CatalogFieldType = catalogField.FieldType;
                             contractFields.HideFromContractFullTable = (catalogField.HideFromContractFullTable == null ? false : (bool)catalogField.HideFromContractFullTable);
                             contractFields.HideFromContractSummaryTable = (catalogField.HideFromContractSummaryTable == null ? false : (bool)catalogField.HideFromContractSummaryTable);
