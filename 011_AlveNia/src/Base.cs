@@ -63,7 +63,7 @@ namespace AlveNia
                                                     DescShort = e.DescShort
                                                 });
                 this.OrganizationIdentifier = efOrganization.OrganizationIdentifier;
-                this.UnitLevel = iterationLevel;
+                this.UnitLevel = efOrganization.UnitLevel;
                 this.ParentUnitID = ((efOrganization.ParentUnitID == null) ? (int?)null : (int?)efOrganization.ParentUnitID);
 
                 // This must run before setUnits, because setUnits increments the counter once when
