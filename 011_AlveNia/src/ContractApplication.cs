@@ -66,9 +66,10 @@ namespace AlveNia
             // Do the actual removal
             if (Deleted)
             {
-                // If an entry is both new and deleted, thisEntity is still default here, so Remove
-                // receives null.
-                ContextEntities.Remove(thisEntity);
+                // If an entry is both new and deleted, thisEntity is still default here, so there
+                // is nothing to remove.
+                if (thisEntity != null)
+                    ContextEntities.Remove(thisEntity);
                 return null;
             }
 
