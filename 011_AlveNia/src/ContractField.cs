@@ -220,9 +220,9 @@ namespace AlveNia
                 {
                     ContractFieldCache catFld = null;
                     if (efContractField.CatalogFieldID != null && efContractField.CatalogFieldID > 0)
-                        catFld = fGroupCacheData.FieldsCache.Single(fld => fld.EntryId == CatalogFieldID && fld.AssociatedToFieldID == this.EntryId);
+                        catFld = fGroupCacheData.FieldsCache.SingleOrDefault(fld => fld.EntryId == CatalogFieldID && fld.AssociatedToFieldID == this.EntryId);
                     else
-                        catFld = fGroupCacheData.FieldsCache.Single(fld => fld.EntryId == this.EntryId);
+                        catFld = fGroupCacheData.FieldsCache.SingleOrDefault(fld => fld.EntryId == this.EntryId);
 
                     if (catFld != null)
                     {
@@ -336,7 +336,7 @@ namespace AlveNia
 
         private Tuple<string, long?> calculateFieldValue(CyleFen.ContractField efContractField,object contextOrConnectionString = null)
         {
-            string formulaValue = efContractField.Field.Formula;
+            string formulaValue = efContractField.Field.Formula ?? string.Empty;
             long? bugdetCurrencyId = null;
 
             // Spaces and non-breaking spaces (0x00A0) are removed before the empty check. A
