@@ -871,12 +871,13 @@ namespace AlveNia
             if (PreFormatSuffix == "")
             {
                 // An empty width becomes "0", so the number is not padded. The "0" is inserted
-                // into the format so that the Replace below has text to match.
+                // into the format so that the width text below has a place to be swapped out.
                 PreFormatSuffix = "0";
-                displayFormat = displayFormat.Insert(displayFormat.IndexOf("suf="), PreFormatSuffix);
+                displayFormat = displayFormat.Insert(displayFormat.IndexOf("num=") + 4, PreFormatSuffix);
             }
             // changes the format to the new format
-            string NewAutoNumberFormat = displayFormat.Replace(PreFormatSuffix, paddingZero((maxAutoNumber + 1).ToString(), Convert.ToInt64(PreFormatSuffix)));
+            int widthStart = displayFormat.IndexOf("num=") + 4;
+            string NewAutoNumberFormat = displayFormat.Remove(widthStart, PreFormatSuffix.Length).Insert(widthStart, paddingZero((maxAutoNumber + 1).ToString(), Convert.ToInt64(PreFormatSuffix)));
             return NewAutoNumberFormat;
         }            
 
