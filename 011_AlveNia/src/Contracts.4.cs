@@ -285,7 +285,7 @@ namespace AlveNia
                 }	// foreach (var contractField 
 
                 // add match item to items
-                if (itemMatch != null)
+                if (itemMatch != null && !itemsMatch.Any(n => n.ID == itemMatch.ID))
                 {
                     itemsMatch.Add(itemMatch);
                 }
@@ -546,9 +546,8 @@ namespace AlveNia
                     if (searchPhraseIsDate && contractActivity.ActivityStart == dateSearchPhrase)
                     {
                         itemMatch.PropertyMatches.Add(new SearchPropertyMatch { GroupName = RscFieldNames.Contract_tab_Events, PropertyName = RscFieldNames.ActivityStart, PropertyValue = compoundActivityName, MatchScore = 90 });
+                        itemMatch.MatchScore += 90;
                     }
-
-                    itemMatch.MatchScore += 90;
                 }	// foreach (var )
 
                 newFilteredContractsSteps9.Select(cf => cf.ContractID).ToList();
@@ -768,9 +767,9 @@ namespace AlveNia
                         }
 
                         // The display value is the catalog text rather than the stored ID.
-                        // FirstOrDefault returns null when no record has this CatalogFieldID, and
-                        // .Text then throws.
-                        propertyMatch.PropertyValue = catalogRecordIDs.FirstOrDefault(x => x.ID == contractField.CatalogFieldID).Text;
+                        // The record is found by the stored ID, which the filter above matched
+                        // against the catalog record IDs.
+                        propertyMatch.PropertyValue = catalogRecordIDs.FirstOrDefault(x => x.ID.ToString() == contractField.FieldValue).Text;
 
                         propertyMatch.MatchScore = 70;
                         itemMatch.PropertyMatches.Add(propertyMatch);
