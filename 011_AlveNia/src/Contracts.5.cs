@@ -72,13 +72,13 @@ namespace AlveNia
             }
 
 
-            // This counts the in-memory sort keys applied so far. The first key starts the
+            // This counts the sort keys applied so far, in memory or on the query. The first key starts the
             // ordering with OrderBy. Each later key uses ThenBy, so keys earlier in model.sort
             // stay primary.
             int i = 0;
             foreach (var item in model.sort)
             {
-                if (item.field == "Category" || item.field == "מזההמערכת")
+                if (item.field == "Category")
                 {
                     if (newQcreated)
                     {
@@ -142,12 +142,13 @@ namespace AlveNia
                     {
                         if (item.dir == "asc")
                         {
-                            query = query.OrderBy(x => x.ContractID);
+                            query = i == 0 ? query.OrderBy(x => x.ContractID) : ((IOrderedQueryable<CyleFen.Contract>)query).ThenBy(x => x.ContractID);
                         }
                         else
                         {
-                            query = query.OrderByDescending(x => x.ContractID);
+                            query = i == 0 ? query.OrderByDescending(x => x.ContractID) : ((IOrderedQueryable<CyleFen.Contract>)query).ThenByDescending(x => x.ContractID);
                         }
+                        i++;
                     }
                 }
                 else if (item.field == "ContractsTitle" || item.field == "חוזיםכותרת")
@@ -183,12 +184,13 @@ namespace AlveNia
                     {
                         if (item.dir == "asc")
                         {
-                            query = query.OrderBy(x => x.Name);
+                            query = i == 0 ? query.OrderBy(x => x.Name) : ((IOrderedQueryable<CyleFen.Contract>)query).ThenBy(x => x.Name);
                         }
                         else
                         {
-                            query = query.OrderByDescending(x => x.Name);
+                            query = i == 0 ? query.OrderByDescending(x => x.Name) : ((IOrderedQueryable<CyleFen.Contract>)query).ThenByDescending(x => x.Name);
                         }
+                        i++;
                     }
 
                 }
@@ -310,12 +312,13 @@ namespace AlveNia
                         // run when the query is enumerated by ToList or paging below.
                         if (item.dir == "asc")
                         {
-                            query = query.OrderBy(x => x.ContractUpdateDetail.UpdateDate);
+                            query = i == 0 ? query.OrderBy(x => x.ContractUpdateDetail.UpdateDate) : ((IOrderedQueryable<CyleFen.Contract>)query).ThenBy(x => x.ContractUpdateDetail.UpdateDate);
                         }
                         else
                         {
-                            query = query.OrderByDescending(x => x.ContractUpdateDetail.UpdateDate);
+                            query = i == 0 ? query.OrderByDescending(x => x.ContractUpdateDetail.UpdateDate) : ((IOrderedQueryable<CyleFen.Contract>)query).ThenByDescending(x => x.ContractUpdateDetail.UpdateDate);
                         }
+                        i++;
                     }
 
                 }
