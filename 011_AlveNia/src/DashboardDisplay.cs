@@ -127,12 +127,16 @@ namespace AlveNia
             {
                 // The priority decides the contract form: Low loads business Contracts with
                 // general data, Medium loads entity Contracts cached in the session, and High
-                // loads Contracts with properties cached in the session. filteredDashboardEntity
-                // is null-checked only above, so a missing element throws at the SearchId read
-                // below.
+                // loads Contracts with properties cached in the session. A missing element
+                // returns before the SearchId read below.
                 priorityLevel = filteredDashboardEntity.ParseScaleandSeriesFormula(formulas, context);
                 Logger.WriteGeneralVerbose("DashboardDisplay - DashboardDisplay()", "Formula priority for Dashboard Element #{0} is {1}", DashboardElementID, priorityLevel.ToString());
                 
+            }
+            if (filteredDashboardEntity == null)
+            {
+                Logger.WriteGeneralWarning("DashboardDisplay - DashboardDisplay()", "Dashboard Element #{0} not found for user #{1}.", DashboardElementID, UserId);
+                return;
             }
             long? SearchId;
             SearchId = filteredDashboardEntity.SearchId;
