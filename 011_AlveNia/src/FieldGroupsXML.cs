@@ -592,7 +592,7 @@ namespace AlveNia
                         // The linked catalog is resolved by its external ID among catalog types on
                         // the target installation. A positive ID is required before the link is
                         // set.
-                        long ctID = cTypes.FirstOrDefault(x => x.ExternalID == fld.LinkedCatalogID).ContractTypeID;
+                        long ctID = cTypes.Where(x => x.ExternalID == fld.LinkedCatalogID).Select(x => x.ContractTypeID).FirstOrDefault();
                         if (ctID > 0)
                         {
                             fldDto.LinkedEntityID = ctID;
