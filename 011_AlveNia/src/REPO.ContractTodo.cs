@@ -88,7 +88,7 @@ namespace AlveNia
             try
             {
                 // An entry that is both new and deleted gets no row; efContractTodo stays null and
-                // the deleted branch below then passes null to Remove.
+                // the deleted branch below returns without touching the context.
                 if (this.New && !this.Deleted)
                 {
                     efContractTodo = new EFContractTodo();
@@ -104,6 +104,9 @@ namespace AlveNia
 
                 if (this.Deleted)
                 {
+                    if (this.New)
+                        return null;
+
                     // Recipient rows are removed before the alert itself so that none of them is
                     // left pointing at a removed alert.
                     foreach (var item in Context.ContractTodoRecipients.Where(ent => ent.TodoID == EntryId ))
