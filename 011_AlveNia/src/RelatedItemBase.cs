@@ -72,6 +72,10 @@ namespace AlveNia
                     context.ContractRelations.Where(
                         cnt => cnt.ContractID == efContracts.ContractID && idsAddedToChain.Contains(cnt.RelatedContractID) == false))
                 {
+                    if (idsAddedToChain.Contains(efContractRelation.RelatedContractID))
+                    {
+                        continue;
+                    }
                     if (ContractRelations == null)
                     {
                         ContractRelations = new List<ContractRelation>();
@@ -95,6 +99,10 @@ namespace AlveNia
                     context.ContractRelations.Where(
                         cnt => cnt.RelatedContractID == efContracts.ContractID && idsAddedToChain.Contains(cnt.ContractID) == false))
                 {
+                    if (idsAddedToChain.Contains(efContractRelation.ContractID))
+                    {
+                        continue;
+                    }
                     if (ContractRelations == null)
                     {
                         ContractRelations = new List<ContractRelation>();
