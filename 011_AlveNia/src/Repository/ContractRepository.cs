@@ -26,15 +26,14 @@ namespace AlveNia.Repository
             else{
                 using (TopContractsV01Entities context = new TopContractsV01Entities())
                 {
-                    // This path filters by parent category only and returns real names without
-                    // checking ContractUsers, so permittedUserID has no effect here.
+                    // This path filters by parent category and hides confidential names by user.
                     var lstContracts = context.Contracts
                         .Where(x => x.ContractType.ParentContractTypeID == categoryID)
                         .AsNoTracking()
                         .Select(x => new 
                                 {
                                     ID = x.ContractID, 
-                                    Name = x.Name 
+                                    Name = x.ContractUsers.Any(u => u.UserID == permittedUserID) ? x.Name : (RscMain.ConfidentialItem + " " + x.ContractID) 
                                 }).AsEnumerable().Select(x => new KeyValuePair<long, string>(x.ID, x.Name)).OrderBy(lst => lst.Value).ToList();
 
                     return (lstContracts);
