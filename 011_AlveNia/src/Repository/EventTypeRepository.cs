@@ -76,7 +76,7 @@ namespace AlveNia.Repository
                        }));
 
                    // Each item is saved on its own, so one failure does not stop the rest. A
-                   // failed entity stays in the context and is sent again by the next SaveChanges.
+                   // failed entity is detached from the context so later saves do not send it again.
                    try
                    {
                        context.EventTypes.Add(eventType);
@@ -85,6 +85,8 @@ namespace AlveNia.Repository
                    }
                    catch (System.Exception ex)
                    {
+                       foreach (var entry in context.ChangeTracker.Entries().Where(e => e.State != EntityState.Unchanged).ToList())
+                           entry.State = EntityState.Detached;
                        results.Add(new KeyVal<bool, string> { Key = false, Value = item.ExternalID + " | error :" + ex.Message });
                    }
                }
