@@ -53,9 +53,9 @@ namespace AlbeRio
                 // Both match modes compare lowercase text; searchText is not trimmed, so
                 // surrounding spaces must match exactly.
                 if (exactMatch)
-                    listTypeValues = listTypeValues.Where(x => x.Value.ToLower() == searchText.ToLower()).ToList();
+                    listTypeValues = listTypeValues.Where(x => x.Value != null && x.Value.ToLower() == searchText.ToLower()).ToList();
                 else
-                    listTypeValues = listTypeValues.Where(x => x.Value.ToLower().Contains(searchText.ToLower())).ToList();
+                    listTypeValues = listTypeValues.Where(x => x.Value != null && x.Value.ToLower().Contains(searchText.ToLower())).ToList();
             }
 
             return listTypeValues;

@@ -674,17 +674,15 @@ namespace AlveNia
                     foreach (CyleFen.FieldListItem fldListItem in efField.FieldListItems.OrderBy(x => x.DisplayOrder).ToList())
                     {
                         FieldOptionIDs.Add(fldListItem.FieldListItemID.ToString());
-                        // Each item needs a text in the current culture, or FirstOrDefault returns
-                        // null and .DescShort throws.
-                        FieldOptionValues.Add(fldListItem.Inactive ? ("*" + fldListItem.FieldListItemsLNGs.Where(lng => lng.CultureId.Trim() == CultureRepositoryUtility.CurrentCultureID).FirstOrDefault().DescShort) : fldListItem.FieldListItemsLNGs.Where(lng => lng.CultureId.Trim() == CultureRepositoryUtility.CurrentCultureID).FirstOrDefault().DescShort);
+                        FieldOptionValues.Add(fldListItem.Inactive ? ("*" + fldListItem.FieldListItemsLNGs.Where(lng => lng.CultureId.Trim() == CultureRepositoryUtility.CurrentCultureID).Select(lng => lng.DescShort).FirstOrDefault()) : fldListItem.FieldListItemsLNGs.Where(lng => lng.CultureId.Trim() == CultureRepositoryUtility.CurrentCultureID).Select(lng => lng.DescShort).FirstOrDefault());
                     }
                 }
                 else
                 {
-                    foreach (CyleFen.FieldListItem fldListItem in efField.FieldListItems.OrderBy(x => x.FieldListItemsLNGs.FirstOrDefault(lng => lng.CultureId.Trim() == CultureRepositoryUtility.CurrentCultureID).DescShort).ToList())
+                    foreach (CyleFen.FieldListItem fldListItem in efField.FieldListItems.OrderBy(x => x.FieldListItemsLNGs.FirstOrDefault(lng => lng.CultureId.Trim() == CultureRepositoryUtility.CurrentCultureID)?.DescShort).ToList())
                     {
                         FieldOptionIDs.Add(fldListItem.FieldListItemID.ToString());
-                        FieldOptionValues.Add(fldListItem.Inactive ? ("*" + fldListItem.FieldListItemsLNGs.Where(lng => lng.CultureId.Trim() == CultureRepositoryUtility.CurrentCultureID).FirstOrDefault().DescShort) : fldListItem.FieldListItemsLNGs.Where(lng => lng.CultureId.Trim() == CultureRepositoryUtility.CurrentCultureID).FirstOrDefault().DescShort);
+                        FieldOptionValues.Add(fldListItem.Inactive ? ("*" + fldListItem.FieldListItemsLNGs.Where(lng => lng.CultureId.Trim() == CultureRepositoryUtility.CurrentCultureID).Select(lng => lng.DescShort).FirstOrDefault()) : fldListItem.FieldListItemsLNGs.Where(lng => lng.CultureId.Trim() == CultureRepositoryUtility.CurrentCultureID).Select(lng => lng.DescShort).FirstOrDefault());
                     }
                 }
             }
@@ -894,9 +892,9 @@ namespace AlveNia
             {
                 // SingleOrDefault throws if an item has more than one text for the current
                 // culture.
-                foreach (CyleFen.FieldListItem fldListItem in efField.FieldListItems.OrderBy(x => x.FieldListItemsLNGs.SingleOrDefault(lng => lng.CultureId.Trim() == CultureRepositoryUtility.CurrentCultureID).DescShort).ToList())
+                foreach (CyleFen.FieldListItem fldListItem in efField.FieldListItems.OrderBy(x => x.FieldListItemsLNGs.SingleOrDefault(lng => lng.CultureId.Trim() == CultureRepositoryUtility.CurrentCultureID)?.DescShort).ToList())
                 {
-                    ContractFieldItem.CatalogFieldOptionValues.Add(fldListItem.Inactive ? ("*" + fldListItem.FieldListItemsLNGs.Where(lng => lng.CultureId.Trim() == CultureRepositoryUtility.CurrentCultureID).FirstOrDefault().DescShort) : fldListItem.FieldListItemsLNGs.Where(lng => lng.CultureId.Trim() == CultureRepositoryUtility.CurrentCultureID).FirstOrDefault().DescShort);
+                    ContractFieldItem.CatalogFieldOptionValues.Add(fldListItem.Inactive ? ("*" + fldListItem.FieldListItemsLNGs.Where(lng => lng.CultureId.Trim() == CultureRepositoryUtility.CurrentCultureID).Select(lng => lng.DescShort).FirstOrDefault()) : fldListItem.FieldListItemsLNGs.Where(lng => lng.CultureId.Trim() == CultureRepositoryUtility.CurrentCultureID).Select(lng => lng.DescShort).FirstOrDefault());
                     ContractFieldItem.CatalogFieldOptionIDs.Add(fldListItem.FieldListItemID.ToString());
                 }
             }
@@ -904,7 +902,7 @@ namespace AlveNia
             {
                 foreach (CyleFen.FieldListItem fldListItem in efField.FieldListItems.OrderBy(x => x.DisplayOrder).ToList())
                 {
-                    ContractFieldItem.CatalogFieldOptionValues.Add(fldListItem.Inactive ? ("*" + fldListItem.FieldListItemsLNGs.Where(lng => lng.CultureId.Trim() == CultureRepositoryUtility.CurrentCultureID).FirstOrDefault().DescShort) : fldListItem.FieldListItemsLNGs.Where(lng => lng.CultureId.Trim() == CultureRepositoryUtility.CurrentCultureID).FirstOrDefault().DescShort);
+                    ContractFieldItem.CatalogFieldOptionValues.Add(fldListItem.Inactive ? ("*" + fldListItem.FieldListItemsLNGs.Where(lng => lng.CultureId.Trim() == CultureRepositoryUtility.CurrentCultureID).Select(lng => lng.DescShort).FirstOrDefault()) : fldListItem.FieldListItemsLNGs.Where(lng => lng.CultureId.Trim() == CultureRepositoryUtility.CurrentCultureID).Select(lng => lng.DescShort).FirstOrDefault());
                     ContractFieldItem.CatalogFieldOptionIDs.Add(fldListItem.FieldListItemID.ToString());
                 }
             }

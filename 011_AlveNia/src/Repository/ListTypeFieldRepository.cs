@@ -25,10 +25,10 @@ namespace AlveNia.Repository
                 {
                     // Each option is paired with its short text in the given culture, with both
                     // culture IDs trimmed before comparing. An option with no text in that culture
-                    // makes FirstOrDefault return null, and reading DescShort from it throws.
+                    // is paired with a null text.
                     list = listFields.Select(x =>
                         new KeyValuePair<long, string>(x.FieldListItemID,
-                            x.FieldListItemsLNGs.FirstOrDefault(y => y.CultureId.Trim() == cultureID.Trim()).DescShort)).ToList();
+                            x.FieldListItemsLNGs.Where(y => y.CultureId.Trim() == cultureID.Trim()).Select(y => y.DescShort).FirstOrDefault())).ToList();
                 }
             }
             return list;
