@@ -158,6 +158,8 @@ namespace AlveNia.Repository
                     catch (System.Exception ex)
                     {
                         result.Add(new KeyVal<bool, string> { Key = false, Value = item.ExternalID + " | error :" + ex.Message });
+                        foreach (var entry in context.ChangeTracker.Entries().Where(e => e.State == EntityState.Added).ToList())
+                            entry.State = EntityState.Detached;
                     }
                 }
             }
