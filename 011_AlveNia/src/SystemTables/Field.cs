@@ -207,9 +207,9 @@ namespace AlveNia.SystemTables
                 Storage.FieldListItem fli = field.FieldListItems.FirstOrDefault(eff => eff.FieldListItemID == listItemID);
                 // The culture is compared with the trimmed stored CultureId, so cultureID must be
                 // given without padding.
-                Storage.FieldListItemsLNG fliLn = fli.FieldListItemsLNGs.FirstOrDefault(flng => flng.CultureId.Trim() == cultureID);
+                Storage.FieldListItemsLNG fliLn = fli == null ? null : fli.FieldListItemsLNGs.FirstOrDefault(flng => flng.CultureId.Trim() == cultureID);
 
-                return fliLn.DescShort;
+                return fliLn == null ? null : fliLn.DescShort;
             }
             else
                 return null;
@@ -254,17 +254,17 @@ namespace AlveNia.SystemTables
             {
                 string oldFieldId = kvp.Key.ToString();
                 string newFieldId = kvp.Value.ToString();
-                // Only formulas that contain the old ID followed by "}}}" are picked, but the
-                // whole formula has every occurrence of the old ID text replaced. Keys are applied
+                // Only formulas that contain the old ID followed by "}}}" are picked, and every
+                // "Field." + old ID + "}}}" reference in the formula is replaced. Keys are applied
                 // in dictionary order on the same loaded entities, so a formula already rewritten
                 // from one key can be matched again by a later key whose text appears in the new
                 // ID.
                 foreach (Storage.Field fld in calculatedFieldsList.Where(form => (form.Formula.Contains(oldFieldId + "}}}"))))
                 {
                     string newFormula = fld.Formula;
-                    // string.Replace swaps plain substrings, so with old ID 12 and new ID 507, a
-                    // formula holding {{{12}}} and {{{112}}} becomes {{{507}}} and {{{1507}}}.
-                    newFormula = newFormula.Replace(oldFieldId, newFieldId);
+                    // Whole references are swapped, so with old ID -1 and new ID 507, a formula
+                    // holding {{{Field.-1}}} and {{{Field.-12}}} becomes {{{Field.507}}} and {{{Field.-12}}}.
+                    newFormula = newFormula.Replace("Field." + oldFieldId + "}}}", "Field." + newFieldId + "}}}");
                     fld.Formula = newFormula;
                 }
             }
