@@ -216,8 +216,7 @@ namespace AlveNia.SystemTables
             if (fg == null)
                 return false;
 
-            // Checks only that a map row exists for the role. Unlike the constructor, it ignores
-            // AllowView and never checks that RolesVisibility is 2.
+            // As in the constructor, the role's map row must have AllowView set.
             if (fg.RolesVisibility == 1) // ALLOW ALL ROLES
                 return true;
 
@@ -225,7 +224,7 @@ namespace AlveNia.SystemTables
                 return false;
 
             // An unknown group id returns false above, not an exception.
-            if (fg.FieldGroupsRolesMAPs.Any(mp => mp.RoleID == RoleID))
+            if (fg.FieldGroupsRolesMAPs.Any(mp => mp.RoleID == RoleID && mp.AllowView == true))
                 return true;
 
             return false;
