@@ -36,7 +36,7 @@ namespace AlveNia
                 // EntryTexts must hold at least one text, or First() throws. Only the first text
                 // is used, even if there are others.
                 this.ShortDescription = ((SysTableEntryBase) EntryBase).EntryTexts.First().Value.DescShort;
-                this.LongDescription = ((SysTableEntryBase) EntryBase).EntryTexts.First().Value.DescShort;
+                this.LongDescription = ((SysTableEntryBase) EntryBase).EntryTexts.First().Value.DescLong;
             }
         }
     }
