@@ -17,6 +17,7 @@ namespace AlveNia
         /// looked up and is never cleared here.
         /// </summary>
         private static List<AlveNia.SystemTables.User> _users = new List<AlveNia.SystemTables.User>();
+        private static readonly object _usersLock = new object();
 
         /// <summary>
         /// Returns the assignments of one user on one contract.
@@ -89,6 +90,8 @@ namespace AlveNia
                 else
                     _context = new TopContractsV01Entities(getTestEnvName(contextOrConnectionString));
 
+            lock (_usersLock)
+            {
             if (_users == null)
             {
 
@@ -107,6 +110,7 @@ namespace AlveNia
                 var newUser = new AlveNia.SystemTables.User(usr);
                 _users.Add(newUser);
                 return newUser.FullName;
+            }
             }
         }
 
