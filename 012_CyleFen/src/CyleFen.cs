@@ -269,7 +269,7 @@ namespace CyleFen
                 // compares against Int64 rather than Nullable<Int64>. It is reached only when ID
                 // has a value.
                 if (Entry.ID.GetType() == typeof(Int64))
-                    entryType.GetProperty(idPropertyName).SetValue(extendedEntry, (Int32)Entry.ID.Value, null);
+                    entryType.GetProperty(idPropertyName).SetValue(extendedEntry, (Int64)Entry.ID.Value, null);
                 else
                     entryType.GetProperty(idPropertyName).SetValue (extendedEntry, Entry.ID, null);
             }
