@@ -362,9 +362,8 @@ namespace TopContractsStorage
                 while (reader.Read())
                 {
                     string itemName = reader.GetString(0);
-                    // GetString throws on a DBNull value, such as a row without a summary, and
-                    // that lands in the catch below.
-                    string summary = reader.GetString(1);
+                    // A row without a summary (DBNull) gets a null summary.
+                    string summary = reader.IsDBNull(1) ? null : reader.GetString(1);
 
                     // A case-insensitive substring match anywhere in the path, so root
                     // "r:\Storage" also matches "r:\Storage2\…".

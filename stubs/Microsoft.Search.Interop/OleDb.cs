@@ -86,6 +86,11 @@ namespace System.Data.OleDb
             return (string)rows[current][ordinal];
         }
 
+        public bool IsDBNull(int ordinal)
+        {
+            return rows[current][ordinal] is DBNull;
+        }
+
         public void Close()
         {
         }
