@@ -174,6 +174,21 @@ namespace Tests
         }
 
         [Fact]
+        public void UsersAreNotSavedWithNoSystemAdministratorLeft()
+        {
+            using (var context = new TopContractsV01Entities())
+            {
+                context.Users.Add(new CyleFen.User { OrganizationIdentifier = org, AccessIdentifier = "bob" + org, FirstName = "Bob", LastName = "Lee", UICutlture = "en-US", Unrestricted = true, DefaultRoleID = roleID });
+                context.SaveChanges();
+            }
+            InfoPipe infoPipe = TestRequest.SignIn(access);
+            var manager = new SysTableCommonManager();
+            var ann = manager.GetSystemTable(SysTables.Users, infoPipe, true, true).Cast<AlveNia.SystemTables.User>().Single(u => u.ID == userID);
+            ann.Deleted = true;
+            Assert.Throws<ExceptionDataAdminSaveNoSysAdminRemaining>(() => manager.SaveTable(infoPipe, new List<SysTableEntryBaseOfBase> { ann }, SysTables.Users));
+        }
+
+        [Fact]
         public void StatusIsAddedAndListed()
         {
             InfoPipe infoPipe = TestRequest.SignIn(access);

@@ -111,6 +111,32 @@ namespace Tests
         }
 
         [Fact]
+        public void AdvancedSearchIsSortedByEachColumnInTurnAndBySystemIDUnderItsHebrewName()
+        {
+            long a = SaveLease("Lease same"), b = SaveLease("Lease other"), c = SaveLease("Lease same");
+            var model = new AdvancedSearchPagingModel { pageSize = 10, sort = new List<Sort> { new Sort { field = "ContractsTitle", dir = "asc" }, new Sort { field = "SystemID", dir = "desc" } } };
+            Assert.Equal(new[] { b, c, a }, new Contracts().AdvancedFindContractsAnd(new AdvanceSearchPhrase(), false, model, "en-US", userID).Key);
+            model.sort = new List<Sort> { new Sort { field = "מזההמערכת", dir = "desc" } };
+            Assert.Equal(new[] { c, b, a }, new Contracts().AdvancedFindContractsAnd(new AdvanceSearchPhrase(), false, model, "en-US", userID).Key);
+        }
+
+        [Fact]
+        public void SavedIDsOfNewFieldsReplaceTheirTemporaryIDsInFormulas()
+        {
+            long calcID;
+            using (var context = new TopContractsV01Entities())
+            {
+                var calc = new CyleFen.Field { OrganizationIdentifier = org, FieldGroupID = groupID, FieldType = (byte)FieldTypes.CalculatedRealNumber, DisplayOrder = 3, Formula = "{{{Field.-1}}} + {{{Field.-12}}}" };
+                context.Fields.Add(calc);
+                context.SaveChanges();
+                calcID = calc.FieldID;
+            }
+            AlveNia.SystemTables.Field.CorrectCalculatedFieldsFormula(new Dictionary<int, long> { { -1, rentFieldID }, { -12, nameFieldID } });
+            using (var context = new TopContractsV01Entities())
+                Assert.Equal("{{{Field." + rentFieldID + "}}} + {{{Field." + nameFieldID + "}}}", context.Fields.Find(calcID).Formula);
+        }
+
+        [Fact]
         public void StatusIsAddedRenamedInASecondLanguageDeactivatedAndListed()
         {
             string externalID = "OPEN" + org;

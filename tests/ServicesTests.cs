@@ -291,6 +291,17 @@ namespace Tests
         }
 
         [Fact]
+        public void QuickReportsAreMadeForAnItemTypeThatShowsNoProperties()
+        {
+            using (var context = new TopContractsV01Entities()) { context.ContractTypes.Find(typeID).IsVisibleViewProperty = 0; context.SaveChanges(); }
+            InfoPipe infoPipe = TestRequest.SignIn(access);
+            long id = organization.SaveLease(infoPipe, "Lease Akko", "Wall");
+            var reporter = new ExcelTemplatedReporter();
+            Assert.Single(reporter.QuickReportFromPageTypeTemplate(new List<long> { id }, infoPipe, "http://127.0.0.1/").Worksheets);
+            Assert.Single(reporter.QuickReportFromTableTypeTemplate(new List<long> { id }, infoPipe, "http://127.0.0.1/").Worksheets);
+        }
+
+        [Fact]
         public void ItemsAreImportedFromAnExcelTable()
         {
             using (var context = new TopContractsV01Entities())

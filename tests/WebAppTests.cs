@@ -203,6 +203,10 @@ namespace Tests
                 Assert.Equal(phrase.Contains("Lod") || phrase.Contains("Zanzibar") || phrase.Contains("SlidingDate\":1") || phrase.Contains("\"OperatorValue\":1") ? new long[0] : new[] { id }, ids);
                 Assert.Equal(ids.Length, Member(reply, "records"));
             }
+            // Saved with no items listed (the form's empty field comes as null), the search keeps its phrase.
+            long savedSearch = (long)((JsonResult)Request<SearchController>("http://127.0.0.1/Search/SaveSearch", true).SaveSearch("Jaffa " + org, "", null, false, false, 0, "{\"Name\":\"jaffa\"}", categoryID)).Data;
+            using (var context = new CyleFen.TopContractsV01Entities())
+                Assert.Contains("jaffa", context.SaveSearches.Find(savedSearch).SearchQuery);
             string statuses = ((ContentResult)Request<ContractController>("http://127.0.0.1/Contract/SysTableGet", true).SysTableGet("Statuses")).Content;
             Assert.Contains("Open " + org, statuses);
             // Copied with the box unchecked, its events go to the date given, whatever interval type the list shows.
