@@ -1,6 +1,0 @@
-namespace AlbeRio
-{
-    public sealed partial class SysTableCommonManager
-    {
-    }
-}
