@@ -64,7 +64,6 @@ namespace DaltaLor.Controllers
                 var importExport = new ExcelTemplatedReporter();
                 XLWorkbook workSheet = null;
                 var appRoot = string.Format("{0}://{1}{2}", Request.Url.Scheme, Request.Url.Authority, Url.Content("~"));
-                var _ignoredUrl = Url.Action("DownloadExcelFile", "ExcelReport", new { fileName = fileName }, Request.Url.Scheme);
                 var infoPipe = _InfoPipe;
 
                 #endregion
@@ -218,7 +217,6 @@ namespace DaltaLor.Controllers
                 var importExport = new ExcelTemplatedReporter();
                 XLWorkbook workSheet = null;
                 var appRoot = string.Format("{0}://{1}{2}", Request.Url.Scheme, Request.Url.Authority, Url.Content("~"));
-                var _ignoredUrl = Url.Action("DownloadExcelFile", "ExcelReport", new { fileName = fileName }, Request.Url.Scheme);
                 var infoPipe = _InfoPipe;
 
                 #endregion
@@ -385,7 +383,6 @@ namespace DaltaLor.Controllers
 
                 TaskService _taskService = new TaskService();
                 TaskModel task = _taskService.Get(taskID);
-                var _ignoredUrl = Url.Action("DownloadExcelFile", "ExcelReport", new { fileName = fileName }, Request.Url.Scheme);
 
                 CultureRepository cultureDao = new CultureRepository();
                 System.Globalization.CultureInfo reportCulture = System.Globalization.CultureInfo.CreateSpecificCulture(cultureDao.CurrentCultureID);
