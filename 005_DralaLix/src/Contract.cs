@@ -428,9 +428,9 @@ namespace DralaLix
                         break;
                     case "CurrencyField":
                         ObjAsCurrencyField = (CurrencyField)field.Value;
-                        // The value is narrowed to float before formatting, which can drop
-                        // precision. For example, 1234567.89 prints as about 1234568.
-                        contractField.FieldValue = (ObjAsCurrencyField.FieldValue.HasValue) ? ((float)ObjAsCurrencyField.FieldValue.Value).ToString() : "";
+                        // The value is a float, which keeps about seven digits. For example,
+                        // 1234567.89 prints as about 1234568.
+                        contractField.FieldValue = (ObjAsCurrencyField.FieldValue.HasValue) ? ObjAsCurrencyField.FieldValue.Value.ToString() : "";
                         contractField.FieldCurrencyID = ObjAsCurrencyField.FieldCurrencyID;
                         contractField.ExternalID = ObjAsCurrencyField.ExternalID;
                         break;
