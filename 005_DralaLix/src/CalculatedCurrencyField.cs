@@ -76,7 +76,7 @@ namespace DralaLix
 		public override string GetDisplayValueWithFormat(string Format)
 		{
 			// Only the number takes the format; the currency name is added after it as stored.
-			string ret_val = ((float)this.FieldValue).ToString(Format);
+			string ret_val = this.FieldValue.ToString(Format);
 
 			if (this.FieldCurrencyID != 0)
 			{				

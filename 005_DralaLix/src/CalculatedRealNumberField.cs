@@ -47,7 +47,7 @@ namespace DralaLix
 
 		public override string GetDisplayValueWithFormat(string Format)
 		{
-			string ret_val = ((float)this.FieldValue).ToString(Format);
+			string ret_val = this.FieldValue.ToString(Format);
 			return ret_val;
 		}
 	}

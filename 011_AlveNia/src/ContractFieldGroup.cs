@@ -246,7 +246,7 @@ namespace AlveNia
                                 if (fldType == (byte)FieldTypes.EntityLink)
                                 {
                                     // get the catalog-based re-mapped type of the list
-                                    bType = Context.Fields.Where(fld => fld.FieldID == (long)field.CatalogFieldID).SingleOrDefault().FieldType;
+                                    bType = Context.Fields.Where(fld => fld.FieldID == field.CatalogFieldID).SingleOrDefault().FieldType;
                                 }
                                 else
                                 {
@@ -333,7 +333,7 @@ namespace AlveNia
                                             {
                                                 //it is a new field. Inital value will be given. 
                                                 field.FieldValue = maxAutoNumber;
-                                                field.FieldValueNumeric = (long)numberFormat;
+                                                field.FieldValueNumeric = numberFormat;
                                                 // The new number is written to the tracked row here.
                                                 // The FieldValueNumeric block further down then
                                                 // overwrites it again from field.FieldValueNumeric.
@@ -619,7 +619,7 @@ namespace AlveNia
                                 {
                                     //it is a new field. Inital value will be given. 
                                     field.FieldValue = maxAutoNumber;
-                                    field.FieldValueNumeric = (long)numberFormat;
+                                    field.FieldValueNumeric = numberFormat;
                                     efContractField.FieldValueNumeric = (float)numberFormat;
                                 }
                             }

@@ -352,7 +352,7 @@ namespace DaltaLor.Controllers
         {
             InfoPipe infoPipe = (InfoPipe)HttpContext.Session["InfoPipe"];
             SysTableCommonManager sysTableHandle = new SysTableCommonManager();           
-            JsonResult result = Json(sysTableHandle.GetFilteredGroupIDsForSearch(((AlveNia.SystemTables.User)infoPipe.User).ID.Value,categoryID), JsonRequestBehavior.AllowGet);
+            JsonResult result = Json(sysTableHandle.GetFilteredGroupIDsForSearch(infoPipe.User.ID.Value,categoryID), JsonRequestBehavior.AllowGet);
             return result;          
             
         }

@@ -94,7 +94,7 @@ namespace AlveNia.DasboardTables
             this.Formula = efDashboardElement.Formula;
             // A null DisplayOrder in the row becomes 0, which places the value first in
             // left-to-right order together with any that really are 0.
-            this.DisplayOrder = (efDashboardElement.DisplayOrder == null) ? (int)0 : (int)efDashboardElement.DisplayOrder;
+            this.DisplayOrder = (efDashboardElement.DisplayOrder == null) ? 0 : (int)efDashboardElement.DisplayOrder;
         }
     }
 }

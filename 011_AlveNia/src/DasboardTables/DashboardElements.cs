@@ -243,7 +243,7 @@ namespace AlveNia.DasboardTables
                     {
                          ID = ctp.SearchContractId,
                          SearchId = ctp.SearchId,                         
-                         ContractId = (long)ctp.ContractId
+                         ContractId = ctp.ContractId
                     })
                 );
                         

@@ -182,11 +182,11 @@ namespace AlveNia.SystemTables
                     {
                         if (mp.AllowView == true)
                         {
-                            this.RoleIDsVisible.Add((long)mp.RoleID);
+                            this.RoleIDsVisible.Add(mp.RoleID);
                         }
                         if (mp.AllowEdit == true)
                         {
-                            this.RoleIDsEditable.Add((long)mp.RoleID);;
+                            this.RoleIDsEditable.Add(mp.RoleID);
                         }
                     }
                 }

@@ -20,7 +20,7 @@ namespace AlveNia.SystemTables
         public static List<Int64> Get(Int64 statusID, object contextOrConnectionString = null)
         {
             TopContractsV01Entities ctx = contextOrConnectionString is TopContractsV01Entities ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
-            return ctx.StatusesCategoryMaps.Where(x => x.StatusID == statusID).Select(z => (long)z.CategoryID).ToList();
+            return ctx.StatusesCategoryMaps.Where(x => x.StatusID == statusID).Select(z => z.CategoryID).ToList();
         }
 
     }
