@@ -222,7 +222,6 @@ namespace DralaLix
         {
             ContractActivity retVal = new ContractActivity();
 
-            Random rnd = new Random();
             String ticks = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff");
 
             retVal.Deleted = false;

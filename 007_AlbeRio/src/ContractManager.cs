@@ -1339,7 +1339,6 @@ namespace AlbeRio
                             var tableGrid = myTable.Elements<DocumentFormat.OpenXml.Wordprocessing.TableGrid>().ElementAt(0);
                             if (tableGrid != null)
                             {
-                                var cellsSize = tableGrid.Elements<DocumentFormat.OpenXml.Wordprocessing.GridColumn>().Count();
                                 var rowsCount = myTable.Elements<DocumentFormat.OpenXml.Wordprocessing.TableRow>().Count();
                                 if (rowsCount > 1)
                                 {

@@ -446,8 +446,6 @@ namespace ObreVia
 
             ActionResultsWithID rslts = new ActionResultsWithID(RscActions.AddContract, -1);
 
-            ContractManager ConMgr = new ContractManager();
-
             if (linkTypeID == enmLinkType.ChildItem)
             {
                 // The contract loaded here is the target item, despite the variable name.

@@ -779,7 +779,7 @@ namespace ObreVia
             // The original stored count is captured before records are added or removed, so the
             // final log shows the starting size.
             int addedRecCount = 0, notAddedRecCount = 0, totalDbRecCount = entrList[0].Records.Count;
-            string addedSyncRecordsDetail = string.Empty, notAddedSyncRecordsDetail = "", retValue = "";
+            string notAddedSyncRecordsDetail = "", retValue = "";
             bool isRecordExist = false;
             Contract ContractForUpdation = null;
             // ToList forces the Select so every stored record is flagged Deleted. Records the sync

@@ -33,8 +33,7 @@ namespace ObreVia
             ObreVia.DoneTodosDataManager dataManager = new ObreVia.DoneTodosDataManager();
             var doneTodoTable = dataManager.GetDoneTodoTable(infoPipe, onlyActiveItems);
 
-            DralaLix.DoneTodos intervalPlan = new DralaLix.DoneTodos(doneTodoTable.Select(rec => rec).ToList());
-            return intervalPlan;
+            return new DralaLix.DoneTodos(doneTodoTable.Select(rec => rec).ToList());
         }
         [OperationContract, FaultContract(typeof(ObreVia.Error))]
         public DralaLix.DoneTodos ReadDoneTodosByIntID(int ID, string accessIdentifier, string cultureID = null, bool onlyActiveItems = false)
@@ -49,8 +48,7 @@ namespace ObreVia
             ObreVia.DoneTodosDataManager dataManager = new ObreVia.DoneTodosDataManager();
             var doneTodoTable = dataManager.GetDoneTodoRecordByIntID(ID, infoPipe, onlyActiveItems);
 
-            DralaLix.DoneTodos intervalPlan = new DralaLix.DoneTodos(doneTodoTable.Select(rec => rec).ToList());
-            return intervalPlan;
+            return new DralaLix.DoneTodos(doneTodoTable.Select(rec => rec).ToList());
         }
         [OperationContract, FaultContract(typeof(ObreVia.Error))]
         public DralaLix.DoneTodos ReadOtherRecipientsDoneTodos(string accessIdentifier, bool onlyActiveItems = false)
@@ -65,8 +63,7 @@ namespace ObreVia
             ObreVia.DoneTodosDataManager dataManager = new ObreVia.DoneTodosDataManager();
             var doneTodoTable = dataManager.GetOtherRecipientsDoneTodoTable(infoPipe, onlyActiveItems);
 
-            DralaLix.DoneTodos intervalPlan = new DralaLix.DoneTodos(doneTodoTable.Select(rec => rec).ToList());
-            return intervalPlan;
+            return new DralaLix.DoneTodos(doneTodoTable.Select(rec => rec).ToList());
         }
         [OperationContract, FaultContract(typeof(ObreVia.Error))]
         public DralaLix.DoneTodos ReadOtherRecipientsDoneTodosByIntID(int ID, string accessIdentifier, bool onlyActiveItems = false)
@@ -81,8 +78,7 @@ namespace ObreVia
             ObreVia.DoneTodosDataManager dataManager = new ObreVia.DoneTodosDataManager();
             var doneTodoTable = dataManager.GetOtherRecipientsDoneTodoRecordByIntID(ID, infoPipe, onlyActiveItems);
 
-            DralaLix.DoneTodos intervalPlan = new DralaLix.DoneTodos(doneTodoTable.Select(rec => rec).ToList());
-            return intervalPlan;
+            return new DralaLix.DoneTodos(doneTodoTable.Select(rec => rec).ToList());
         }
         [OperationContract]
         public void DismissDoneTodo(long todoID)

@@ -166,7 +166,6 @@ namespace ObreVia
                 throw templateWrapper.ProcessException;
 
                 int rowStart = templateWrapper.DataStartRow;
-                int itemStartRow = templateWrapper.DataStartRow;
 
                 ContractSectionPaging paging = new ContractSectionPaging().SetDontPage();
                 var t = getCommonItemTypesAndGroups(listItemIDs);

@@ -304,7 +304,6 @@ namespace AlveNia
         public static string GetFieldGroupExternalID(long FieldGroupID)
         {
             ContractFieldGroupCache fGroupOA;
-            string fGroupOAID = null;
 
             try
             {

@@ -37,8 +37,7 @@ namespace AlveNia
             // ranked by how recent its last update is.
             if (String.IsNullOrEmpty(SearchPhrase))
             {
-                var dateMaxMin = DateTime.Now.Date;
-                dateMaxMin = DateTime.MinValue;
+                var dateMaxMin = DateTime.MinValue;
                 IQueryable<CyleFen.Contract> t2 = null;
                 // A positive categoryID limits the results to contracts whose type is under that
                 // parent. Otherwise catalog contract types are excluded. In both cases the user

@@ -55,7 +55,6 @@ namespace AlveNia
                     }
                 }
                 FTef_PrimaryKeys = queryContracts.Select(q => q.ContractID).ToList();
-                if (FTef_PrimaryKeys != null) FTef_PrimaryKeys.Count();
             }
             return FTef_PrimaryKeys;
         }

@@ -14,7 +14,6 @@ namespace JalbeLioBackend.Utility.Models
         /// </summary>
         public static string GetNewCaptchaID()
         {
-            var seed = new Random(DateTime.Now.Millisecond);
             var values = new List<int>() { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9 }.OrderBy(x => Guid.NewGuid()).Take(5);
             return string.Join("", values);
         }

@@ -181,7 +181,6 @@ namespace DaltaLor.Controllers
                 routeValues.Add("contractID", result.ResultID);
                 if (contractDocs != null)
                 {
-                    ContractManager mgr = new ContractManager();
                     Role role = null;
                     Permissions permissions = null;
                     Contract contract = ContractManager.GetContract(result.ResultID, infoPipe, new ContractSectionPaging().SetDontPage(), out role, out permissions);

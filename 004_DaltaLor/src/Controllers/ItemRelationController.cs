@@ -156,8 +156,6 @@ namespace DaltaLor.Controllers
         {
             var infoPipe = (InfoPipe)HttpContext.Session["InfoPipe"];
 
-            ContractManager cntManager = new ContractManager();
-
             ObreVia.Contracts contracts = new ObreVia.Contracts();
 
             try

@@ -17,7 +17,6 @@ namespace DaltaLor.Controllers
         [OutputCache(Duration = 24 * 60 * 60, VaryByParam = "*", Location = System.Web.UI.OutputCacheLocation.Client)]
         public JsonResult ListTypeFieldList(long FieldID, string searchText)
         {
-            InfoPipe infoPipe = (InfoPipe)HttpContext.Session["InfoPipe"];
             return Json(_listTypeFieldService.GetFieldValueList(FieldID, searchText, false), JsonRequestBehavior.AllowGet);
         }
     }

@@ -337,23 +337,20 @@ namespace DaltaLor.Controllers
         public ActionResult GetFieldGroupsByAllContractTypes()
         {
             SysTableCommonManager sysTableHandle = new SysTableCommonManager();
-            JsonResult result=Json( sysTableHandle.GetFieldGroupIDsByAllContractTypes(), JsonRequestBehavior.AllowGet);
-            return result;
+            return Json( sysTableHandle.GetFieldGroupIDsByAllContractTypes(), JsonRequestBehavior.AllowGet);
         }
 
         public ActionResult getFieldGroupsByContractTypeID(long ContractTypeId)
         {
             SysTableCommonManager sysTableHandle = new SysTableCommonManager();
-            JsonResult result = Json(sysTableHandle.GetFieldGroupIDsByContractTypeID(ContractTypeId), JsonRequestBehavior.AllowGet);
-            return result;
+            return Json(sysTableHandle.GetFieldGroupIDsByContractTypeID(ContractTypeId), JsonRequestBehavior.AllowGet);
         }
 
         public ActionResult GetFieldGroupIDsOfCurrentUser(long categoryID)
         {
             InfoPipe infoPipe = (InfoPipe)HttpContext.Session["InfoPipe"];
             SysTableCommonManager sysTableHandle = new SysTableCommonManager();           
-            JsonResult result = Json(sysTableHandle.GetFilteredGroupIDsForSearch(infoPipe.User.ID.Value,categoryID), JsonRequestBehavior.AllowGet);
-            return result;          
+            return Json(sysTableHandle.GetFilteredGroupIDsForSearch(infoPipe.User.ID.Value,categoryID), JsonRequestBehavior.AllowGet);
             
         }
         /// <summary>
@@ -366,8 +363,7 @@ namespace DaltaLor.Controllers
         {
             SysTableCommonManager sysTableHandle = new SysTableCommonManager();
             SearchPhrase temSearch = sysTableHandle.getSearchPhraseSavedSearch(SearchQuery, searchID);
-            JsonResult result = Json(temSearch, JsonRequestBehavior.AllowGet);            
-            return result;
+            return Json(temSearch, JsonRequestBehavior.AllowGet);
         }
 
         /// <summary>
@@ -378,8 +374,7 @@ namespace DaltaLor.Controllers
         public ActionResult GetSearchPhraseString(long searchID)
         {
             SysTableCommonManager sysTableHandle = new SysTableCommonManager();           
-            JsonResult result = Json(sysTableHandle.GetSavedSearchPhraseString(searchID), JsonRequestBehavior.AllowGet);
-            return result;
+            return Json(sysTableHandle.GetSavedSearchPhraseString(searchID), JsonRequestBehavior.AllowGet);
         }
 
         #region Saved Searches

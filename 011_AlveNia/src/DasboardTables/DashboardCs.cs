@@ -111,15 +111,13 @@ namespace AlveNia.DasboardTables
         /// <returns></returns>
         public static List<KeyValuePair<long, string>> GetBasicEntityType(string cultureID, object contextOrConnectionString = null)
         {
-            List<KeyValuePair<long, string>> basicEntity = new List<KeyValuePair<long, string>>();
             TopContractsV01Entities entities = (contextOrConnectionString as TopContractsV01Entities != null ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString)));
             // Only top-level, non-catalog contract types are listed, ordered by DisplayOrder. A
             // null IsCatalog counts as not a catalog. If no translation exists for cultureID, Name
             // comes back null rather than the row being dropped.
             var result = entities.ContractTypes.Where(x => (x.IsCatalog == null || x.IsCatalog == false) && x.ParentContractTypeID == null).OrderBy(x => x.DisplayOrder).Select(x => new { ID = x.ContractTypeID, Name = x.ContractTypesLNGs.FirstOrDefault(y => y.CultureId == cultureID).DescShort }).AsEnumerable();
             // The query runs here, when ToList enumerates it.
-            var data = result.Select(x => new KeyValuePair<long, string>(x.ID, x.Name)).ToList();
-            return data;
+            return result.Select(x => new KeyValuePair<long, string>(x.ID, x.Name)).ToList();
         }
 
     }
