@@ -294,7 +294,7 @@ namespace AlbeRio
                             if (((FieldGroups)entityTableData).Entries
                                 .SingleOrDefault(fg => fg.ID == DataHandler.GetFieldGroupIDMappedToCatalog(entry.ID.Value)).GroupFields.Entries.Count > 0)
                             {
-                                if (entry.SelectorField == -999999L || entry.SelectorField == 0L)
+                                if (entry.SelectorField == Constants.CatalogsConstants.EmptyXrefFieldID || entry.SelectorField == 0L)
                                 {
                                     // The catalog name shown is the only text if there is one,
                                     // otherwise the text for the caller's culture.

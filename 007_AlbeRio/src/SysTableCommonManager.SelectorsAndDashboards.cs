@@ -342,10 +342,10 @@ namespace AlbeRio
                     }
                     foreach (var de in item.DashboardElement.Entries)
                     {
-                        // Elements with display series type 4 keep their formulas as they are. All
+                        // Action buttons keep their formulas as they are. All
                         // other elements have their scale and dimension formulas converted back to
                         // stored form.
-                        if (de.DisplaySeriesType != 4)
+                        if (de.DisplaySeriesType != (int)DisplaySeriesType.ActionButton)
                         {
                             de.ScaleFormula = GetFormulaforDashBoard(de.ScaleFormula);
 

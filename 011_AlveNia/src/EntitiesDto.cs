@@ -47,7 +47,7 @@ namespace AlveNia
             if (baseEntry is AlveNia.SystemTables.ContractType)
             {
                 var entity = (AlveNia.SystemTables.ContractType)baseEntry;
-                SelectorField = entity.SelectorField != null ? Convert.ToInt64(entity.SelectorField) : -999999;
+                SelectorField = entity.SelectorField != null ? Convert.ToInt64(entity.SelectorField) : Constants.CatalogsConstants.EmptyXrefFieldID;
 
                 foreach (AlveNia.SystemTables.Field ent in entity.EntityFields.Entries)
                 {
