@@ -42,7 +42,7 @@ namespace AlbeRio
 
             #endregion rights checking
 
-            List<SearchResultsContract> sercontstobesaved = new List<SearchResultsContract>();
+            List<SearchResultsContract> searchResultsToSave = new List<SearchResultsContract>();
 
             if (!string.IsNullOrEmpty(contractIds))
             {
@@ -56,13 +56,13 @@ namespace AlbeRio
                     if (!string.IsNullOrEmpty(con))
                     {
                         SearchResultsContract contracttobe = new SearchResultsContract() { ContractId = Convert.ToInt64(con) };
-                        sercontstobesaved.Add(contracttobe);
+                        searchResultsToSave.Add(contracttobe);
                     }
                 }
             }
 
             // The user id is cast to int, so ids above int.MaxValue are truncated without a check.
-            SaveSearch SaveSearchINFO = new SaveSearch(InfoPipe.AppPrefs.OrganizationIdentifier, SaveSearchName, SaveSearchDescription, searchQuery, (int)InfoPipe.User.ID.Value, InfoPipe.CultureIdentifier, sercontstobesaved, shared, rootEntityTypeID);
+            SaveSearch SaveSearchINFO = new SaveSearch(InfoPipe.AppPrefs.OrganizationIdentifier, SaveSearchName, SaveSearchDescription, searchQuery, (int)InfoPipe.User.ID.Value, InfoPipe.CultureIdentifier, searchResultsToSave, shared, rootEntityTypeID);
 
             try
             {

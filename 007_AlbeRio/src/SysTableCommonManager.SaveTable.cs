@@ -614,15 +614,15 @@ namespace AlbeRio
                             // not being deleted.
                             if (user.IsResetPassword)
                             {
-                                List<KeyValuePair<string, string>> parametersanon = new List<KeyValuePair<string, string>>();
-                                parametersanon.Add(new KeyValuePair<string, string>("organizationIdentifier", user.OrganizationIdentifier.ToString()));
-                                parametersanon.Add(new KeyValuePair<string, string>("email", user.AccessIdentifier));
-                                parametersanon.Add(new KeyValuePair<string, string>("newPassword", user.NewPassword));
-                                parametersanon.Add(new KeyValuePair<string, string>("isTempPassword", user.IsForceUseChange.ToString()));
+                                List<KeyValuePair<string, string>> resetParameters = new List<KeyValuePair<string, string>>();
+                                resetParameters.Add(new KeyValuePair<string, string>("organizationIdentifier", user.OrganizationIdentifier.ToString()));
+                                resetParameters.Add(new KeyValuePair<string, string>("email", user.AccessIdentifier));
+                                resetParameters.Add(new KeyValuePair<string, string>("newPassword", user.NewPassword));
+                                resetParameters.Add(new KeyValuePair<string, string>("isTempPassword", user.IsForceUseChange.ToString()));
 
                                 Logger.WriteGeneralVerbose("Login - Authenticate", "Requesting authentication from URL {0}", "OrganizationUser/ResetOrganizationUserPassword");
 
-                                CommunicationChannel.GetResponse<JalbeLioBackend.Utility.Models.ResponseModel<Boolean>>("OrganizationUser/ResetOrganizationUserPassword", user.DefaultCultureIdentifier.Trim(), parametersanon);
+                                CommunicationChannel.GetResponse<JalbeLioBackend.Utility.Models.ResponseModel<Boolean>>("OrganizationUser/ResetOrganizationUserPassword", user.DefaultCultureIdentifier.Trim(), resetParameters);
                             }
                         }
                         if (updatedUsernames.Count() > 0)

@@ -492,7 +492,7 @@ namespace BelneVio
                 {
                     // With several groups, the merged expressions are evaluated here one at a
                     // time.
-                    replacedSectiondWithValues = replaceExpressionContaingPSCVs(valueGroups);
+                    replacedSectiondWithValues = evaluateExpressionValues(valueGroups);
                 }
             }
             formulaSection = replacedSectiondWithValues;
@@ -543,7 +543,7 @@ namespace BelneVio
                     return methodStatus;
                 }
             }
-            replacedSectiondWithValues = replaceFunctionContaingPSCVs(valueGroups, functionName);
+            replacedSectiondWithValues = evaluateFunctionValues(valueGroups, functionName);
             // The markers are put back on purpose, so that any enclosing function goes on
             // expanding these results.
             formulaSection = '├' + replacedSectiondWithValues + '┤';
@@ -625,7 +625,7 @@ namespace BelneVio
 
             return formulaParseError.NoError;
         }
-        private static string replaceExpressionContaingPSCVs(List<string[]> valueGroups)
+        private static string evaluateExpressionValues(List<string[]> valueGroups)
         {
             string replacedSectiondWithValues = "";
             CalcEngine.CalcEngine calcEngine = new CalcEngine.CalcEngine();
@@ -636,7 +636,7 @@ namespace BelneVio
             }
             return replacedSectiondWithValues;
         }
-        private static string replaceFunctionContaingPSCVs(List<string[]> valueGroups, string functionName)
+        private static string evaluateFunctionValues(List<string[]> valueGroups, string functionName)
         {
             string replacedSectiondWithValues = "";
             CalcEngine.CalcEngine calcEngine = new CalcEngine.CalcEngine();

@@ -448,13 +448,12 @@ namespace ObreVia
 
             if (linkTypeID == enmLinkType.ChildItem)
             {
-                // The contract loaded here is the target item, despite the variable name.
-                DralaLix.Contract sourceItem = GetContract(infopipe.User.AccessIdentifier, targetItemID);
+                DralaLix.Contract targetItem = GetContract(infopipe.User.AccessIdentifier, targetItemID);
 
                 //Child contract needs to be assigned to parent contract
-                sourceItem.ContractProperties.ParentContractID = sourceItemID;
+                targetItem.ContractProperties.ParentContractID = sourceItemID;
                 // The result comes from the save, so modify extensions may veto the re-parenting.
-                rslts = SaveContract(infopipe.User.AccessIdentifier, sourceItem, null);
+                rslts = SaveContract(infopipe.User.AccessIdentifier, targetItem, null);
             }
             else
             {

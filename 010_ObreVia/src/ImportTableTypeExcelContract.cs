@@ -1108,8 +1108,8 @@ namespace ObreVia
                     contractObject.New = false;
                     contractObject.Deleted = false;
 
-                    Contracts procTest = new Contracts();
-                    procTest.SaveContract(infoPipe.User.AccessIdentifier, contractObject);
+                    Contracts contracts = new Contracts();
+                    contracts.SaveContract(infoPipe.User.AccessIdentifier, contractObject);
 
                     results.Add(new ContractImportResultModel() { IsSuccess = true, Message = RscMain.ItemImportedSuccessfully, Name = contractName, NewContractID = newContractId });
                 }

@@ -442,16 +442,16 @@ namespace AlveNia
                         // New records get negative temporary IDs (-1, -2, …), so they cannot clash
                         // with stored IDs and stay unique within this batch.
                         dcount--;
-                        Contract rECords = new Contract(OrganizationIdentifier, "", Convert.ToInt64(
-                                                        sysTableCatalogObj.ID), null, UserID, 0, null);
-                        rECords.ID = dcount;
-                        rECords.New = true;
-                        rECords.Deleted = false;
-                        rECords.Properties.ExternalID = !string.IsNullOrEmpty(record.ExternalID) ? record.ExternalID.Replace("<![CDATA[", string.Empty).Replace("]]>", string.Empty) : null;
+                        Contract newRecord = new Contract(OrganizationIdentifier, "", Convert.ToInt64(
+                                                          sysTableCatalogObj.ID), null, UserID, 0, null);
+                        newRecord.ID = dcount;
+                        newRecord.New = true;
+                        newRecord.Deleted = false;
+                        newRecord.Properties.ExternalID = !string.IsNullOrEmpty(record.ExternalID) ? record.ExternalID.Replace("<![CDATA[", string.Empty).Replace("]]>", string.Empty) : null;
                         // The user entry that the Contract constructor adds is dropped. This
                         // throws if the constructor added none.
-                        rECords.ContractUsers.RemoveAt(0);
-                        if (rECords.ContractFieldGroups.First() != null)
+                        newRecord.ContractUsers.RemoveAt(0);
+                        if (newRecord.ContractFieldGroups.First() != null)
                         {
                             if (record.CatalogRecordFields != null)
                             {
@@ -465,7 +465,7 @@ namespace AlveNia
                                         long orgFieldID =
                                             AlveNia.SystemTables.Field.GetFieldIDByExternalID(field.FieldExternalID);
 
-                                        ContractField RecordField = rECords.ContractFieldGroups.First().ContractFields.Single(fld => fld.EntryId == orgFieldID);
+                                        ContractField RecordField = newRecord.ContractFieldGroups.First().ContractFields.Single(fld => fld.EntryId == orgFieldID);
                                         if (RecordField != null)
                                         {
                                             if (!string.IsNullOrEmpty(field.FieldValue))
@@ -515,7 +515,7 @@ namespace AlveNia
                                 }
                             }
                         }
-                        EntityRecords.Records.Add(rECords);
+                        EntityRecords.Records.Add(newRecord);
                     }
                 }
             }

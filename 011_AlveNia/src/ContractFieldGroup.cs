@@ -173,12 +173,12 @@ namespace AlveNia
 
             Logger.WriteGeneralVerbose("ContractFieldsGroup class - updateEntity", "updating Field values of the contract fields of contractId {0}", ContractID);
 
-            string sapientLogging = "Fields being processed: " + Environment.NewLine;
+            string fieldsLog = "Fields being processed: " + Environment.NewLine;
             foreach (var field in List)
             {
-                sapientLogging += string.Format("Field info: groupID-{0}, fieldID-{1}, RecordCounter-{2}", field.FieldGroupID, field.FieldID, field.RecordCounter) + Environment.NewLine;
+                fieldsLog += string.Format("Field info: groupID-{0}, fieldID-{1}, RecordCounter-{2}", field.FieldGroupID, field.FieldID, field.RecordCounter) + Environment.NewLine;
             }
-            Logger.WriteGeneralVerbose("ContractFieldsGroup class - updateEntity", sapientLogging);
+            Logger.WriteGeneralVerbose("ContractFieldsGroup class - updateEntity", fieldsLog);
 
 
             // Single-record comes from the cached catalog field groups first and then from the

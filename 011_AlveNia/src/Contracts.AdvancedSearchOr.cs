@@ -38,45 +38,45 @@ namespace AlveNia
             if (String.IsNullOrEmpty(SearchPhrase))
             {
                 var dateMaxMin = DateTime.MinValue;
-                IQueryable<CyleFen.Contract> t2 = null;
+                IQueryable<CyleFen.Contract> accessibleContracts = null;
                 // A positive categoryID limits the results to contracts whose type is under that
                 // parent. Otherwise catalog contract types are excluded. In both cases the user
                 // must be attached to the contract.
                 if (categoryID > 0)
                 {
-                    t2 = (from c in context.Contracts
-                          where c.ContractType.ParentContractTypeID == (long?)categoryID
-                                   && c.ContractUsers.Any(cu => cu.UserID == UserID)
-                          select c);
+                    accessibleContracts = (from c in context.Contracts
+                                           where c.ContractType.ParentContractTypeID == (long?)categoryID
+                                                    && c.ContractUsers.Any(cu => cu.UserID == UserID)
+                                           select c);
                 }
                 else
                 {
-                    t2 = (from c in context.Contracts
-                          where (c.ContractType.IsCatalog == null || c.ContractType.IsCatalog == false)
-                                   && c.ContractUsers.Any(cu => cu.UserID == UserID)
-                          select c);
+                    accessibleContracts = (from c in context.Contracts
+                                           where (c.ContractType.IsCatalog == null || c.ContractType.IsCatalog == false)
+                                                    && c.ContractUsers.Any(cu => cu.UserID == UserID)
+                                           select c);
                 }
                 // Max and Min throw on an empty set because the selected date is not nullable. The
                 // catch keeps dateMaxMin at DateTime.MinValue, and the projection below then
                 // returns an empty list.
                 try
                 {
-                    var dt1 = t2.Select(c => c.ContractUpdateDetail.UpdateDate).Max();
-                    dateMaxMin = t2.Select(c => c.ContractUpdateDetail.UpdateDate).Min();
+                    var dt1 = accessibleContracts.Select(c => c.ContractUpdateDetail.UpdateDate).Max();
+                    dateMaxMin = accessibleContracts.Select(c => c.ContractUpdateDetail.UpdateDate).Min();
                 }
                 catch
                 {
 
                 }
 
-                var assync1 = ((from q in t2
-                                select new SearchItemMatch
-                                {
-                                    ID = q.ContractID,
-                                    Title = q.Name,
-                                    MatchScore = (int)DbFunctions.DiffMinutes((DateTime?)dateMaxMin, (DateTime?)q.ContractUpdateDetail.UpdateDate)
-                                }).ToList());
-                itemsMatch = new List<SearchItemMatch>(assync1);
+                var recentMatches = ((from q in accessibleContracts
+                                      select new SearchItemMatch
+                                      {
+                                          ID = q.ContractID,
+                                          Title = q.Name,
+                                          MatchScore = (int)DbFunctions.DiffMinutes((DateTime?)dateMaxMin, (DateTime?)q.ContractUpdateDetail.UpdateDate)
+                                      }).ToList());
+                itemsMatch = new List<SearchItemMatch>(recentMatches);
                 return itemsMatch;
             }
 
@@ -201,8 +201,8 @@ namespace AlveNia
                 // previosInheritedContractID look up or create the SearchItemMatch only once per
                 // contract. The secondary order by RecordCounter lists repeated records in
                 // sequence.
-                var fff = newFilteredFieldsSteps.OrderBy(cf => cf.ContractID).ThenBy(cf => cf.RecordCounter);
-                foreach (var contractField in fff)
+                var orderedFields = newFilteredFieldsSteps.OrderBy(cf => cf.ContractID).ThenBy(cf => cf.RecordCounter);
+                foreach (var contractField in orderedFields)
                 {
 
                     // Rows whose field group is absent from the in-memory models are skipped
@@ -357,8 +357,8 @@ namespace AlveNia
                         // Regex.Escape makes the phrase match literally, so characters such as "."
                         // or "(" are not treated as patterns. More than one occurrence in the name
                         // scores 120 instead of 100.
-                        int itemMatchIsHere_XX_01 = Regex.Matches(contract.Name.ToLower(), Regex.Escape(SearchPhrase.ToLower())).Count;
-                        int matchScoreBonus = itemMatchIsHere_XX_01 > 1 ? 120 : 100;
+                        int occurrences = Regex.Matches(contract.Name.ToLower(), Regex.Escape(SearchPhrase.ToLower())).Count;
+                        int matchScoreBonus = occurrences > 1 ? 120 : 100;
                         itemMatch.PropertyMatches.Add(new SearchPropertyMatch { GroupName = RscFieldNames.Contract_tab_Properties, PropertyName = RscFieldNames.ContractName, PropertyValue = contract.Name, MatchScore = matchScoreBonus });
                         itemMatch.MatchScore += matchScoreBonus;
 
@@ -367,8 +367,8 @@ namespace AlveNia
                     if (contract.Description != null && contract.Description.ToLower().Contains(SearchPhrase.ToLower()))
                     {
                         // Two or more occurrences in the description score 100, and one scores 90.
-                        int itemMatchIsHere_XX_01 = Regex.Matches(contract.Description.ToLower(), Regex.Escape(SearchPhrase.ToLower())).Count;
-                        int matchScoreBonus = itemMatchIsHere_XX_01 > 1 ? 100 : 90;
+                        int occurrences = Regex.Matches(contract.Description.ToLower(), Regex.Escape(SearchPhrase.ToLower())).Count;
+                        int matchScoreBonus = occurrences > 1 ? 100 : 90;
                         itemMatch.PropertyMatches.Add(new SearchPropertyMatch { GroupName = RscFieldNames.Contract_tab_Properties, PropertyName = RscFieldNames.Description, PropertyValue = contract.Description, MatchScore = matchScoreBonus });
                         itemMatch.MatchScore += matchScoreBonus;
                     }
@@ -376,14 +376,14 @@ namespace AlveNia
                     bool statusWasVisited = false;
                     if (contract.StatusID != null && statusIDs.Contains((long)contract.StatusID))
                     {
-                        int spc;
+                        int statusScore;
                         if (statusWasVisited)
                         {
-                            spc = 80;
+                            statusScore = 80;
                         }
                         else
                         {
-                            spc = 90;
+                            statusScore = 90;
                         }
                         statusWasVisited = true;
 
@@ -392,21 +392,21 @@ namespace AlveNia
                             GroupName = RscFieldNames.Contract_tab_Properties,
                             PropertyName = RscFieldNames.Status,
                             PropertyValue = statusesNames.First(stp => stp.Key == contract.StatusID).Value,
-                            MatchScore = spc
+                            MatchScore = statusScore
                         });
-                        itemMatch.MatchScore += spc;
+                        itemMatch.MatchScore += statusScore;
                     }
 
                     if (itemTypeIDs.Contains(contract.ContractTypeID))
                     {
-                        int spc;
+                        int typeScore;
                         if (statusWasVisited)
                         {
-                            spc = 80;
+                            typeScore = 80;
                         }
                         else
                         {
-                            spc = 90;
+                            typeScore = 90;
                         }
 
                         statusWasVisited = true;
@@ -416,21 +416,21 @@ namespace AlveNia
                             GroupName = RscFieldNames.Contract_tab_Properties,
                             PropertyName = RscFieldNames.ContractType,
                             PropertyValue = itemTypeDescShortNames.First(stp => stp.ContractTypeID == contract.ContractTypeID).DescShort,
-                            MatchScore = spc
+                            MatchScore = typeScore
                         });
-                        itemMatch.MatchScore += spc;
+                        itemMatch.MatchScore += typeScore;
                     }
 
                     if (contract.ContractType.ParentContractTypeID != null && itemTypeIDs.Contains((long)contract.ContractType.ParentContractTypeID))
                     {
-                        int spc;
+                        int categoryScore;
                         if (statusWasVisited)
                         {
-                            spc = 80;
+                            categoryScore = 80;
                         }
                         else
                         {
-                            spc = 90;
+                            categoryScore = 90;
                         }
 
                         statusWasVisited = true;
@@ -440,9 +440,9 @@ namespace AlveNia
                             GroupName = RscFieldNames.Contract_tab_Properties,
                             PropertyName = RscFieldNames.Category,
                             PropertyValue = itemTypeDescShortNames.First(stp => stp.ContractTypeID == contract.ContractType.ParentContractTypeID).DescShort,
-                            MatchScore = spc
+                            MatchScore = categoryScore
                         });
-                        itemMatch.MatchScore += spc;
+                        itemMatch.MatchScore += categoryScore;
                     }
                 }	// foreach (var )
 
@@ -522,16 +522,16 @@ namespace AlveNia
                     string compoundActivityName = contractActivity.ActivityName + " (" + (eventTypeName != null && eventTypeName != contractActivity.ActivityName ? eventTypeName + ", " : "") + contractActivity.ActivityStart.ToString(pattern) + ")";
                     if (contractActivity.ActivityName != null && contractActivity.ActivityName.ToLower().Contains(SearchPhrase.ToLower()))
                     {
-                        int itemMatchIsHere_XX_01 = Regex.Matches(contractActivity.ActivityName.ToLower(), Regex.Escape(SearchPhrase.ToLower())).Count;
-                        int noteStartsWithCheck = itemMatchIsHere_XX_01 > 1 ? 100 : 90;
+                        int occurrences = Regex.Matches(contractActivity.ActivityName.ToLower(), Regex.Escape(SearchPhrase.ToLower())).Count;
+                        int noteStartsWithCheck = occurrences > 1 ? 100 : 90;
                         itemMatch.PropertyMatches.Add(new SearchPropertyMatch { GroupName = RscFieldNames.Contract_tab_Events, PropertyName = RscFieldNames.ActivityName, PropertyValue = compoundActivityName, MatchScore = noteStartsWithCheck });
                         itemMatch.MatchScore += noteStartsWithCheck;
                     }
 
                     if (contractActivity.ActivityDescription != null && contractActivity.ActivityDescription.ToLower().Contains(SearchPhrase.ToLower()))
                     {
-                        int itemMatchIsHere_XX_01 = Regex.Matches(contractActivity.ActivityDescription.ToLower(), Regex.Escape(SearchPhrase.ToLower())).Count;
-                        int noteStartsWithCheck = itemMatchIsHere_XX_01 > 1 ? 100 : 90;
+                        int occurrences = Regex.Matches(contractActivity.ActivityDescription.ToLower(), Regex.Escape(SearchPhrase.ToLower())).Count;
+                        int noteStartsWithCheck = occurrences > 1 ? 100 : 90;
                         itemMatch.PropertyMatches.Add(new SearchPropertyMatch { GroupName = RscFieldNames.Contract_tab_Events, PropertyName = RscFieldNames.ActivityDescription, PropertyValue = compoundActivityName + ": " + contractActivity.ActivityDescription, MatchScore = noteStartsWithCheck });
                         itemMatch.MatchScore += noteStartsWithCheck;
                     }
@@ -600,16 +600,16 @@ namespace AlveNia
 
                     if (contractDoc.DocName != null && contractDoc.DocName.ToLower().Contains(SearchPhrase.ToLower()))
                     {
-                        int itemMatchIsHere_XX_01 = Regex.Matches(contractDoc.DocName.ToLower(), Regex.Escape(SearchPhrase.ToLower())).Count;
-                        int noteStartsWithCheck = itemMatchIsHere_XX_01 > 1 ? 100 : 90;
+                        int occurrences = Regex.Matches(contractDoc.DocName.ToLower(), Regex.Escape(SearchPhrase.ToLower())).Count;
+                        int noteStartsWithCheck = occurrences > 1 ? 100 : 90;
                         itemMatch.PropertyMatches.Add(new SearchPropertyMatch { GroupName = RscFieldNames.Contract_tab_AttachedDocuments, PropertyName = RscFieldNames.DocName, PropertyValue = contractDoc.DocName, MatchScore = noteStartsWithCheck });
                         itemMatch.MatchScore += noteStartsWithCheck;
                     }
 
                     if (contractDoc.DocDescription != null && contractDoc.DocDescription.ToLower().Contains(SearchPhrase.ToLower()))
                     {
-                        int itemMatchIsHere_XX_01 = Regex.Matches(contractDoc.DocDescription.ToLower(), Regex.Escape(SearchPhrase.ToLower())).Count;
-                        int noteStartsWithCheck = itemMatchIsHere_XX_01 > 1 ? 100 : 90;
+                        int occurrences = Regex.Matches(contractDoc.DocDescription.ToLower(), Regex.Escape(SearchPhrase.ToLower())).Count;
+                        int noteStartsWithCheck = occurrences > 1 ? 100 : 90;
                         itemMatch.PropertyMatches.Add(new SearchPropertyMatch { GroupName = RscFieldNames.Contract_tab_AttachedDocuments, PropertyName = RscFieldNames.DocName, PropertyValue = contractDoc.DocDescription, MatchScore = noteStartsWithCheck });
                         itemMatch.MatchScore += noteStartsWithCheck;
                     }
@@ -723,8 +723,8 @@ namespace AlveNia
                 newfieldsFilteredStep2 = newfieldsFilteredStep2.Where(cf => catalogRecordIdsForSearch.Contains(cf.FieldValue));
 
                 long previosInheritedContractID = -1;
-                var fff = newfieldsFilteredStep2.OrderBy(cf => cf.ContractID).ThenBy(cf => cf.RecordCounter);
-                foreach (var contractField in fff)
+                var orderedFields = newfieldsFilteredStep2.OrderBy(cf => cf.ContractID).ThenBy(cf => cf.RecordCounter);
+                foreach (var contractField in orderedFields)
                 {
 
                     var fieldGroupA = fieldGroupsF.FirstOrDefault(f => f.EntryId == contractField.FieldGroupID);

@@ -20,7 +20,7 @@ namespace AlveNia
 
         public List<long> FindCatalogRecords(EntityRecordDtos entityRecordDtos, object contextOrConnectionString = null)
         {
-            List<long> FTef_PrimaryKeys = new List<long> { };
+            List<long> recordIDs = new List<long> { };
             in_FTef_UseFTef = true;
             if (in_FTef_UseFTef)
             {
@@ -54,9 +54,9 @@ namespace AlveNia
                         queryContracts = queryContracts.Where(Expression.Lambda<Func<CyleFen.Contract, bool>>(Expression.Call(null, typeof(Enumerable).GetMethods().Single(m => m.Name == "Any" && m.IsGenericMethodDefinition && m.IsStatic == true && m.GetGenericArguments().Length == 1 && m.GetParameters().Length == 2 && m.ReturnType == typeof(bool) && m.GetParameters().Select(p => p.ParameterType).SequenceEqual(new Type[] { typeof(IEnumerable<>).MakeGenericType(m.GetGenericArguments()[0]), typeof(Func<,>).MakeGenericType(m.GetGenericArguments()[0], typeof(bool)) })).MakeGenericMethod(typeof(CyleFen.ContractField)), Expression.Property(contractParameter, typeof(CyleFen.Contract).GetMethod("get_ContractFields", new Type[] { })), lambdaContractFieldExpression), contractParameter));
                     }
                 }
-                FTef_PrimaryKeys = queryContracts.Select(q => q.ContractID).ToList();
+                recordIDs = queryContracts.Select(q => q.ContractID).ToList();
             }
-            return FTef_PrimaryKeys;
+            return recordIDs;
         }
 
         private void registerCalculatedField(FieldSearchItem fieldSearchItem, ref List<long> CalculatedFields)

@@ -640,7 +640,7 @@ namespace AlveNia
             }
             else
             {
-                var AlertsTableRowModelList1 = new List<AlveNia.Models.AlertsTableRowModel>();
+                var alertRows = new List<AlveNia.Models.AlertsTableRowModel>();
                 // Only the requested page is read from the database. Skip and Take are translated
                 // into SQL.
                 foreach (var dtd in dtds.Skip(model.skip).Take(model.pageSize).ToList())
@@ -665,9 +665,9 @@ namespace AlveNia
                         TodoCreatorFullName = doneTodo.TodoCreator.FullName,
                         TodoRecipientFullName = doneTodo.TodoRecipient.FullName,
                     };
-                    AlertsTableRowModelList1.Add(tableRow);
+                    alertRows.Add(tableRow);
                 }
-                return new KeyValuePair<List<AlveNia.Models.AlertsTableRowModel>, int>(AlertsTableRowModelList1, totalRecords);
+                return new KeyValuePair<List<AlveNia.Models.AlertsTableRowModel>, int>(alertRows, totalRecords);
 
 
 

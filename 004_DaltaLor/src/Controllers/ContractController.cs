@@ -127,11 +127,11 @@ namespace DaltaLor.Controllers
 
             UtilityController ctrlUtility = new UtilityController();
 
-            RedirectToRouteResult robert = ctrlUtility.RedirectOnError(this.ContractOfUser.InfoPipe);
+            RedirectToRouteResult errorRedirect = ctrlUtility.RedirectOnError(this.ContractOfUser.InfoPipe);
 
-            if (robert != null)
+            if (errorRedirect != null)
             {
-                return robert;
+                return errorRedirect;
             }
 
             messageString += string.Format("; requested by user #{0} ({1})", ContractOfUser.InfoPipe.User.ID, ContractOfUser.InfoPipe.User.FullName);
@@ -231,8 +231,8 @@ namespace DaltaLor.Controllers
                 }
                 else
                 {
-                    ContractService me = new ContractService();
-                    me.RefreshCache();
+                    ContractService contractService = new ContractService();
+                    contractService.RefreshCache();
                     Logger.WriteGeneralInformation("ContractController - SaveContract()",
                     "Contract #{0} has been {1} by {2}",
                     contract.ID,
@@ -291,8 +291,8 @@ namespace DaltaLor.Controllers
                     "Contract #{0} is being deleted by {1}",
                     ContractID,
                     userName);
-                ObreVia.Contracts me = new ObreVia.Contracts();
-                ActionResultsWithID TrioOfResults = me.DeleteContract(ContractOfUser.InfoPipe, ContractID);
+                ObreVia.Contracts contracts = new ObreVia.Contracts();
+                ActionResultsWithID TrioOfResults = contracts.DeleteContract(ContractOfUser.InfoPipe, ContractID);
                 if (TrioOfResults.HasErrors)
                 {
                     // this is not a report of a problem per se, but rather a 
