@@ -37,7 +37,7 @@ namespace DralaLix
 				// uppercase letters is only matched if it appears in lowercase.
 				FieldValue = (((!String.IsNullOrEmpty(cFld.FieldValue)) && 
 					(!(cFld.FieldValue.ToLower().Contains(RscMain.ErrorCalculatingFieldValue)))) ? 
-					Convert.ToInt64(cFld.FieldValue) : 0);
+					Convert.ToSingle(cFld.FieldValue, System.Globalization.CultureInfo.InvariantCulture) : 0);
 			}
 			this.FieldType = cFld.FieldType;
 			this.ExternalID = AlveNia.SystemTables.Field.GetFieldExternalID(cFld.EntryId);
@@ -76,7 +76,7 @@ namespace DralaLix
 		public override string GetDisplayValueWithFormat(string Format)
 		{
 			// Only the number takes the format; the currency name is added after it as stored.
-			string ret_val = ((float)this.FieldValue).ToString(Format);
+			string ret_val = this.FieldValue.ToString(Format);
 
 			if (this.FieldCurrencyID != 0)
 			{				

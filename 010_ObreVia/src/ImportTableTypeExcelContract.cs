@@ -269,7 +269,7 @@ namespace ObreVia
 
                         contractTodo.TodoDate = alertDateTime;
 
-                        ContractActivity activity = hasActivities ? objContract.ContractActivities.Where(x => x.ActivityName.ToLower().Trim() == alertEventNameCellValue.ToLower().Trim()).FirstOrDefault() : null;
+                        ContractActivity activity = hasActivities ? objContract.ContractActivities.Where(x => x.ActivityName != null && x.ActivityName.ToLower().Trim() == alertEventNameCellValue.ToLower().Trim()).FirstOrDefault() : null;
 
                         if (activity == null)
                         {
@@ -1108,8 +1108,8 @@ namespace ObreVia
                     contractObject.New = false;
                     contractObject.Deleted = false;
 
-                    Contracts procTest = new Contracts();
-                    procTest.SaveContract(infoPipe.User.AccessIdentifier, contractObject);
+                    Contracts contracts = new Contracts();
+                    contracts.SaveContract(infoPipe.User.AccessIdentifier, contractObject);
 
                     results.Add(new ContractImportResultModel() { IsSuccess = true, Message = RscMain.ItemImportedSuccessfully, Name = contractName, NewContractID = newContractId });
                 }

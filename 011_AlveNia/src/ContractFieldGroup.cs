@@ -52,10 +52,10 @@ namespace AlveNia
 
             // If any field in the group has no DisplayOrder, the whole group is sorted by the
             // short description in the current culture. This avoids mixing the two orders. A field
-            // with no text in that culture throws while sorting.
+            // with no text in that culture sorts with a null key.
             if (efContractField.ContractFields.Any(fd => fd.Field.DisplayOrder == null))
             {
-                groupFields = efContractField.Fields.OrderBy(fdl => fdl.FieldsLNGs.FirstOrDefault(cul => cul.CultureId.Trim() == CultureRepositoryUtility.CurrentCultureID).DescShort).ToList();
+                groupFields = efContractField.Fields.OrderBy(fdl => fdl.FieldsLNGs.FirstOrDefault(cul => cul.CultureId.Trim() == CultureRepositoryUtility.CurrentCultureID)?.DescShort).ToList();
             }
             else
             {
@@ -73,7 +73,7 @@ namespace AlveNia
                     {
                         if (listFields.Any(fd => fd.DisplayOrder == null))
                         {
-                            listFields = listFields.OrderBy(fd => fd.FieldsLNGs.FirstOrDefault(cul => cul.CultureId.Trim() == CultureRepositoryUtility.CurrentCultureID).DescShort).ToList();
+                            listFields = listFields.OrderBy(fd => fd.FieldsLNGs.FirstOrDefault(cul => cul.CultureId.Trim() == CultureRepositoryUtility.CurrentCultureID)?.DescShort).ToList();
                         }
                         else
                         {
@@ -139,8 +139,8 @@ namespace AlveNia
 
             if (fieldGroup.GroupFields.Entries.Any(x => x.DisplayOrder == null))
             {
-                // A field with no text entry for the current culture throws while sorting.
-                groupFields = fieldGroup.GroupFields.Entries.OrderBy(e => e.EntryTexts.SingleOrDefault(o => o.Key == CultureRepositoryUtility.CurrentCultureID).Value.DescShort).ToList();
+                // A field with no text entry for the current culture sorts with a null key.
+                groupFields = fieldGroup.GroupFields.Entries.OrderBy(e => e.EntryTexts.SingleOrDefault(o => o.Key == CultureRepositoryUtility.CurrentCultureID).Value?.DescShort).ToList();
             }
             else
             {
@@ -173,12 +173,12 @@ namespace AlveNia
 
             Logger.WriteGeneralVerbose("ContractFieldsGroup class - updateEntity", "updating Field values of the contract fields of contractId {0}", ContractID);
 
-            string sapientLogging = "Fields being processed: " + Environment.NewLine;
+            string fieldsLog = "Fields being processed: " + Environment.NewLine;
             foreach (var field in List)
             {
-                sapientLogging += string.Format("Field info: groupID-{0}, fieldID-{1}, RecordCounter-{2}", field.FieldGroupID, field.FieldID, field.RecordCounter) + Environment.NewLine;
+                fieldsLog += string.Format("Field info: groupID-{0}, fieldID-{1}, RecordCounter-{2}", field.FieldGroupID, field.FieldID, field.RecordCounter) + Environment.NewLine;
             }
-            Logger.WriteGeneralVerbose("ContractFieldsGroup class - updateEntity", sapientLogging);
+            Logger.WriteGeneralVerbose("ContractFieldsGroup class - updateEntity", fieldsLog);
 
 
             // Single-record comes from the cached catalog field groups first and then from the
@@ -246,7 +246,7 @@ namespace AlveNia
                                 if (fldType == (byte)FieldTypes.EntityLink)
                                 {
                                     // get the catalog-based re-mapped type of the list
-                                    bType = Context.Fields.Where(fld => fld.FieldID == (long)field.CatalogFieldID).SingleOrDefault().FieldType;
+                                    bType = Context.Fields.Where(fld => fld.FieldID == field.CatalogFieldID).SingleOrDefault().FieldType;
                                 }
                                 else
                                 {
@@ -333,7 +333,7 @@ namespace AlveNia
                                             {
                                                 //it is a new field. Inital value will be given. 
                                                 field.FieldValue = maxAutoNumber;
-                                                field.FieldValueNumeric = (long)numberFormat;
+                                                field.FieldValueNumeric = numberFormat;
                                                 // The new number is written to the tracked row here.
                                                 // The FieldValueNumeric block further down then
                                                 // overwrites it again from field.FieldValueNumeric.
@@ -619,7 +619,7 @@ namespace AlveNia
                                 {
                                     //it is a new field. Inital value will be given. 
                                     field.FieldValue = maxAutoNumber;
-                                    field.FieldValueNumeric = (long)numberFormat;
+                                    field.FieldValueNumeric = numberFormat;
                                     efContractField.FieldValueNumeric = (float)numberFormat;
                                 }
                             }
@@ -871,12 +871,13 @@ namespace AlveNia
             if (PreFormatSuffix == "")
             {
                 // An empty width becomes "0", so the number is not padded. The "0" is inserted
-                // into the format so that the Replace below has text to match.
+                // into the format so that the width text below has a place to be swapped out.
                 PreFormatSuffix = "0";
-                displayFormat = displayFormat.Insert(displayFormat.IndexOf("suf="), PreFormatSuffix);
+                displayFormat = displayFormat.Insert(displayFormat.IndexOf("num=") + 4, PreFormatSuffix);
             }
             // changes the format to the new format
-            string NewAutoNumberFormat = displayFormat.Replace(PreFormatSuffix, paddingZero((maxAutoNumber + 1).ToString(), Convert.ToInt64(PreFormatSuffix)));
+            int widthStart = displayFormat.IndexOf("num=") + 4;
+            string NewAutoNumberFormat = displayFormat.Remove(widthStart, PreFormatSuffix.Length).Insert(widthStart, paddingZero((maxAutoNumber + 1).ToString(), Convert.ToInt64(PreFormatSuffix)));
             return NewAutoNumberFormat;
         }            
 

@@ -64,7 +64,6 @@ namespace DaltaLor.Controllers
                 var importExport = new ExcelTemplatedReporter();
                 XLWorkbook workSheet = null;
                 var appRoot = string.Format("{0}://{1}{2}", Request.Url.Scheme, Request.Url.Authority, Url.Content("~"));
-                var _ignoredUrl = Url.Action("DownloadExcelFile", "ExcelReport", new { fileName = fileName }, Request.Url.Scheme);
                 var infoPipe = _InfoPipe;
 
                 #endregion
@@ -72,10 +71,11 @@ namespace DaltaLor.Controllers
                 TaskService _taskService = new TaskService();
                 TaskModel task = _taskService.Get(taskID);
                 CultureRepository cultureDao = new CultureRepository();
-                System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.CreateSpecificCulture(cultureDao.CurrentCultureID);
-                System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = System.Globalization.CultureInfo.DefaultThreadCurrentCulture;
+                System.Globalization.CultureInfo reportCulture = System.Globalization.CultureInfo.CreateSpecificCulture(cultureDao.CurrentCultureID);
 
                 _taskService.StartThread(taskID, new Thread(delegate () {
+                    Thread.CurrentThread.CurrentCulture = reportCulture;
+                    Thread.CurrentThread.CurrentUICulture = reportCulture;
 
                     #region Task configuration
 
@@ -95,6 +95,8 @@ namespace DaltaLor.Controllers
                         task.AddError(ex.Message);
                     }
 
+                    try
+                    {
                     if (task.IsSentMail)
                     {
                         //physical file
@@ -132,6 +134,12 @@ namespace DaltaLor.Controllers
                     else
                     {
                         task.FileName = fileName;
+                    }
+                    }
+                    catch (Exception mailEx)
+                    {
+                        Logger.WriteExceptionCritical("ExcelReportController-QuickPagedAllAvailableData", mailEx, "Thread failed delivering the Excel report - terminating");
+                        task.AddError(mailEx.Message);
                     }
                 }));
 
@@ -209,7 +217,6 @@ namespace DaltaLor.Controllers
                 var importExport = new ExcelTemplatedReporter();
                 XLWorkbook workSheet = null;
                 var appRoot = string.Format("{0}://{1}{2}", Request.Url.Scheme, Request.Url.Authority, Url.Content("~"));
-                var _ignoredUrl = Url.Action("DownloadExcelFile", "ExcelReport", new { fileName = fileName }, Request.Url.Scheme);
                 var infoPipe = _InfoPipe;
 
                 #endregion
@@ -217,11 +224,12 @@ namespace DaltaLor.Controllers
                 TaskService _taskService = new TaskService();
                 TaskModel task = _taskService.Get(taskID);
                 CultureRepository cultureDao = new CultureRepository();
-                System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.CreateSpecificCulture(cultureDao.CurrentCultureID);
-                System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = System.Globalization.CultureInfo.DefaultThreadCurrentCulture;
+                System.Globalization.CultureInfo reportCulture = System.Globalization.CultureInfo.CreateSpecificCulture(cultureDao.CurrentCultureID);
 
 
                 _taskService.StartThread(taskID, new Thread(delegate () {
+                    Thread.CurrentThread.CurrentCulture = reportCulture;
+                    Thread.CurrentThread.CurrentUICulture = reportCulture;
 
                     #region Task configuration
 
@@ -241,6 +249,8 @@ namespace DaltaLor.Controllers
                         Logger.WriteExceptionCritical("ExcelReportController-QuickTableAllAvailableData", ex, "Thread failed processing the quick-report - terminating");
                     }
 
+                    try
+                    {
                     if (task.IsSentMail)
                     {
                         //physical file
@@ -277,6 +287,12 @@ namespace DaltaLor.Controllers
                     else
                     {
                         task.FileName = fileName;
+                    }
+                    }
+                    catch (Exception mailEx)
+                    {
+                        Logger.WriteExceptionCritical("ExcelReportController-QuickTableAllAvailableData", mailEx, "Thread failed delivering the Excel report - terminating");
+                        task.AddError(mailEx.Message);
                     }
                 }));
 
@@ -367,16 +383,16 @@ namespace DaltaLor.Controllers
 
                 TaskService _taskService = new TaskService();
                 TaskModel task = _taskService.Get(taskID);
-                var _ignoredUrl = Url.Action("DownloadExcelFile", "ExcelReport", new { fileName = fileName }, Request.Url.Scheme);
 
                 CultureRepository cultureDao = new CultureRepository();
-                System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.CreateSpecificCulture(cultureDao.CurrentCultureID);
-                System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = System.Globalization.CultureInfo.DefaultThreadCurrentCulture;
+                System.Globalization.CultureInfo reportCulture = System.Globalization.CultureInfo.CreateSpecificCulture(cultureDao.CurrentCultureID);
 
                 #endregion
 
                 _taskService.StartThread(taskID, new Thread(delegate()
                 {
+                    Thread.CurrentThread.CurrentCulture = reportCulture;
+                    Thread.CurrentThread.CurrentUICulture = reportCulture;
                     Logger.WriteGeneralVerbose("ExcelReportController-ReportFromTemplate", 
                         "Starting thread of report from template named [{0}] with path [{1}] in target path [{2}] by user [{3}]; CurrentCulture set to {4} on this thread.",
                         template.Name, template.FilePath, fullFilePath, infoPipe.User.FullName, Thread.CurrentThread.CurrentCulture.Name
@@ -389,6 +405,8 @@ namespace DaltaLor.Controllers
 
 
 
+                    try
+                    {
                     try
                     {
                         //doing report based on template type
@@ -489,6 +507,12 @@ namespace DaltaLor.Controllers
                     else
                     {
                         task.FileName = fileName;
+                    }
+                    }
+                    catch (Exception mailEx)
+                    {
+                        Logger.WriteExceptionCritical("ExcelReportController-ReportFromTemplate", mailEx, "Thread failed delivering the Excel report - terminating");
+                        task.AddError(mailEx.Message);
                     }
 
 

@@ -81,7 +81,7 @@ namespace DralaLix
                     var _eventTypeService = new AlbeRio.EventTypeService();
                     var _eventType = _eventTypeService.GetEventTypesModels()
                         .FirstOrDefault(x => x.ID == EventTypeID);
-                    return _eventType.ExternalID;
+                    return _eventType?.ExternalID;
                 }
                 else
                     return string.Empty;
@@ -222,7 +222,6 @@ namespace DralaLix
         {
             ContractActivity retVal = new ContractActivity();
 
-            Random rnd = new Random();
             String ticks = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff");
 
             retVal.Deleted = false;
