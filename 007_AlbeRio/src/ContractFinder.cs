@@ -566,41 +566,6 @@ namespace AlbeRio
         }
 
         /// <summary>
-        /// Collects file hits for a simple search. Results from all terms are unioned, whatever the
-        /// AND or OR flag says.
-        /// </summary>
-        private void findContractsForSearchInsideFilesSimpleSearch(string SearchText, SearchType searchType, int SearchParamsCount, ref List<TopContractsStorage.FileSearchResult> insideFilesContractList)
-        {
-            List<string> disectedSearches = new List<string>();   // Need to run searches individually and combine the results based on whether they must satisfy all searches or some, as defined by the user
-            bool andCondition = false;    // This is set to true for AND and false for OR
-            getDisectedSearches(SearchText, ref disectedSearches, ref andCondition);
-
-            foreach (string searchPhrase in disectedSearches)
-            {
-                List<TopContractsStorage.FileSearchResult> tempIDs = findContractsWithTextInFiles(searchPhrase);
-                if (tempIDs == null) tempIDs = new List<TopContractsStorage.FileSearchResult>();
-
-                switch (searchType)
-                {
-                    case SearchType.Simple:
-                        Logger.WriteGeneralVerbose("ContractFinder - findContractsForSearchInsideFiles()", "Performed Simple-Search for files with text=[{0}]. Following contracts were found: [{1}]",
-                            searchPhrase, string.Join(",", tempIDs.Select(n => n.ContractID.ToString()).ToArray()));
-
-                        insideFilesContractList.AddRange(tempIDs);
-                        break;
-                    default:
-                        break;
-
-                }
-            }
-
-            // Remove duplicates once more
-            insideFilesContractList = insideFilesContractList.Distinct().ToList();
-            Logger.WriteGeneralVerbose("ContractFinder - findContractsForSearchInsideFiles()", "After reducing list, Contract found = [{0}]",
-                                 string.Join(",", insideFilesContractList.Select(n => n.ContractID.ToString()).ToArray()));
-        }
-
-        /// <summary>
         /// Returns one result per contract and file that contains the text.
         /// </summary>
         private List<TopContractsStorage.FileSearchResult> findContractsWithTextInFiles(string SearchText)

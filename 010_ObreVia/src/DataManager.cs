@@ -990,7 +990,6 @@ namespace ObreVia
             {
                 int countOfChkFieldIds = 0;
                 string fldValues = string.Empty;
-                List<string> fldlistvalues = new List<string>();
                 foreach (var ids in catalogueDefinition.RecordKeyFieldIDs)
                 {
                     fldValues = rec.Fields.FirstOrDefault(fid => Convert.ToInt64(fid.id) == ids).Value;
@@ -998,7 +997,6 @@ namespace ObreVia
                     if (entrList[0].Records.Any(a => a.ContractFieldGroups.Any(cf => (cf.ContractFields.Any(x => x.FieldValue == (fldValues) && x.EntryId == ids)))))
                     {
                         countOfChkFieldIds++;
-                        fldlistvalues.Add(fldValues);
                         Logger.WriteGeneralVerbose("Catalog Records - GetContractsUsingRecordKeyTypes", "field value add in collection");
                     }
                 }
