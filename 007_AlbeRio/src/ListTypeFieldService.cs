@@ -33,18 +33,17 @@ namespace AlbeRio
         public List<KeyValuePair<long, string>> GetFieldValueList(long FieldID, string searchText = null, bool exactMatch = false)
         {
             var cultureID = new CultureService().CurrentCultureID;
-            string cultureKey = cultureID.ToString();
             Dictionary<string, List<KeyValuePair<long, string>>> cultureValues = _cacheService.Get<Dictionary<string, List<KeyValuePair<long, string>>>>(_listTypeFieldCacheKey + FieldID);
             List<KeyValuePair<long, string>> listTypeValues = null;
             // An empty cached list is treated as a miss, so fields without values hit the
             // repository each call.
-            if (cultureValues == null || !cultureValues.TryGetValue(cultureKey, out listTypeValues) || listTypeValues == null || listTypeValues.Count == 0)
+            if (cultureValues == null || !cultureValues.TryGetValue(cultureID, out listTypeValues) || listTypeValues == null || listTypeValues.Count == 0)
             {
                 // The field's cache entry holds one list per culture, so all cultures are
                 // cleared together when the field is refreshed.
                 listTypeValues = _listTypeFieldRepository.GetFieldValueList(FieldID, cultureID);
                 cultureValues = cultureValues == null ? new Dictionary<string, List<KeyValuePair<long, string>>>() : new Dictionary<string, List<KeyValuePair<long, string>>>(cultureValues);
-                cultureValues[cultureKey] = listTypeValues;
+                cultureValues[cultureID] = listTypeValues;
                 _cacheService.Set(_listTypeFieldCacheKey + FieldID, cultureValues, int.MaxValue);
             }
             //搜索
