@@ -21,7 +21,7 @@ namespace Tests
             {
                 foreach (var set in typeof(TopContractsV01Entities).GetProperties().Where(p => p.PropertyType.IsGenericType && p.PropertyType.GetGenericTypeDefinition() == typeof(DbSet<>)))
                 {
-                    var ex = Record.Exception(() => ((IEnumerable)set.GetValue(context)).GetEnumerator().MoveNext());
+                    var ex = Record.Exception(() => ((IEnumerable)set.GetValue(context)).Cast<object>().Any());
                     Assert.True(ex == null, set.Name + ": " + ex?.GetBaseException().Message);
                 }
             }
