@@ -44,7 +44,9 @@ namespace Tests
             string users = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "signin-users.txt");
             File.WriteAllText(users, "");
             new Thread(() => SignInBackend.Program.Main(new[] { users, port.ToString() })) { IsBackground = true }.Start();
-            Thread.Sleep(500);
+            for (int tries = 0; tries < 100; tries++)
+                try { using (new TcpClient("127.0.0.1", port)) break; }
+                catch (SocketException) { Thread.Sleep(100); }
             RouteTable.Routes.Clear();
             DaltaLor.MvcApplication.RegisterRoutes(RouteTable.Routes);
             return "http://127.0.0.1:" + port + "/";
