@@ -990,9 +990,11 @@ namespace ObreVia
             {
                 int countOfChkFieldIds = 0;
                 string fldValues = string.Empty;
+                Dictionary<long, string> keyValues = new Dictionary<long, string>();
                 foreach (var ids in catalogueDefinition.RecordKeyFieldIDs)
                 {
                     fldValues = rec.Fields.FirstOrDefault(fid => Convert.ToInt64(fid.id) == ids).Value;
+                    keyValues[ids] = fldValues;
                     Logger.WriteGeneralVerbose("Catalog Records - GetContractsUsingRecordKeyTypes", "Getting field value from ID {0}", ids);
                     if (entrList[0].Records.Any(a => a.ContractFieldGroups.Any(cf => (cf.ContractFields.Any(x => x.FieldValue == (fldValues) && x.EntryId == ids)))))
                     {
@@ -1004,7 +1006,7 @@ namespace ObreVia
                 // counts as new.
                 if (countOfChkFieldIds == catalogueDefinition.RecordKeyFieldIDs.Count)
                 {
-                    ContractForUpdationList = entrList[0].Records.Where(a => catalogueDefinition.RecordKeyFieldIDs.All(ids => a.ContractFieldGroups.Any(cf => cf.ContractFields.Any(x => x.EntryId == ids && x.FieldValue == rec.Fields.FirstOrDefault(fid => Convert.ToInt64(fid.id) == ids).Value)))).ToList();
+                    ContractForUpdationList = entrList[0].Records.Where(a => keyValues.All(key => a.ContractFieldGroups.Any(cf => cf.ContractFields.Any(x => x.EntryId == key.Key && x.FieldValue == key.Value)))).ToList();
                     Logger.WriteGeneralVerbose("Catalog Records - GetContractsUsingRecordKeyTypes", "Getting contract from Key Type FieldsContainer");
                 }
 
