@@ -864,7 +864,8 @@ namespace AlveNia
         public string GetAutoNumberDisplayFormat(string displayFormat, long maxAutoNumber)
         {
             // Get the current number format
-            string FromNumberFormat = displayFormat.Substring(displayFormat.IndexOf("num=") + 4);
+            int widthStart = displayFormat.IndexOf("num=") + 4;
+            string FromNumberFormat = displayFormat.Substring(widthStart);
             // Get the number part preceding the suffix
             string PreFormatSuffix = FromNumberFormat.Substring(0, FromNumberFormat.IndexOf("suf="));
             // check if the number part is empty
@@ -873,10 +874,9 @@ namespace AlveNia
                 // An empty width becomes "0", so the number is not padded. The "0" is inserted
                 // into the format so that the width text below has a place to be swapped out.
                 PreFormatSuffix = "0";
-                displayFormat = displayFormat.Insert(displayFormat.IndexOf("num=") + 4, PreFormatSuffix);
+                displayFormat = displayFormat.Insert(widthStart, PreFormatSuffix);
             }
             // changes the format to the new format
-            int widthStart = displayFormat.IndexOf("num=") + 4;
             string NewAutoNumberFormat = displayFormat.Remove(widthStart, PreFormatSuffix.Length).Insert(widthStart, paddingZero((maxAutoNumber + 1).ToString(), Convert.ToInt64(PreFormatSuffix)));
             return NewAutoNumberFormat;
         }            
