@@ -211,7 +211,7 @@ namespace AlveNia
         /// </summary>
         private static DateTime? SearchBound(DateTime? date, DateSlidingValues? sliding, string cultureOfUser, int days)
         {
-            DateTime? bound = sliding > DateSlidingValues.SpecificDate ? (sliding > DateSlidingValues.HasValue ? BelneVio.Utilities.GetSlidingDate(sliding.Value, new System.Globalization.CultureInfo(cultureOfUser)) : (DateTime?)null) : date;
+            DateTime? bound = sliding > DateSlidingValues.HasValue ? BelneVio.Utilities.GetSlidingDate(sliding.Value, new System.Globalization.CultureInfo(cultureOfUser)) : sliding > DateSlidingValues.SpecificDate ? null : date;
             return bound == null ? bound : bound.Value.Date.AddDays(days);
         }
 
