@@ -85,7 +85,7 @@ namespace AlveNia.Repository
                    }
                    catch (System.Exception ex)
                    {
-                       foreach (var entry in context.ChangeTracker.Entries().Where(e => e.State != EntityState.Unchanged).ToList())
+                       foreach (var entry in context.ChangeTracker.Entries().Where(e => e.State == EntityState.Added).ToList())
                            entry.State = EntityState.Detached;
                        results.Add(new KeyVal<bool, string> { Key = false, Value = item.ExternalID + " | error :" + ex.Message });
                    }
