@@ -204,8 +204,8 @@ namespace AlveNia
             // null when none match, which leaves the group name and description null.
             var lng = fieldGroup.FieldGroupsLNGs.Where(lngEntry => (lngEntry.CultureId.Trim() == cultureID)).SingleOrDefault();
 
-            this.FieldGroupName = lng != null ? lng.DescShort : null;
-            this.FieldGroupDescription = lng != null ? lng.DescLong : null;
+            this.FieldGroupName = lng?.DescShort;
+            this.FieldGroupDescription = lng?.DescLong;
 
             // With VisibleToAll both role lists stay empty, so callers must check AllowToAllRoles
             // first. Empty lists alone would otherwise read as no access.
@@ -262,7 +262,7 @@ namespace AlveNia
                                     // is sorted by short name in this culture instead. A field
                                     // with no language row for the culture makes FirstOrDefault
                                     // return null, and that field then sorts with a null key.
-                                    lCatalogFields = lCatalogFields.OrderBy(fd => { var lngEntry = fd.FieldsLNGs.FirstOrDefault(cul => cul.CultureId.Trim() == cultureID); return lngEntry != null ? lngEntry.DescShort : null; } ).ToList();
+                                    lCatalogFields = lCatalogFields.OrderBy(fd => { return fd.FieldsLNGs.FirstOrDefault(cul => cul.CultureId.Trim() == cultureID)?.DescShort; } ).ToList();
 
                                 }
                                 else 
@@ -298,8 +298,8 @@ namespace AlveNia
                                 field_cache.LinkedEntityID = field.LinkedEntityID ?? 0;
                                 // lng2 and lngf2 come from SingleOrDefault, so a missing language
                                 // row in the catalog leaves the matching name null.
-                                field_cache.CatalogFieldGroupName = lng2 != null ? lng2.DescShort : null;
-                                field_cache.CatalogFieldName = lngf2 != null ? lngf2.DescShort : null;
+                                field_cache.CatalogFieldGroupName = lng2?.DescShort;
+                                field_cache.CatalogFieldName = lngf2?.DescShort;
                                 field_cache.CatalogFieldType = catalogField.FieldType;
                                 field_cache.HideFromContractFullTable = catalogField.HideFromContractFullTable ?? false;
                                 field_cache.HideFromContractSummaryTable = catalogField.HideFromContractSummaryTable ?? false;

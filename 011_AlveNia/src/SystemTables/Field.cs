@@ -207,9 +207,9 @@ namespace AlveNia.SystemTables
                 Storage.FieldListItem fli = field.FieldListItems.FirstOrDefault(eff => eff.FieldListItemID == listItemID);
                 // The culture is compared with the trimmed stored CultureId, so cultureID must be
                 // given without padding.
-                Storage.FieldListItemsLNG fliLn = fli == null ? null : fli.FieldListItemsLNGs.FirstOrDefault(flng => flng.CultureId.Trim() == cultureID);
+                Storage.FieldListItemsLNG fliLn = fli?.FieldListItemsLNGs.FirstOrDefault(flng => flng.CultureId.Trim() == cultureID);
 
-                return fliLn == null ? null : fliLn.DescShort;
+                return fliLn?.DescShort;
             }
             else
                 return null;
