@@ -318,6 +318,45 @@ namespace Tests
         }
 
         [Fact]
+        public void ApplicationPreferencesAreSavedWithTheFormsValues()
+        {
+            InfoPipe infoPipe = TestRequest.SignIn(access);
+            // As the preferences page's model makes the manager for them.
+            var manager = new SysTableCommonManager { AppPrefs = new AppPrefs(org) };
+            manager.SaveAppPrefs(infoPipe, new AlveNia.SystemTables.AppPrefsDto(manager.AppPrefs) { OrganizationName = "Harbour " + org });
+            Assert.Equal("Harbour " + org, new AppPrefs(org).OrganizationName);
+        }
+
+        [Fact]
+        public void ItemTypeCachesOfACultureAreRefreshedForItFromAnother()
+        {
+            using (var context = new TopContractsV01Entities())
+            {
+                context.ContractTypesLNGs.Add(new ContractTypesLNG { CultureId = "he-IL", ContractTypeID = typeID, DescShort = "חכירה " + org, OrganizationIdentifier = org });
+                context.SaveChanges();
+            }
+            var itemTypes = new ItemTypeService();
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("he-IL");
+            Assert.Contains(new KeyValuePair<long, string>(typeID, "חכירה " + org), itemTypes.GetItemTypeAndCategoryNames());
+
+            // Renamed in Hebrew by a user working in English.
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+            using (var context = new TopContractsV01Entities())
+            {
+                context.ContractTypesLNGs.Single(l => l.ContractTypeID == typeID && l.CultureId == "he-IL").DescShort = "שכירות " + org;
+                context.SaveChanges();
+            }
+            string hebrewTime = itemTypes.GetLastTime("he-IL");
+            itemTypes.RefreshCache("en-US");
+            Assert.Equal(hebrewTime, itemTypes.GetLastTime("he-IL"));
+            itemTypes.RefreshCache("he-IL");
+            Assert.NotEqual(hebrewTime, itemTypes.GetLastTime("he-IL"));
+
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("he-IL");
+            Assert.Contains(new KeyValuePair<long, string>(typeID, "שכירות " + org), itemTypes.GetItemTypeAndCategoryNames());
+        }
+
+        [Fact]
         public void WordAddInPollsTheBookmarksAddedOnce()
         {
             var service = new DaltaLor.Services.WordConnect();

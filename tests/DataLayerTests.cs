@@ -26,14 +26,14 @@ namespace Tests
     public class DataLayerTests
     {
         readonly Guid org = Guid.NewGuid();
-        readonly long userID, roleID, typeID, statusID, groupID, nameFieldID, rentFieldID;
+        readonly long userID, roleID, categoryID, typeID, statusID, groupID, nameFieldID, rentFieldID;
 
         public DataLayerTests()
         {
             TestDatabase.Use();
             Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
             var organization = new TestOrganization(org, "ann" + org, "Ann");
-            roleID = organization.RoleID; userID = organization.UserID; typeID = organization.TypeID; statusID = organization.StatusID;
+            roleID = organization.RoleID; userID = organization.UserID; categoryID = organization.CategoryID; typeID = organization.TypeID; statusID = organization.StatusID;
             groupID = organization.GroupID; nameFieldID = organization.FieldID;
             using (var context = new TopContractsV01Entities())
             {
@@ -118,6 +118,42 @@ namespace Tests
             Assert.Equal(new[] { b, c, a }, new Contracts().AdvancedFindContractsAnd(new AdvanceSearchPhrase(), false, model, "en-US", userID).Key);
             model.sort = new List<Sort> { new Sort { field = "מזההמערכת", dir = "desc" } };
             Assert.Equal(new[] { c, b, a }, new Contracts().AdvancedFindContractsAnd(new AdvanceSearchPhrase(), false, model, "en-US", userID).Key);
+        }
+
+        [Fact]
+        public void CategoryGridIsSortedByEachColumnInTurnInTheDatabaseAndInMemory()
+        {
+            long a = SaveLease("Lease same"), b = SaveLease("Lease other"), c = SaveLease("Lease same");
+            var model = new PagingModel { categoryID = (int)categoryID, pageSize = 10, sort = new List<Sort> { new Sort { field = "ContractsTitle", dir = "asc" }, new Sort { field = "SystemID", dir = "desc" } } };
+            Assert.Equal(new[] { b, c, a }, Contracts.GetLastTenContractsByPaging((int)userID, "en-US", model).Key);
+            // The permission level sorts in memory, after the keys before it.
+            model.sort.Insert(1, new Sort { field = "Authorizationlevel", dir = "asc" });
+            Assert.Equal(new[] { b, c, a }, Contracts.GetLastTenContractsByPaging((int)userID, "en-US", model).Key);
+        }
+
+        [Fact]
+        public void PreferencesOfAnOrganizationAreReadAndSavedInTheirOwnRow()
+        {
+            Guid other = Guid.NewGuid();
+            using (var context = new TopContractsV01Entities())
+            {
+                // A culture column padded with spaces, as a fixed-width column holds it.
+                context.AppSettings.Add(new AppSetting { OrganizationIdentifier = other, OrganizationName = "Other", LicenseKey = Guid.NewGuid(), DefaultCulture = "en-US   " });
+                context.SaveChanges();
+                var prefs = new AppPrefs(other, context);
+                Assert.Equal("English", prefs.DefaultLanguageName);
+                // The caller's own context stays open.
+                Applications.Get(context);
+                Assert.Equal("Other", context.AppSettings.Single(s => s.OrganizationIdentifier == other).OrganizationName);
+
+                prefs.OrganizationName = "Other renamed";
+                prefs.Save();
+            }
+            using (var context = new TopContractsV01Entities())
+            {
+                Assert.Equal("Other renamed", context.AppSettings.Single(s => s.OrganizationIdentifier == other).OrganizationName);
+                Assert.Equal("Org", context.AppSettings.Single(s => s.OrganizationIdentifier == org).OrganizationName);
+            }
         }
 
         [Fact]

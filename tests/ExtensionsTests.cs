@@ -9,6 +9,8 @@ using AlveNia;
 using BelneVio;
 using CyleFen;
 using DralaLix;
+using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Wordprocessing;
 using Microsoft.CSharp;
 using TopContractsBLBase;
 using Xunit;
@@ -24,7 +26,7 @@ namespace Tests
     public class ExtensionsTests : IDisposable
     {
         readonly Guid org = Guid.NewGuid();
-        readonly long userID, roleID, groupID, fieldID, berthFieldID, northID;
+        readonly long userID, roleID, groupID, fieldID, berthFieldID, northID, rentFieldID;
         readonly InfoPipe infoPipe;
         readonly AlveNia.Contract stored;
 
@@ -40,8 +42,11 @@ namespace Tests
                 var north = new CyleFen.FieldListItem { OrganizationIdentifier = org, Field = berth, ExternalID = "NORTH" + org };
                 north.FieldListItemsLNGs.Add(new FieldListItemsLNG { CultureId = "en-US", DescShort = "North", OrganizationIdentifier = org });
                 context.FieldListItems.Add(north);
+                var rent = new CyleFen.Field { OrganizationIdentifier = org, FieldGroupID = groupID, FieldType = (byte)FieldTypes.Integer, DisplayOrder = 3 };
+                rent.FieldsLNGs.Add(new FieldsLNG { CultureId = "en-US", DescShort = "Rent", OrganizationIdentifier = org });
+                context.Fields.Add(rent);
                 context.SaveChanges();
-                berthFieldID = berth.FieldID; northID = north.FieldListItemID;
+                berthFieldID = berth.FieldID; northID = north.FieldListItemID; rentFieldID = rent.FieldID;
             }
             // As the administration pages do after a field group is saved.
             new FieldGroupsOfItemsService().RefreshCache("en-US");
@@ -55,6 +60,7 @@ namespace Tests
             var fields = stored.ContractFieldGroups.Single(g => g.EntryId == groupID).ContractFields;
             fields.Single(f => f.EntryId == fieldID).FieldValue = "Old port";
             fields.Single(f => f.EntryId == berthFieldID).FieldValue = northID.ToString();
+            fields.Single(f => f.EntryId == rentFieldID).FieldValue = "0";
             ContractManager.SaveContract(stored, infoPipe);
             stored = ContractManager.GetContract(id, infoPipe, new ContractSectionPaging().SetDontPage(), out r, out p);
         }
@@ -85,7 +91,47 @@ namespace Tests
 
             AlveNia.Contract back = contract.GetDALContractObject();
             Assert.Equal("Old port", back.ContractFieldGroups.Single().ContractFields.Single(f => f.EntryId == fieldID).FieldValue);
+            Assert.Equal("0", back.ContractFieldGroups.Single().ContractFields.Single(f => f.EntryId == rentFieldID).FieldValue);
             Assert.Equal(userID, back.ContractUsers.Single().EntryId);
+        }
+
+        [Fact]
+        public void DeletingARecordAndThenTheFirstLeavesTheGroupItsFirstRecordEmptied()
+        {
+            AlveNia.Contract contract = stored;
+            var fields = contract.ContractFieldGroups.Single(g => g.EntryId == groupID).ContractFields;
+            fields.AddRange(fields.Select(f => new AlveNia.ContractField { New = true, EntryId = f.EntryId, RecordCounter = 2, FieldValue = "Pier" }).ToList());
+            new ContractFieldGroups().DeleteRecordOfFieldsFromGroup(groupID, 2, ref contract);
+            new ContractFieldGroups().DeleteRecordOfFieldsFromGroup(groupID, 1, ref contract);
+            Assert.All(fields.Where(f => f.RecordCounter != 2), f => Assert.Equal(new object[] { false, -999999L, "" }, new object[] { f.Deleted, f.RecordCounter, f.FieldValue }));
+        }
+
+        [Fact]
+        public void ContractIsMergedIntoAWordTemplateWithTheFieldsOfItsGroup()
+        {
+            var storage = new TopContractsStorage.StorageManager();
+            Directory.CreateDirectory(storage.DocTemplatesPath);
+            Directory.CreateDirectory(storage.TempFilePath);
+            string templateFile = "Lease" + org + ".docx";
+            using (var created = WordprocessingDocument.Create(Path.Combine(storage.DocTemplatesPath, templateFile), DocumentFormat.OpenXml.WordprocessingDocumentType.Document))
+            {
+                var main = created.AddMainDocumentPart();
+                string tag = "group&id=" + groupID;
+                main.Document = new Document(new Body(new Paragraph(new Hyperlink(new Run(new Text(tag))) { Id = main.AddHyperlinkRelationship(new Uri(tag, UriKind.Relative), true).Id })));
+            }
+            File.WriteAllText(Path.Combine(storage.DocTemplatesPath, "Templates.xml"), "<Templates><Template><FileName>" + templateFile + "</FileName><TemplateName>Lease " + org + "</TemplateName><TemplateDescription>Lease</TemplateDescription></Template></Templates>");
+            // A group of several records, as the administration pages store it.
+            using (var context = new TopContractsV01Entities()) { context.FieldGroups.Find(groupID).SingleRecord = false; context.SaveChanges(); }
+            new FieldGroupsOfItemsService().RefreshCache("en-US");
+            ApplicationCachedData.reInitCacheData();
+
+            string merged = new ContractManager().MergeContractInWordDoc(infoPipe, stored, "Lease " + org);
+            using (var document = WordprocessingDocument.Open(Path.Combine(storage.TempFilePath, merged), false))
+            {
+                string text = document.MainDocumentPart.Document.Body.InnerText;
+                foreach (string value in new[] { "Premises", "Old port", "North", "Rent" })
+                    Assert.Contains(value, text);
+            }
         }
 
         internal const string extensionSource = @"

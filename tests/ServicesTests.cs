@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Runtime.Remoting.Messaging;
 using System.ServiceModel;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -62,9 +63,9 @@ namespace Tests
             // (none here), so the test project's own settings are read first.
             _ = BelneVio.Configuration.ConfigurationProvider.Default;
             TestDatabase.Use("TopContractsV01EntitiesTestSE", "TopContractsServices.db");
-            // A service call leaves its caller's impersonation in the process for a few seconds:
+            // A service call leaves its caller's impersonation on its thread for a few seconds:
             // the sign-ins here are the web application's, with no impersonation.
-            Environment.SetEnvironmentVariable("98F4B44F-1365-4B56-9B03-DFC0616FF429", null);
+            CallContext.SetData("98F4B44F-1365-4B56-9B03-DFC0616FF429", null);
             Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
             access = "dan" + org;
             organization = new TestOrganization(org, access, "Dan");
@@ -76,7 +77,7 @@ namespace Tests
 
         public void Dispose()
         {
-            Environment.SetEnvironmentVariable("98F4B44F-1365-4B56-9B03-DFC0616FF429", null);
+            CallContext.SetData("98F4B44F-1365-4B56-9B03-DFC0616FF429", null);
             BelneVio.Tests.SetConnectionString("name=TopContractsV01Entities");
         }
 
@@ -117,6 +118,8 @@ namespace Tests
 
             Assert.Contains(statuses.Records, r => r.ShortDescription == "Open " + org);
             Assert.Equal((int)ErrorCodes.AuthenticationFailed, fault.Detail.Code);
+            // A caller's impersonation stays with its own call: a web request just after it is its own user's.
+            Assert.Equal("eve" + org, TestRequest.SignIn("eve" + org).Identity);
         }
 
         [Fact]
@@ -269,6 +272,18 @@ namespace Tests
             sheet.Cell(3, 4).Value = -106;
             sheet.Cell(3, 5).Value = fieldID;
             sheet.Cell(6, 2).Value = "ID";
+            // An amount of millions with cents, in a number field of the group.
+            using (var context = new TopContractsV01Entities())
+            {
+                var amount = new CyleFen.Field { OrganizationIdentifier = org, FieldGroupID = groupID, FieldType = (byte)FieldTypes.Real, DisplayOrder = 2 };
+                context.Fields.Add(amount);
+                context.SaveChanges();
+                context.ContractFields.Add(new CyleFen.ContractField { OrganizationIdentifier = org, ContractID = id, FieldGroupID = groupID, FieldID = amount.FieldID, RecordCounter = 1, FieldValue = "1234567.89" });
+                context.SaveChanges();
+                sheet.Cell(3, 6).Value = amount.FieldID;
+            }
+            new FieldGroupsOfItemsService().RefreshCache("en-US");
+            AlveNia.ApplicationCachedData.reInitCacheData();
             // A stored template is read from the templates folder; the report goes to the export folder.
             Directory.CreateDirectory(new StorageManager().DocTemplatesPath);
             template.SaveAs(Path.Combine(new StorageManager().DocTemplatesPath, org + ".xlsx"));
@@ -288,6 +303,7 @@ namespace Tests
             Assert.Equal("http://127.0.0.1/Contract/ViewMode?contractID=" + id, read.Cell(3, 3).Hyperlink.ExternalAddress.ToString());
             Assert.Equal("Open " + org, read.Cell(3, 4).GetString());
             Assert.Equal("Old port", read.Cell(3, 5).GetString());
+            Assert.Equal(1234567.89, read.Cell(3, 6).GetDouble());
         }
 
         [Fact]

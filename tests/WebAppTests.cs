@@ -7,6 +7,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Runtime.Remoting.Messaging;
 using System.Security.Principal;
 using System.Threading;
 using System.Web;
@@ -62,7 +63,7 @@ namespace Tests
             _ = BelneVio.Configuration.ConfigurationProvider.Default;
             string backendUrl = backend.Value;
             TestDatabase.Use("TopContractsV01EntitiesTestWA", "TopContractsWebApp.db");
-            Environment.SetEnvironmentVariable("98F4B44F-1365-4B56-9B03-DFC0616FF429", null);
+            CallContext.SetData("98F4B44F-1365-4B56-9B03-DFC0616FF429", null);
             Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
             email = "eve" + org.ToString("N") + "@example.test";
             File.AppendAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "signin-users.txt"), email + "\tsecret1\t" + org + "\tOrg\tEve\t\n");
@@ -148,6 +149,24 @@ namespace Tests
             // A page of a module the licence lacks sends its error to the error page.
             redirect = (RedirectToRouteResult)Request<TodoController>("http://127.0.0.1/Todo/Todo", true).Todo();
             Assert.Equal(new ExceptionDataContractReadLicenseExpired().ErrCause, redirect.RouteValues["ErrorCause"]);
+        }
+
+        [Fact]
+        public void AMailToAUserNamedByTheirAccessIdentifierGoesThroughTheirOrganization()
+        {
+            // The sign-in service lists another organization as well.
+            File.AppendAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "signin-users.txt"), "zed" + email + "\tsecret1\t" + Guid.NewGuid() + "\tOther\tZed\t\n");
+            using (var context = new CyleFen.TopContractsV01Entities())
+            {
+                context.Users.Find(userID).eMail1 = email;
+                context.SaveChanges();
+            }
+            Request<DashboardController>("http://127.0.0.1/");
+            using (var sink = new SmtpSink(42525))
+            {
+                new ObreVia.Alerter().SendEmailToUser(email, userID, "Renewal", "Sign again");
+                Assert.Contains(email, sink.Recipients);
+            }
         }
 
         [Fact]

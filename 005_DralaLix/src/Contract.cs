@@ -403,9 +403,8 @@ namespace DralaLix
                         break;
                     case "NumericField":
                         ObjAsNumericField = (NumericField)field.Value;
-                        // Zero and negative values are written as an empty string, so a stored 0
-                        // comes back empty.
-                        contractField.FieldValue = (ObjAsNumericField.FieldValue > 0) ? Convert.ToString(ObjAsNumericField.FieldValue) : "";
+                        // Only a missing value is written as an empty string.
+                        contractField.FieldValue = (ObjAsNumericField.FieldValue.HasValue) ? Convert.ToString(ObjAsNumericField.FieldValue) : "";
                         contractField.ExternalID = ObjAsNumericField.ExternalID;
                         break;
                     case "ListField":

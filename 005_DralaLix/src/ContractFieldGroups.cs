@@ -143,10 +143,10 @@ namespace DralaLix
         {
             foreach (AlveNia.ContractField field in sourceContract.ContractFieldGroups.SingleOrDefault(fg => fg.EntryId == GroupID).ContractFields.Where(fld => fld.RecordCounter == RecordCounterValue).ToList())
             {
-                // The highest counter is recalculated for each field. Fields still unchanged keep
-                // the maximum at 1 until the last of them has been marked, so every field of a
-                // sole record is treated the same way.
-                long maxRecordCounter = sourceContract.ContractFieldGroups.SingleOrDefault(fg => fg.EntryId == GroupID).ContractFields.Max(fld => fld.RecordCounter);
+                // The highest counter of the fields not flagged Deleted is recalculated for each
+                // field. Fields still unchanged keep the maximum at 1 until the last of them has
+                // been marked, so every field of a sole record is treated the same way.
+                long maxRecordCounter = sourceContract.ContractFieldGroups.SingleOrDefault(fg => fg.EntryId == GroupID).ContractFields.Where(fld => !fld.Deleted).Max(fld => fld.RecordCounter);
 
                 if (maxRecordCounter == 1L)
                 {

@@ -321,8 +321,7 @@ namespace DralaLix
         }
 
         /// <summary>
-        /// The culture is set once here; the private setter means callers cannot change it
-        /// afterwards.
+        /// The culture is set here; the XML serializer sets it when it reads a table back.
         /// </summary>
         public SystemTableBase(string CultureIdentifier)
         {
@@ -333,7 +332,7 @@ namespace DralaLix
         public string CultureIdentifier
         {
             get;
-            private set;
+            set;
         } // CultureIdentifier
 
         public SysTableEntryBaseDto getSysTableEntryBaseDto(SystemTableRecord record)

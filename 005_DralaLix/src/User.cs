@@ -107,7 +107,9 @@ namespace DralaLix
                 ExternalID = ExternalID,
 
                 New = New,
-                Deleted = Deleted
+                Deleted = Deleted,
+                Inactive = Inactive,
+                Locked = Locked
             };
         }
         /// <summary>
@@ -156,7 +158,9 @@ namespace DralaLix
                 ExternalID = ExternalID,
 
                 New = New,
-                Deleted = Deleted
+                Deleted = Deleted,
+                Inactive = Inactive,
+                Locked = Locked
             };
         }
 
@@ -210,6 +214,8 @@ namespace DralaLix
             User.SysAdmin = false;
             User.Unrestricted = false;
             User.UnitID = UnitID;
+            User.Inactive = Inactive;
+            User.Locked = Locked;
             return User;
         }
 
@@ -235,6 +241,8 @@ namespace DralaLix
             User.SysAdmin = true;
             User.Unrestricted = true;
             User.UnitID = UnitID;
+            User.Inactive = Inactive;
+            User.Locked = Locked;
             return User;
         }
     }

@@ -1260,7 +1260,7 @@ namespace AlbeRio
         {
             TopContractsStorage.StorageManager storageManager = new TopContractsStorage.StorageManager();
 
-            string fileName = Path.Combine(storageManager.DocTemplatesPath, Guid.NewGuid() + ".docx");
+            string fileName = Path.Combine(storageManager.TempFilePath, Guid.NewGuid() + ".docx");
             string cultureID = infoPipe.User.DefaultCultureIdentifier;
             if (contract != null && !String.IsNullOrEmpty(DocTemplate))
             {
@@ -1560,11 +1560,11 @@ namespace AlbeRio
 
                                 if (fieldId.Key > 0 && fieldId.Value > 0)
                                 {
-                                    var fldType = cachedGroup.Fields.Single(c => c.EntryId == fieldId.Value && c.AssociatedToFieldID == fieldId.Key).FieldType;
-                                    var grpFldVal = group.ContractFields.Single(c => c.EntryId == fieldId.Value);
+                                    var fldType = cachedGroup.Fields.Single(c => c.EntryId == fieldId.Key && c.AssociatedToFieldID == fieldId.Value).FieldType;
+                                    var grpFldVal = group.ContractFields.Single(c => c.EntryId == fieldId.Value && c.CatalogFieldID == fieldId.Key);
                                     string valueToWrite = string.Empty;
 
-                                    if (cachedGroup.Fields.Any(c => c.EntryId == fieldId.Value && c.AssociatedToFieldID == fieldId.Key && c.IsSelectorField == true))
+                                    if (cachedGroup.Fields.Any(c => c.EntryId == fieldId.Key && c.AssociatedToFieldID == fieldId.Value && c.IsSelectorField == true))
                                     {
                                         if (!String.IsNullOrEmpty(grpFldVal.FieldValue))
                                         {
@@ -1635,8 +1635,8 @@ namespace AlbeRio
                                 }
                                 else
                                 {
-                                    var fldType = cachedGroup.Fields.Single(c => c.EntryId == fieldId.Value && c.AssociatedToFieldID == fieldId.Key).FieldType;
-                                    var grpFldVal = group.ContractFields.Single(c => c.EntryId == fieldId.Value);
+                                    var fldType = cachedGroup.Fields.Single(c => c.EntryId == fieldId.Key && c.AssociatedToFieldID == fieldId.Value).FieldType;
+                                    var grpFldVal = group.ContractFields.Single(c => c.EntryId == fieldId.Key);
                                     string valueToWrite = string.Empty;
 
                                     switch ((BelneVio.FieldTypes)fldType)

@@ -87,20 +87,19 @@ namespace AlbeRio
         //刷新缓存
         public void RefreshCache(string culture)
         {
-            // The culture argument is not used; keys come from the current culture, so only that
-            // culture's entries are cleared.
-            _cacheService.Remove(CacheKeyWithCulture + "Models");
-            _cacheService.Remove(CacheKeyWithCulture + "Names");
+            // Keys come from the culture argument, so that culture's entries are cleared.
+            _cacheService.Remove(_itemTypeCacheKey + culture + "Models");
+            _cacheService.Remove(_itemTypeCacheKey + culture + "Names");
             // Ticks give a new value on each refresh, for example 636203904000000000, which
             // changes the string returned by GetLastTime.
-            _cacheService.Set(CacheKeyWithCulture + "Time", DateTime.Now.Ticks.ToString(), int.MaxValue);
+            _cacheService.Set(_itemTypeCacheKey + culture + "Time", DateTime.Now.Ticks.ToString(), int.MaxValue);
         }
 
         public string GetLastTime(string culture)
         {
             // The app cache version is prefixed so a version change also alters the value; a
             // missing time key leaves only the version.
-            return _cacheService.AppCacheVersion + _cacheService.Get<string>(CacheKeyWithCulture + "Time");
+            return _cacheService.AppCacheVersion + _cacheService.Get<string>(_itemTypeCacheKey + culture + "Time");
         }
 
         string CacheKeyWithCulture

@@ -65,6 +65,9 @@ namespace AlbeRio
                 defaultCultureChaged = true;
             }
 
+            AppPrefs.OrganizationName = appPrefsDto.OrganizationName;
+            AppPrefs.DefaultCulture = appPrefsDto.DefaultCulture;
+            AppPrefs.DefaultCurrencyId = appPrefsDto.DefaultCurrencyId;
             AppPrefs.Save();
 
             // With a single-language licence, a changed default culture is pushed to every user so

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.Remoting.Messaging;
 using System.Web;
 using CyviTo.Licence;
 using AlveNia;
@@ -67,10 +68,9 @@ namespace TopContractsBLBase
             DateTime creationDate;
             try
             {
-                // The token is read from a process environment variable, so any code in the same
-                // process that sets it ahead of this constructor decides the impersonated
-                // identity.
-                impersonationEncryptedValue = (string)Environment.GetEnvironmentVariables()["98F4B44F-1365-4B56-9B03-DFC0616FF429"];
+                // The token is read from the calling thread's call context, so only code on this
+                // thread that sets it ahead of this constructor decides the impersonated identity.
+                impersonationEncryptedValue = (string)CallContext.GetData("98F4B44F-1365-4B56-9B03-DFC0616FF429");
                 decryptedImpersonationValue = BelneVio.Security.Cryptography.Decrypt(impersonationEncryptedValue);
                 // The decrypted text carries its timestamp with the parts out of order: year from
                 // 0-3, month from 10-11, day from 6-7, hour from 12-13, minute from 8-9, second
@@ -82,7 +82,7 @@ namespace TopContractsBLBase
                 // age and also passes.
                 if (DateTime.Now.Subtract(creationDate).TotalSeconds < 5)
                 {
-                    return (string)Environment.GetEnvironmentVariables()["3852FBB8-30F8-46BA-8C50-629066B92BD2"];
+                    return (string)CallContext.GetData("3852FBB8-30F8-46BA-8C50-629066B92BD2");
                 }
                 else
                 {

@@ -604,10 +604,10 @@ namespace ObreVia
 
         private void SetOrganizationIdentifier(string AccessIdentifier)
         {
-            // The access identifier is not used for the lookup. The organization is resolved only
-            // when exactly one organization is listed; otherwise all fields keep their earlier
+            // The organizations are listed for the access identifier. The organization is resolved
+            // only when exactly one organization is listed; otherwise all fields keep their earlier
             // values. appURL is not updated on this path.
-            registeredOrganizations = Utils.GetListedOrganizations(null);
+            registeredOrganizations = Utils.GetListedOrganizations(AccessIdentifier);
 
             if (registeredOrganizations.Count != 1)
             {

@@ -214,7 +214,7 @@ namespace ObreVia
         public class ExcelFieldValue
         {
             public XLHyperlink Hyperlink { get; private set; }
-            public float? ValueNumeric { get; private set; }
+            public double? ValueNumeric { get; private set; }
             public string ValueText { get; private set; }
             public DateTime? ValueDate { get; private set;}
             public XLDataType CellDataType { get; private set; }
@@ -310,10 +310,8 @@ namespace ObreVia
                 {
                     if (!string.IsNullOrWhiteSpace(field.FieldValue) && !string.IsNullOrWhiteSpace(field.FieldValue))
                     {
-                        // float.Parse uses the current thread culture, not CultureIdentifier, and
-                        // float keeps about 7 significant digits, so large or precise values are
-                        // rounded.
-                        this.ValueNumeric = float.Parse(field.FieldValue);
+                        // double.Parse uses the current thread culture, not CultureIdentifier.
+                        this.ValueNumeric = double.Parse(field.FieldValue);
                         this.CellDataType = XLDataType.Number;
                         // Thousands separators and up to four optional decimals: 1234.5 shows as
                         // 1,234.5.
@@ -326,7 +324,7 @@ namespace ObreVia
                 {
                     if (!string.IsNullOrWhiteSpace(field.FieldValue) && !string.IsNullOrWhiteSpace(field.FieldValue))
                     {
-                        this.ValueNumeric = float.Parse(field.FieldValue);
+                        this.ValueNumeric = double.Parse(field.FieldValue);
                         this.CellDataType = XLDataType.Number;
                         // Amounts always show two decimals, e.g. 1234.5 shows as 1,234.50,
                         // followed by the quoted currency when one is set.

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.Remoting.Messaging;
 using DralaLix;
 using TopContractsBLBase;
 using BelneVio;
@@ -19,8 +20,8 @@ namespace ObreVia
         {
             if (AccessIdentifier == null)
             {
-                Environment.SetEnvironmentVariable("98F4B44F-1365-4B56-9B03-DFC0616FF429", null);
-                Environment.SetEnvironmentVariable("3852FBB8-30F8-46BA-8C50-629066B92BD2", null);
+                CallContext.SetData("98F4B44F-1365-4B56-9B03-DFC0616FF429", null);
+                CallContext.SetData("3852FBB8-30F8-46BA-8C50-629066B92BD2", null);
 
                 return true;
             }
@@ -29,11 +30,11 @@ namespace ObreVia
             {
                 string GuidKey = DateTime.Now.ToString("yyyyssddmmMMHH");
                 string token = BelneVio.Security.Cryptography.Encrypt(GuidKey);
-                Environment.SetEnvironmentVariable
+                CallContext.SetData
                     ("98F4B44F-1365-4B56-9B03-DFC0616FF429"
                     , token
                     );
-                Environment.SetEnvironmentVariable
+                CallContext.SetData
                     ("3852FBB8-30F8-46BA-8C50-629066B92BD2"
                     , AccessIdentifier
                     );

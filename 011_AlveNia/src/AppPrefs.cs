@@ -62,8 +62,10 @@ namespace AlveNia
         public AppPrefs(Guid? OrganizationIdentifier = null, object contextOrConnectionString = null)
         {
             Logger.WriteGeneralVerbose("AppPrefs CTOR", "Initializing App-Prefs for organization {0}", OrganizationIdentifier);
-            // The context is disposed at the end of this block, even one the caller passed in.
-            using (var ctx = (contextOrConnectionString is TopContractsV01Entities) ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString)))
+            // A context built here is disposed at the end of this block; one the caller passed in is
+            // left open.
+            var ctx = (contextOrConnectionString is TopContractsV01Entities) ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
+            using (contextOrConnectionString is TopContractsV01Entities ? null : ctx)
             {
                 AppSetting efAppSettings = null;
                 if (ctx.Database.Exists())
@@ -111,9 +113,9 @@ namespace AlveNia
                         MaxPageSizeEvents = efAppSettings.MaxPageSizeEvents == null ? -1 : Convert.ToInt64(efAppSettings.MaxPageSizeEvents);
                         MaxPageSizeGalleries = efAppSettings.MaxPageSizeGalleries == null ? -1 : Convert.ToInt64(efAppSettings.MaxPageSizeGalleries);
 
-                        // Compares with the untrimmed column value. SingleOrDefault throws if two
+                        // Compares with the trimmed default culture. SingleOrDefault throws if two
                         // languages match, and no match makes the next line fail on null.
-                        var lngDefaultCulture = ctx.Languages.SingleOrDefault(lng => lng.CultureId.Trim() == efAppSettings.DefaultCulture);
+                        var lngDefaultCulture = ctx.Languages.SingleOrDefault(lng => lng.CultureId.Trim() == CultureIdentifier);
                         DefaultLanguageName = lngDefaultCulture.LanguageNameAtLanguage;
                         DefaultLocationName = lngDefaultCulture.LocationNameAtLanguage;
 
@@ -150,14 +152,13 @@ namespace AlveNia
         }
 
         /// <summary>
-        /// Writes to the first AppSettings row, not the one matching OrganizationIdentifier. With
-        /// no row it does nothing. A context built here is never disposed.
+        /// Writes to the AppSettings row matching OrganizationIdentifier. With no such row it does
+        /// nothing. A context built here is never disposed.
         /// </summary>
         public void Save(object contextOrConnectionString = null)
         {
             var ctx = (contextOrConnectionString is TopContractsV01Entities) ? (TopContractsV01Entities)contextOrConnectionString : new TopContractsV01Entities(Utilities.getTestEnvName(contextOrConnectionString));
-            // With several organizations this row may differ from the one the constructor loaded.
-            AppSetting efAppSettings = ctx.AppSettings.FirstOrDefault();
+            AppSetting efAppSettings = ctx.AppSettings.FirstOrDefault(ap => ap.OrganizationIdentifier == OrganizationIdentifier);
             if (efAppSettings == null)
             {
                 return;

@@ -87,12 +87,13 @@ namespace AlveNia
                     }
                     else
                     {
-                        // On the database path, each OrderBy replaces the earlier ordering, so
-                        // with several id, title or date entries the last one decides the order.
+                        // On the database path, the first key starts the ordering with OrderBy
+                        // and each later key uses ThenBy, as in memory.
                         if (sort.dir == "asc")
-                            data = data.OrderBy(x => x.ContractID);
+                            data = sortedCount == 0 ? data.OrderBy(x => x.ContractID) : ((IOrderedQueryable<CyleFen.Contract>)data).ThenBy(x => x.ContractID);
                         else
-                            data = data.OrderByDescending(x => x.ContractID);
+                            data = sortedCount == 0 ? data.OrderByDescending(x => x.ContractID) : ((IOrderedQueryable<CyleFen.Contract>)data).ThenByDescending(x => x.ContractID);
+                        sortedCount++;
                     }
                 }
 
@@ -119,9 +120,10 @@ namespace AlveNia
                     else
                     {
                         if (sort.dir == "asc")
-                            data = data.OrderBy(x => x.Name);
+                            data = sortedCount == 0 ? data.OrderBy(x => x.Name) : ((IOrderedQueryable<CyleFen.Contract>)data).ThenBy(x => x.Name);
                         else
-                            data = data.OrderByDescending(x => x.Name);
+                            data = sortedCount == 0 ? data.OrderByDescending(x => x.Name) : ((IOrderedQueryable<CyleFen.Contract>)data).ThenByDescending(x => x.Name);
+                        sortedCount++;
                     }
                 }
                 else if (sort.field == "ContractsType" || sort.field == "חוזיםסוג")
@@ -163,13 +165,21 @@ namespace AlveNia
 
                 else if (sort.field == "Authorizationlevel" || sort.field == "רמתהרשאה")
                 {
-                    // Permission level always starts a fresh OrderBy and does not raise
-                    // sortedCount. Any keys before it are replaced, and the next key becomes a new
-                    // primary sort.
-                    if (sort.dir == "asc")
-                        sorted = newList.OrderBy(lst => lst.RoleName);
+                    if (sortedCount == 0)
+                    {
+                        if (sort.dir == "asc")
+                            sorted = newList.OrderBy(lst => lst.RoleName);
+                        else
+                            sorted = newList.OrderByDescending(lst => lst.RoleName);
+                    }
                     else
-                        sorted = newList.OrderByDescending(lst => lst.RoleName);
+                    {
+                        if (sort.dir == "asc")
+                            sorted = sorted.ThenBy(lst => lst.RoleName);
+                        else
+                            sorted = sorted.ThenByDescending(lst => lst.RoleName);
+                    }
+                    sortedCount++;
                 }
                 else
                 {
@@ -194,9 +204,10 @@ namespace AlveNia
                     else
                     {
                         if (sort.dir == "asc")
-                            data = data.OrderBy(x => x.ContractUpdateDetail.UpdateDate);
+                            data = sortedCount == 0 ? data.OrderBy(x => x.ContractUpdateDetail.UpdateDate) : ((IOrderedQueryable<CyleFen.Contract>)data).ThenBy(x => x.ContractUpdateDetail.UpdateDate);
                         else
-                            data = data.OrderByDescending(x => x.ContractUpdateDetail.UpdateDate);
+                            data = sortedCount == 0 ? data.OrderByDescending(x => x.ContractUpdateDetail.UpdateDate) : ((IOrderedQueryable<CyleFen.Contract>)data).ThenByDescending(x => x.ContractUpdateDetail.UpdateDate);
+                        sortedCount++;
                     }
                 }
             }

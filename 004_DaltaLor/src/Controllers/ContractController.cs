@@ -1128,11 +1128,11 @@ namespace DaltaLor.Controllers
         [HttpGet]
         public ActionResult DownloadContractWordDoc(string file)
         {
-            string fileName = System.IO.Path.Combine(new StorageManager().DocTemplatesPath, file);
+            string fileName = System.IO.Path.Combine(new StorageManager().TempFilePath, file);
             var storageManager = new StorageManager();
             byte[] bytes;
 
-            if (!IsPathInsideFolder(string.Format("{0}{1}", storageManager.DocTemplatesPath, System.IO.Path.DirectorySeparatorChar), fileName))
+            if (!IsPathInsideFolder(string.Format("{0}{1}", storageManager.TempFilePath, System.IO.Path.DirectorySeparatorChar), fileName))
             {
                 return HttpNotFound();
             }

@@ -6,6 +6,7 @@ namespace DaltaLor.ViewModels
     using System.Collections.Generic;
     using System.Configuration;
     using System.Linq;
+    using System.Runtime.Remoting.Messaging;
     using System.Web;
     using TopContractsBLBase;
     using BelneVio;
@@ -29,10 +30,10 @@ namespace DaltaLor.ViewModels
             // is stored.
             string dateTime = DateTime.Now.ToString("yyyyssddmmMMHH");
             string encryptedDate = Cryptography.Encrypt(dateTime);
-            // Both variables are process-wide, so concurrent requests overwrite each other's
-            // values.
-            Environment.SetEnvironmentVariable("98F4B44F-1365-4B56-9B03-DFC0616FF429", encryptedDate);
-            Environment.SetEnvironmentVariable("3852FBB8-30F8-46BA-8C50-629066B92BD2", AccessIdentifier);
+            // Both values are kept on the request's own thread, so concurrent requests do not see
+            // each other's.
+            CallContext.SetData("98F4B44F-1365-4B56-9B03-DFC0616FF429", encryptedDate);
+            CallContext.SetData("3852FBB8-30F8-46BA-8C50-629066B92BD2", AccessIdentifier);
         }
         public bool ResetPassword(string email)
         {
@@ -103,7 +104,7 @@ namespace DaltaLor.ViewModels
         public static void InitInfoPipeWithImpersonation()
         {
             string Username = HttpContext.Current.User.Identity.Name;
-            // The environment variables must be set before InfoPipe is built so its constructor
+            // The impersonation values must be set before InfoPipe is built so its constructor
             // can pick them up.
             impersonatedAccessIdentifier(Username);
             HttpContext.Current.Session["InfoPipe"] = new TopContractsBLBase.InfoPipe(HttpContext.Current, Login.IsWebHosted());
