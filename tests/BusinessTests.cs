@@ -157,6 +157,24 @@ namespace Tests
         }
 
         [Fact]
+        public void DeletedItemTakesItsChildrenDownEveryLevelOfACategoryThatDeletesThem()
+        {
+            InfoPipe infoPipe = TestRequest.SignIn(access);
+            using (var context = new TopContractsV01Entities()) { context.ContractTypes.Find(organization.CategoryID).IsAutoDeleteCategoryChild = true; context.SaveChanges(); }
+            // An estate, its building, the building's floor and the floor's room.
+            var ids = new List<long>();
+            foreach (string name in new[] { "Estate", "Building", "Floor", "Room" })
+            {
+                ids.Add(organization.SaveLease(infoPipe, name, "Haifa"));
+                using (var context = new TopContractsV01Entities()) { context.Contracts.Find(ids.Last()).ParentContractID = ids.Count > 1 ? ids[ids.Count - 2] : (long?)null; context.SaveChanges(); }
+            }
+
+            ContractManager.DeleteContract(ids[0], infoPipe);
+            using (var context = new TopContractsV01Entities())
+                Assert.Empty(context.Contracts.Where(c => ids.Contains(c.ContractID)).Select(c => c.Name));
+        }
+
+        [Fact]
         public void DashboardOfACategoryGetsAnElementWithItsDisplayValue()
         {
             InfoPipe infoPipe = TestRequest.SignIn(access);
@@ -273,6 +291,9 @@ namespace Tests
                 context.SaveChanges();
                 catalogID = catalog.ContractTypeID; recordID = record.ContractID;
             }
+            // Cleared alone, a cached entry is built again when it is first read.
+            ApplicationCachedData.ClearCachedData();
+            Assert.Contains(catalogID, ApplicationCachedData.CatalogFieldGroupsMap.Select(m => m.ContractTypeID));
             ApplicationCachedData.reInitCacheData();
             var file = new MemoryStream();
             new DataExportManager().GetCatalogExcelWorkSheet(catalogID, true, "en-US").SaveAs(file);

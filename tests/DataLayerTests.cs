@@ -137,11 +137,17 @@ namespace Tests
             Guid other = Guid.NewGuid();
             using (var context = new TopContractsV01Entities())
             {
+                // A default currency named in Hebrew alone.
+                var shekel = new CyleFen.Currency { OrganizationIdentifier = other };
+                shekel.CurrenciesLNGs.Add(new CurrenciesLNG { CultureId = "he-IL", DescShort = "Shekel", OrganizationIdentifier = other });
+                context.Currencies.Add(shekel);
+                context.SaveChanges();
                 // A culture column padded with spaces, as a fixed-width column holds it.
-                context.AppSettings.Add(new AppSetting { OrganizationIdentifier = other, OrganizationName = "Other", LicenseKey = Guid.NewGuid(), DefaultCulture = "en-US   " });
+                context.AppSettings.Add(new AppSetting { OrganizationIdentifier = other, OrganizationName = "Other", LicenseKey = Guid.NewGuid(), DefaultCulture = "en-US   ", DefaultCurrencyId = shekel.CurrencyID });
                 context.SaveChanges();
                 var prefs = new AppPrefs(other, context);
                 Assert.Equal("English", prefs.DefaultLanguageName);
+                Assert.Null(prefs.DefaultCurrencyName);
                 // The caller's own context stays open.
                 Applications.Get(context);
                 Assert.Equal("Other", context.AppSettings.Single(s => s.OrganizationIdentifier == other).OrganizationName);
@@ -154,6 +160,11 @@ namespace Tests
                 Assert.Equal("Other renamed", context.AppSettings.Single(s => s.OrganizationIdentifier == other).OrganizationName);
                 Assert.Equal("Org", context.AppSettings.Single(s => s.OrganizationIdentifier == org).OrganizationName);
             }
+
+            // A user read in another language for a page keeps their own when saved.
+            AlveNia.SystemTables.User.GetUserById(userID, "he-IL").Save();
+            using (var context = new TopContractsV01Entities())
+                Assert.Equal("en-US", context.Users.Find(userID).UICutlture);
         }
 
         [Fact]

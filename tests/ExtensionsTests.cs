@@ -121,16 +121,30 @@ namespace Tests
             }
             File.WriteAllText(Path.Combine(storage.DocTemplatesPath, "Templates.xml"), "<Templates><Template><FileName>" + templateFile + "</FileName><TemplateName>Lease " + org + "</TemplateName><TemplateDescription>Lease</TemplateDescription></Template></Templates>");
             // A group of several records, as the administration pages store it.
-            using (var context = new TopContractsV01Entities()) { context.FieldGroups.Find(groupID).SingleRecord = false; context.SaveChanges(); }
+            using (var context = new TopContractsV01Entities())
+            {
+                context.FieldGroups.Find(groupID).SingleRecord = false;
+                // The rent in a currency named in Hebrew alone.
+                context.Fields.Find(rentFieldID).FieldType = (byte)FieldTypes.Currency;
+                var shekel = new CyleFen.Currency { OrganizationIdentifier = org };
+                shekel.CurrenciesLNGs.Add(new CurrenciesLNG { CultureId = "he-IL", DescShort = "Shekel", OrganizationIdentifier = org });
+                context.Currencies.Add(shekel);
+                context.SaveChanges();
+                stored.ContractFieldGroups.Single(g => g.EntryId == groupID).ContractFields.Single(f => f.EntryId == rentFieldID).FieldCurrencyID = shekel.CurrencyID;
+            }
             new FieldGroupsOfItemsService().RefreshCache("en-US");
             ApplicationCachedData.reInitCacheData();
 
             string merged = new ContractManager().MergeContractInWordDoc(infoPipe, stored, "Lease " + org);
             using (var document = WordprocessingDocument.Open(Path.Combine(storage.TempFilePath, merged), false))
             {
-                string text = document.MainDocumentPart.Document.Body.InnerText;
-                foreach (string value in new[] { "Premises", "Old port", "North", "Rent" })
-                    Assert.Contains(value, text);
+                // The names head the table, and the record's values stand in the row under them.
+                var rows = document.MainDocumentPart.Document.Body.Descendants<TableRow>().ToList();
+                Assert.Equal(2, rows.Count);
+                foreach (string name in new[] { "Premises", "Rent" })
+                    Assert.Contains(name, rows[0].InnerText);
+                foreach (string value in new[] { "Old port", "North" })
+                    Assert.Contains(value, rows[1].InnerText);
             }
         }
 

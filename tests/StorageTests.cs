@@ -29,6 +29,10 @@ namespace Tests
             Assert.Equal("5.txt", found.FileName);
             Assert.Equal("Rent of the blue warehouse", found.SearchSummary);
             Assert.Empty(new LocalStorage().SearchInsideFiles("green warehouse", 1033));
+
+            // A file that cannot be written, here where a folder holds its name, fails the save.
+            Directory.CreateDirectory(Path.Combine(storage.TempFilePath, "taken.txt"));
+            Assert.Throws<UnauthorizedAccessException>(() => storage.SaveFile(storage.TempFilePath, "taken.txt", new byte[1]));
         }
 
         [Fact]

@@ -1442,7 +1442,7 @@ namespace AlbeRio
                                                         CyleFen.Currency currency = AlveNia.SystemTables.Currency.GetCurrencyByID(grpFldVal.FieldCurrencyID);
                                                         if (currency != null)
                                                         {
-                                                            var currencyLng = currency.CurrenciesLNGs.Single(lng => lng.CultureId.Trim() == cultureID.Trim());
+                                                            var currencyLng = currency.CurrenciesLNGs.SingleOrDefault(lng => lng.CultureId.Trim() == cultureID.Trim());
                                                             if (currencyLng != null)
                                                                 valueToWrite += String.Format(" {0}", currencyLng.DescShort);
                                                         }
@@ -1512,7 +1512,7 @@ namespace AlbeRio
                                                     CyleFen.Currency currency = AlveNia.SystemTables.Currency.GetCurrencyByID(grpFldVal.FieldCurrencyID);
                                                     if (currency != null)
                                                     {
-                                                        var currencyLng = currency.CurrenciesLNGs.Single(lng => lng.CultureId.Trim() == cultureID.Trim());
+                                                        var currencyLng = currency.CurrenciesLNGs.SingleOrDefault(lng => lng.CultureId.Trim() == cultureID.Trim());
                                                         if (currencyLng != null)
                                                             valueToWrite += String.Format(" {0}", currencyLng.DescShort);
                                                     }
@@ -1547,6 +1547,10 @@ namespace AlbeRio
                                              new DocumentFormat.OpenXml.Wordprocessing.Text(cachedGroup.Fields.Single(c => c.EntryId == fieldId.Key && c.AssociatedToFieldID == fieldId.Value).FieldName))));
                                 fieldsRow.Append(cellField);
                             }
+                            myTable.Append(fieldsRow);
+
+                            // The values go in a row of their own under the names.
+                            fieldsRow = new DocumentFormat.OpenXml.Wordprocessing.TableRow();
                             myTable.Append(fieldsRow);
 
                             foreach (var fieldId in fieldIds)
@@ -1616,7 +1620,7 @@ namespace AlbeRio
                                                         CyleFen.Currency currency = AlveNia.SystemTables.Currency.GetCurrencyByID(grpFldVal.FieldCurrencyID);
                                                         if (currency != null)
                                                         {
-                                                            var currencyLng = currency.CurrenciesLNGs.Single(lng => lng.CultureId.Trim() == cultureID.Trim());
+                                                            var currencyLng = currency.CurrenciesLNGs.SingleOrDefault(lng => lng.CultureId.Trim() == cultureID.Trim());
                                                             if (currencyLng != null)
                                                                 valueToWrite += String.Format(" {0}", currencyLng.DescShort);
                                                         }
@@ -1680,7 +1684,7 @@ namespace AlbeRio
                                                     CyleFen.Currency currency = AlveNia.SystemTables.Currency.GetCurrencyByID(grpFldVal.FieldCurrencyID);
                                                     if (currency != null)
                                                     {
-                                                        var currencyLng = currency.CurrenciesLNGs.Single(lng => lng.CultureId.Trim() == cultureID.Trim());
+                                                        var currencyLng = currency.CurrenciesLNGs.SingleOrDefault(lng => lng.CultureId.Trim() == cultureID.Trim());
                                                         if (currencyLng != null)
                                                             valueToWrite += String.Format(" {0}", currencyLng.DescShort);
                                                     }
@@ -1765,7 +1769,7 @@ namespace AlbeRio
                                     CyleFen.Currency currency = AlveNia.SystemTables.Currency.GetCurrencyByID(grpFldVal.FieldCurrencyID);
                                     if (currency != null)
                                     {
-                                        var currencyLng = currency.CurrenciesLNGs.Single(lng => lng.CultureId.Trim() == cultureID.Trim());
+                                        var currencyLng = currency.CurrenciesLNGs.SingleOrDefault(lng => lng.CultureId.Trim() == cultureID.Trim());
                                         if (currencyLng != null)
                                             valueToWrite += String.Format(" {0}", currencyLng.DescShort);
                                     }
@@ -1824,7 +1828,7 @@ namespace AlbeRio
                                 CyleFen.Currency currency = AlveNia.SystemTables.Currency.GetCurrencyByID(grpFldVal.FieldCurrencyID);
                                 if (currency != null)
                                 {
-                                    var currencyLng = currency.CurrenciesLNGs.Single(lng => lng.CultureId.Trim() == cultureID.Trim());
+                                    var currencyLng = currency.CurrenciesLNGs.SingleOrDefault(lng => lng.CultureId.Trim() == cultureID.Trim());
                                     if (currencyLng != null)
                                         valueToWrite += String.Format(" {0}", currencyLng.DescShort);
                                 }
@@ -1934,6 +1938,8 @@ namespace AlbeRio
 
                                 Contract contract2 = GetContract(child.ContractID, infopipe, new ContractSectionPaging().SetDontPage(), out role2, out permissions2);
                                 DeletedChildItemsWithCascadeIfRequired(contract2.ChildContracts, infopipe);
+                                contract2.Deleted = true;
+                                contract2.Save((int)infopipe.User.ID.Value, false);
                             }
                         }
                     }

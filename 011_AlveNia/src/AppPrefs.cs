@@ -122,12 +122,13 @@ namespace AlveNia
                         if (efAppSettings.DefaultCurrencyId != null)
                         {
                             // Currency texts are picked by the trimmed default culture; a currency
-                            // or culture with no row makes the lookups fail on null.
+                            // with no row fails on null, and one with no text in that culture
+                            // leaves the name and description null.
                             var lngCurrencyLNG = ctx.Currencies.SingleOrDefault(cur => cur.CurrencyID == efAppSettings.DefaultCurrencyId).CurrenciesLNGs;
                             var lngCurrencyLNG2 = lngCurrencyLNG.Where(lng => lng.CultureId.Trim() == CultureIdentifier).SingleOrDefault();
 
-                            DefaultCurrencyName = lngCurrencyLNG2.DescShort;
-                            DefaultCurrencyDescription = lngCurrencyLNG2.DescLong;
+                            DefaultCurrencyName = lngCurrencyLNG2?.DescShort;
+                            DefaultCurrencyDescription = lngCurrencyLNG2?.DescLong;
                         }
 
                         Logger.WriteGeneralVerbose("AppPrefs CTOR", "AppPrefs initialized successfully with organization-name {0} and DefaultCulture {1}.", OrganizationName, DefaultCulture);

@@ -17,7 +17,7 @@ namespace AlveNia
     /// <summary>
     /// Process-wide lazy cache of contract and catalog structure. The static constructor fills
     /// every entry; later property reads rebuild only the entries that ClearCachedData has set back
-    /// to null. There is no locking, so concurrent callers can each start a rebuild.
+    /// to null, recreating the context first. One lock keeps reads and rebuilds apart.
     /// </summary>
     public static class ApplicationCachedData
     {
@@ -25,20 +25,23 @@ namespace AlveNia
         {
             get
             {
-                // Depends on FieldGroupsOfItems: the visible-to-all groups are filtered from the
-                // items cache, so that cache has to exist before initFieldGroupsVisibleToAll runs.
-                if (_efFieldGroupsVisibleToAll == null)
+                lock (cacheLock)
                 {
-                    // ClearCachedData nulls the context as well, so the context is recreated
-                    // first; the init methods read from it.
-                    initContext();
-                    // initFieldGroupsVisibleToAll enumerates _itemsFieldGroupsByLang directly and
-                    // would throw on null, so the items cache is built first if it is missing.
-                    if (_itemsFieldGroupsByLang == null)
-                        initFieldGroupsOfItems();
-                    initFieldGroupsVisibleToAll();
+                    // Depends on FieldGroupsOfItems: the visible-to-all groups are filtered from the
+                    // items cache, so that cache has to exist before initFieldGroupsVisibleToAll runs.
+                    if (_efFieldGroupsVisibleToAll == null)
+                    {
+                        // ClearCachedData nulls the context as well, so the context is recreated
+                        // first; the init methods read from it.
+                        initContext();
+                        // initFieldGroupsVisibleToAll enumerates _itemsFieldGroupsByLang directly and
+                        // would throw on null, so the items cache is built first if it is missing.
+                        if (_itemsFieldGroupsByLang == null)
+                            initFieldGroupsOfItems();
+                        initFieldGroupsVisibleToAll();
+                    }
+                    return _efFieldGroupsVisibleToAll;
                 }
-                return _efFieldGroupsVisibleToAll;
             }
         }
 
@@ -47,12 +50,16 @@ namespace AlveNia
         {
             get
             {
-                if (_sysLanguages == null)
+                lock (cacheLock)
                 {
-                    Logger.WriteGeneralVerbose("ApplicationCachedData - FieldGroupsOfItems prop", "Initializing system languages");
-                    initSysLanguages();
+                    if (_sysLanguages == null)
+                    {
+                        Logger.WriteGeneralVerbose("ApplicationCachedData - FieldGroupsOfItems prop", "Initializing system languages");
+                        initContext();
+                        initSysLanguages();
+                    }
+                    return _sysLanguages;
                 }
-                return _sysLanguages;
             }
         }
 
@@ -62,12 +69,16 @@ namespace AlveNia
         {
             get
             {
-                if (_itemsFieldGroupsByLang == null)
+                lock (cacheLock)
                 {
-                    Logger.WriteGeneralVerbose("ApplicationCachedData - FieldGroupsOfItems prop", "Initializing field groups of Items");
-                    initFieldGroupsOfItems();
+                    if (_itemsFieldGroupsByLang == null)
+                    {
+                        Logger.WriteGeneralVerbose("ApplicationCachedData - FieldGroupsOfItems prop", "Initializing field groups of Items");
+                        initContext();
+                        initFieldGroupsOfItems();
+                    }
+                    return _itemsFieldGroupsByLang;
                 }
-                return _itemsFieldGroupsByLang;
             }
         }
 
@@ -77,12 +88,16 @@ namespace AlveNia
         {
             get
             {
-                if (_catalogsFieldGroupsByLang == null)
+                lock (cacheLock)
                 {
-                    Logger.WriteGeneralVerbose("ApplicationCachedData - FieldGroupsOfCatalogs prop", "Initializing field groups of catalogs");
-                    initFieldGroupsOfCatalogs();
+                    if (_catalogsFieldGroupsByLang == null)
+                    {
+                        Logger.WriteGeneralVerbose("ApplicationCachedData - FieldGroupsOfCatalogs prop", "Initializing field groups of catalogs");
+                        initContext();
+                        initFieldGroupsOfCatalogs();
+                    }
+                    return _catalogsFieldGroupsByLang;
                 }
-                return _catalogsFieldGroupsByLang;
             }
         }
 
@@ -91,12 +106,16 @@ namespace AlveNia
         {
             get
             {
-                if (_contractTypeFieldGroupsMAP == null)
+                lock (cacheLock)
                 {
-                    Logger.WriteGeneralVerbose("ApplicationCachedData - ContractTypeFieldGroupsMap prop", "Initializing contract type field groups maps");
-                    initContractTypeFieldGroupsMap();
+                    if (_contractTypeFieldGroupsMAP == null)
+                    {
+                        Logger.WriteGeneralVerbose("ApplicationCachedData - ContractTypeFieldGroupsMap prop", "Initializing contract type field groups maps");
+                        initContext();
+                        initContractTypeFieldGroupsMap();
+                    }
+                    return _contractTypeFieldGroupsMAP;
                 }
-                return _contractTypeFieldGroupsMAP;
             }
         }
 
@@ -105,12 +124,16 @@ namespace AlveNia
         {
             get
             {
-                if (_catalogFieldGroupsMAP == null)
+                lock (cacheLock)
                 {
-                    Logger.WriteGeneralVerbose("ApplicationCachedData - ContractTypeFieldGroupsMap prop", "Initializing contract type field groups maps");
-                    initCatalogFieldGroupsMap();
+                    if (_catalogFieldGroupsMAP == null)
+                    {
+                        Logger.WriteGeneralVerbose("ApplicationCachedData - ContractTypeFieldGroupsMap prop", "Initializing contract type field groups maps");
+                        initContext();
+                        initCatalogFieldGroupsMap();
+                    }
+                    return _catalogFieldGroupsMAP;
                 }
-                return _catalogFieldGroupsMAP;
             }
         }
 
@@ -119,12 +142,16 @@ namespace AlveNia
         {
             get
             {
-                if (_catalogFieldsToCreateDefault == null)
+                lock (cacheLock)
                 {
-                    Logger.WriteGeneralVerbose("ApplicationCachedData - ContractTypeFieldGroupsMap prop", "Initializing contract type field groups maps");
-                    initCatalogFieldsToCreateDefault();
+                    if (_catalogFieldsToCreateDefault == null)
+                    {
+                        Logger.WriteGeneralVerbose("ApplicationCachedData - ContractTypeFieldGroupsMap prop", "Initializing contract type field groups maps");
+                        initContext();
+                        initCatalogFieldsToCreateDefault();
+                    }
+                    return _catalogFieldsToCreateDefault;
                 }
-                return _catalogFieldsToCreateDefault;
             }
         }
 
@@ -143,12 +170,15 @@ namespace AlveNia
         {
             get
             {
-                if (_itemsFieldGroupsCache == null)
+                lock (cacheLock)
                 {
-                    Logger.WriteGeneralVerbose("ApplicationCachedData - FieldGroupsOfItems prop", "Initializing contract field groups of items");
-                    initFieldGroupsOfItemsTemp();
+                    if (_itemsFieldGroupsCache == null)
+                    {
+                        Logger.WriteGeneralVerbose("ApplicationCachedData - FieldGroupsOfItems prop", "Initializing contract field groups of items");
+                        initFieldGroupsOfItemsTemp();
+                    }
+                    return _itemsFieldGroupsCache;
                 }
-                return _itemsFieldGroupsCache;
             }
         }
 
@@ -158,12 +188,15 @@ namespace AlveNia
         {
             get
             {
-                if (_catalogsFieldGroupsCache == null)
+                lock (cacheLock)
                 {
-                    Logger.WriteGeneralVerbose("ApplicationCachedData - FieldGroupsOfCatalogs prop", "Initializing field groups of catalogs");
-                    initFieldGroupsOfCatalogsTemp();
+                    if (_catalogsFieldGroupsCache == null)
+                    {
+                        Logger.WriteGeneralVerbose("ApplicationCachedData - FieldGroupsOfCatalogs prop", "Initializing field groups of catalogs");
+                        initFieldGroupsOfCatalogsTemp();
+                    }
+                    return _catalogsFieldGroupsCache;
                 }
-                return _catalogsFieldGroupsCache;
             }
         }
 
@@ -175,12 +208,16 @@ namespace AlveNia
         {
             get
             {
-                if (_savedSearchesCache == null)
+                lock (cacheLock)
                 {
-                    Logger.WriteGeneralVerbose("ApplicationCachedData - FieldGroupsOfItems prop", "Initializing saved searched");
-                    initSavedSearchesCache();
+                    if (_savedSearchesCache == null)
+                    {
+                        Logger.WriteGeneralVerbose("ApplicationCachedData - FieldGroupsOfItems prop", "Initializing saved searched");
+                        initContext();
+                        initSavedSearchesCache();
+                    }
+                    return _savedSearchesCache;
                 }
-                return _savedSearchesCache;
             }
         }
 
@@ -188,12 +225,15 @@ namespace AlveNia
         {
             get
             {
-                if (_wordDocTemplatesName == null)
+                lock (cacheLock)
                 {
-                    Logger.WriteGeneralVerbose("ApplicationCachedData - WordDocTemplatesName prop", "Initializing list of Word document templates");
-                    initWordDocTemplatesCache();
+                    if (_wordDocTemplatesName == null)
+                    {
+                        Logger.WriteGeneralVerbose("ApplicationCachedData - WordDocTemplatesName prop", "Initializing list of Word document templates");
+                        initWordDocTemplatesCache();
+                    }
+                    return _wordDocTemplatesName;
                 }
-                return _wordDocTemplatesName;
             }
         }
 
@@ -208,6 +248,9 @@ namespace AlveNia
 
         // private variables for internal use
         private static TopContractsV01Entities context;
+        // Held while an entry is read, built or cleared, and through a clear and rebuild, so that
+        // concurrent requests neither build an entry twice nor see one half built.
+        private static readonly object cacheLock = new object();
         /// <summary>
         /// Initial value only. Changes the ordering that every field group init method uses.
         /// </summary>
@@ -275,27 +318,30 @@ namespace AlveNia
         /// </summary>
         public static long GetFieldGroupIDByExternalID(string ExternalId)
         {
-            ContractFieldGroupCache fGroupOA;
-            long result = 0;
-            try
+            lock (cacheLock)
             {
-                fGroupOA = (from fgs in _itemsFieldGroupsCache.SelectMany(x => x.Value) where fgs.ExternalID == ExternalId select fgs).FirstOrDefault();
-                if (fGroupOA != null)
+                ContractFieldGroupCache fGroupOA;
+                long result = 0;
+                try
                 {
-                    result = fGroupOA.EntryId;
-                }
-                if (result == 0)
-                {
-                    fGroupOA = (from fgs in _catalogsFieldGroupsCache.SelectMany(x => x.Value) where fgs.ExternalID == ExternalId select fgs).FirstOrDefault();
+                    fGroupOA = (from fgs in _itemsFieldGroupsCache.SelectMany(x => x.Value) where fgs.ExternalID == ExternalId select fgs).FirstOrDefault();
                     if (fGroupOA != null)
                     {
                         result = fGroupOA.EntryId;
                     }
+                    if (result == 0)
+                    {
+                        fGroupOA = (from fgs in _catalogsFieldGroupsCache.SelectMany(x => x.Value) where fgs.ExternalID == ExternalId select fgs).FirstOrDefault();
+                        if (fGroupOA != null)
+                        {
+                            result = fGroupOA.EntryId;
+                        }
+                    }
                 }
-            }
-            catch (Exception cheExc) { }
+                catch (Exception cheExc) { }
 
-            return result;
+                return result;
+            }
         }
 
         /// <summary>
@@ -303,23 +349,26 @@ namespace AlveNia
         /// </summary>
         public static string GetFieldGroupExternalID(long FieldGroupID)
         {
-            ContractFieldGroupCache fGroupOA;
-
-            try
+            lock (cacheLock)
             {
-                fGroupOA = (from fgs in _itemsFieldGroupsCache.SelectMany(x => x.Value) where fgs.EntryId == FieldGroupID select fgs).FirstOrDefault();
-                if (fGroupOA == null)
-                {
-                    fGroupOA = (from fgs in _catalogsFieldGroupsCache.SelectMany(x => x.Value) where fgs.EntryId == FieldGroupID select fgs).FirstOrDefault();
-                }
-                if (fGroupOA != null)
-                {
-                    return fGroupOA.ExternalID;
-                }
-            }
-            catch (Exception cheExc) { }
+                ContractFieldGroupCache fGroupOA;
 
-            return null;
+                try
+                {
+                    fGroupOA = (from fgs in _itemsFieldGroupsCache.SelectMany(x => x.Value) where fgs.EntryId == FieldGroupID select fgs).FirstOrDefault();
+                    if (fGroupOA == null)
+                    {
+                        fGroupOA = (from fgs in _catalogsFieldGroupsCache.SelectMany(x => x.Value) where fgs.EntryId == FieldGroupID select fgs).FirstOrDefault();
+                    }
+                    if (fGroupOA != null)
+                    {
+                        return fGroupOA.ExternalID;
+                    }
+                }
+                catch (Exception cheExc) { }
+
+                return null;
+            }
         }
 
         /// <summary>
@@ -328,34 +377,40 @@ namespace AlveNia
         /// </summary>
         public static bool CheckFieldExistance(string ExternalId)
         {
-            bool result = false;
-            try
+            lock (cacheLock)
             {
-                result = (from fgs in _itemsFieldGroupsCache.SelectMany(x => x.Value).SelectMany(y => y.FieldsCache) where fgs.ExternalID == ExternalId select fgs).Any();
-                if (!result)
+                bool result = false;
+                try
                 {
-                    result = (from fgs in _catalogsFieldGroupsCache.SelectMany(x => x.Value).SelectMany(y => y.FieldsCache) where fgs.ExternalID == ExternalId select fgs).Any();
+                    result = (from fgs in _itemsFieldGroupsCache.SelectMany(x => x.Value).SelectMany(y => y.FieldsCache) where fgs.ExternalID == ExternalId select fgs).Any();
+                    if (!result)
+                    {
+                        result = (from fgs in _catalogsFieldGroupsCache.SelectMany(x => x.Value).SelectMany(y => y.FieldsCache) where fgs.ExternalID == ExternalId select fgs).Any();
+                    }
                 }
-            }
-            catch (Exception cheExc) { }
+                catch (Exception cheExc) { }
 
-            return result;
+                return result;
+            }
         }
 
         public static bool CheckFieldExistance(long FieldId)
         {
-            bool result = false;
-            try
+            lock (cacheLock)
             {
-                result = (from fgs in _itemsFieldGroupsCache.SelectMany(x => x.Value).SelectMany(y => y.FieldsCache) where fgs.EntryId == FieldId select fgs).Any();
-                if (!result)
+                bool result = false;
+                try
                 {
-                    result = (from fgs in _catalogsFieldGroupsCache.SelectMany(x => x.Value).SelectMany(y => y.FieldsCache) where fgs.EntryId == FieldId select fgs).Any();
+                    result = (from fgs in _itemsFieldGroupsCache.SelectMany(x => x.Value).SelectMany(y => y.FieldsCache) where fgs.EntryId == FieldId select fgs).Any();
+                    if (!result)
+                    {
+                        result = (from fgs in _catalogsFieldGroupsCache.SelectMany(x => x.Value).SelectMany(y => y.FieldsCache) where fgs.EntryId == FieldId select fgs).Any();
+                    }
                 }
-            }
-            catch (Exception cheExc) { }
+                catch (Exception cheExc) { }
 
-            return result;
+                return result;
+            }
         }
 
         /// <summary>
@@ -364,34 +419,40 @@ namespace AlveNia
         /// </summary>
         public static bool CheckFieldExistanceInGroup(string FieldGroupExternalId, string FieldExternalId)
         {
-            bool result = false;
-            try
+            lock (cacheLock)
             {
-                result = (from fgs in _itemsFieldGroupsCache.SelectMany(x => x.Value.Where(q => q.ExternalID == FieldGroupExternalId)).SelectMany(y => y.FieldsCache) where fgs.ExternalID == FieldExternalId select fgs).Any();
-                if (!result)
+                bool result = false;
+                try
                 {
-                    result = (from fgs in _catalogsFieldGroupsCache.SelectMany(x => x.Value.Where(q => q.ExternalID == FieldGroupExternalId)).SelectMany(y => y.FieldsCache) where fgs.ExternalID == FieldExternalId select fgs).Any();
+                    result = (from fgs in _itemsFieldGroupsCache.SelectMany(x => x.Value.Where(q => q.ExternalID == FieldGroupExternalId)).SelectMany(y => y.FieldsCache) where fgs.ExternalID == FieldExternalId select fgs).Any();
+                    if (!result)
+                    {
+                        result = (from fgs in _catalogsFieldGroupsCache.SelectMany(x => x.Value.Where(q => q.ExternalID == FieldGroupExternalId)).SelectMany(y => y.FieldsCache) where fgs.ExternalID == FieldExternalId select fgs).Any();
+                    }
                 }
-            }
-            catch (Exception cheExc) { }
+                catch (Exception cheExc) { }
 
-            return result;
+                return result;
+            }
         }
 
         public static bool CheckFieldExistanceInGroup(long FieldGroupId, long FieldId)
         {
-            bool result = false;
-            try
+            lock (cacheLock)
             {
-                result = (from fgs in _itemsFieldGroupsCache.SelectMany(x => x.Value.Where(q => q.EntryId == FieldGroupId)).SelectMany(y => y.FieldsCache) where fgs.EntryId == FieldId select fgs).Any();
-                if (!result)
+                bool result = false;
+                try
                 {
-                    result = (from fgs in _catalogsFieldGroupsCache.SelectMany(x => x.Value.Where(q => q.EntryId == FieldGroupId)).SelectMany(y => y.FieldsCache) where fgs.EntryId == FieldId select fgs).Any();
+                    result = (from fgs in _itemsFieldGroupsCache.SelectMany(x => x.Value.Where(q => q.EntryId == FieldGroupId)).SelectMany(y => y.FieldsCache) where fgs.EntryId == FieldId select fgs).Any();
+                    if (!result)
+                    {
+                        result = (from fgs in _catalogsFieldGroupsCache.SelectMany(x => x.Value.Where(q => q.EntryId == FieldGroupId)).SelectMany(y => y.FieldsCache) where fgs.EntryId == FieldId select fgs).Any();
+                    }
                 }
-            }
-            catch (Exception cheExc) { }
+                catch (Exception cheExc) { }
 
-            return result;
+                return result;
+            }
         }
 
         /// <summary>
@@ -415,18 +476,21 @@ namespace AlveNia
         /// </summary>
         public static void initData()
         {
-            initContext();
-            initSysLanguages();
-            initGroupsDispOrderUsage();
-            initFieldGroupsOfItems();
-            initFieldGroupsOfCatalogs();
-            initFieldGroupsVisibleToAll();
-            initContractTypeFieldGroupsMap();
-            initCatalogFieldGroupsMap();
-            initCatalogFieldsToCreateDefault();
-            initFieldGroupsOfItemsTemp();
-            initFieldGroupsOfCatalogsTemp();
-            initWordDocTemplatesCache();
+            lock (cacheLock)
+            {
+                initContext();
+                initSysLanguages();
+                initGroupsDispOrderUsage();
+                initFieldGroupsOfItems();
+                initFieldGroupsOfCatalogs();
+                initFieldGroupsVisibleToAll();
+                initContractTypeFieldGroupsMap();
+                initCatalogFieldGroupsMap();
+                initCatalogFieldsToCreateDefault();
+                initFieldGroupsOfItemsTemp();
+                initFieldGroupsOfCatalogsTemp();
+                initWordDocTemplatesCache();
+            }
         }
 
         /// <summary>
@@ -435,40 +499,55 @@ namespace AlveNia
         /// </summary>
         public static void reInitCacheData()
         {
-            ClearCachedData();
-            initData();
+            lock (cacheLock)
+            {
+                ClearCachedData();
+                initData();
+            }
         }
 
         public static void UpdateContractStructureCacheTicks()
         {
-            ClearCachedData();
-            initData();
+            lock (cacheLock)
+            {
+                ClearCachedData();
+                initData();
 
-            // Takes a single timestamp for both the structure and the display tick, so they stay
-            // equal.
-            SetContractCacheTicks();
+                // Takes a single timestamp for both the structure and the display tick, so they stay
+                // equal.
+                SetContractCacheTicks();
+            }
         }
 
         public static void UpdateContractDisplayCacheTicks()
         {
-            ClearCachedData();
-            initData();
+            lock (cacheLock)
+            {
+                ClearCachedData();
+                initData();
 
-            CacheContractDisplayTicks = DateTime.UtcNow.Ticks;
+                CacheContractDisplayTicks = DateTime.UtcNow.Ticks;
+            }
         }
 
         public static void UpdateCatalogCacheTicks()
         {
-            ClearCachedData();
-            initData();
-            SetCatalogCacheTicks();
+            lock (cacheLock)
+            {
+                ClearCachedData();
+                initData();
+                SetCatalogCacheTicks();
+            }
         }
 
         public static void UpdateAllCacheTicks()
         {
-            ClearCachedData();
-            initData();
-            SetAllCacheTicks();
+            lock (cacheLock)
+            {
+                ClearCachedData();
+                initData();
+                SetAllCacheTicks();
+            }
         }
 
         /// <summary>
@@ -864,25 +943,28 @@ namespace AlveNia
         /// </summary>
         public static void ClearCachedData()
         {
-            _itemsFieldGroupsByLang = null;
-            _contractTypeFieldGroupsMAP = null;
-            _efFieldGroupsVisibleToAll = null;
-            _useGroupsDisplayOrder = false;
-            _sysLanguages = null;
-            _contractTypeFieldGroupsMAP = null;
-            _catalogFieldGroupsMAP = null;
-            _itemsFieldGroupsCache = null;
-            _catalogFieldsToCreateDefault = null;
-            // Must stay cleared together with the caches. Otherwise initContext would keep a
-            // context with stale tracked entities.
-            context = null;
+            lock (cacheLock)
+            {
+                _itemsFieldGroupsByLang = null;
+                _contractTypeFieldGroupsMAP = null;
+                _efFieldGroupsVisibleToAll = null;
+                _useGroupsDisplayOrder = false;
+                _sysLanguages = null;
+                _contractTypeFieldGroupsMAP = null;
+                _catalogFieldGroupsMAP = null;
+                _itemsFieldGroupsCache = null;
+                _catalogFieldsToCreateDefault = null;
+                // Must stay cleared together with the caches. Otherwise initContext would keep a
+                // context with stale tracked entities.
+                context = null;
 
-            _catalogsFieldGroupsByLang = null;
-            _catalogsFieldGroupsCache = null;
-            _savedSearchesCache = null;
-            _wordDocTemplatesName = null;
-            // The field names the group models read, kept apart (nothing else reloads them).
-            CachedData.ClearCachedData();
+                _catalogsFieldGroupsByLang = null;
+                _catalogsFieldGroupsCache = null;
+                _savedSearchesCache = null;
+                _wordDocTemplatesName = null;
+                // The field names the group models read, kept apart (nothing else reloads them).
+                CachedData.ClearCachedData();
+            }
         }
 
         /// <summary>
@@ -891,17 +973,23 @@ namespace AlveNia
         /// </summary>
         public static void reInitCatalogFieldGroupsMap()
         {
-            _catalogFieldGroupsMAP = null;
-            initCatalogFieldGroupsMap();
+            lock (cacheLock)
+            {
+                _catalogFieldGroupsMAP = null;
+                initCatalogFieldGroupsMap();
+            }
         }
 
         public static void initSavedSearchesCache()
         {
-            if (_savedSearchesCache == null)
+            lock (cacheLock)
             {
-                // ToList first, so the constructor call runs in memory and not inside the Entity
-                // Framework query.
-                _savedSearchesCache = context.SaveSearches.ToList().Select(srch => new SavedSearchesCache(srch)).ToList();
+                if (_savedSearchesCache == null)
+                {
+                    // ToList first, so the constructor call runs in memory and not inside the Entity
+                    // Framework query.
+                    _savedSearchesCache = context.SaveSearches.ToList().Select(srch => new SavedSearchesCache(srch)).ToList();
+                }
             }
         }
 

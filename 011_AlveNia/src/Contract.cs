@@ -182,6 +182,9 @@ namespace AlveNia
                 context.ContractDocs.RemoveRange(efContract.ContractDocs);
                 context.SearchResultsContracts.RemoveRange(context.SearchResultsContracts.Where(r => r.ContractId == ID));
                 context.ContractUpdateDetails.RemoveRange(context.ContractUpdateDetails.Where(d => d.ContractID == ID));
+                // Its children no longer name it as their parent.
+                foreach (CyleFen.Contract child in efContract.Contracts1.ToList())
+                    child.ParentContractID = null;
                 context.Contracts.Remove(efContract);
                 context.SaveChanges();
                 return ID;

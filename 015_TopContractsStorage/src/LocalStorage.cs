@@ -32,7 +32,7 @@ namespace TopContractsStorage
         {
 
             // Creates the folder if needed and overwrites any file of the same name
-            // (FileMode.Create). Errors, including null fileData, are logged and not rethrown.
+            // (FileMode.Create). Errors, including null fileData, are logged and rethrown.
             Logger.WriteGeneralInformation("TopContractsStorage - LocalStorage - SaveFile",
                 "Start saving file {0} into directory {1}", fileName, basePath);
 
@@ -56,7 +56,7 @@ namespace TopContractsStorage
                 Logger.WriteExceptionCritical("TopContractsStorage - LocalStorage - SaveFile", ex,
                     "Saving file failed with the following parameters: file name=[{0}] + path=[{1}]",
                     fileName, basePath);
-                return;
+                throw;
             }
         }
 

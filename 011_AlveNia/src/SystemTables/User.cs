@@ -101,8 +101,8 @@ namespace AlveNia.SystemTables
                 else
                 {
                     // A forced language replaces the stored culture for this load only. Save
-                    // writes DefaultCultureIdentifier back to UICutlture, so saving a user loaded
-                    // with a forced language stores that forced value.
+                    // keeps the stored culture while DefaultCultureIdentifier still holds the
+                    // forced value.
                     DefaultCultureIdentifier = forcedLanguageIdentifier;
                 }
                 eMail1 = efUser.eMail1;
@@ -358,8 +358,10 @@ namespace AlveNia.SystemTables
             {
                 efUser.AccessIdentifier = AccessIdentifier;
                 efUser.AddContracts = AddContracts;
-                // This writes the culture back to UICutlture untrimmed, as it stands.
-                efUser.UICutlture = DefaultCultureIdentifier;
+                // This writes the culture back to UICutlture untrimmed, as it stands, unless it is
+                // still the language forced for the load.
+                if (forcedLanguageIdentifier == null || DefaultCultureIdentifier != forcedLanguageIdentifier)
+                    efUser.UICutlture = DefaultCultureIdentifier;
                 efUser.DeleteContracts = DeleteContracts;
                 efUser.DefaultRoleID = DefaultRoleID == null ? (long?)null : (long)DefaultRoleID;
                 efUser.eMail1 = eMail1;
